@@ -1,0 +1,393 @@
+using System;
+using System.Collections;
+/// <summary>
+/// Table-driven shift/reduce parser. It reads tokens from a VbLexer and runs semantic actions on
+/// reductions.
+/// </summary>
+public class ExpressionParser : TranslationContext {
+    public static int[] ExpectedPairs;
+    public static int[] ShiftTargets;
+    public static int[] ActionBase;
+    public static int[] GotoBase;
+    public static int[] RuleNonterminal;
+    public static int[] RuleLength;
+    public static int[] CheckOwner;
+    public static int[] DefaultReduce;
+    public static int ParseConstantI;
+    public static int ParseConstantJ;
+    public static int ParseConstantK;
+    public static int ParseConstantL;
+    public static int ParseConstantM;
+    public static int ParseConstantN;
+    public static int ParseConstantO;
+    public static int ParseConstantP;
+    public static int ParseConstantQ;
+    public static int ParseConstantR;
+    public static int ParseConstantS;
+    public static int ParseConstantT;
+    public static int ParseConstantU;
+    public static int ParseConstantV;
+    public static int ParseConstantW;
+    public static int ParseConstantX;
+    public static int ParseConstantY;
+    public static int ParseConstantAB;
+    public static int ParseConstantBB;
+    public static int ParseConstantCB;
+    public static int ParseConstantDB;
+    public static int ParseConstantEB;
+    public static int ParseConstantFB;
+    public static int OperandFormatter;
+    public static int ParseConstantHB;
+    public static int ParseConstantIB;
+    public static int ParseConstantJB;
+    public static int ParseConstantKB;
+    public static int ParseConstantLB;
+    public static int ParseConstantMB;
+    public static int ParseConstantNB;
+    public static int ParseConstantOB;
+    public static int ParseConstantPB;
+    public static int ParseConstantQB;
+    public static int ParseConstantRB;
+    public static int ParseConstantSB;
+    public static int ParseConstantTB;
+    public static int ErrorMessages;
+    public static int ParseConstantVB;
+    public static int ParseConstantWB;
+    public static int ParseConstantXB;
+    public static int ParseConstantYB;
+    public static int ParseConstantAC;
+    public static int ParseConstantBC;
+    public static int ParseConstantCC;
+    public static int ParseConstantDC;
+    public static int ParseConstantEC;
+    public static int ParseConstantFC;
+    public static int ParseConstantGC;
+    public static int ParseConstantHC;
+    public static int ParseConstantIC;
+    public static int ParseConstantJC;
+    public static int ParseConstantKC;
+    public static int ParseConstantLC;
+    public static int ParseConstantMC;
+    public static int ParseConstantNC;
+    public static int ParseConstantOC;
+    public static int ParseConstantPC;
+    public static int ParseConstantQC;
+    public static int ParseConstantRC;
+    public static int ParseConstantSC;
+    public static int ParseConstantTC;
+    public static int ParseConstantUC;
+    public static int ParseConstantVC;
+    public static int ParseConstantWC;
+    public static int ParseConstantXC;
+    public static int ParseConstantYC;
+    public static int ParseConstantAD;
+    public static int ParseConstantBD;
+    public static int ParseConstantCD;
+    public static int ReduceToken;
+    public static int ParseConstantED;
+    public static int TableLength;
+    public static int StackDepth;
+    public static int ParseConstantHD;
+    public static int ShiftLimit;
+    public static int ParseConstantJD;
+    public static int ParseConstantKD;
+    public static int ParseConstantLD;
+    public static int ParseConstantMD;
+    public static int ParseConstantND;
+    public static int ParseConstantOD;
+    private int lookahead = -1;
+    private int errorFlag = 0;
+    private int errorCount = 0;
+    /// <summary>
+    /// Runs the whole parse inside the constructor and then calls Reset, so each instance handles
+    /// one token list.
+    /// </summary>
+    public ExpressionParser(ArrayList tokens, PageConverter converter) {
+        this.RuntimeState = new ExprState();
+        this.ExecutionScope = new ExprState();
+        this.errorFlag = 0;
+        this.errorCount = 0;
+        this.lookahead = -1;
+        this.Initialize(converter);
+        VbLexer lexer = new VbLexer(tokens, true);
+        lexer.Attach(this);
+        this.Parse(lexer);
+        lexer = null;
+        this.Reset();
+    }
+    /// <summary>
+    /// Returns 0 on accept or when the code context reports open, and 1 on overflow or an
+    /// unrecoverable error. Any exception inside a step is recorded through SetPrefix, and the loop
+    /// goes on.
+    /// </summary>
+    private int Parse(VbLexer lexer) {
+        int pairIndex = 0;
+        int stateTop = -1;
+        int valueTop = -1;
+        int valueBase = 0;
+        int rule, goal, next, action;
+        int state = 0;
+        bool hasModifier = false;
+        int[] stateStack = new int[StackDepth];
+        ExprState[] valueStack = new ExprState[StackDepth];
+        while (true) {
+            try {
+                // The state stack and value stack both hold StackDepth entries. Going past that
+                // ends the parse with a report instead of an index exception.
+                if ((++stateTop) > (StackDepth - 1)) {
+                    this.ReportError("pcyacc internal stack overflow", "", lexer);
+                    return 1;
+                }
+                stateStack[stateTop] = state;
+                ++valueTop;
+                if (this.ExecutionScope == null) {
+                    valueStack[valueTop] = this.ExecutionScope;
+                } else {
+                    // Values are cloned on push, so later changes to ExecutionScope do not alter
+                    // entries already on the stack.
+                    valueStack[valueTop] = (ExprState)this.ExecutionScope.Clone();
+                }
+                bool shifted = false;
+                while (true) {
+                    action = ActionBase[state];
+                    // Only states whose base is above ShiftLimit use the shift table. A shift is
+                    // valid only when CheckOwner confirms that the slot belongs to the lookahead.
+                    if (action > ShiftLimit) {
+                        if (this.lookahead < 0) {
+                            this.lookahead = lexer.Advance();
+                            // End of input (a negative token) is normalised to token 0.
+                            if (this.lookahead < 0) {
+                                this.lookahead = 0;
+                            }
+                        }
+                        action += this.lookahead;
+                        if (action >= 0 && action < TableLength && CheckOwner[action = ShiftTargets[action]] == this.lookahead) {
+                            this.lookahead = -1;
+                            if (this.RuntimeState == null) {
+                                this.ExecutionScope = this.RuntimeState;
+                            } else {
+                                this.ExecutionScope = (ExprState)this.RuntimeState.Clone();
+                            }
+                            state = action;
+                            if (this.errorFlag > 0) {
+                                --this.errorFlag;
+                            }
+                            shifted = true;
+                            break;
+                        }
+                    }
+                    // -2 marks a state whose action depends on the lookahead. The pair list is
+                    // searched for this state, then for the lookahead, and a negative result means
+                    // accept.
+                    if ((action = DefaultReduce[state]) == -2) {
+                        if (this.lookahead < 0) {
+                            this.lookahead = lexer.Advance();
+                            if (this.lookahead < 0) {
+                                this.lookahead = 0;
+                            }
+                        }
+                        for (pairIndex = 0; ExpectedPairs[pairIndex] != -1 || ExpectedPairs[pairIndex + 1] != state; pairIndex += 2) {
+                        }
+                        for (pairIndex += 2; ExpectedPairs[pairIndex] >= 0; pairIndex += 2) {
+                            if (ExpectedPairs[pairIndex] == this.lookahead) {
+                                break;
+                            }
+                        }
+                        if ((action = ExpectedPairs[pairIndex + 1]) < 0) {
+                            return 0;
+                        }
+                    }
+                    if (action != 0) {
+                        break;
+                    }
+                    // errorFlag 3 means recovery is already under way. Tokens are discarded until
+                    // a shift succeeds, and end of input ends the parse.
+                    if (this.errorFlag == 3) {
+                        if (this.lookahead == 0) {
+                            return 1;
+                        }
+                        this.lookahead = -1;
+                        continue;
+                    }
+                    if (this.errorFlag < 0 || this.errorFlag > 3) {
+                        break;
+                    }
+                    // A new error is counted only when the parser is not already recovering.
+                    if (this.errorFlag == 0) {
+                        action = ActionBase[state];
+                        if (action > ShiftLimit && action < TableLength) {
+                            this.CodeContext.MarkComplete();
+                        }
+                        ++this.errorCount;
+                    }
+                    this.errorFlag = 3;
+                    // The stacks are popped until a state can shift the error token ReduceToken.
+                    // If no state can, the parse fails.
+                    while (stateTop >= 0) {
+                        action = ActionBase[stateStack[stateTop]] + ReduceToken;
+                        if (action >= 0 && action < TableLength && CheckOwner[ShiftTargets[action]] == ReduceToken) {
+                            state = ShiftTargets[action];
+                            shifted = true;
+                            break;
+                        }
+                        --stateTop;
+                        --valueTop;
+                    }
+                    if (shifted) {
+                        break;
+                    }
+                    return 1;
+                }
+                if (shifted) {
+                    continue;
+                }
+                // Reduce: pops RuleLength entries. valueBase keeps the old top, so the actions
+                // below read right-hand-side symbols as valueBase minus an offset.
+                stateTop -= RuleLength[action];
+                valueBase = valueTop;
+                valueTop -= RuleLength[action];
+                if (valueStack[valueTop + 1] == null) {
+                    this.ExecutionScope = valueStack[valueTop + 1];
+                } else {
+                    this.ExecutionScope = (ExprState)valueStack[valueTop + 1].Clone();
+                }
+                rule = action;
+                goal = RuleNonterminal[action];
+                next = GotoBase[goal] + stateStack[stateTop] + 1;
+                // If the goto slot is out of range or not owned by this nonterminal, the default
+                // goto entry is used.
+                if (next >= TableLength || CheckOwner[state = ShiftTargets[next]] != -goal) {
+                    state = ShiftTargets[GotoBase[goal]];
+                }
+                if (this.CodeContext.IsOpen()) {
+                    return 0;
+                }
+                switch (rule) {
+                case 40: {
+                    this.Arithmetic.A();
+                } break;
+                case 91: {
+                    this.Arithmetic.IB(valueStack[valueBase].Text, hasModifier);
+                } break;
+                case 138: {
+                    this.Arithmetic.FB(valueStack[valueBase].Text);
+                } break;
+                case 139: {
+                    this.Arithmetic.FB(valueStack[valueBase - 2].Text);
+                } break;
+                case 140: {
+                    this.Arithmetic.FB(valueStack[valueBase - 3].Text);
+                } break;
+                case 141: {
+                    this.Arithmetic.FB(valueStack[valueBase].Text);
+                } break;
+                case 142: {
+                    this.Arithmetic.FB(valueStack[valueBase - 2].Text);
+                } break;
+                case 143: {
+                    this.Arithmetic.FB(valueStack[valueBase - 3].Text);
+                } break;
+                case 155: {
+                    this.Arithmetic.GB(valueStack[valueBase - 2].Text);
+                } break;
+                case 156: {
+                    this.Arithmetic.GB(valueStack[valueBase - 2].Text);
+                } break;
+                case 212: {
+                    this.CodeContext.Symbols.F();
+                } break;
+                // hasModifier carries the state of the last declaration item into IB in rule 91.
+                // Each variant sets or clears it.
+                case 215: {
+                    hasModifier = false;
+                } break;
+                case 216: {
+                    hasModifier = false;
+                } break;
+                case 217: {
+                    hasModifier = false;
+                } break;
+                case 218: {
+                    this.Arithmetic.JB(valueStack[valueBase].Text, true);
+                    hasModifier = true;
+                } break;
+                case 219: {
+                    this.Arithmetic.JB(valueStack[valueBase].Text, true);
+                    hasModifier = true;
+                } break;
+                case 224: {
+                    this.CodeContext.Symbols.F();
+                } break;
+                case 227: {
+                    hasModifier = false;
+                } break;
+                case 228: {
+                    hasModifier = false;
+                } break;
+                case 229: {
+                    hasModifier = false;
+                } break;
+                case 230: {
+                    this.Arithmetic.JB(valueStack[valueBase].Text, false);
+                    hasModifier = true;
+                } break;
+                case 231: {
+                    this.Arithmetic.JB(valueStack[valueBase].Text, false);
+                    hasModifier = true;
+                } break;
+                case 249: {
+                    this.Arithmetic.HB(valueStack[valueBase - 1].Text);
+                } break;
+                case 250: {
+                    this.Arithmetic.HB(valueStack[valueBase - 1].Text);
+                } break;
+                case 251: {
+                    this.CodeContext.Symbols.F();
+                } break;
+                case 260: {
+                    hasModifier = false;
+                } break;
+                case 261: {
+                    hasModifier = false;
+                } break;
+                case 262: {
+                    hasModifier = false;
+                } break;
+                case 263: {
+                    this.Arithmetic.KB(valueStack[valueBase].Text, Parser.OpFlagSigned);
+                    hasModifier = true;
+                } break;
+                case 264: {
+                    this.CodeContext.Symbols.F();
+                } break;
+                case 265: {
+                    this.Arithmetic.KB(valueStack[valueBase].Text, Parser.OpFlagTyped);
+                    hasModifier = true;
+                } break;
+                case 266: {
+                    hasModifier = false;
+                } break;
+                case 267: {
+                    this.CodeContext.Symbols.F();
+                } break;
+                case 268: {
+                    this.Arithmetic.KB(valueStack[valueBase].Text, Parser.OpFlagIndex);
+                    hasModifier = true;
+                } break;
+                case 269: {
+                    hasModifier = false;
+                } break;
+                case 270: {
+                    this.CodeContext.Symbols.F();
+                } break;
+                }
+            }
+            catch (Exception ex) {
+                this.CodeContext.SetPrefix(ex.ToString());
+            }
+        }
+    }
+    public void ReportError(string message, string detail, VbLexer lexer) {
+        Console.WriteLine(message + detail);
+    }
+}

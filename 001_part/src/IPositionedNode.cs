@@ -1,0 +1,48 @@
+using System;
+
+/// <summary>
+/// Interface for nodes which hold the values of the various control attributes.
+/// </summary>
+public interface IPositionedNode
+{
+    /// <summary>
+    /// Gets or sets the sub.
+    /// </summary>
+    /// <value>The sub.</value>
+    SymbolNode Owner
+    {
+        // This is the symbol the node belongs to. It can also be set through Attach.
+        get;
+        set;
+    }
+
+    /// <summary>
+    /// Adds the name value.
+    /// </summary>
+    /// <param name="sName">Name of the s.</param>
+    void SetLabel(string sName);
+
+    /// <summary>
+    /// Adds the parent blk.
+    /// </summary>
+    /// <param name="sName">Name of the blk.</param>
+    void Attach(SymbolNode sName);
+
+    /// <summary>
+    /// Gets the value.
+    /// </summary>
+    /// <returns></returns>
+    string GetLabel();
+
+    /// <summary>
+    /// Gets or sets the scope.
+    /// </summary>
+    /// <value>The scope.</value>
+    int Index
+    {
+        // Index is an integer position. Nothing in this interface limits its range.
+        get;
+        set;
+    }
+
+}

@@ -1,0 +1,851 @@
+/// <summary>
+/// Table-driven LR parser for VBScript source. The static tables and symbol codes are filled
+/// elsewhere before any instance is built; on each reduction the parser calls the code generators
+/// reached through TranslationContext.
+/// </summary>
+public class Parser : TranslationContext
+{
+	public static int[] ExceptionTable;
+	public static int[] TargetTable;
+	public static int[] ActionBase;
+	public static int[] DefaultTable;
+	public static int[] RuleSymbol;
+	public static int[] RuleLength;
+	public static int[] CheckTable;
+	public static int[] DefaultAction;
+
+	public static int StartState;
+	public static int FinalState;
+	public static int FirstReduce;
+	public static int LastReduce;
+	public static int AcceptState;
+	public static int ErrorState;
+	public static int OpFlagNone;
+	public static int TokenCount;
+	public static int NonTerminalCount;
+	public static int ReduceCount;
+	public static int ShiftCount;
+	public static int TerminalLimit;
+	public static int SymbolLimit;
+	public static int StateLimit;
+	public static int RuleLimit;
+	public static int ActionLimit;
+	public static int GotoLimit;
+	public static int SymbolCodeAB;
+	public static int SymbolCodeBB;
+	public static int SymbolCodeCB;
+	public static int SymbolCodeDB;
+	public static int SymbolCodeEB;
+	public static int SymbolCodeFB;
+	public static int SymbolCodeGB;
+	public static int SymbolCodeHB;
+	public static int SymbolCodeIB;
+	public static int SymbolCodeJB;
+	public static int SymbolCodeKB;
+	public static int SymbolCodeLB;
+	public static int SymbolCodeMB;
+	public static int SymbolCodeNB;
+	public static int SymbolCodeOB;
+	public static int OpFlagPointer;
+	public static int OpFlagQuote;
+	public static int OpFlagRef;
+	public static int SymbolCodeSB;
+	public static int SymbolCodeTB;
+	public static int SymbolCodeUB;
+	public static int SymbolCodeVB;
+	public static int SymbolCodeWB;
+	public static int OpFlagIndex;
+	public static int SymbolCodeYB;
+	public static int SymbolCodeAC;
+	public static int SymbolCodeBC;
+	public static int SymbolCodeCC;
+	public static int SymbolCodeDC;
+	public static int SymbolCodeEC;
+	public static int SymbolCodeFC;
+	public static int SymbolCodeGC;
+	public static int SymbolCodeHC;
+	public static int SymbolCodeIC;
+	public static int SymbolCodeJC;
+	public static int SymbolCodeKC;
+	public static int SymbolCodeLC;
+	public static int SymbolCodeMC;
+	public static int SymbolCodeNC;
+	public static int SymbolCodeOC;
+	public static int SymbolCodePC;
+	public static int SymbolCodeQC;
+	public static int SymbolCodeRC;
+
+	public static int OpFlagSigned;
+	public static int OpFlagTyped;
+	public static int SymbolCodeUC;
+	public static int SymbolCodeVC;
+	public static int OpFlagWide;
+	public static int SymbolCodeXC;
+	public static int SymbolCodeYC;
+	public static int SymbolCodeAD;
+	public static int SymbolCodeBD;
+	public static int SymbolCodeCD;
+	public static int ReduceToken;
+	public static int SymbolCodeED;
+	public static int TableLength;
+	public static int StackSize;
+	public static int SymbolCodeHD;
+	public static int ShiftBoundary;
+	public static int SymbolCodeJD;
+	public static int SymbolCodeKD;
+	public static int SymbolCodeLD;
+	public static int SymbolCodeMD;
+	public static int SymbolCodeND;
+	public static int SymbolCodeOD;
+
+	private int lookahead = (-1);
+	private int errorRecovery = 0;
+	private int errorCount = 0;
+
+	/// <summary>
+	/// The whole parse runs inside the constructor. By the time it returns, output has gone to the
+	/// converter's generators and the per-parse state has been cleared by Reset.
+	/// </summary>
+	public Parser (System.Collections.ArrayList lines, PageConverter converter)
+	{  base.ExecutionScope = new ExprState ();
+	   RuntimeState = new ExprState ();
+	   this.errorRecovery = 0;
+	   this.errorCount = 0;
+	   this.lookahead = (-1);
+	   CodeContext = converter;
+
+	   // Initialize must run before the lexer is attached, because the lexer and the rule actions
+	   // use the generators it prepares.
+	   this.Initialize (converter);
+
+	   VbLexer lexer = new VbLexer (lines, false);
+	   lexer.Attach (this);
+
+	   this.Parse (lexer);
+	   lexer = null;
+	   this.Reset ();
+	}
+
+	/// <summary>
+	/// Returns 0 on accept, on a rejected exception-table entry, or when the code context reports
+	/// open; returns 1 on stack overflow or when error recovery runs out of stack or input.
+	/// </summary>
+	private int Parse (VbLexer lexer)
+	{  int actionIndex = 0;
+	   int stackTop = -1;
+	   int valueTop = -1;
+	   int reduceTop = 0;
+	   int gotoIndex, rule, action;
+	   int modifiers = 0;
+	   int state = 0;
+	   bool declaring = false;
+	   // The two stacks move in step: slot i of valueStack holds the semantic value for the state
+	   // in slot i of stateStack, so every push or pop below changes both tops together.
+	   int[] stateStack = new int [StackSize];		// state stack
+	   ExprState[] valueStack = new ExprState [StackSize];		// value stack
+
+	   while (true)
+	   {  try
+		  { if ((stackTop = stackTop + 1) > StackSize - 1)
+		    { this.ReportError ("pcyacc internal stack overflow", "", lexer);
+		      return 1;
+		    }
+
+		    stateStack [stackTop] = state;
+
+		    // The value pushed for this state is a copy of the current scope, so later changes to
+		    // ExecutionScope do not alter values already on the stack.
+		    valueTop++;
+		    if (base.ExecutionScope == null)
+		    { valueStack [valueTop] = base.ExecutionScope; }
+		    else
+		    { valueStack [valueTop] = (ExprState) base.ExecutionScope.Clone ();  }
+
+		    bool shifted = false;
+		    while (true)
+		    {  if ((action = ActionBase [state]) > (ShiftBoundary))
+			  { if (lookahead < 0) if ((lookahead = lexer.Advance ()) < 0) lookahead = 0;
+			    // The packed-table index is base + token. The range test keeps it inside
+			    // TargetTable, and CheckTable confirms that the slot really belongs to this token
+			    // and not to a neighbouring state's row.
+			    if ((action = (int) (lookahead + action)) >= 0 && action < (int) (TableLength))
+			      if (CheckTable [action = TargetTable [action]] == (int) (lookahead))
+				{   lookahead = (-1);
+
+					  // A shifted token starts with a copy of the lexer-side RuntimeState as its
+					  // semantic value.
+					  if (RuntimeState == null)	
+					  { base.ExecutionScope = RuntimeState; }
+					  else
+					  { base.ExecutionScope = (ExprState) RuntimeState.Clone ();  }
+					  
+					  state = action;
+						// Each successful shift counts down the recovery window. Only after three
+						// clean shifts is a new syntax error counted and recovered from from
+						// scratch.
+						if (errorRecovery > 0) errorRecovery--;
+					  shifted = true;
+					  break;			// shift to next state
+					}
+			  }
+		      // A default action of -2 means this state's action depends on the lookahead and must
+		      // be found in ExceptionTable.
+		      if ((action = DefaultAction [state]) == (-2))
+		      { if (lookahead < 0) if ((lookahead = lexer.Advance ()) < 0) lookahead = 0;
+			// ExceptionTable is a list of pairs. A block begins with the header pair (-1, state)
+			// and is followed by (token, action) pairs; the scan stops on the header for the
+			// current state.
+			for (actionIndex = 0; ExceptionTable [actionIndex] != (-1) || ExceptionTable [actionIndex + 1] != state; actionIndex = actionIndex + 2) ;
+			// Walks the (token, action) pairs until the lookahead matches or a negative token ends
+			// the block. The terminating pair's second slot holds the fallback action.
+			while (ExceptionTable [actionIndex = actionIndex + 2] >= 0)
+			{  if (ExceptionTable [actionIndex] == lookahead)
+			    {  break;  }
+			 }
+			// A negative action means the lookahead is not accepted here.
+			if ((action = ExceptionTable [actionIndex + 1]) < 0)
+			{ return 0;  // reject parse actions not specified
+			 }
+		      }
+		      // A non-zero action is a reduce by that rule number. Zero means a syntax error,
+		      // handled below.
+		      if (action != 0)	// match
+			 break;		// exit scanning loop
+
+		      switch (errorRecovery)
+		      {  case 0:	
+			   {  errorCount++;
+			      errorRecovery = 3;
+
+			      // Pops states until one can shift the error token ReduceToken, using the same
+			      // base/check lookup as a normal shift. If the stack empties, recovery fails.
+			      while (stackTop >= 0)		
+			      {  if ((action = ActionBase [stateStack [stackTop]] + ReduceToken) >= 0 && action < TableLength &&
+				   CheckTable [TargetTable [action]] == ReduceToken)
+				 {  state = TargetTable [action];  shifted = true;  break;  }
+
+				 action = ActionBase [stateStack [stackTop]];
+				 stackTop--;
+				 valueTop--;
+			       }
+
+			      if (stackTop >= 0) break;
+			      return 1;
+			  }
+			 case 1:	
+			 case 2:
+			   { errorRecovery = 3;
+
+			     // Same unwinding as a fresh error, but without counting another error, because
+			     // the parser is still inside the recovery window.
+			     while (stackTop >= 0)		
+			     {  if ((action = ActionBase [stateStack [stackTop]] + ReduceToken) >= 0 && action < TableLength && 
+				  CheckTable [TargetTable [action]] == ReduceToken)
+				{  state = TargetTable [action];  shifted = true;  break;  }
+
+				action = ActionBase [stateStack [stackTop]];
+				stackTop--;
+				valueTop--;
+			      }
+
+			     if (stackTop >= 0) break;
+			     return 1;
+			   }
+
+			 // In state 3 the offending lookahead is discarded and the scan retried. At end of
+			 // input (token 0) nothing can be skipped, so the parse stops.
+			 case 3:	
+			   { if (lookahead == 0) return 1;
+			      lookahead = (-1);
+			      continue;
+			    }
+
+			 default: break;
+		      }
+		      break;
+		    }
+
+		    // After a shift, or after recovery found an error state, the outer loop pushes the new
+		    // state. Reduce falls through.
+		    if (shifted) continue;
+
+		    // Pops one entry per right-hand-side symbol of the rule. reduceTop still points at the
+		    // rightmost symbol's value, so valueStack[reduceTop - k] is the symbol k places to its
+		    // left.
+		    stackTop = stackTop - RuleLength [action];
+		    reduceTop = valueTop;
+		    valueTop = valueTop - RuleLength [action];
+
+		    // By default the left-hand side takes a copy of the first right-hand-side symbol's
+		    // value. Rule actions below may replace it.
+		    if (valueStack [valueTop + 1] == null)
+		    { base.ExecutionScope = valueStack [valueTop + 1]; }
+		    else
+		    { base.ExecutionScope = (ExprState) valueStack [valueTop + 1].Clone ();  }
+
+		    // action processing
+
+		    rule = action;
+		    // From here on, action holds the left-hand nonterminal, not the rule number.
+		    action = RuleSymbol [action];
+		    // The goto lookup uses the state exposed after popping. CheckTable stores goto entries
+		    // as the negated symbol, which keeps them apart from shift entries. When the check
+		    // fails, the symbol's default goto is used.
+		    gotoIndex = DefaultTable [action] + stateStack [stackTop] + 1;
+		    if (gotoIndex >= TableLength || CheckTable [state = TargetTable [gotoIndex]] != -action)
+		    { state = TargetTable [DefaultTable [action]];  }
+
+		    // An open code context stops the parse as accepted before any rule action runs.
+		    if (CodeContext.IsOpen ()) { return 0; }
+
+		    switch (rule)
+		    {		
+					// Rule numbers not listed here have no semantic action.
+					case 17:
+						{ base.References.L ((string) valueStack [reduceTop].Text);
+								 break;				}
+					case 20:
+						{ modifiers = 0;
+								 break;					}
+					case 21:
+						{ modifiers = 0;
+								 break;					}
+					case 37:
+						{ base.References.M ();
+								 break;					}
+					case 40:
+						{ CodeContext.Results.A (0);
+								 break;					}
+					case 41:
+						{ base.References.B (valueStack[reduceTop - 1].Rank);
+								 CodeContext.Results.A (valueStack[reduceTop - 1].Rank + 1);
+								 break;					}
+					case 42:
+						{ base.References.C (valueStack[reduceTop - 1].Rank);
+								 CodeContext.Results.A (CodeContext.Results.B () + valueStack[reduceTop - 1].Rank);
+								 break;					}
+					case 43:
+						{ base.ExecutionScope.Rank = 0;
+								 break;					}
+					case 44:
+						{ base.ExecutionScope.Rank = valueStack[reduceTop - 1].Rank + 1;
+								 break;					}
+					case 48:
+						{ base.Statements.EmitBinaryOperator ('+');
+								 break;					}
+					case 49:
+						{ base.Statements.EmitBinaryOperator ('-');
+								 break;				}
+					case 50:
+						{ base.Statements.EmitBinaryOperator ('*');
+								 break;					}
+					case 51:
+						{ base.Statements.EmitBinaryOperator ('/');
+								 break;					}
+					case 52:
+						{ base.Statements.EmitBinaryOperator ('>');
+								 break;					}
+					case 53:
+						{ base.Statements.EmitBinaryOperator ('<');
+								 break;					}
+					case 54:
+						{ base.Statements.EmitBinaryOperator ('\\');
+						 break;						}
+					case 55:
+						{ base.Statements.EmitBinaryOperator ('=');
+								 break;					}
+					case 56:
+						{ base.Statements.EmitBinaryOperator ('^');
+								 break;					}
+					case 57:
+						{ base.Statements.EmitBinaryOperator ('&');
+								 break;					}
+					case 58:
+						{ base.Statements.EmitBinaryOperator ('N');
+								 break;					}
+					case 59:
+						{ base.Statements.EmitBinaryOperator ('L');
+								 break;				}
+					case 60:
+						{ base.Statements.EmitBinaryOperator ('G');
+								 break;					}
+					case 61:
+						{ base.Statements.EmitBinaryOperator ('A');
+								 break;					}
+					case 62:
+						{ base.Statements.EmitBinaryOperator ('O');
+								 break;					}
+					case 63:
+						{ base.Statements.EmitBinaryOperator ('X');
+								 break;					}
+					case 64:
+						{ base.Statements.EmitBinaryOperator ('Q');
+								 break;					}
+					case 65:
+						{ base.Statements.EmitBinaryOperator ('M');
+								 break;					}
+					case 66:
+						{ base.Statements.EmitBinaryOperator ('I');
+								 break;					}
+					case 67:
+						{ base.Statements.EmitBinaryOperator ('%');
+								 break;					}
+					case 68:
+						{ base.Statements.EmitBitwiseNot ();
+								 break;					}
+					case 69:
+						{ base.Statements.EmitNegate ();
+								 break;					}
+					case 74:
+						{ base.Statements.L ();
+								 break;					}
+					case 75:
+						{ base.Statements.EmitNumeric (valueStack[reduceTop]);
+								 break;					}
+					case 76:
+						{ base.Statements.EmitString ((string) valueStack[reduceTop].Text);
+								 break;					}
+					case 77:
+						{ base.Statements.EmitBoolean ("true");
+								 break;					}
+					case 78:
+						{ base.Statements.EmitBoolean ("false");
+								 break;					}
+					case 79:
+						{ base.Statements.EmitDateTime ((string) valueStack[reduceTop].Text);
+								 break;					}
+					case 80:
+						{ base.Statements.EmitEmptyString ();
+								 break;					}
+					case 81:
+						{ base.Statements.EmitDbNull ();
+								 break;					}
+					case 82:
+						{ base.Statements.EmitNull ();
+								 break;					}
+					case 83:
+						{ CodeContext.Results.D (0);
+								 break;					}
+					case 84:
+						{ CodeContext.Results.D (0);
+								 CodeContext.Results.A (0);
+								 break;					}
+					case 85:
+						{ CodeContext.Results.D (CodeContext.Results.E ());
+								 break;					}
+					case 86:
+						{ CodeContext.Results.D (CodeContext.Results.E ());
+								 CodeContext.Results.A (0);
+								 break;					}
+					case 87:
+						{ base.Operators.EmitMemberInvocation (valueStack[reduceTop]);
+								 break;					}
+					case 88:
+						{ base.Operators.EmitMemberInvocation (valueStack[reduceTop - 2]);
+								 break;					}
+					case 89:
+						{ valueStack[reduceTop - 1].IsResolved = true;
+								base.Operators.EmitMemberInvocation (valueStack[reduceTop-1]);
+					 break;					}
+					case 90:
+						{ base.Arithmetic.I ((string) valueStack[reduceTop].Text, declaring);
+								 break;					}
+					case 91:
+						{ base.Arithmetic.I ((string) valueStack[reduceTop - 2].Text, declaring);
+								 break;					}
+					case 92:
+						{ base.References.YB ((string) valueStack[reduceTop - 1].Text);
+								 break;					}
+					case 95:
+						{ base.References.Q (valueStack[reduceTop - 2], false);
+								 break;					}
+					case 96:
+						{ base.References.Q (valueStack[reduceTop - 2], false);
+								 break;					}
+					case 97:
+						{ base.Operators.EmitCallStatement (valueStack[reduceTop - 2]);
+								 break;					}
+					case 98:
+						{ base.Operators.EmitCallStatement (valueStack[reduceTop - 2]);
+								 break;					}
+					case 99:
+						{ base.References.R (valueStack[reduceTop]);
+								 break;					}
+					case 100:
+						{ base.References.R (valueStack[reduceTop - 2]);
+								 break;					}
+					case 101:
+						{ base.References.S (valueStack[reduceTop - 1]);
+								 break;					}
+					case 102:
+						{ base.Operators.EmitMethodStatement (valueStack[reduceTop]);
+								 break;					}
+					case 103:
+						{ base.Operators.EmitMethodStatement (valueStack[reduceTop - 2]);
+								 break;					}
+					case 104:
+						{ base.Operators.EmitCallStatementWithArgs (valueStack[reduceTop - 1]);
+								 break;					}
+					case 105:
+						{ base.Operators.EmitMethodStatement (valueStack[reduceTop]);
+								 break;					}
+					case 106:
+						{ base.Operators.EmitMethodStatement (valueStack[reduceTop - 2]);
+								 break;					}
+					case 107:
+						{ base.Operators.EmitCallStatement (valueStack[reduceTop - 1]);
+								 break;					}
+					case 108:
+						{ base.References.R (valueStack[reduceTop]);
+								 break;					}
+					case 109:
+						{ base.References.R (valueStack[reduceTop - 2]);
+								 break;					}
+					case 110:
+						{ base.References.Q (valueStack[reduceTop - 1], true);
+								 break;					}
+					case 111:
+						{ base.Operators.EmitObjectReference (valueStack[reduceTop]);
+								 break;					}
+					case 112:
+						{ base.Operators.EmitMemberAccessExpression (valueStack[reduceTop]);
+								 break;					}
+					case 113:
+						{ base.ExecutionScope = valueStack[reduceTop - 1];
+								 break;					}
+					case 114:
+						{ base.ExecutionScope = base.Operators.CreateDotReference ();
+								 break;					}
+					case 115:
+						{ base.ExecutionScope = valueStack[reduceTop - 3];
+								 break;					}
+					case 116:
+						{ base.ExecutionScope = valueStack[reduceTop - 2];
+						 valueStack[reduceTop-2].IsResolved = true;
+								break;					}
+					case 117:
+						{ base.Operators.EmitLetAssignment ((string) valueStack[reduceTop - 2].Text, true);
+								 break;					}
+					case 118:
+						{ base.Operators.EmitSetAssignment ((string) valueStack[reduceTop - 3].Text, true);
+								 break;					}
+					case 119:
+						{ base.References.T (valueStack[reduceTop - 2], true);
+								 break;					}
+					case 120:
+						{ base.References.U ();
+								 break;					}
+					case 121:
+						{ base.References.V (valueStack[reduceTop - 3], true);
+								 break;					}
+					case 122:
+						{ base.Operators.EmitLetAssignment ((string) valueStack[reduceTop - 2].Text, false);
+								 break;					}
+					case 123:
+						{ base.Operators.EmitSetAssignment ((string) valueStack[reduceTop - 3].Text, false);
+								 break;					}
+					case 124:
+						{ base.References.V (valueStack[reduceTop - 3], false);
+								 break;					}
+					case 125:
+						{ base.References.T (valueStack[reduceTop - 2], false);
+								 break;					}
+					case 126:
+						{ base.Operators.EmitMemberAccessExpression (valueStack[reduceTop]);
+								 break;					}
+					case 127:
+						{ base.Operators.EmitNewExpression (valueStack[reduceTop]);
+								 break;					}
+					case 128:
+						{ base.Operators.EmitNewExpression (valueStack[reduceTop - 1]);
+								 break;					}
+					case 131:
+						{ base.Operators.PushFrame ();
+								 break;					}
+					case 132:
+						{ base.Operators.PopFrameOrReportError ();
+								 break;					}
+					case 137:
+						{ base.Arithmetic.C (modifiers, (string) valueStack[reduceTop].Text);
+								 break;					}
+					case 138:
+						{ base.Arithmetic.E (modifiers, valueStack[reduceTop-2]);
+								 break;					}
+					case 139:
+						{ valueStack[reduceTop - 3].IsResolved = true;
+				 base.Arithmetic.E (modifiers, valueStack[reduceTop-3]) ;
+				break;					}
+					case 140:
+						{ base.Arithmetic.C (modifiers, (string) valueStack[reduceTop].Text);
+								 break;					}
+					case 141:
+						{ base.Arithmetic.E (modifiers, valueStack[reduceTop-2]);
+								 break;					}
+					case 142:
+						{ valueStack[reduceTop - 3].IsResolved = true;
+				 base.Arithmetic.E (modifiers, valueStack[reduceTop-3]);
+				 break;					}
+					case 143:
+						{ valueStack[reduceTop - 3].IsResolved = true;
+				 base.Arithmetic.F (valueStack[reduceTop-3]);
+								 break;					}
+					case 144:
+						{ valueStack[reduceTop - 3].IsResolved = true;
+				 base.Arithmetic.F (valueStack[reduceTop-3]);
+								 break;					}
+					case 145:
+						{ valueStack[reduceTop - 3].IsResolved = true;
+				 base.Arithmetic.G (valueStack[reduceTop-3]);
+								 break;					}
+					case 146:
+						{ valueStack[reduceTop - 3].IsResolved = true;
+				 base.Arithmetic.G (valueStack[reduceTop-3]);
+								 break;					}
+					case 148:
+						{ modifiers = OpFlagPointer;
+								 break;					}
+					case 149:
+						{ modifiers = OpFlagNone;
+								 break;					}
+					case 151:
+						{ modifiers = OpFlagRef;
+								 break;					}
+					case 152:
+						{ modifiers = OpFlagRef | OpFlagWide;
+								 break;					}
+					case 153:
+						{ modifiers = OpFlagQuote;
+								 break;					}
+					case 154:
+						{ base.Arithmetic.H ((string) valueStack[reduceTop - 2].Text);
+								 break;					}
+					case 155:
+						{ base.Arithmetic.H ((string) valueStack[reduceTop - 2].Text);
+								 break;					}
+					case 160:
+						{ base.References.X ();
+								 break;					}
+					case 161:
+						{ base.References.Y (valueStack[reduceTop - 1]);
+								 break;					}
+					case 162:
+						{ valueStack[reduceTop - 3].IsResolved = true;
+				 base.References.Y (valueStack[reduceTop-3]);
+								 break;					}
+					case 164:
+						{ base.ExecutionScope = valueStack[reduceTop - 3];
+								 break;					}
+					case 165:
+						{ base.ExecutionScope = valueStack[reduceTop];
+								 base.Arithmetic.I ((string) valueStack[reduceTop].Text, false);
+								 break;					}
+					case 166:
+						{ base.References.AB ();
+								 break;					}
+					case 167:
+						{ base.Arithmetic.I ((string) valueStack[reduceTop-2].Text, false);
+				 base.References.BB (valueStack[reduceTop-2]);
+								 break;					}
+					case 168:
+						{ base.References.CB ();
+								 break;					}
+					case 175:
+						{ base.References.DB ();
+								 break;					}
+					case 181:
+						{ base.References.EB ();
+								 break;					}
+					case 182:
+						{ base.References.FB ();
+								 break;					}
+					case 183:
+						{ base.References.CB ();
+								 break;					}
+					case 189:
+						{ base.References.GB ();
+								 break;					}
+					case 194:
+						{ base.References.HB ();
+								 break;					}
+					case 195:
+						{ base.References.IB ();
+								 break;					}
+					case 196:
+						{ base.References.JB ();
+								 break;					}
+					case 197:
+						{ base.References.MB ();
+								 break;					}
+					case 198:
+						{ base.References.MB ();
+								 break;					}
+					case 199:
+						{ base.References.KB ();
+								 break;					}
+					case 200:
+						{ base.References.KB ();
+								 break;					}
+					case 201:
+						{ base.References.LB ();
+								 break;					}
+					case 202:
+						{ base.References.LB ();
+								 break;					}
+					case 204:
+						{ base.References.OB ();
+								 break;					}
+					case 205:
+						{ base.References.NB ();
+								 break;					}
+					case 206:
+						{ base.References.NB ();
+								 break;					}
+					case 210:
+						{ base.References.K ();
+								 break;					}
+					case 211:
+						{ base.Arithmetic.K (true);
+								 break;					}
+					case 214:
+						{ declaring = false;
+								 break;					}
+					case 215:
+						{ declaring = false;
+								 break;					}
+					case 216:
+						{ declaring = false;
+				 CodeContext.Results.B ();
+								 break;					}
+					case 217:
+						{ base.Arithmetic.J (valueStack[reduceTop], true, 0);
+				 // declaring stays true until an end-of-declaration rule resets it. Identifier
+				 // rules 90 and 91 read it to tell declarations from uses.
+				 declaring = true;
+								 break;					}
+					case 218:
+						{ base.Arithmetic.J (valueStack[reduceTop], true, modifiers);
+				 declaring = true;
+				 modifiers = 0;
+								 break;					}
+					case 222:
+						{ base.References.K ();
+								 break;					}
+					case 223:
+						{ base.Arithmetic.K (false);
+								 break;					}
+					case 226:
+						{ declaring = false;
+								 break;					}
+					case 227:
+						{ declaring = false;
+								 break;					}
+					case 228:
+						{ declaring = false;
+				 CodeContext.Results.B ();
+								 break;					}
+					case 229:
+						{ base.Arithmetic.J (valueStack[reduceTop], false, 0);
+				 declaring = true;
+								 break;					}
+					case 230:
+						{ base.Arithmetic.J (valueStack[reduceTop], false, modifiers);
+				 declaring = true;
+				 modifiers = 0;
+								 break;					}
+					case 231:
+						{ base.References.PB ((string) valueStack[reduceTop].Text);
+								 break;					}
+					case 238:
+						{ base.References.QB ();
+								 break;					}
+					case 240:
+						{ base.References.SB ();
+								 break;					}
+					case 241:
+						{ base.References.RB ();
+								 break;					}
+					case 242:
+						{ base.References.RB ();
+								 break;					}
+					case 243:
+						{ base.References.TB ();
+								 break;					}
+					case 244:
+						{ base.References.UB ();
+								 break;					}
+					case 245:
+						{ base.References.VB ();
+								 break;					}
+					case 248:
+						{ base.Arithmetic.L ((string) valueStack[reduceTop - 1].Text);
+								 break;					}
+					case 249:
+						{ base.Arithmetic.L ((string) valueStack[reduceTop - 1].Text);
+								 break;					}
+					case 250:
+						{ base.Arithmetic.M ();
+								 break;					}
+					case 255:
+						{ base.References.BC ();
+								 break;					}
+					case 256:
+						{ declaring = true;
+								 break;					}
+					case 257:
+						{ declaring = true;
+								 break;					}
+					case 258:
+						{ base.Arithmetic.K (false);
+								 break;					}
+					case 259:
+						{ declaring = false;
+								 break;					}
+					case 260:
+						{ declaring = false;
+								 break;					}
+					case 261:
+						{ declaring = false;
+								 break;					}
+					case 262:
+						{ base.Arithmetic.N ((string) valueStack[reduceTop].Text, OpFlagSigned, modifiers);
+						 modifiers = 0;
+								 break;					}
+					case 264:
+						{ base.Arithmetic.N ((string) valueStack[reduceTop].Text, OpFlagTyped, modifiers);
+						 modifiers = 0;
+								 break;					}
+					case 265:
+						{ declaring = false;
+								 break;					}
+					case 267:
+						{ base.Arithmetic.N ((string) valueStack[reduceTop].Text, OpFlagIndex, modifiers);
+						 modifiers = 0;
+								 break;					}
+					case 268:
+						{ declaring = false;
+								 break;					}
+					case 270:
+						{ base.References.WB ();
+								 break;					}
+					case 271:
+						{ base.References.WB ();
+								 break;					}
+					case 272:
+						{ base.References.XB ();
+								 break;					}
+				}
+		  }
+		  catch(System.Exception)
+		  { } 
+		 }
+	}
+
+	/// <summary>
+	/// Writes the message to the console only. The lexer argument is not used here.
+	/// </summary>
+	public void ReportError (string message, string detail, VbLexer lexer)
+	{	System.Console.WriteLine (message + detail);
+		return;
+    }
+		
+}

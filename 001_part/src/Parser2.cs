@@ -1,0 +1,910 @@
+using System;
+using System.Collections;
+/// <summary>
+/// Table-driven LR parser over a token list. Construction runs the whole parse, and afterwards
+/// ResetFields drops every collaborator, so one instance converts one token list only.
+/// </summary>
+public class Parser2: ParserBase
+{
+    public static int[] ExceptionTable;
+    public static int[] NextTable;
+    public static int[] RowBaseTable;
+    public static int[] GotoBaseTable;
+    public static int[] RuleLhsTable;
+    public static int[] RuleLengthTable;
+    public static int[] CheckTable;
+    public static int[] DefaultActionTable;
+    public static int ParseConstant01;
+    public static int ParseConstant02;
+    public static int ParseConstant03;
+    public static int ParseConstant04;
+    public static int ParseConstant05;
+    public static int ParseConstant06;
+    public static int ParseConstant07;
+    public static int ParseConstant08;
+    public static int ParseConstant09;
+    public static int ParseConstant10;
+    public static int ParseConstant11;
+    public static int ParseConstant12;
+    public static int ParseConstant13;
+    public static int ParseConstant14;
+    public static int ParseConstant15;
+    public static int ParseConstant16;
+    public static int ParseConstant17;
+    public static int ParseConstant18;
+    public static int ParseConstant19;
+    public static int ParseConstant20;
+    public static int ParseConstant21;
+    public static int ParseConstant22;
+    public static int ParseConstant23;
+    public static int ParseConstant24;
+    public static int ParseConstant25;
+    public static int ParseConstant26;
+    public static int ParseConstant27;
+    public static int ParseConstant28;
+    public static int ParseConstant29;
+    public static int ParseConstant30;
+    public static int ParseConstant31;
+    public static int ParseConstant32;
+    public static int ParseConstant33;
+    public static int ParseConstant34;
+    public static int ParseConstant35;
+    public static int ParseConstant36;
+    public static int ParseConstant37;
+    public static int ParseConstant38;
+    public static int ParseConstant39;
+    public static int ParseConstant40;
+    public static int ParseConstant41;
+    public static int ParseConstant42;
+    public static int ParseConstant43;
+    public static int ParseConstant44;
+    public static int ParseConstant45;
+    public static int ParseConstant46;
+    public static int ParseConstant47;
+    public static int ParseConstant48;
+    public static int ParseConstant49;
+    public static int ParseConstant50;
+    public static int ParseConstant51;
+    public static int ParseConstant52;
+    public static int ParseConstant53;
+    public static int ParseConstant54;
+    public static int ParseConstant55;
+    public static int ParseConstant56;
+    public static int ParseConstant57;
+    public static int ParseConstant58;
+    public static int ParseConstant59;
+    public static int ParseConstant60;
+    public static int ParseConstant61;
+    public static int ParseConstant62;
+    public static int ParseConstant63;
+    public static int ParseConstant64;
+    public static int ParseConstant65;
+    public static int ParseConstant66;
+    public static int ParseConstant67;
+    public static int ParseConstant68;
+    public static int ParseConstant69;
+    public static int ParseConstant70;
+    public static int ParseConstant71;
+    public static int ParseConstant72;
+    public static int ParseConstant73;
+    public static int ParseConstant74;
+    public static int ParseConstant75;
+    public static int ParseConstant76;
+    public static int ParseConstant77;
+    public static int ParseConstant78;
+    public static int ParseConstant79;
+    public static int ParseConstant80;
+    public static int ParseConstant81;
+    public static int ParseConstant82;
+    int lookahead = -1;
+    int errorFlag = 0;
+    int errorCount = 0;
+    public Parser2(System.Collections.ArrayList tokens, PageConverter2 host)
+    {
+        CurrentValue = new ExprState();
+        RootValue = new ExprState();
+        errorFlag = 0;
+        errorCount = 0;
+        lookahead = -1;
+        Host = host;
+        this.Initialize(host);
+        // The scanner is handed this parser before Parse runs, so it can write token values into
+        // RootValue while the parse is under way.
+        Scanner parser = new Scanner(tokens, false);
+        parser.JB(this);
+        Parse(parser);
+        parser = null;
+        // Parse returns 0 or 1, and that result is thrown away here. Callers learn about syntax
+        // errors only through Report and Host, never through this constructor.
+        ResetFields();
+    }
+    /// <summary>
+    /// Returns 0 on accept and 1 on stack overflow or on an error it cannot recover from. Every
+    /// rule action runs inside the try block, and an exception is passed to Host.SetPrefix before
+    /// the loop goes on.
+    /// </summary>
+    int Parse(Scanner scanner)
+    {
+        int yyn = 0;
+        int yyj = -1;
+        int yysp = -1;
+        int zv = 0;
+        int i, yym, yyxp, token;
+        int yystate = 0, modifiers = 0;
+        bool inProcedure = false;
+        // ParseConstant74 is both the depth limit of the state stack and the length of the value
+        // stack, and the overflow check below depends on both being equal.
+        int[] yystatestack = new int[ParseConstant74];
+        ExprState[] yyvaluestack = new ExprState[ParseConstant74];
+        for (; ; )
+        {
+            try
+            {
+                // yyj is the index of the top state. Pushing one past ParseConstant74 - 1 would
+                // run off the array, so the parse stops with result 1 instead.
+                if (++yyj > ParseConstant74 - 1)
+                {
+                    Report("pcyacc internal stack overflow", "", scanner);
+                    return 1;
+                }
+                yystatestack[yyj] = yystate;
+                yysp++;
+                // Each stack slot gets its own clone so that later changes to CurrentValue cannot
+                // reach values already pushed. A null value is stored as null.
+                if (CurrentValue == null)
+                {
+                    yyvaluestack[yysp] = CurrentValue;
+                }
+                else
+                {
+                    yyvaluestack[yysp] = (ExprState)CurrentValue.Clone();
+                }
+                bool shifted = false;
+                bool readNext = true;
+                while (readNext)
+                {
+                    readNext = false;
+                    // When a row base exceeds ParseConstant76 the state has a shift or reduce row
+                    // to look up. Otherwise it goes straight to the default action.
+                    if ((yyn = RowBaseTable[yystate]) > ParseConstant76)
+                    {
+                        // A lookahead of -1 means that no token is being held. A negative token
+                        // from the scanner is turned into 0, and 0 stands for end of input.
+                        if (lookahead < 0)
+                        {
+                            lookahead = token = scanner.DB();
+                            if (token < 0)
+                                lookahead = 0;
+                        }
+                        // Packed row lookup: the entry at base + token counts only if CheckTable
+                        // confirms it belongs to this token. Note that yyn is overwritten with the
+                        // target state inside the condition.
+                        if ((yyn += lookahead) >= 0 && yyn < ParseConstant73 &&
+                            CheckTable[yyn = NextTable[yyn]] == lookahead)
+                        {
+                            // On a shift the token is used up, and the scanner's value for it
+                            // becomes the new CurrentValue.
+                            lookahead = -1;
+                            if (RootValue == null)
+                            {
+                                CurrentValue = RootValue;
+                            }
+                            else
+                            {
+                                CurrentValue = (ExprState)RootValue.Clone();
+                            }
+                            yystate = yyn;
+                            // errorFlag counts down over the three tokens shifted after an error.
+                            // New errors are reported again only once it is back to 0.
+                            if (errorFlag > 0)
+                            {
+                                errorFlag--;
+                            }
+                            shifted = true;
+                            break;
+                        }
+                    }
+                    // A default of -2 means this state needs the exception list. A run starts at
+                    // the pair (-1, state), is followed by (token, action) pairs, and ends at a
+                    // negative token.
+                    if ((yyn = DefaultActionTable[yystate]) == -2)
+                    {
+                        if (lookahead < 0)
+                        {
+                            lookahead = token = scanner.DB();
+                            if (token < 0)
+                                lookahead = 0;
+                        }
+                        for (yyxp = 0;
+                            ExceptionTable[yyxp] != -1 ||
+                            ExceptionTable[yyxp + 1] != yystate;
+                            yyxp += 2)
+                        {
+                        }
+                        while (ExceptionTable[yyxp += 2] >= 0)
+                            if (ExceptionTable[yyxp] == lookahead)
+                                break;
+                        // A negative action found in the exception list means accept, so the parse
+                        // ends with 0.
+                        if ((yyn = ExceptionTable[yyxp + 1]) < 0)
+                            return 0;
+                    }
+                    // Action 0 is a syntax error. From a clean state it counts the error. Inside
+                    // the three-token recovery window it does not count it again.
+                    if (yyn == 0)
+                    {
+                        switch (errorFlag)
+                        {
+                            case 0:
+                                errorCount++;
+                                errorFlag = 3;
+                                // Pops states until one can shift the error token ParseConstant71.
+                                // If the stack empties first, there is no recovery and the parse
+                                // returns 1.
+                                while (yyj >= 0)
+                                {
+                                    if ((yyn = RowBaseTable[yystatestack[yyj]] + ParseConstant71) >= 0 &&
+                                        yyn < ParseConstant73 && CheckTable[NextTable[yyn]] == ParseConstant71)
+                                    {
+                                        yystate = NextTable[yyn];
+                                        shifted = true;
+                                        break;
+                                    }
+                                    // This assignment to yyn is overwritten before use. Only yyj--
+                                    // and yysp-- matter here, and they keep the two stacks in
+                                    // step.
+                                    yyn = RowBaseTable[yystatestack[yyj--]];
+                                    yysp--;
+                                }
+                                if (!shifted)
+                                    return 1;
+                                break;
+                            case 1:
+                            case 2:
+                                errorFlag = 3;
+                                while (yyj >= 0)
+                                {
+                                    if ((yyn = RowBaseTable[yystatestack[yyj]] + ParseConstant71) >= 0 &&
+                                        yyn < ParseConstant73 && CheckTable[NextTable[yyn]] == ParseConstant71)
+                                    {
+                                        yystate = NextTable[yyn];
+                                        shifted = true;
+                                        break;
+                                    }
+                                    yyn = RowBaseTable[yystatestack[yyj--]];
+                                    yysp--;
+                                }
+                                if (!shifted)
+                                    return 1;
+                                break;
+                            // Just after an error recovery, the offending token is thrown away and
+                            // the same state is tried again with a fresh token. If that token is
+                            // end of input, the parse gives up.
+                            case 3:
+                                if (lookahead == 0)
+                                    return 1;
+                                lookahead = -1;
+                                readNext = true;
+                                break;
+                        }
+                    }
+                }
+                // A shift, including a recovery shift, pushes the new state on the next loop pass.
+                // What is left at this point is a reduce by rule yyn.
+                if (shifted)
+                {
+                    continue;
+                }
+                // Both stacks pop the rule length. zv keeps the old top, so the actions read the
+                // right-hand-side values as yyvaluestack[zv - k], where k = length - 1 - position.
+                // For example, in a rule of length 3, zv - 2 is its first symbol.
+                yyj -= RuleLengthTable[yyn];
+                zv = yysp;
+                yysp -= RuleLengthTable[yyn];
+                // The rule's default result is a clone of its first right-hand-side value, like $$
+                // = $1. Actions below may replace it.
+                if (yyvaluestack[yysp + 1] == null)
+                {
+                    CurrentValue = yyvaluestack[yysp + 1];
+                }
+                else
+                {
+                    CurrentValue = (ExprState)yyvaluestack[yysp + 1].Clone();
+                }
+                yym = yyn;
+                yyn = RuleLhsTable[yyn];
+                // Goto lookup for the reduced left-hand symbol. Goto rows are marked in CheckTable
+                // by the negative symbol number. On a mismatch the default goto stored at the
+                // symbol's base is used.
+                if ((i = GotoBaseTable[yyn] + yystatestack[yyj] + 1) >= ParseConstant73 ||
+                    CheckTable[yystate = NextTable[i]] != -yyn)
+                {
+                    yystate = NextTable[GotoBaseTable[yyn]];
+                }
+
+                // Stops with 0 before running the action whenever Host.IsOpen() returns true, so
+                // the reduction's output is never written.
+                if (Host.IsOpen())
+                {
+                    return 0;
+                }
+                // The goto lookup reused yyn, so the rule number saved in yym is put back before
+                // the action switch.
+                yyn = yym;
+
+                // Rule numbers with no case here have no action and keep only the default value.
+                // Renumbering the grammar tables means renumbering these cases too.
+                switch (yyn)
+                {
+                    case 17:
+                        Statements.WriteComment(yyvaluestack[zv].Text);
+                        break;
+                    case 20:
+                        modifiers = 0;
+                        break;
+                    case 21:
+                        modifiers = 0;
+                        break;
+                    case 37:
+                        Statements.WriteIndentOnly();
+                        break;
+                    case 40:
+                        Host.CurrentFrame.A(0);
+                        break;
+                    // The argument list counter stores a count as Rank, and the frame is given
+                    // count + 1.
+                    case 41:
+                        Statements.WriteSpacedOperands(yyvaluestack[zv - 1].Rank);
+                        Host.CurrentFrame.A(yyvaluestack[zv - 1].Rank + 1);
+                        break;
+                    case 42:
+                        Statements.WriteSpacedOperandsIfAny(yyvaluestack[zv - 1].Rank);
+                        Host.CurrentFrame.A(Host.CurrentFrame.B() + yyvaluestack[zv - 1].Rank);
+                        break;
+                    // Builds a count of list items: Rank starts at 0 and each extra item adds 1.
+                    // For example, three items give Rank 2, which the rules above turn into frame
+                    // value 3.
+                    case 43:
+                        CurrentValue.Rank = 0;
+                        break;
+                    case 44:
+                        CurrentValue.Rank = yyvaluestack[zv - 1].Rank + 1;
+                        break;
+                    case 48:
+                        Emitter.EmitBinaryOperator('+');
+                        break;
+                    case 49:
+                        Emitter.EmitBinaryOperator('-');
+                        break;
+                    case 50:
+                        Emitter.EmitBinaryOperator('*');
+                        break;
+                    case 51:
+                        Emitter.EmitBinaryOperator('/');
+                        break;
+                    case 52:
+                        Emitter.EmitBinaryOperator('>');
+                        break;
+                    case 53:
+                        Emitter.EmitBinaryOperator('<');
+                        break;
+                    case 54:
+                        Emitter.EmitBinaryOperator('\\');
+                        break;
+                    case 55:
+                        Emitter.EmitBinaryOperator('=');
+                        break;
+                    case 56:
+                        Emitter.EmitBinaryOperator('^');
+                        break;
+                    case 57:
+                        Emitter.EmitBinaryOperator('&');
+                        break;
+                    // Operators with more than one character, and keyword operators, are passed to
+                    // EmitBinaryOperator as single letter codes. The letter chosen for each rule
+                    // must match what EmitBinaryOperator expects.
+                    case 58:
+                        Emitter.EmitBinaryOperator('N');
+                        break;
+                    case 59:
+                        Emitter.EmitBinaryOperator('L');
+                        break;
+                    case 60:
+                        Emitter.EmitBinaryOperator('G');
+                        break;
+                    case 61:
+                        Emitter.EmitBinaryOperator('A');
+                        break;
+                    case 62:
+                        Emitter.EmitBinaryOperator('O');
+                        break;
+                    case 63:
+                        Emitter.EmitBinaryOperator('X');
+                        break;
+                    case 64:
+                        Emitter.EmitBinaryOperator('Q');
+                        break;
+                    case 65:
+                        Emitter.EmitBinaryOperator('M');
+                        break;
+                    case 66:
+                        Emitter.EmitBinaryOperator('I');
+                        break;
+                    case 67:
+                        Emitter.EmitBinaryOperator('%');
+                        break;
+                    case 68:
+                        Emitter.EmitBitwiseNot();
+                        break;
+                    case 69:
+                        Emitter.EmitNegate();
+                        break;
+                    case 74:
+                        Emitter.EmitParenthesized();
+                        break;
+                    case 75:
+                        Emitter.EmitNumeric(yyvaluestack[zv]);
+                        break;
+                    case 76:
+                        Emitter.EmitString(yyvaluestack[zv].Text);
+                        break;
+                    case 77:
+                        Emitter.EmitBoolean("true");
+                        break;
+                    case 78:
+                        Emitter.EmitBoolean("false");
+                        break;
+                    case 79:
+                        Emitter.EmitDateTime(yyvaluestack[zv].Text);
+                        break;
+                    case 80:
+                        Emitter.EmitEmptyString();
+                        break;
+                    case 81:
+                        Emitter.EmitDbNull();
+                        break;
+                    case 82:
+                        Emitter.EmitNull();
+                        break;
+                    case 83:
+                        Host.CurrentFrame.D(0);
+                        break;
+                    case 84:
+                        Host.CurrentFrame.D(0);
+                        Host.CurrentFrame.A(0);
+                        break;
+                    case 85:
+                        Host.CurrentFrame.D(Host.CurrentFrame.E());
+                        break;
+                    case 86:
+                        Host.CurrentFrame.D(Host.CurrentFrame.E());
+                        Host.CurrentFrame.A(0);
+                        break;
+                    case 87:
+                        Designators.EmitMemberInvocation(yyvaluestack[zv]);
+                        break;
+                    case 88:
+                        Designators.EmitMemberInvocation(yyvaluestack[zv - 2]);
+                        break;
+                    // Setting IsResolved before the call marks this designator as having an
+                    // argument list for the emitter. Later rules follow the same pattern.
+                    case 89:
+                        yyvaluestack[zv - 1].IsResolved = true;
+                        Designators.EmitMemberInvocation(yyvaluestack[zv - 1]);
+                        break;
+                    case 90:
+                        Declarations.EmitVariableReference(yyvaluestack[zv].Text, inProcedure);
+                        break;
+                    case 91:
+                        Declarations.EmitVariableReference(yyvaluestack[zv - 2].Text, inProcedure);
+                        break;
+                    case 92:
+                        Statements.TranslateIdentifierReference(yyvaluestack[zv - 1].Text);
+                        break;
+                    case 95:
+                        Statements.TranslateCallStatement(yyvaluestack[zv - 2], false);
+                        break;
+                    case 96:
+                        Statements.TranslateCallStatement(yyvaluestack[zv - 2], false);
+                        break;
+                    case 97:
+                        Designators.EmitCallStatement(yyvaluestack[zv - 2]);
+                        break;
+                    case 98:
+                        Designators.EmitCallStatement(yyvaluestack[zv - 2]);
+                        break;
+                    case 99:
+                        Statements.TranslateSubCall(yyvaluestack[zv]);
+                        break;
+                    case 100:
+                        Statements.TranslateSubCall(yyvaluestack[zv - 2]);
+                        break;
+                    case 101:
+                        Statements.TranslateFunctionCall(yyvaluestack[zv - 1]);
+                        break;
+                    case 102:
+                        Designators.EmitMethodStatement(yyvaluestack[zv]);
+                        break;
+                    case 103:
+                        Designators.EmitMethodStatement(yyvaluestack[zv - 2]);
+                        break;
+                    case 104:
+                        Designators.EmitCallStatementWithArgs(yyvaluestack[zv - 1]);
+                        break;
+                    case 105:
+                        Designators.EmitMethodStatement(yyvaluestack[zv]);
+                        break;
+                    case 106:
+                        Designators.EmitMethodStatement(yyvaluestack[zv - 2]);
+                        break;
+                    case 107:
+                        Designators.EmitCallStatement(yyvaluestack[zv - 1]);
+                        break;
+                    case 108:
+                        Statements.TranslateSubCall(yyvaluestack[zv]);
+                        break;
+                    case 109:
+                        Statements.TranslateSubCall(yyvaluestack[zv - 2]);
+                        break;
+                    case 110:
+                        Statements.TranslateCallStatement(yyvaluestack[zv - 1], true);
+                        break;
+                    case 111:
+                        Designators.EmitObjectReference(yyvaluestack[zv]);
+                        break;
+                    case 112:
+                        Designators.EmitMemberAccessExpression(yyvaluestack[zv]);
+                        break;
+                    // These rules give a chosen right-hand-side slot as their value in place of
+                    // the default first one, so later actions can read the designator.
+                    case 113:
+                        CurrentValue = yyvaluestack[zv - 1];
+                        break;
+                    case 114:
+                        CurrentValue = Designators.CreateDotReference();
+                        break;
+                    case 115:
+                        CurrentValue = yyvaluestack[zv - 3];
+                        break;
+                    // The value is flagged after it has become CurrentValue. The flag still
+                    // reaches CurrentValue only because both names refer to the same object.
+                    case 116:
+                        CurrentValue = yyvaluestack[zv - 2];
+                        yyvaluestack[zv - 2].IsResolved = true;
+                        break;
+                    case 117:
+                        Designators.EmitLetAssignment(yyvaluestack[zv - 2].Text, true);
+                        break;
+                    case 118:
+                        Designators.EmitSetAssignment(yyvaluestack[zv - 3].Text, true);
+                        break;
+                    case 119:
+                        Statements.TranslateLetStatement(yyvaluestack[zv - 2], true);
+                        break;
+                    case 120:
+                        Statements.TranslateOutputExpression();
+                        break;
+                    case 121:
+                        Statements.TranslatePropertyLet(yyvaluestack[zv - 3], true);
+                        break;
+                    case 122:
+                        Designators.EmitLetAssignment(yyvaluestack[zv - 2].Text, false);
+                        break;
+                    case 123:
+                        Designators.EmitSetAssignment(yyvaluestack[zv - 3].Text, false);
+                        break;
+                    case 124:
+                        Statements.TranslatePropertyLet(yyvaluestack[zv - 3], false);
+                        break;
+                    case 125:
+                        Statements.TranslateLetStatement(yyvaluestack[zv - 2], false);
+                        break;
+                    case 126:
+                        Designators.EmitMemberAccessExpression(yyvaluestack[zv]);
+                        break;
+                    case 127:
+                        Designators.EmitNewExpression(yyvaluestack[zv]);
+                        break;
+                    case 128:
+                        Designators.EmitNewExpression(yyvaluestack[zv - 1]);
+                        break;
+                    case 131:
+                        Designators.PushFrame();
+                        break;
+                    case 132:
+                        Designators.PopFrameOrReportError();
+                        break;
+                    case 137:
+                        Declarations.EmitDeclaration(modifiers, yyvaluestack[zv].Text);
+                        break;
+                    case 138:
+                        Declarations.EmitFieldDeclaration(modifiers, yyvaluestack[zv - 2]);
+                        break;
+                    case 139:
+                        yyvaluestack[zv - 3].IsResolved = true;
+                        Declarations.EmitFieldDeclaration(modifiers, yyvaluestack[zv - 3]);
+                        break;
+                    case 140:
+                        Declarations.EmitDeclaration(modifiers, yyvaluestack[zv].Text);
+                        break;
+                    case 141:
+                        Declarations.EmitFieldDeclaration(modifiers, yyvaluestack[zv - 2]);
+                        break;
+                    case 142:
+                        yyvaluestack[zv - 3].IsResolved = true;
+                        Declarations.EmitFieldDeclaration(modifiers, yyvaluestack[zv - 3]);
+                        break;
+                    case 143:
+                        yyvaluestack[zv - 3].IsResolved = true;
+                        Declarations.EmitArrayAllocation(yyvaluestack[zv - 3]);
+                        break;
+                    case 144:
+                        yyvaluestack[zv - 3].IsResolved = true;
+                        Declarations.EmitArrayAllocation(yyvaluestack[zv - 3]);
+                        break;
+                    case 145:
+                        yyvaluestack[zv - 3].IsResolved = true;
+                        Declarations.EmitRedimPreserve(yyvaluestack[zv - 3]);
+                        break;
+                    case 146:
+                        yyvaluestack[zv - 3].IsResolved = true;
+                        Declarations.EmitRedimPreserve(yyvaluestack[zv - 3]);
+                        break;
+                    // modifiers keeps the declaration access flags from these rules until a
+                    // declaration or procedure header uses them. Rules 20, 21, 218, 230 and the
+                    // property rules clear it afterwards.
+                    case 148:
+                        modifiers = ParseConstant33;
+                        break;
+                    case 149:
+                        modifiers = ParseConstant07;
+                        break;
+                    case 151:
+                        modifiers = ParseConstant35;
+                        break;
+                    // The modifier flags are combined as bits, so ParseConstant35 and
+                    // ParseConstant65 must not share any set bit.
+                    case 152:
+                        modifiers = ParseConstant35 | ParseConstant65;
+                        break;
+                    case 153:
+                        modifiers = ParseConstant34;
+                        break;
+                    case 154:
+                        Declarations.EmitConstant(yyvaluestack[zv - 2].Text);
+                        break;
+                    case 155:
+                        Declarations.EmitConstant(yyvaluestack[zv - 2].Text);
+                        break;
+                    case 160:
+                        Statements.WriteBreak();
+                        break;
+                    case 161:
+                        Statements.TranslateSimpleForLoop(yyvaluestack[zv - 1]);
+                        break;
+                    case 162:
+                        yyvaluestack[zv - 3].IsResolved = true;
+                        Statements.TranslateSimpleForLoop(yyvaluestack[zv - 3]);
+                        break;
+                    case 164:
+                        CurrentValue = yyvaluestack[zv - 3];
+                        break;
+                    // The loop variable is turned into a reference before the For header is
+                    // translated, and it becomes the value of this rule.
+                    case 165:
+                        CurrentValue = yyvaluestack[zv];
+                        Declarations.EmitVariableReference(yyvaluestack[zv].Text, false);
+                        break;
+                    case 166:
+                        Statements.EndForLoop();
+                        break;
+                    case 167:
+                        Declarations.EmitVariableReference(yyvaluestack[zv - 2].Text, false);
+                        Statements.TranslateForEach(yyvaluestack[zv - 2]);
+                        break;
+                    case 168:
+                        Statements.ConversionHelpers();
+                        break;
+                    case 175:
+                        Statements.BeginIf();
+                        break;
+                    case 181:
+                        Statements.BeginElseIf();
+                        break;
+                    case 182:
+                        Statements.BeginElse();
+                        break;
+                    case 183:
+                        Statements.ConversionHelpers();
+                        break;
+                    case 189:
+                        Statements.WriteExitLoop();
+                        break;
+                    case 194:
+                        Statements.EndLoopBlock();
+                        break;
+                    case 195:
+                        Statements.EndDoWhile();
+                        break;
+                    case 196:
+                        Statements.EndDoUntil();
+                        break;
+                    case 197:
+                        Statements.BeginDoWhile();
+                        break;
+                    case 198:
+                        Statements.BeginDoWhile();
+                        break;
+                    case 199:
+                        Statements.BeginWhileNot();
+                        break;
+                    case 200:
+                        Statements.BeginWhileNot();
+                        break;
+                    case 201:
+                        Statements.BeginDo();
+                        break;
+                    case 202:
+                        Statements.BeginDo();
+                        break;
+                    case 204:
+                        Statements.EndWhile();
+                        break;
+                    case 205:
+                        Statements.BeginWhile();
+                        break;
+                    case 206:
+                        Statements.BeginWhile();
+                        break;
+                    // inProcedure tells EmitVariableReference whether a name is being resolved
+                    // inside a procedure body. It is set when a procedure header is reduced and
+                    // cleared when the procedure ends.
+                    case 210:
+                        Statements.WriteReturnValue();
+                        break;
+                    case 211:
+                        Declarations.EmitEndSubroutine(true);
+                        break;
+                    case 214:
+                        inProcedure = false;
+                        break;
+                    case 215:
+                        inProcedure = false;
+                        break;
+                    case 216:
+                        inProcedure = false;
+                        Host.CurrentFrame.B();
+                        break;
+                    // The procedure header is written first, and inProcedure is set only after
+                    // that, so the header's own name is not treated as a procedure-local name.
+                    case 217:
+                        Declarations.EmitSubroutineCall(yyvaluestack[zv], true, 0);
+                        inProcedure = true;
+                        break;
+                    case 218:
+                        Declarations.EmitSubroutineCall(yyvaluestack[zv], true, modifiers);
+                        inProcedure = true;
+                        modifiers = 0;
+                        break;
+                    case 222:
+                        Statements.WriteReturnValue();
+                        break;
+                    case 223:
+                        Declarations.EmitEndSubroutine(false);
+                        break;
+                    case 226:
+                        inProcedure = false;
+                        break;
+                    case 227:
+                        inProcedure = false;
+                        break;
+                    case 228:
+                        inProcedure = false;
+                        Host.CurrentFrame.B();
+                        break;
+                    case 229:
+                        Declarations.EmitSubroutineCall(yyvaluestack[zv], false, 0);
+                        inProcedure = true;
+                        break;
+                    case 230:
+                        Declarations.EmitSubroutineCall(yyvaluestack[zv], false, modifiers);
+                        inProcedure = true;
+                        modifiers = 0;
+                        break;
+                    case 231:
+                        Statements.ProjectOptions(yyvaluestack[zv].Text);
+                        break;
+                    case 238:
+                        Statements.MessageCatalog();
+                        break;
+                    case 240:
+                        Statements.CaseElseStatement();
+                        break;
+                    case 241:
+                        Statements.CaseStatement();
+                        break;
+                    case 242:
+                        Statements.CaseStatement();
+                        break;
+                    case 243:
+                        Statements.EndSelectStatement();
+                        break;
+                    case 244:
+                        Statements.WriteOnErrorResumeNext();
+                        break;
+                    case 245:
+                        Statements.WriteOnErrorGoto0();
+                        break;
+                    case 248:
+                        Declarations.EmitBeginBlock(yyvaluestack[zv - 1].Text);
+                        break;
+                    case 249:
+                        Declarations.EmitBeginBlock(yyvaluestack[zv - 1].Text);
+                        break;
+                    case 250:
+                        Declarations.EmitEndBlock();
+                        break;
+                    case 255:
+                        Statements.WriteEarlyReturn();
+                        break;
+                    case 256:
+                        inProcedure = true;
+                        break;
+                    case 257:
+                        inProcedure = true;
+                        break;
+                    case 258:
+                        Declarations.EmitEndSubroutine(false);
+                        break;
+                    case 259:
+                        inProcedure = false;
+                        break;
+                    case 260:
+                        inProcedure = false;
+                        break;
+                    case 261:
+                        inProcedure = false;
+                        break;
+                    // Property access kinds are told apart by ParseConstant61, ParseConstant62 and
+                    // ParseConstant41. Each header then clears modifiers so they do not carry over
+                    // to the next declaration.
+                    case 262:
+                        Declarations.EmitPropertyAccess(yyvaluestack[zv].Text, ParseConstant61, modifiers);
+                        modifiers = 0;
+                        break;
+                    case 264:
+                        Declarations.EmitPropertyAccess(yyvaluestack[zv].Text, ParseConstant62, modifiers);
+                        modifiers = 0;
+                        break;
+                    case 265:
+                        inProcedure = false;
+                        break;
+                    case 267:
+                        Declarations.EmitPropertyAccess(yyvaluestack[zv].Text, ParseConstant41, modifiers);
+                        modifiers = 0;
+                        break;
+                    case 268:
+                        inProcedure = false;
+                        break;
+                    case 270:
+                        Statements.WriteRandomize();
+                        break;
+                    case 271:
+                        Statements.WriteRandomize();
+                        break;
+                    case 272:
+                        Statements.CommonTypes();
+                        break;
+                }
+            }
+            catch (Exception ev)
+            {
+                Host.SetPrefix(ev.ToString());
+            }
+        }
+    }
+    public void Report(string message, string detail, Scanner scanner)
+    {
+        Console.WriteLine(message + detail);
+    }
+}

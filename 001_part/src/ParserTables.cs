@@ -1,0 +1,433 @@
+using System;
+using System.Collections;
+/// <summary>
+/// A table-driven LALR parser that runs in full inside the constructor. The static tables and
+/// symbol codes must be filled in before any instance is created.
+/// </summary>
+public class ParserTables : ParserBase {
+    public static int[] SpecialTable;
+    public static int[] TargetTable;
+    public static int[] ActionBase;
+    public static int[] GotoBase;
+    public static int[] RuleSymbols;
+    public static int[] RuleLengths;
+    public static int[] CheckTable;
+    public static int[] DefaultActions;
+    public static int SymbolCodeI;
+    public static int SymbolCodeJ;
+    public static int SymbolCodeK;
+    public static int SymbolCodeL;
+    public static int SymbolCodeBg;
+    public static int SymbolCodeN;
+    public static int SymbolCodeO;
+    public static int SymbolCodeP;
+    public static int SymbolCodeQ;
+    public static int SymbolCodeR;
+    public static int SymbolCodeS;
+    public static int SymbolCodeT;
+    public static int SymbolCodeU;
+    public static int SymbolCodeV;
+    public static int SymbolCodeW;
+    public static int SymbolCodeX;
+    public static int SymbolCodeY;
+    public static int SymbolCodeAB;
+    public static int SymbolCodeBB;
+    public static int SymbolCodeCB;
+    public static int SymbolCodeDB;
+    public static int SymbolCodeEB;
+    public static int SymbolCodeFB;
+    public static int ExpressionHelper;
+    public static int SymbolCodeHB;
+    public static int SymbolCodeIB;
+    public static int SymbolCodeJB;
+    public static int SymbolCodeKB;
+    public static int SymbolCodeLB;
+    public static int SymbolCodeMB;
+    public static int SymbolCodeNB;
+    public static int SymbolCodeOB;
+    public static int SymbolCodePB;
+    public static int SymbolCodeQB;
+    public static int SymbolCodeRB;
+    public static int SymbolCodeSB;
+    public static int SymbolCodeTB;
+    public static int Messages;
+    public static int SymbolCodeVB;
+    public static int SymbolCodeWB;
+    public static int SymbolCodeXB;
+    public static int SymbolCodeYB;
+    public static int SymbolCodeAC;
+    public static int SymbolCodeBC;
+    public static int SymbolCodeCC;
+    public static int SymbolCodeDC;
+    public static int SymbolCodeEC;
+    public static int SymbolCodeFC;
+    public static int SymbolCodeGC;
+    public static int SymbolCodeHC;
+    public static int SymbolCodeIC;
+    public static int SymbolCodeJC;
+    public static int ResultKind;
+    public static int SymbolCodeLC;
+    public static int SymbolCodeMC;
+    public static int SymbolCodeNC;
+    public static int SymbolCodeOC;
+    public static int SymbolCodePC;
+    public static int SymbolCodeQC;
+    public static int SymbolCodeRC;
+    public static int SymbolCodeSC;
+    public static int SymbolCodeTC;
+    public static int SymbolCodeUC;
+    public static int SymbolCodeVC;
+    public static int SymbolCodeWC;
+    public static int SymbolCodeXC;
+    public static int SymbolCodeYC;
+    public static int SymbolCodeAD;
+    public static int SymbolCodeBD;
+    public static int SymbolCodeCD;
+    public static int ErrorToken;
+    public static int SymbolCodeED;
+    public static int TableSize;
+    public static int StackDepth;
+    public static int SymbolCodeHD;
+    public static int ShiftLimit;
+    public static int SymbolCodeJD;
+    public static int SymbolCodeKD;
+    public static int SymbolCodeLD;
+    public static int SymbolCodeMD;
+    public static int SymbolCodeND;
+    public static int SymbolCodeOD;
+    /// <summary>
+    /// The value -1 means no lookahead token has been read yet, and 0 means end of input.
+    /// </summary>
+    int lookahead = -1;
+    /// <summary>
+    /// Counts down from 3 after an error. While it is above zero, a new error does not raise
+    /// another syntax message.
+    /// </summary>
+    int errorRecovery = 0;
+    int errorCount = 0;
+    public ParserTables(ArrayList tokens, PageConverter2 converter) {
+        base.CurrentValue = new ExprState();
+        base.RootValue = new ExprState();
+        errorRecovery = 0;
+        errorCount = 0;
+        lookahead = -1;
+        // The order matters: Initialize must bind the converter before the scanner is attached and
+        // the parse runs.
+        Initialize(converter);
+        Scanner scanner = new Scanner(tokens, true);
+        scanner.JB(this);
+        Parse(scanner);
+        scanner = null;
+        ResetFields();
+    }
+    /// <summary>
+    /// Returns 0 on accept or when the host reports open, and 1 on stack overflow or an error it
+    /// cannot recover from.
+    /// </summary>
+    private int Parse(Scanner scanner) {
+        int errorIndex = 0;
+        int stateTop = -1;
+        int valueTop = -1;
+        int topValue = 0;
+        int gotoIndex;
+        int rule;
+        int action;
+        int token;
+        int state = 0;
+        bool declarationFlag = false;
+        // The state stack and value stack move together. Both are capped at StackDepth.
+        int[] states = new int[StackDepth];
+        ExprState[] values = new ExprState[StackDepth];
+        while (true) {
+        try {
+            if ((stateTop = stateTop + 1) > StackDepth - 1) {
+                ReportError("pcyacc internal stack overflow", "", scanner);
+                return 1;
+            }
+            states[stateTop] = state;
+            valueTop++;
+            // Each pushed value is a clone, so later changes to CurrentValue cannot alter values
+            // already on the stack.
+            if (base.CurrentValue == null) {
+                values[valueTop] = base.CurrentValue;
+            } else {
+                values[valueTop] = (ExprState)base.CurrentValue.Clone();
+            }
+            bool shifted = false;
+            while (true) {
+                action = ActionBase[state];
+                // Actions above ShiftLimit index TargetTable by the lookahead. A shift is valid
+                // only when CheckTable confirms that the target state belongs to that token.
+                if (action > ShiftLimit) {
+                    if (lookahead < 0) {
+                        lookahead = token = scanner.DB();
+                        // A negative token from the scanner is treated as end of input, 0.
+                        if (token < 0) lookahead = 0;
+                    }
+                    action = action + lookahead;
+                    if (action >= 0 && action < TableSize) {
+                        if (CheckTable[action = TargetTable[action]] == lookahead) {
+                            lookahead = -1;
+                            if (base.RootValue == null) {
+                                base.CurrentValue = base.RootValue;
+                            } else {
+                                base.CurrentValue = (ExprState)base.RootValue.Clone();
+                            }
+                            state = action;
+                            if (this.errorRecovery > 0) {
+                                errorRecovery--;
+                            }
+                            shifted = true;
+                            break;
+                        }
+                    }
+                }
+                // -2 marks a state whose actions are listed in SpecialTable as pairs. First the
+                // marker pair (-1, state) is found, then (token, action) pairs are scanned until a
+                // negative token.
+                if ((action = DefaultActions[state]) == -2) {
+                    if (lookahead < 0) {
+                        lookahead = token = scanner.DB();
+                        if (token < 0) lookahead = 0;
+                    }
+
+                    errorIndex = 0;
+                    while (SpecialTable[errorIndex] != -1 || SpecialTable[errorIndex + 1] != state) {
+                        errorIndex += 2;
+                    }
+                    while (SpecialTable[errorIndex = errorIndex + 2] >= 0) {
+                        if (SpecialTable[errorIndex] == lookahead) break;
+                    }
+                    // A negative action means accept, so the parse ends with 0.
+                    if ((action = SpecialTable[errorIndex + 1]) < 0) { return 0; }
+                }
+                // A nonzero action here is a rule to reduce. Zero means a syntax error.
+                if (action != 0) break;
+                switch (errorRecovery) {
+                    case 0:
+                        action = ActionBase[state];
+                        // The syntax error message is only set when the state has token-based
+                        // actions.
+                        if (action > ShiftLimit && action < TableSize) {
+                            Host.SetPrefix(ResourceLookup.GetString("ErrSyntaxError"));
+                        }
+                        errorCount++;
+                        errorRecovery = 3;
+                        // Unwinds the stacks until some state can shift the error token. With no
+                        // such state, parsing fails.
+                        while (stateTop >= 0) {
+                            action = ActionBase[states[stateTop]] + ErrorToken;
+                            if (action >= 0 && action < TableSize && CheckTable[TargetTable[action]] == ErrorToken) {
+                                state = TargetTable[action];
+                                shifted = true;
+                                break;
+                            }
+                            action = ActionBase[states[stateTop]];
+                            stateTop--;
+                            valueTop--;
+                        }
+                        if (!shifted) return 1;
+                        break;
+                    case 1:
+                    case 2:
+                        errorRecovery = 3;
+                        while (stateTop >= 0) {
+                            action = ActionBase[states[stateTop]] + ErrorToken;
+                            if (action >= 0 && action < TableSize && CheckTable[TargetTable[action]] == ErrorToken) {
+                                state = TargetTable[action];
+                                shifted = true;
+                                break;
+                            }
+                            action = ActionBase[states[stateTop]];
+                            stateTop--;
+                            valueTop--;
+                        }
+                        if (!shifted) return 1;
+                        break;
+                    case 3:
+                        // In this state the bad lookahead is discarded. Reaching end of input here
+                        // stops the parse.
+                        if (lookahead == 0) return 1;
+                        lookahead = -1;
+                        break;
+                }
+                if (shifted) break;
+            }
+            if (shifted) continue;
+            // On a reduction, the rule's length of entries is popped from both stacks.
+            // CurrentValue starts as a copy of the first value of the rule's right-hand side.
+            stateTop = stateTop - RuleLengths[action];
+            topValue = valueTop;
+            valueTop = valueTop - RuleLengths[action];
+            if (values[valueTop + 1] == null) {
+                base.CurrentValue = values[valueTop + 1];
+            } else {
+                base.CurrentValue = (ExprState)values[valueTop + 1].Clone();
+            }
+            {
+                rule = action;
+                action = RuleSymbols[action];
+                // The goto target is checked against -symbol in CheckTable. When that check fails,
+                // the symbol's default goto is used.
+                gotoIndex = GotoBase[action] + states[stateTop] + 1;
+                if (gotoIndex >= TableSize || CheckTable[state = TargetTable[gotoIndex]] != -action) {
+                    state = TargetTable[GotoBase[action]];
+                }
+                if (Host.IsOpen()) return 0;
+                switch(rule)
+                {
+				  case 40:
+				    Declarations.A();
+				    break;
+				  case 91:
+				    // topValue indexes the last symbol of the reduced rule, so topValue - 2
+				    // reaches two symbols back.
+				    Declarations.IB(values[topValue].Text, declarationFlag);
+				    break;
+				  case 138:
+				    Declarations.FB(values[topValue].Text);
+				    break;
+				  case 139:
+				    Declarations.FB(values[topValue - 2].Text);
+				    break;
+				  case 140:
+				    Declarations.FB(values[topValue - 3].Text);
+				    break;
+				  case 141:
+				    Declarations.FB(values[topValue].Text);
+				    break;
+				  case 142:
+				    Declarations.FB(values[topValue - 2].Text);
+				    break;
+				  case 143:
+				    Declarations.FB(values[topValue - 3].Text);
+				    break;
+				  case 155:
+				    Declarations.GB(values[topValue - 2].Text);
+				    break;
+				  case 156:
+				    Declarations.GB(values[topValue - 2].Text);
+				    break;
+				  case 168:
+				  case 194:
+				    break;
+				  case 212:
+                    Host.Symbols.PopScope();
+				    break;
+				  case 213:
+				  case 214:
+				    break;
+				  case 215:
+				    declarationFlag = false;
+				    break;
+				  case 216:
+				    declarationFlag = false;
+				    break;
+				  case 217:
+				    declarationFlag = false;
+				    break;
+				  case 218:
+				    // declarationFlag is set once a declared name is recorded, and cleared by the
+				    // rules that end that declaration.
+				    Declarations.JB(values[topValue].Text, true);
+				    declarationFlag = true;
+				    break;
+				  case 219:
+				    Declarations.JB(values[topValue].Text, true);
+				    declarationFlag = true;
+				    break;
+				  case 220:
+				  case 221:
+				  case 222:
+				  case 223:
+				    break;
+				  case 224:
+                    Host.Symbols.PopScope();
+				    break;
+				  case 225:
+				  case 226:
+				    break;
+				  case 227:
+				    declarationFlag = false;
+				    break;
+				  case 228:
+				    declarationFlag = false;
+				    break;
+				  case 229:
+				    declarationFlag = false;
+				    break;
+				  case 230:
+				    Declarations.JB(values[topValue].Text, false);
+				    declarationFlag = true;
+				    break;
+				  case 231:
+				    Declarations.JB(values[topValue].Text, false);
+				    declarationFlag = true;
+				    break;
+				  case 249:
+				    Declarations.HB(values[topValue - 1].Text);
+				    break;
+				  case 250:
+				    Declarations.HB(values[topValue - 1].Text);
+				    break;
+				  case 251:
+                    Host.Symbols.PopScope();
+				    break;
+				  case 252:
+				  case 253:
+				  case 254:
+				  case 255:
+				  case 256:
+				  case 257:
+				  case 258:
+				    break;
+				  case 259:
+				    Host.Symbols.PopScope();
+				    break;
+				  case 260:
+				    declarationFlag = false;
+				    break;
+				  case 261:
+				    declarationFlag = false;
+				    break;
+				  case 262:
+				    declarationFlag = false;
+				    break;
+				  case 263:
+				    Declarations.KB(values[topValue].Text, Parser2.ParseConstant61);
+				    declarationFlag = true;
+				    break;
+				  case 264:
+				    break;
+				  case 265:
+				    Declarations.KB(values[topValue].Text, Parser2.ParseConstant62);
+				    declarationFlag = true;
+				    break;
+				  case 266:
+				    declarationFlag = false;
+				    break;
+				  case 267:
+				    break;
+				  case 268:
+				    Declarations.KB(values[topValue].Text, Parser2.ParseConstant41);
+				    declarationFlag = true;
+				    break;
+				  case 269:
+				    declarationFlag = false;
+				    break;
+				  case 270:
+				  case 271:
+				  case 272:
+				  case 273:
+				    break;
+				}
+			 }
+			} catch(Exception ex) {
+			    Host.SetPrefix(ex.ToString());
+			}
+		}
+    }
+    public void ReportError(string message, string detail, Scanner scanner) {
+        System.Console.WriteLine(message + detail);
+    }
+}

@@ -1,0 +1,2243 @@
+using System;
+using System.Reflection;
+using System.Collections;
+using System.Collections.Generic;
+
+public class VbFunctionConverter
+{
+	private static ReflectionLookup mathType = TypeLibraryLoader.LookupType("System.Math");
+	private static ReflectionLookup stringsType = TypeLibraryLoader.LookupType("Microsoft.VisualBasic.Strings");
+	private static ReflectionLookup systemStringType = TypeLibraryLoader.LookupType("System.String");
+	private static ReflectionLookup informationType = TypeLibraryLoader.LookupType("Microsoft.VisualBasic.Information");
+	private static ReflectionLookup interactionType = TypeLibraryLoader.LookupType("Microsoft.VisualBasic.Interaction");
+	private static ReflectionLookup dateAndTimeType = TypeLibraryLoader.LookupType("Microsoft.VisualBasic.DateAndTime");
+	private static ReflectionLookup conversionType = TypeLibraryLoader.LookupType("Microsoft.VisualBasic.Conversion");
+	
+	/// <summary>
+	/// This must stay below the conversionType field. Static field initializers run in textual
+	/// order, so placed earlier it would read conversionType while that field is still null. It
+	/// holds the file path of the assembly that defines Microsoft.VisualBasic.Conversion.
+	/// </summary>
+	public static string AssemblyLocation = conversionType.TargetType.Assembly.Location;
+	
+	private PageConverter2 page;
+	
+	/// <summary>
+	/// FindFunctionIndex binary-searches this array, so it must stay sorted by lower-cased name,
+	/// for example "instr" &lt; "instrb" &lt; "instrrev" &lt; "int". Each name's position is also
+	/// the value cast to DomNodeKind in ConvertFunctionCall. Inserting or reordering a name
+	/// therefore changes which switch case runs for every entry after it.
+	/// </summary>
+	private static string[] FunctionNames = {
+		"Abs",
+		"Array",
+		"Asc",
+		"AscB",
+		"AscW",
+		"Atn",
+		"CBool",
+		"CByte",
+		"CCur",
+		"CDate",
+		"CDbl",
+		"Chr",
+		"ChrB",
+		"ChrW",
+		"CInt",
+		"CLng",
+		"Cos",
+		"CreateObject",
+		"CSng",
+		"CStr",
+		"Date",
+		"DateAdd",
+		"DateDiff",
+		"DatePart",
+		"DateSerial",
+		"DateValue",
+		"Day",
+		"Eval",
+		"Exp",
+		"Filter",
+		"Fix",
+		"FormatCurrency",
+		"FormatDateTime",
+		"FormatNumber",
+		"FormatPercent",
+		"GetLocale",
+		"GetObject",
+		"GetRef",
+		"Hex",
+		"Hour",
+		"InputBox",
+		"InStr",
+		"InStrB",
+		"InStrRev",
+		"Int",
+		"IsArray",
+		"IsDate",
+		"IsEmpty",
+		"IsNull",
+		"IsNumeric",
+		"IsObject",
+		"Join",
+		"LBound",
+		"LCase",
+		"Left",
+		"LeftB",
+		"Len",
+		"LenB",
+		"LoadPicture",
+		"Log",
+		"LTrim",
+		"Mid",
+		"MidB",
+		"Minute",
+		"Month",
+		"MonthName",
+		"MsgBox",
+		"Now",
+		"Oct",
+		"Replace",
+		"RGB",
+		"Right",
+		"RightB",
+		"Rnd",
+		"Round",
+		"RTrim",
+		"ScriptEngine",
+		"ScriptEngineBuildVersion",
+		"ScriptEngineMajorVersion",
+		"ScriptEngineMinorVersion",
+		"Second",
+		"SetLocale",
+		"Sgn",
+		"Sin",
+		"Space",
+		"Split",
+		"Sqr",
+		"StrComp",
+		"String",
+		"StrReverse",
+		"Tan",
+		"Time",
+		"Timer",
+		"TimeSerial",
+		"TimeValue",
+		"Trim",
+		"TypeName",
+		"UBound",
+		"UCase",
+		"VarType",
+		"Weekday",
+		"WeekdayName",
+		"Year"
+	};
+	
+	
+	public static string[] RandomFunctionNames = {"Rnd", "Randomize"};
+	
+	
+	public static string[] StringFunctionNames = {
+		"Asc",
+		"AscW",
+		"Chr",
+		"ChrW",
+		"Filter",
+		"InStr",
+		"Join",
+		"LCase",
+		"Len",
+		"Replace",
+		"Space",
+		"Split",
+		"LSet",
+		"RSet",
+		"StrDup",
+		"StrReverse",
+		"UCase",
+		"Format",
+		"FormatCurrency",
+		"FormatDateTime",
+		"FormatNumber",
+		"FormatPercent",
+		"GetChar",
+		"Left",
+		"LTrim",
+		"Mid",
+		"Right",
+		"RTrim",
+		"Trim",
+		"StrComp"
+	};
+	
+	public static string[] ObjectFunctionNames = {"CreateObject", "GetObject"};
+	
+	public static string[] InformationFunctionNames = {
+		"Err",
+		"Erl",
+		"IsArray",
+		"IsDate",
+		"IsDBNull",
+		"IsNothing",
+		"IsError",
+		"IsReference",
+		"IsNumeric",
+		"LBound",
+		"UBound",
+		"TypeName",
+		"SystemTypeName",
+		"VbTypeName",
+		"QBColor",
+		"RGB",
+		"VarType"
+	};
+	
+	public static string[] DateFunctionNames = {
+		"DateAdd",
+		"DateDiff",
+		"DatePart",
+		"DateSerial",
+		"TimeSerial",
+		"DateValue",
+		"TimeValue",
+		"Year",
+		"Month",
+		"Day",
+		"Hour",
+		"Minute",
+		"Second",
+		"Weekday",
+		"MonthName",
+		"WeekdayName"
+	};
+	
+	public static string[] NumericFunctionNames = {"Fix", "Int", "Hex", "Oct", "Str", "Val"};
+	
+	private static string[] MathFunctionNames = {
+		"Abs",
+		"Atn",
+		"Cos",
+		"Exp",
+		"Log",
+		"Sgn",
+		"Sin",
+		"Sqr",
+		"Tan",
+		"Round"
+	};
+	
+	private static string[] ByteFunctionNames = {
+		"AscB",
+		"ChrB",
+		"InStrB",
+		"LeftB",
+		"LenB",
+		"MidB",
+		"RightB"
+	};
+	
+	private ParserBase parser = null;
+	
+	/// <summary>
+	/// The parser and its Host page are kept; all output in ConvertFunctionCall goes through page.
+	/// </summary>
+	public VbFunctionConverter(ParserBase parserBase)
+	{
+		page = parserBase.Host;
+		parser = parserBase;
+	}
+	
+	/// <summary>
+	/// Case-insensitive binary search over FunctionNames that returns the position, or -1 when the
+	/// name is absent. A null name throws on ToLower. CompareTo is culture-sensitive, and its
+	/// ordering of lower-cased names must agree with the array's order.
+	/// </summary>
+	public static int FindFunctionIndex(string name)
+	{
+		int low, high, mid;
+		low = 0;
+		high = FunctionNames.Length - 1;
+		name = name.ToLower();
+		while (high >= low)
+		{
+			// With 103 names, the first probe is (102 + 0) / 2 = 51.
+			mid = (high + low) / 2;
+			
+			int comparison = name.CompareTo(FunctionNames[mid].ToLower());
+			if (comparison == 0)
+			{
+				return mid;
+			}
+			else if (comparison > 0)
+			{
+				low = mid + 1;
+			}
+			else if (comparison < 0)
+			{
+				high = mid - 1;
+			}
+		}
+		return  - 1;
+	}
+
+	
+	/// <summary>
+	/// Returns true when the call needs no Microsoft.VisualBasic namespace. That covers the listed
+	/// indexes, any name starting with "script", and any name in MathFunctionNames. index must be a
+	/// valid FunctionNames position; -1 throws at the array access unless it matched a listed value
+	/// first.
+	/// </summary>
+	private bool MapsToFramework(int index)
+	{
+		if (index == (int) DomNodeKind.Option6 || index == (int) DomNodeKind.Option7 || index == (int) DomNodeKind.Option8 || index == (int) DomNodeKind.Option9 || index == (int) DomNodeKind.Option10 || index == (int) DomNodeKind.Option14 || index == (int) DomNodeKind.Option15 || index == (int) DomNodeKind.Option17 || index == (int) DomNodeKind.Option19 || index == (int) DomNodeKind.Option18 || index == (int) DomNodeKind.Option1 || index == (int) DomNodeKind.Option48 || index == (int) DomNodeKind.Option50 || index == (int) DomNodeKind.Option35 || index == (int) DomNodeKind.Option81 || index == (int) DomNodeKind.Option88 || index == (int) DomNodeKind.Option11 || index == (int) DomNodeKind.Option13 || index == (int) DomNodeKind.Option53 || index == (int) DomNodeKind.Option56 || index == (int) DomNodeKind.Option84 || index == (int) DomNodeKind.Option98 || index == (int) DomNodeKind.Option54 || index == (int) DomNodeKind.Option60 || index == (int) DomNodeKind.Option61 || index == (int) DomNodeKind.Option62 || index == (int) DomNodeKind.Option71 || index == (int) DomNodeKind.Option75 || index == (int) DomNodeKind.Option95 || index == (int) DomNodeKind.Option2 || index == (int) DomNodeKind.Option3 || index == (int) DomNodeKind.Option4 || index == (int) DomNodeKind.Option41 || index == (int) DomNodeKind.Option42 || index == (int) DomNodeKind.Option43 || index == (int) DomNodeKind.Option51 || index == (int) DomNodeKind.Option30 || index == (int) DomNodeKind.Option68 || index == (int) DomNodeKind.Option38 || index == (int) DomNodeKind.Option20 || index == (int) DomNodeKind.Option24 || index == (int) DomNodeKind.Option26 || index == (int) DomNodeKind.Option39 || index == (int) DomNodeKind.Option63 || index == (int) DomNodeKind.Option64 || index == (int) DomNodeKind.Option67 || index == (int) DomNodeKind.Option80 || index == (int) DomNodeKind.Option91 || index == (int) DomNodeKind.Option92 || index == (int) DomNodeKind.Option93 || index == (int) DomNodeKind.Option102)
+		{
+			return true;
+		}
+		
+		string functionName;
+		functionName = FunctionNames[index];
+		// This matches all four ScriptEngine names, e.g. "scriptenginemajorversion".
+		if (functionName.ToLower().StartsWith("script"))
+			return true;
+		
+		functionName = functionName.ToLower();
+		// MathFunctionNames holds the script names (Atn, Sqr, Sgn), not Math method names, so it
+		// is compared against FunctionNames entries.
+		foreach (string mathName in MathFunctionNames)
+		{
+			if (mathName.ToLower().Equals(functionName))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+	
+	/// <summary>
+	/// Builds the target-language expression for one built-in call. index is a FunctionNames
+	/// position and picks the switch case through a cast to DomNodeKind. Cases that build the whole
+	/// expression return early. The others set code to a callee name and break to the shared
+	/// argument and indexer code at the end. Any exception is caught and its text handed to
+	/// page.SetNamespace, so nothing propagates to the caller.
+	/// </summary>
+	public void ConvertFunctionCall(int index, bool hasArguments)
+	{
+		try
+		{
+			Stack indexStack = null;
+			ValueNode argument = null;
+			TypeReference resultType = null;
+			int argumentCount = 0;
+			bool resolveArguments = true;
+			// For these three kinds, the argument nodes are counted but not passed through
+			// ResolveMemberAccess.
+			if (index == (int) DomNodeKind.Option96 || index == (int) DomNodeKind.Option99 || index == (int) DomNodeKind.Option45)
+			{
+				resolveArguments = false;
+			}
+			
+			// Anything not mapped to framework members passes the Microsoft.VisualBasic namespace
+			// to the current page.
+			if (!this.MapsToFramework(index))
+			{
+				BuildContext.CurrentPage.T("Microsoft.VisualBasic");
+			}
+			
+			// The top of the popped stack is the argument list, linked through GetNext. Any
+			// entries left below it are index groups applied to the call result. Without
+			// arguments, argument stays null and argumentCount stays 0, so a case that reads
+			// argument throws and ends in the catch block.
+			if (hasArguments)
+			{
+				indexStack = page.CurrentFrame.P();
+				argument = (ValueNode)indexStack.Pop();
+				for (ValueNode node = argument; node != null; node = node.GetNext())
+				{
+					argumentCount++;
+					if (resolveArguments)
+					{
+						ConversionHelpers.ResolveMemberAccess(node);
+					}
+				}
+			}
+			ArrayList overloads = null;
+			MethodInfo method = null;
+			int overloadIndex = 0;
+			string code = "";
+			bool dateArguments = false;
+			page.BodyWriter.RB(FunctionNames[index]);
+			#region Codegeneration
+			// The cast relies on each DomNodeKind value used here equalling the FunctionNames
+			// position it handles. For example, the case that looks up Math "Atan" sits at the
+			// position of "Atn".
+			switch ((DomNodeKind)index)
+			{
+				case DomNodeKind.Option0:
+					overloads = mathType.FindMethods("Abs", argumentCount);
+					// The result type is taken from the chosen overload's return type, so it
+					// follows whichever overload BestOverloadIndex picks.
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					resultType = new TypeReference(method.ReturnType.FullName);
+					code = "Math." + method.Name;
+					break;
+				case DomNodeKind.Option1:
+					// With arguments 1 and 2 this gives "new object[2] {1,2}", and a following
+					// index turns it into "new object[2] {1,2}[0]".
+					code = "new object["+argumentCount+"] {";
+					while (argument != null)
+					{
+						code = code + argument.GetText();
+						argument = argument.GetNext();
+						if (argument != null)
+							code = code + ",";
+					}
+					code = code + "}";
+					resultType = TypeReference.FromKind(MemberFlags.Custom);
+					// Once indexed, the result is an element rather than the array, so the type
+					// switches from the Custom kind to ByteMapping.
+					if ((!((indexStack == null)) && indexStack.Count > 0))
+					{
+						
+						int dimensions = indexStack.Count;
+						int dimension = 0;
+						while (dimension < dimensions)
+						{
+							argument = (ValueNode)indexStack.Pop();
+							code = code + "[";
+							while (argument != null)
+							{
+								code = code + argument.GetText();
+								argument = argument.GetNext();
+								if (argument != null)
+									code = code + ", ";
+							}
+							code = code + "]";
+							dimension = dimension + 1;
+						}
+						
+						resultType = TypeMappings.ByteMapping;
+					}
+					
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option2:
+					resultType = TypeMappings.EnumMapping;
+					// This takes character 0 of the string form, e.g. "(short)(s[0])". The emitted
+					// code therefore needs a non-empty string at run time. The next two cases
+					// differ only in the cast and result mapping.
+					code = "(short)(";
+					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					code = code + "[0])";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option3:
+					resultType = TypeMappings.ClassMapping;
+					code = "(byte)(";
+					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					code = code + "[0])";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option4:
+					resultType = TypeMappings.InterfaceMapping;
+					code = "(int)(";
+					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					code = code + "[0])";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option5:
+					// The script name Atn looks up Math "Atan", so the emitted name comes from the
+					// chosen method, not from FunctionNames.
+					overloads = mathType.FindMethods("Atan", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					resultType = new TypeReference(method.ReturnType.FullName);
+					code = "Math." + method.Name;
+					break;
+				case DomNodeKind.Option6:
+					resultType = TypeMappings.StructMapping;
+					code = "Convert.ToBoolean";
+					// A DateTime argument is first turned into its OLE Automation number, because
+					// Convert's numeric and Boolean conversions reject DateTime. The whole days
+					// become the integer part and the time of day the fraction, so noon adds .5.
+					// The other Convert-based cases repeat this step.
+					if (argument.GetKind() == MemberFlags.DateTime2)
+					{
+						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+					}
+
+					break;
+				case DomNodeKind.Option7:
+					resultType = TypeMappings.ClassMapping;
+					code = "Convert.ToByte";
+					if (argument.GetKind() == MemberFlags.DateTime2)
+					{
+						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+					}
+
+					break;
+				case DomNodeKind.Option8:
+					resultType = TypeMappings.LongMapping;
+					code = "Convert.ToDecimal";
+					if (argument.GetKind() == MemberFlags.DateTime2)
+					{
+						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+					}
+
+					break;
+				case DomNodeKind.Option9:
+					resultType = TypeMappings.BooleanMapping;
+					page.Source.go = true;
+					code = ConversionHelpers.DateTimeConversionName();
+					break;
+				case DomNodeKind.Option10:
+					resultType = TypeMappings.PointerMapping;
+					code = "Convert.ToDouble";
+					if (argument.GetKind() == MemberFlags.DateTime2)
+					{
+						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+					}
+
+					break;
+				case DomNodeKind.Option11:
+				case DomNodeKind.Option12:
+					code = "(char)(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32) + ")";
+					resultType = TypeMappings.DelegateMapping;
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option13:
+					
+					// Keeping only the low 16 bits keeps the char cast in range: 65601 & 65535 =
+					// 65.
+					code = "(char)(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32) + " & 65535)";
+					resultType = TypeMappings.DelegateMapping;
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option14:
+					resultType = TypeMappings.InterfaceMapping;
+					code = "Convert.ToInt32";
+					if (argument.GetKind() == MemberFlags.DateTime2)
+					{
+						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+					}
+
+					break;
+				case DomNodeKind.Option15:
+					resultType = TypeMappings.ArrayMapping;
+					code = "Convert.ToInt64";
+					if (argument.GetKind() == MemberFlags.DateTime2)
+					{
+						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+					}
+
+					break;
+				case DomNodeKind.Option16:
+					overloads = mathType.FindMethods("Cos", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					resultType = new TypeReference(method.ReturnType.FullName);
+					code = "Math." + method.Name;
+
+					break;
+				case DomNodeKind.Option17:
+					// When the argument IsFlagged, its unquoted text is used as the ProgID during
+					// conversion and becomes the static result type. Browser-capability ProgIDs
+					// map to Request.Browser instead. Any other argument stays a run-time
+					// Server.CreateObject call with CharMapping as the result.
+					if (argument.IsFlagged)
+					{
+						
+						string progId = argument.GetUnquotedText();
+						page.BodyWriter.SB(progId);
+						if (ConversionHelpers.IsBrowserTypeProgId(progId))
+						{
+							code = "Request.Browser";
+							resultType = new TypeReference("System.Web.HttpBrowserCapabilities");
+						}
+						else
+						{
+							resultType = new TypeReference(progId);
+							code = ConversionHelpers.BuildCreateObjectExpression(resultType);
+						}
+						page.CurrentFrame.K(code, resultType);
+						return ;
+					}
+					
+					page.Source.gp = true;
+					resultType = TypeMappings.CharMapping;
+					code = "Server.CreateObject";
+					break;
+				case DomNodeKind.Option18:
+					resultType = TypeMappings.ObjectMapping;
+					code = "Convert.ToSingle";
+					if (argument.GetKind() == MemberFlags.DateTime2)
+					{
+						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+					}
+
+					break;
+				case DomNodeKind.Option19:
+					resultType = TypeMappings.StringMapping;
+					code = "Convert.ToString";
+					break;
+				case DomNodeKind.Option20:
+					resultType = TypeMappings.BooleanMapping;
+					code = "DateTime.Today";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option21:
+					resultType = TypeMappings.BooleanMapping;
+					dateArguments = true;
+					overloads = dateAndTimeType.FindMethods("DateAdd", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					code = "DateAndTime.DateAdd";
+					break;
+				case DomNodeKind.Option22:
+					resultType = TypeMappings.ArrayMapping;
+					code = "DateAndTime.DateDiff(";
+					// The argument count decides which trailing options are filled in. Three
+					// arguments get FirstDayOfWeek.Sunday and week rule 1; four get week rule 1.
+					// Counts outside 3 to 5 leave the parentheses empty.
+					if (argumentCount == 5)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(Microsoft.VisualBasic.FirstDayOfWeek)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(Microsoft.VisualBasic.FirstWeekOfYear)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+					}
+					else if (argumentCount == 4)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(Microsoft.VisualBasic.FirstDayOfWeek)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", (Microsoft.VisualBasic.FirstWeekOfYear)1";
+					}
+					else if (argumentCount == 3)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "Microsoft.VisualBasic.FirstDayOfWeek.Sunday, (Microsoft.VisualBasic.FirstWeekOfYear)1";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option23:
+					resultType = TypeMappings.InterfaceMapping;
+					code = "DateAndTime.DatePart(";
+					// This follows the same pattern as DateDiff, padding two or three arguments up
+					// to four.
+					if (argumentCount == 4)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(Microsoft.VisualBasic.FirstDayOfWeek)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						argument = argument.GetNext();
+						code = code + ", (Microsoft.VisualBasic.FirstWeekOfYear)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+					}
+					else if (argumentCount == 3)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(Microsoft.VisualBasic.FirstDayOfWeek)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", (Microsoft.VisualBasic.FirstWeekOfYear)1";
+					}
+					else if (argumentCount == 2)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", Microsoft.VisualBasic.FirstDayOfWeek.Sunday, (Microsoft.VisualBasic.FirstWeekOfYear)1";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option24:
+					resultType = TypeMappings.BooleanMapping;
+					// Each part is coerced to Int32 and passed to new DateTime(year, month, day).
+					// That constructor throws ArgumentOutOfRangeException for parts such as month
+					// 13 or day 0, which the script function rolls over. When page.Mode is 4, a
+					// potential-issue message is recorded.
+					code = "new DateTime(";
+					while (argument != null)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						argument = argument.GetNext();
+						if (argument != null)
+						{
+							code = code + ", ";
+						}
+					}
+					code = code + ")";
+					if (page.Mode == 4)
+						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"DateTime"}));
+					
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option25:
+					resultType = TypeMappings.BooleanMapping;
+					dateArguments = true;
+					overloads = dateAndTimeType.FindMethods("DateValue", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					code = "DateAndTime.DateValue";
+					break;
+				case DomNodeKind.Option26:
+					resultType = TypeMappings.InterfaceMapping;
+					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+					code = code + ".Day";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option27:
+					resultType = TypeMappings.ByteMapping;
+					// This is kept as a bare call named Eval. When page.Mode is 4, an
+					// unsupported-function message is recorded; the ScriptEngine, SetLocale and
+					// IsObject cases follow the same pattern.
+					if (page.Mode == 4)
+						page.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"Eval"}));
+					
+					code = "Eval";
+					break;
+				case DomNodeKind.Option28:
+					overloads = mathType.FindMethods("Exp", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					resultType = new TypeReference(method.ReturnType.FullName);
+					code = "Math." + method.Name;
+					break;
+				case DomNodeKind.Option29:
+					resultType = TypeReference.FromKind(MemberFlags.String);
+					code = "Strings.Filter(";
+					if (argumentCount == 4)
+					{
+						// The source array is passed as raw text, without coercion.
+						code = code + argument.GetText() + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Boolean);
+						code = code + ", ";
+						argument = argument.GetNext();
+						// When the compare argument IsFlagged, the choice is made during
+						// conversion. Text that parses to 0 becomes CompareMethod.Binary, any
+						// other number becomes CompareMethod.Text, and text that Double.Parse
+						// rejects is copied unchanged. Other values are cast to CompareMethod at
+						// run time.
+						if (argument.IsFlagged)
+						{
+							try
+							{
+								string compareText = argument.GetUnquotedText();
+								double compareValue = System.Double.Parse(compareText);
+								if (compareValue == 0.0)
+								{
+									code = code + "CompareMethod.Binary";
+								}
+								else
+								{
+									code = code + "CompareMethod.Text";
+								}
+							}
+							catch
+							{
+								code = code + argument.GetText();
+							}
+						}
+						else
+						{
+							code = code + "(CompareMethod)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						}
+					}
+					else if (argumentCount == 2)
+					{
+						code = code + argument.GetText() + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", true, CompareMethod.Binary";
+					}
+					else if (argumentCount == 3)
+					{
+						code = code + argument.GetText() + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Boolean);
+						code = code + ", CompareMethod.Binary";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option30:
+					resultType = TypeMappings.InterfaceMapping;
+					// The C# cast truncates toward zero, so -2.7 becomes -2.
+					code = "(int)" + argument.GetText();
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option31:
+					resultType = TypeMappings.StringMapping;
+					code = "Strings.FormatCurrency(";
+					// Missing trailing arguments are filled in: digits after the decimal becomes
+					// -1 and each TriState becomes UseDefault, so a one-argument call still emits
+					// five arguments. Script numbers given for the TriState options are cast
+					// directly.
+					if (argumentCount == 5)
+					{
+						code += argument.GetText();
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+					}
+					else if (argumentCount == 4)
+					{
+						code += argument.GetText();
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", TriState.UseDefault";
+					}
+					else if (argumentCount == 3)
+					{
+						code += argument.GetText();
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "TriState.UseDefault, TriState.UseDefault";
+					}
+					else if (argumentCount == 2)
+					{
+						code += argument.GetText();
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "TriState.UseDefault, TriState.UseDefault, TriState.UseDefault";
+					}
+					else if (argumentCount == 1)
+					{
+						code += argument.GetText();
+						code = code + ", -1, TriState.UseDefault, Microsoft.VisualBasic.TriState.UseDefault, Microsoft.VisualBasic.TriState.UseDefault";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option32:
+					resultType = TypeMappings.StringMapping;
+					code = "Strings.FormatDateTime(";
+					if (argumentCount == 2)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(DateFormat)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+					}
+					else if (argumentCount == 1)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", DateFormat.GeneralDate";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option33:
+					resultType = TypeMappings.StringMapping;
+					code = "Strings.FormatNumber(";
+					// This uses the same padding as FormatCurrency. FormatNumber(x, 2) emits
+					// "Strings.FormatNumber(x, 2, TriState.UseDefault, TriState.UseDefault,
+					// TriState.UseDefault)".
+					if (argumentCount == 5)
+					{
+						code += argument.GetText();
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+					}
+					else if (argumentCount == 4)
+					{
+						code += argument.GetText();
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", TriState.UseDefault";
+					}
+					else if (argumentCount == 3)
+					{
+						code += argument.GetText();
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "TriState.UseDefault, TriState.UseDefault";
+					}
+					else if (argumentCount == 2)
+					{
+						code += argument.GetText();
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "TriState.UseDefault, TriState.UseDefault, TriState.UseDefault";
+					}
+					else if (argumentCount == 1)
+					{
+						code += argument.GetText();
+						code = code + ", -1, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option34:
+					resultType = TypeMappings.StringMapping;
+					code = "Strings.FormatPercent(";
+					if (argumentCount == 5)
+					{
+						code += argument.GetText();
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+					}
+					else if (argumentCount == 4)
+					{
+						code += argument.GetText();
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", TriState.UseDefault";
+					}
+					else if (argumentCount == 3)
+					{
+						code += argument.GetText();
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "(TriState)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "TriState.UseDefault, TriState.UseDefault";
+					}
+					else if (argumentCount == 2)
+					{
+						code += argument.GetText();
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code = code + "TriState.UseDefault, TriState.UseDefault, TriState.UseDefault";
+					}
+					else if (argumentCount == 1)
+					{
+						code += argument.GetText();
+						code = code + ", -1, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option35:
+					resultType = TypeMappings.InterfaceMapping;
+					// This reads the session's LCID, so the emitted code needs a current HTTP
+					// context with session state at run time.
+					code = "System.Web.HttpContext.Current.Session.LCID";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option36:
+					overloads = interactionType.FindMethods("GetObject", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					resultType = TypeMappings.CharMapping;
+					code = "Interaction.GetObject";
+					if (argumentCount == 2)
+					{
+					}
+					else if (argumentCount == 1)
+					{
+						string objectPath = argument.GetUnquotedText();
+						string componentName = null;
+						// A "script:" path is resolved during conversion to a component name. If a
+						// global object with that name is known, a typed creation expression
+						// replaces the call. If the name resolves but has no global object, the
+						// break leaves code as "Interaction.GetObject", and the generic tail emits
+						// the arguments coerced to the chosen overload.
+						if (!((objectPath == null)) && objectPath.ToLower().StartsWith("script:"))
+							componentName = ScriptComponentLoader.ResolveComponent(objectPath);
+						
+						if (!((componentName == null)))
+						{
+							SymbolNode globalObject = BuildContext.FindGlobalObject(componentName);
+							if (((globalObject == null)))
+								break;
+							
+							resultType = new TypeReference(globalObject);
+							code = ConversionHelpers.BuildCreateObjectExpression(resultType);
+							page.CurrentFrame.K(code, resultType);
+							return ;
+						}
+						
+						code = code + "(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.String) + ", \"\")";
+						page.CurrentFrame.K(code, resultType);
+						return ;
+					}
+					
+					break;
+					
+				case DomNodeKind.Option37:
+					resultType = TypeMappings.CharMapping;
+					if (page.Mode == 4)
+						page.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"GetRef"}));
+					
+					code = "Interaction.GetRef";
+					break;
+				case DomNodeKind.Option38:
+					// Boolean arguments are relabelled Int32 first so the coercion treats them as
+					// numbers. "X" gives uppercase hex, so 255 becomes "FF".
+					if (argument.GetTypeInfo().Kind == MemberFlags.Boolean)
+					{
+						argument.SetKind(MemberFlags.Int32);
+					}
+					
+					resultType = TypeMappings.StringMapping;
+					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+					code = code + ".ToString(\"X\")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option39:
+					resultType = TypeMappings.InterfaceMapping;
+					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+					code = code + ".Hour";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option40:
+					resultType = TypeMappings.StringMapping;
+					code = "Interaction.InputBox";
+					break;
+				case DomNodeKind.Option41:
+				case DomNodeKind.Option42:
+					resultType = TypeMappings.InterfaceMapping;
+					string text = null;
+					string searchText = null;
+					string startText = null;
+					bool binaryCompare = true;
+					if (argumentCount == 4)
+					{
+						startText = ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						argument = argument.GetNext();
+						text = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						argument = argument.GetNext();
+						searchText += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						argument = argument.GetNext();
+						// When the compare argument IsFlagged, 0 keeps the default IndexOf
+						// comparison and any other number switches to CurrentCultureIgnoreCase.
+						// Other values are treated like 0.
+						if (argument.IsFlagged)
+						{
+							if (argument.GetNumericValue() == 0.0)
+							{
+								binaryCompare = true;
+							}
+							else
+							{
+								binaryCompare = false;
+							}
+						}
+						else
+						{
+							binaryCompare = true;
+						}
+					}
+					else if (argumentCount == 3)
+					{
+						// Three arguments are ambiguous between (start, text, search) and (text,
+						// search, compare). A first argument whose kind is not String, Custom or
+						// Reference is taken as the start position.
+						MemberFlags firstKind = argument.GetKind();
+						if (firstKind != MemberFlags.String && firstKind != MemberFlags.Custom && firstKind != MemberFlags.Reference)
+						{
+							startText = ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+							argument = argument.GetNext();
+							text = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+							argument = argument.GetNext();
+							searchText = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+							binaryCompare = true;
+						}
+						else
+						{
+							startText = null;
+							text = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+							argument = argument.GetNext();
+							searchText = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+							argument = argument.GetNext();
+							if (argument.IsFlagged)
+							{
+								if (argument.GetNumericValue() == 0.0)
+								{
+									binaryCompare = true;
+								}
+								else
+								{
+									binaryCompare = false;
+								}
+							}
+							else
+							{
+								binaryCompare = true;
+							}
+						}
+					}
+					else if (argumentCount == 2)
+					{
+						startText = null;
+						text = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						argument = argument.GetNext();
+						searchText = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						binaryCompare = true;
+					}
+					
+					code = text + ".IndexOf(" + searchText;
+					if (!((startText == null)))
+					{
+						// The script start position counts from 1, while IndexOf counts from 0.
+						// Start 3 is emitted as "3 - 1", so the search begins at index 2.
+						code = code + ", " + startText + " - 1 ";
+					}
+					
+					if (!(binaryCompare))
+					{
+						code = code + ", StringComparison.CurrentCultureIgnoreCase";
+					}
+					
+					code = code + ")";
+					// IndexOf returns a 0-based position and -1 when nothing matches, so its
+					// numbers differ from the script function's positions. When page.Mode is 4,
+					// this is recorded as a potential issue.
+					if (page.Mode == 4)
+					{
+						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"IndexOf"}));
+					}
+					
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option43:
+					resultType = TypeMappings.InterfaceMapping;
+					string reverseText = null;
+					string reverseSearch = null;
+					string reverseStart = null;
+					bool fromEnd = false;
+					bool reverseBinary = true;
+					if (argumentCount == 4)
+					{
+						reverseText = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						argument = argument.GetNext();
+						reverseSearch = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						argument = argument.GetNext();
+						if (argument.IsFlagged)
+						{
+							if (argument.GetNumericValue() == (-1))
+							{
+								fromEnd = true;
+							}
+						}
+						
+						reverseStart = ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						argument = argument.GetNext();
+						if (argument.IsFlagged)
+						{
+							if (argument.GetNumericValue() == 0.0)
+							{
+								reverseBinary = true;
+							}
+							else
+							{
+								reverseBinary = false;
+							}
+						}
+						else
+						{
+							reverseBinary = true;
+						}
+					}
+					else if (argumentCount == 3)
+					{
+						reverseText = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						argument = argument.GetNext();
+						reverseSearch = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						argument = argument.GetNext();
+						if (argument.IsFlagged)
+						{
+							if (argument.GetNumericValue() == (-1))
+							{
+								fromEnd = true;
+							}
+						}
+						
+						reverseStart = ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						reverseBinary = true;
+					}
+					else if (argumentCount == 2)
+					{
+						reverseText = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						argument = argument.GetNext();
+						reverseSearch = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						reverseStart = null;
+						reverseBinary = true;
+					}
+					
+					code = reverseText + ".LastIndexOf(" + reverseSearch;
+					// The comparison is appended only together with a start position, so a
+					// two-argument call always uses the plain LastIndexOf overload.
+					if (!((reverseStart == null)))
+					{
+						if (!(fromEnd))
+						{
+							code = code + ", " + reverseStart + " - 1";
+						}
+						else
+						{
+							code = code + ", 0";
+						}
+						
+						if (!(reverseBinary))
+						{
+							code = code + ", StringComparison.CurrentCultureIgnoreCase";
+						}
+					}
+					
+					code = code + ")";
+					if (page.Mode == 4)
+					{
+						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"LastIndexOf"}));
+					}
+					
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option44:
+					overloads = conversionType.FindMethods("Int", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					resultType = new TypeReference(method.ReturnType.FullName);
+					code = "Conversion." + method.Name;
+					break;
+				case DomNodeKind.Option45:
+					resultType = TypeMappings.StructMapping;
+					code = "Information.IsArray";
+					break;
+				case DomNodeKind.Option46:
+					resultType = TypeMappings.StructMapping;
+					code = "Information.IsDate";
+					break;
+				case DomNodeKind.Option47:
+					resultType = TypeMappings.StructMapping;
+					code = "Information.IsNothing";
+					break;
+				case DomNodeKind.Option48:
+					resultType = TypeMappings.StructMapping;
+					code = "Convert.IsDBNull";
+					break;
+				case DomNodeKind.Option49:
+					resultType = TypeMappings.StructMapping;
+					code = "Information.IsNumeric";
+					break;
+				case DomNodeKind.Option50:
+					resultType = TypeMappings.StructMapping;
+					if (page.Mode == 4)
+						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"IsObject"}));
+					
+					code = "IsObject";
+					break;
+				case DomNodeKind.Option51:
+					resultType = TypeMappings.StringMapping;
+					// With one argument, the separator is emitted as the null literal, giving
+					// "String.Join(null, arr)".
+					string separator = "null";
+					string items = null;
+					if (argumentCount == 2)
+					{
+						items = argument.GetText();
+						separator = ConversionHelpers.CoerceToVbType(argument.GetNext(), MemberFlags.String);
+					}
+					else if (argumentCount == 1)
+					{
+						items = argument.GetText();
+					}
+					
+					code = "String.Join(" + separator + ", " + items + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option52:
+					resultType = TypeMappings.InterfaceMapping;
+					code = "Information.LBound(";
+					// A value not statically typed as an array is cast to Array so
+					// Information.LBound accepts it. The dimension defaults to 1.
+					if (argument.GetTypeInfo().IsArray)
+					{
+						code = code + argument.GetText();
+					}
+					else
+					{
+						code = code + "(Array)" + argument.GetText();
+					}
+					
+					if (argumentCount == 2)
+					{
+						code = code + ", ";
+						code = code + ConversionHelpers.CoerceToVbType(argument.GetNext(), MemberFlags.Int32);
+					}
+					else if (argumentCount == 1)
+					{
+						code = code + ", 1";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option53:
+					// A Null-kind argument is passed on unchanged, keeping the script rule that
+					// these string functions return Null for Null. The same check starts each of
+					// the string cases below.
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					// IsFlagged values and nodes with a definition are emitted bare. Any other
+					// expression is wrapped in parentheses so the member call applies to the whole
+					// expression, giving "(a + b).ToLower()" instead of binding to b alone.
+					if (argument.IsFlagged || !((argument.GetDefinition() == null)))
+					{
+						code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					}
+					else
+					{
+						code = "(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.String) + ")";
+					}
+
+					code = code + ".ToLower()";
+					page.CurrentFrame.K(code, TypeMappings.StringMapping);
+					return ;
+				case DomNodeKind.Option54:
+				case DomNodeKind.Option55:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					if (argument.IsFlagged || !((argument.GetDefinition() == null)))
+					{
+						code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					}
+					else
+					{
+						code = "(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.String) + ")";
+					}
+
+					// Substring(0, n) throws when n exceeds the length, whereas the script
+					// function returns the whole string. For example, "abc".Substring(0, 5) fails,
+					// which is why mode 4 records a potential-issue message.
+					code = code + ".Substring(0, ";
+					code = code + ConversionHelpers.CoerceToVbType(argument.GetNext(), MemberFlags.Int32) + ")";
+					if (page.Mode == 4)
+					{
+						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"Substring"}));
+					}
+					
+					page.CurrentFrame.K(code, TypeMappings.StringMapping);
+					return ;
+				case DomNodeKind.Option56:
+				case DomNodeKind.Option57:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					if (argument.IsFlagged || !((argument.GetDefinition() == null)))
+					{
+						code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					}
+					else
+					{
+						code = "(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.String) + ")";
+					}
+
+					code = code + ".Length";
+					page.CurrentFrame.K(code, TypeMappings.InterfaceMapping);
+					return ;
+				case DomNodeKind.Option58:
+					resultType = TypeMappings.CharMapping;
+					code = "LoadPicture";
+					break;
+				case DomNodeKind.Option59:
+					overloads = mathType.FindMethods("Log", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					resultType = new TypeReference(method.ReturnType.FullName);
+					code = "Math." + method.Name;
+					break;
+				case DomNodeKind.Option60:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					if (argument.IsFlagged || !((argument.GetDefinition() == null)))
+					{
+						code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					}
+					else
+					{
+						code = "(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.String) + ")";
+					}
+					
+					code = code + ".TrimStart()";
+					resultType = TypeMappings.StringMapping;
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option61:
+				case DomNodeKind.Option62:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					if (argument.IsFlagged || !((argument.GetDefinition() == null)))
+					{
+						code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					}
+					else
+					{
+						code = "(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.String) + ")";
+					}
+					
+					code = code + ".Substring(";
+					ValueNode startArgument = argument.GetNext();
+					// Mid(s, 2, 3) becomes "s.Substring(2 - 1, 3)". With two arguments, the rest
+					// of the string from the start position is taken.
+					if (argumentCount == 3)
+					{
+						code += ConversionHelpers.CoerceToVbType(startArgument, MemberFlags.Int32);
+						code = code + " - 1, ";
+						code = code + ConversionHelpers.CoerceToVbType(startArgument.GetNext(), MemberFlags.Int32);
+					}
+					else if (argumentCount == 2)
+					{
+						code += ConversionHelpers.CoerceToVbType(startArgument, MemberFlags.Int32);
+						code = code + " - 1";
+					}
+					
+					code = code + ")";
+					resultType = TypeMappings.StringMapping;
+					if (page.Mode == 4)
+					{
+						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"Substring"}));
+					}
+					
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option63:
+					resultType = TypeMappings.InterfaceMapping;
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+					code = code + ".Minute";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option64:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					resultType = TypeMappings.InterfaceMapping;
+					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+					code = code + ".Month";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option65:
+					resultType = TypeMappings.StringMapping;
+					code = "DateAndTime.MonthName(";
+					if (argumentCount == 2)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						code = code + ConversionHelpers.CoerceToVbType(argument.GetNext(), MemberFlags.Boolean);
+					}
+					else if (argumentCount == 1)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", false";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option66:
+					resultType = TypeMappings.ByteMapping;
+					code = "Interaction.MsgBox";
+					break;
+				case DomNodeKind.Option67:
+					resultType = TypeMappings.BooleanMapping;
+					code = "DateTime.Now";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option68:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					resultType = TypeMappings.StringMapping;
+					code = "Convert.ToString(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32) + ", 8)";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option69:
+					resultType = TypeMappings.StringMapping;
+					code = "Strings.Replace(";
+					if (argumentCount == 6)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						if (argument.IsFlagged)
+						{
+							if (argument.GetNumericValue() == 0.0)
+							{
+								code = code + "CompareMethod.Binary";
+							}
+							else
+							{
+								code = code + "CompareMethod.Text";
+							}
+						}
+						else
+						{
+							code = code + "(CompareMethod)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						}
+					}
+					else if (argumentCount == 5)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", CompareMethod.Binary";
+					}
+					else if (argumentCount == 4)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", -1, CompareMethod.Binary";
+					}
+					else if (argumentCount == 3)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", 1 , -1, CompareMethod.Binary";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option70:
+					resultType = TypeMappings.InterfaceMapping;
+					overloads = informationType.FindMethods("RGB", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					code = "Information.RGB";
+					break;
+				case DomNodeKind.Option71:
+				case DomNodeKind.Option72:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					string rightSource = null;
+					if (argument.IsFlagged || !((argument.GetDefinition() == null)))
+					{
+						rightSource = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					}
+					else
+					{
+						rightSource = "(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.String) + ")";
+					}
+					
+					// The source text appears twice, so it is evaluated twice at run time.
+					// Right(s, 2) becomes "s.Substring(s.Length - 2)".
+					code = rightSource + ".Substring(";
+					code = code + rightSource + ".Length - " + ConversionHelpers.CoerceToVbType(argument.GetNext(), MemberFlags.Int32);
+					code = code + ")";
+					if (page.Mode == 4)
+					{
+						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"Substring"}));
+					}
+					
+					resultType = TypeMappings.StringMapping;
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option73:
+					resultType = TypeMappings.ObjectMapping;
+					if (argumentCount > 0)
+					{
+						// The argument is relabelled with the mapping CSng results use, to match
+						// VBMath.Rnd's Single parameter.
+						argument.SetTypeInfo(TypeMappings.ObjectMapping);
+					}
+					
+					code = "VBMath.Rnd";
+					break;
+				case DomNodeKind.Option74:
+					overloads = mathType.FindMethods("Round", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					resultType = new TypeReference(method.ReturnType.FullName);
+					code = "Math." + method.Name;
+					break;
+				case DomNodeKind.Option75:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					if (argument.IsFlagged || !((argument.GetDefinition() == null)))
+					{
+						code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					}
+					else
+					{
+						code = "(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.String) + ")";
+					}
+					
+					code = code + ".TrimEnd()";
+					resultType = TypeMappings.StringMapping;
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option76:
+					resultType = TypeMappings.StringMapping;
+					if (page.Mode == 4)
+						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngine"}));
+					
+					code = "ScriptEngine";
+					break;
+				case DomNodeKind.Option77:
+					resultType = TypeMappings.InterfaceMapping;
+					if (page.Mode == 4)
+						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineBuildVersion"}));
+					
+					code = "ScriptEngineBuildVersion";
+					break;
+				case DomNodeKind.Option78:
+					resultType = TypeMappings.InterfaceMapping;
+					if (page.Mode == 4)
+						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineMajorVersion"}));
+					
+					code = "ScriptEngineMajorVersion";
+					break;
+				case DomNodeKind.Option79:
+					resultType = TypeMappings.InterfaceMapping;
+					if (page.Mode == 4)
+						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineMinorVersion"}));
+					
+					code = "ScriptEngineMinorVersion";
+					break;
+				case DomNodeKind.Option80:
+					resultType = TypeMappings.InterfaceMapping;
+					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+					code = code + ".Second";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option81:
+					if (page.Mode == 4)
+						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"SetLocale"}));
+					
+					code = "SetLocale";
+					resultType = TypeMappings.InterfaceMapping;
+					break;
+				case DomNodeKind.Option82:
+					resultType = TypeMappings.InterfaceMapping;
+					code = "Math.Sign";
+					// Non-decimal arguments are relabelled Double so Math.Sign binds to one known
+					// overload, while decimal keeps its own. The int result uses the same mapping
+					// as CInt.
+					if (argument.GetKind() != MemberFlags.Decimal)
+						argument.SetKind(MemberFlags.Double);
+					
+					break;
+				case DomNodeKind.Option83:
+					resultType = TypeMappings.PointerMapping;
+					code = "Math.Sin";
+					argument.SetKind(MemberFlags.Double);
+					break;
+				case DomNodeKind.Option84:
+					// Space(3) becomes "new String(' ',3)".
+					code = "new String(' ',";
+					resultType = TypeMappings.StringMapping;
+					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option85:
+					code = "Strings.Split(";
+					resultType = TypeReference.FromName("System.String");
+					// Missing options default to a limit of -1 and CompareMethod.Binary, and a
+					// missing delimiter to a single space. Indexers after the call select one
+					// element, so the result type then becomes the string mapping.
+					if (argumentCount == 4)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						if (argument.IsFlagged)
+						{
+							if (argument.GetNumericValue() == 0.0)
+							{
+								code = code + "CompareMethod.Binary";
+							}
+							else
+							{
+								code = code + "CompareMethod.Text";
+							}
+						}
+						else
+						{
+							code = code + "(CompareMethod)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						}
+					}
+					else if (argumentCount == 3)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", CompareMethod.Binary";
+					}
+					else if (argumentCount == 2)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", -1 , CompareMethod.Binary";
+					}
+					else if (argumentCount == 1)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", \" \", -1 , CompareMethod.Binary";
+					}
+					
+					code = code + ")";
+					if ((!((indexStack == null)) && indexStack.Count > 0))
+					{
+						int splitDimensions = indexStack.Count;
+						int splitDimension = 0;
+						while (splitDimension < splitDimensions)
+						{
+							argument = (ValueNode)indexStack.Pop();
+							code = code + "[";
+							while (argument != null)
+							{
+								code = code + argument.GetText();
+								argument = argument.GetNext();
+								if (argument != null)
+									code = code + ", ";
+							}
+							code = code + "]";
+							splitDimension = splitDimension + 1;
+						}
+						
+						resultType = TypeMappings.StringMapping;
+					}
+					
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option86:
+					overloads = mathType.FindMethods("Sqrt", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					resultType = new TypeReference(method.ReturnType.FullName);
+					code = "Math." + method.Name;
+					break;
+				case DomNodeKind.Option87:
+					code = "String.Compare(";
+					resultType = TypeMappings.InterfaceMapping;
+					if (argumentCount == 3)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						// The third argument becomes String.Compare's ignoreCase flag, so a script
+						// compare value of 0 means case-sensitive.
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Boolean);
+					}
+					else if (argumentCount == 2)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option88:
+					// Only the character argument is checked for the Null kind. String(3, "ab")
+					// becomes "new String(\"ab\"[0], 3)", which gives "aaa" at run time and needs
+					// a non-empty character string.
+					if (argument.GetNext().GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument.GetNext());
+						return ;
+					}
+					
+					resultType = TypeMappings.StringMapping;
+					code = "new String(";
+					ValueNode charArgument = argument.GetNext();
+					code += ConversionHelpers.CoerceToVbType(charArgument, MemberFlags.String);
+					code = code + "[0]";
+					code = code + ", ";
+					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option89:
+					overloads = stringsType.FindMethods("StrReverse", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					resultType = TypeMappings.StringMapping;
+					code = "Strings.StrReverse";
+					break;
+				case DomNodeKind.Option90:
+					overloads = mathType.FindMethods("Tan", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					resultType = new TypeReference(method.ReturnType.FullName);
+					code = "Math." + method.Name;
+					break;
+				case DomNodeKind.Option91:
+					code = "DateTime.Now.TimeOfDay";
+					resultType = TypeMappings.BooleanMapping;
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option92:
+					// Seconds since midnight as a double, including fractions.
+					code = "DateTime.Now.TimeOfDay.TotalSeconds";
+					resultType = TypeMappings.PointerMapping;
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option93:
+					resultType = TypeMappings.BooleanMapping;
+					code = "new TimeSpan(";
+					while (argument != null)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						argument = argument.GetNext();
+						if (argument != null)
+						{
+							code = code + ", ";
+						}
+					}
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option94:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					resultType = TypeMappings.BooleanMapping;
+					overloads = dateAndTimeType.FindMethods("TimeValue", argumentCount);
+					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
+					method = (MethodInfo)overloads[overloadIndex];
+					code = "DateAndTime.TimeValue";
+					break;
+				case DomNodeKind.Option95:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					if (argument.IsFlagged || !((argument.GetDefinition() == null)))
+					{
+						code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					}
+					else
+					{
+						code = "(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.String) + ")";
+					}
+
+					code = code + ".Trim()";
+					resultType = TypeMappings.StringMapping;
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option96:
+					resultType = TypeMappings.StringMapping;
+					code = "Information.TypeName";
+					break;
+				case DomNodeKind.Option97:
+					resultType = TypeMappings.InterfaceMapping;
+					code = "Information.UBound(";
+					if (argument.GetTypeInfo().IsArray)
+					{
+						code = code + argument.GetText();
+					}
+					else
+					{
+						code = code + "(Array)" + argument.GetText();
+					}
+					
+					if (argumentCount == 2)
+					{
+						code = code + ", ";
+						code = code + ConversionHelpers.CoerceToVbType(argument.GetNext(), MemberFlags.Int32);
+					}
+					else if (argumentCount == 1)
+					{
+						code = code + ", 1";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option98:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					if (argument.IsFlagged || !((argument.GetDefinition() == null)))
+					{
+						code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
+					}
+					else
+					{
+						code = "(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.String) + ")";
+					}
+
+					code = code + ".ToUpper()";
+					resultType = TypeMappings.StringMapping;
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option99:
+					resultType = TypeMappings.InterfaceMapping;
+					// Information.VarType returns a VariantType enum, and the cast yields its
+					// numeric code.
+					code = "(int)Information.VarType";
+					break;
+				case DomNodeKind.Option100:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					resultType = TypeMappings.InterfaceMapping;
+					code = "DateAndTime.Weekday(";
+					// The first day of the week defaults to Sunday.
+					if (argumentCount == 2)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", ";
+						code = code + "(Microsoft.VisualBasic.FirstDayOfWeek)" + ConversionHelpers.CoerceToVbType(argument.GetNext(), MemberFlags.Int32);
+					}
+					else if (argumentCount == 1)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+						code = code + ", Microsoft.VisualBasic.FirstDayOfWeek.Sunday";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option101:
+					resultType = TypeMappings.StringMapping;
+					code = "DateAndTime.WeekdayName(";
+					// Missing arguments default to false for the abbreviation and Sunday for the
+					// first day of the week.
+					if (argumentCount == 3)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Boolean);
+						argument = argument.GetNext();
+						code = code + ", (Microsoft.VisualBasic.FirstDayOfWeek)" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+					}
+					else if (argumentCount == 2)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", ";
+						argument = argument.GetNext();
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Boolean);
+						code = code + ", Microsoft.VisualBasic.FirstDayOfWeek.Sunday";
+					}
+					else if (argumentCount == 1)
+					{
+						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
+						code = code + ", false, Microsoft.VisualBasic.FirstDayOfWeek.Sunday";
+					}
+					
+					code = code + ")";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+				case DomNodeKind.Option102:
+					if (argument.GetKind() == MemberFlags.Null)
+					{
+						page.CurrentFrame.K(argument);
+						return ;
+					}
+					
+					resultType = TypeMappings.InterfaceMapping;
+					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
+					code = code + ".Year";
+					page.CurrentFrame.K(code, resultType);
+					return ;
+			}
+			#endregion
+			
+			code = code + "(";
+			if (hasArguments)
+			{
+				// When an overload was chosen, each argument is coerced to its parameter's type,
+				// and any symbol it names is updated to that type. parameters is indexed in step
+				// with the arguments, so the overload must come from FindMethods with the same
+				// argumentCount.
+				if (!((method == null)))
+				{
+					ParameterInfo[] parameters = method.GetParameters();
+					int parameterIndex = 0;
+					TypeReference parameterType = null;
+					SymbolNode definition = null;
+					while (argument != null)
+					{
+						parameterType = new TypeReference(parameters[parameterIndex].ParameterType.FullName);
+						// For the cases that set dateArguments, Object parameters are coerced with
+						// the mapping CDate and Now results use rather than as plain objects.
+						if (dateArguments && parameterType.TypeName.Equals("System.Object"))
+						{
+							parameterType = TypeMappings.BooleanMapping;
+						}
+						definition = argument.GetDefinition();
+						if (!((definition == null)))
+						{
+							definition.Update(parameterType);
+						}
+						code += ConversionHelpers.CoerceToTypeRef(argument, parameterType);
+						parameterIndex++;
+						argument = argument.GetNext();
+						if (argument != null)
+						{
+							code = code + ", ";
+						}
+					}
+				}
+				else
+				{
+					// Without a chosen overload, the argument text is copied unchanged.
+					while (argument != null)
+					{
+						code += argument.GetText();
+						argument = argument.GetNext();
+						if (argument != null)
+						{
+							code = code + ", ";
+						}
+					}
+				}
+			}
+			
+			code = code + ")";
+			// Remaining stack entries are indexers on the call result, appended in pop order:
+			// F(x)(1) emits "F(x)[1]". The result then takes ByteMapping, the same mapping Eval
+			// and MsgBox results use.
+			if ((!((indexStack == null)) && indexStack.Count > 0))
+			{
+				int indexCount = indexStack.Count;
+				int indexNumber = 0;
+				while (indexNumber < indexCount)
+				{
+					argument = (ValueNode)indexStack.Pop();
+					code = code + "[";
+					while (argument != null)
+					{
+						code = code + argument.GetText();
+						argument = argument.GetNext();
+						if (argument != null)
+							code = code + ", ";
+					}
+					code = code + "]";
+					indexNumber = indexNumber + 1;
+				}
+				
+				resultType = TypeMappings.ByteMapping;
+			}
+			
+			page.CurrentFrame.K(code, resultType);
+		}
+		catch (System.Exception ex)
+		{
+			// Exceptions from any case, including a null argument or an unhandled count, end here
+			// as text.
+			page.SetNamespace(ex.ToString());
+		}
+	}
+}

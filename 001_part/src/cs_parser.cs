@@ -1,0 +1,205 @@
+using System;
+/// <summary>
+/// Table-driven LR parser for declarations. All of its work runs in the constructor, and the reduce
+/// actions call the Arithmetic emitters and close symbol scopes.
+/// </summary>
+public class DefinitionParser : TranslationContext
+{
+/// <summary>
+/// These tables are static and shared by every instance. Parse reads them, so they have to be
+/// filled before any parser is constructed.
+/// </summary>
+public static int[] ExceptionTable; public static int[] ActionTable; public static int[] ActionBase ;public static int[] GotoBase ;public static int[] RuleLhs;
+public static int[] RuleLength; public static int[] CheckTable; public static int[] DefaultReduce;
+public static int TokenCodeI;public static int TokenCodeJ;public static int TokenCodeK;public static int TokenCodeL;public static int TokenCodeM;public static int TokenCodeN;public static int TokenCodeO;public static int TokenCodeP;public static int TokenCodeQ;public static int TokenCodeR;public static int TokenCodeS;
+public static int TokenCodeT;public static int TokenCodeU;public static int TokenCodeV;public static int TokenCodeW;public static int TokenCodeX;public static int TokenCodeY;public static int TokenCodeAB;public static int TokenCodeBB;public static int TokenCodeCB;public static int TokenCodeDB;
+public static int TokenCodeEB;public static int TokenCodeFB;public static int TokenCodeGB;public static int TokenCodeHB;public static int TokenCodeIB;public static int TokenCodeJB;public static int TokenCodeKB;public static int TokenCodeLB;public static int TokenCodeMB;public static int TokenCodeNB;
+public static int TokenCodeOB;public static int TokenCodePB;public static int TokenCodeQB;public static int TokenCodeRB;public static int TokenCodeSB;public static int TokenCodeTB;public static int TokenCodeUB;public static int TokenCodeVB;public static int TokenCodeWB;public static int TokenCodeXB;
+public static int TokenCodeYB;public static int TokenCodeAC;public static int TokenCodeBC;public static int TokenCodeCC;public static int TokenCodeDC;public static int TokenCodeEC;public static int TokenCodeFC;public static int TokenCodeGC;public static int TokenCodeHC;public static int TokenCodeIC;
+public static int TokenCodeJC;public static int TokenCodeKC;public static int TokenCodeLC;public static int TokenCodeMC;public static int TokenCodeNC;public static int TokenCodeOC;public static int TokenCodePC;public static int TokenCodeQC;public static int TokenCodeRC;public static int TokenCodeSC;
+public static int TokenCodeTC;public static int TokenCodeUC;public static int TokenCodeVC;public static int TokenCodeWC;public static int TokenCodeXC;public static int TokenCodeYC;public static int TokenCodeAD;public static int TokenCodeBD;public static int TokenCodeCD;public static int ErrorToken;
+public static int TokenCodeED;public static int TableLength;public static int MaxStackDepth;public static int TokenCodeHD;public static int ShiftLimit;public static int TokenCodeJD;public static int TokenCodeKD;public static int TokenCodeLD;public static int TokenCodeMD;public static int TokenCodeND;
+public static int TokenCodeOD;private int lookahead=-1;private int errorFlag=0;private int errorCount=0;
+/// <summary>
+/// Parsing runs to completion inside the constructor. The result of Parse is discarded, and Reset
+/// runs whether the parse was accepted or not.
+/// </summary>
+public DefinitionParser(System.Collections.ArrayList items,PageConverter converter){ExecutionScope=new ExprState(); RuntimeState=new ExprState(); errorFlag=0;errorCount=0;lookahead=-1;Initialize(converter);VbLexer lexer=new VbLexer(items,true); lexer.Attach(this);
+Parse(lexer);Reset();}
+/// <summary>
+/// Returns 0 when the input is accepted or CodeContext reports open, and 1 on stack overflow or
+/// unrecoverable error. states and values are parallel stacks: stateTop and valueTop move together,
+/// except while the error token is being shifted.
+/// </summary>
+private int Parse(VbLexer lexer){int tableIndex=0;int stateTop=-1;int valueTop=-1;int top=0;int gotoIndex,rule,action;int state=0;int[] states=new int[MaxStackDepth];ExprState[] values=new ExprState[MaxStackDepth];
+ // Each pass pushes the current state and a copy of ExecutionScope, so later changes to
+ // ExecutionScope do not alter values already on the stack. An exception anywhere in the pass is
+ // handed to CodeContext.SetPrefix, and the loop goes on with the next pass.
+ for (;;){try{if((stateTop=stateTop+1)>MaxStackDepth-1){ReportError("pcyacc internal stack overflow","",lexer); return 1;} states[stateTop]=state; valueTop++; if(ExecutionScope==null){values[valueTop]=ExecutionScope;} else{values[valueTop]=(ExprState)ExecutionScope.Clone();}
+ bool shifted=false;
+ // A state can shift only when its ActionBase entry exceeds ShiftLimit. The lookahead is read only
+ // when needed, and a negative lexer result becomes 0, the end-of-input token.
+ for (;;){action=ActionBase[state];if ( action>ShiftLimit)
+{if(lookahead<0){lookahead=lexer.Advance();if(lookahead<0){lookahead=0;}} action+=lookahead;if(action>=0&&action<TableLength)
+{if(CheckTable[action=ActionTable[action]]==lookahead){lookahead=-1;if(RuntimeState==null){ExecutionScope=RuntimeState;}else{ExecutionScope=(ExprState)RuntimeState.Clone();}
+// Each successful shift lowers errorFlag by one, so three shifts after an error end recovery mode.
+state=action;if(errorFlag>0){errorFlag--;}shifted=true;break;}}}
+
+// DefaultReduce of -2 means the action depends on the lookahead. ExceptionTable holds pairs: a
+// header (-1, state), then (token, action) pairs ending at a negative token, whose action is the
+// default.
+if((action=DefaultReduce[state])==-2){if(lookahead<0){lookahead=lexer.Advance();if(lookahead<0){lookahead=0;}} tableIndex=0;while(ExceptionTable[tableIndex]!=-1||ExceptionTable[tableIndex+1]!=state){tableIndex+=2;} tableIndex+=2;
+// A negative action from the exception list means accept. Any nonzero action is a rule number to
+// reduce by, and 0 means a syntax error.
+while(ExceptionTable[tableIndex]>=0&&ExceptionTable[tableIndex]!=lookahead){tableIndex+=2;}if((action=ExceptionTable[tableIndex+1])<0){return 0;}}if(action!=0){break;}
+// With errorFlag at 3, no token has shifted since the last error. The lookahead is dropped and the
+// parse retried, but at end of input the parse fails.
+if(errorFlag==3){if(lookahead==0){return 1;} lookahead=-1;continue;}if(errorFlag<0||errorFlag>3){break;}
+// Only the first error of a run is counted. States are popped until one can shift ErrorToken; if
+// the stack empties, the parse fails.
+if(errorFlag==0){errorCount++;}errorFlag=3; while(stateTop>=0){action=ActionBase[states[stateTop]]+ErrorToken; if(action>=0&&action<TableLength&&CheckTable[ActionTable[action]]==ErrorToken)
+{state=ActionTable[action];shifted=true;break;}stateTop--;valueTop--;} if(!shifted){return 1;}break;}
+if(shifted){continue;}
+// Pops the rule's right-hand side, and top keeps the index of its last value. For example, a rule
+// of length 3 with valueTop 7 gives top 7 and valueTop 4, so the symbols sit at 5, 6 and 7 and
+// values[top-2] is the first.
+stateTop-=RuleLength[action];top=valueTop;valueTop-=RuleLength[action];
+// The left-hand side starts as a copy of the first right-hand value. The goto entry is accepted
+// only if CheckTable holds the negated nonterminal; otherwise the entry at GotoBase[lhs] is used
+// as the default.
+if(values[valueTop+1]==null){ExecutionScope=values[valueTop+1];}else{ExecutionScope=(ExprState)values[valueTop+1].Clone();}rule=action; action=RuleLhs[action];gotoIndex=GotoBase[action]+states[stateTop]+1;if(gotoIndex>=TableLength||CheckTable[state=ActionTable[gotoIndex]]!=-action){state=ActionTable[GotoBase[action]];}
+// Once CodeContext is open, parsing stops as accepted before the rule's action runs.
+if(CodeContext.IsOpen()){return 0;}
+ // Case numbers are rule numbers in the generated tables and must change with them. Offsets from
+ // top count back from the last right-hand symbol.
+ switch(rule){ default:break;case 91:{ base.Arithmetic.EB(values[top].Text); break;}
+case 92:{ base.Arithmetic.EB(values[top-2].Text); break;}case 93:{ base.Arithmetic.EB(values[top-1].Text); break;}case 112:{ base.Arithmetic.EB(values[top].Text); break;}
+// Rule 115 makes the last value the result and sets its text to ".".
+case 115:{ base.ExecutionScope=values[top];values[top].Text=".";break;}case 120:{ base.Arithmetic.EB(values[top-2].Text); break;}
+case 122:{ base.Arithmetic.EB(values[top-3].Text); break;}
+case 125:{ base.Arithmetic.EB(values[top-3].Text); break;}case 126:{ base.Arithmetic.EB(values[top-2].Text); break;}case 144:{ base.Arithmetic.EB(values[top-3].Text); break;}
+case 145:{ base.Arithmetic.EB(values[top-3].Text); break;}case 146:{ base.Arithmetic.EB(values[top-3].Text); break;}case 147:{ base.Arithmetic.EB(values[top-3].Text); break;}case 166:{ base.Arithmetic.EB(values[top].Text); break;}
+case 168:{ base.Arithmetic.EB(values[top-2].Text); break;}
+case 249:{ base.Arithmetic.CB(values[top-1].Text); break;}case 263:{ base.Arithmetic.BB(values[top].Text,Parser.OpFlagSigned); break;}case 265:{ base.Arithmetic.BB(values[top].Text,Parser.OpFlagTyped); break;}
+case 268:{ base.Arithmetic.BB(values[top].Text,Parser.OpFlagIndex); break;}
+case 230:{ base.Arithmetic. DB(values[top].Text,false); break;}case 231:{ base.Arithmetic. DB(values[top].Text,false); break;}case 232:{ base.Arithmetic. EB(values[top].Text); break;}
+case 250:{ base.Arithmetic.CB(values[top-1].Text); break;}
+case 218:{ base.Arithmetic. DB(values[top].Text,false); break;}case 219:{ base.Arithmetic. DB(values[top].Text,false); break;}
+// These rules close a symbol scope and must pair with the scope opened earlier in the same
+// construct.
+case 251:{ CodeContext.Symbols.PopScope(); break;}
+case 264:{ CodeContext.Symbols.PopScope(); break;}
+case 267:{ CodeContext.Symbols.PopScope(); break;}
+case 212:{ CodeContext.Symbols.PopScope(); break;}
+case 224:{ CodeContext.Symbols.PopScope(); break;}
+case 270:{ CodeContext.Symbols.PopScope(); break;}
+ }}catch(System.Exception ex){CodeContext.SetPrefix(ex.ToString());}}}public void ReportError(string message,string detail,VbLexer lexer)
+{Console.WriteLine(message+detail);}
+}// class DefinitionParser
+
+/// <summary>
+/// Same driver as DefinitionParser with its own tables. The reduce actions here emit expressions,
+/// operators, literals and calls.
+/// </summary>
+public class ExpressionParser2 : TranslationContext{
+public static int[] ExceptionTable; public static int[] ActionTable; public static int[] ActionBase ; public static int[] GotoBase ;public static int[] RuleLhs;public static int[] RuleLength;
+public static int[] CheckTable; public static int[] DefaultReduce; public static int TokenCodeI; public static int TokenCodeJ;public static int TokenCodeK;public static int TokenCodeL;public static int TokenCodeM;public static int TokenCodeN;public static int TokenCodeO;public static int TokenCodeP;
+public static int TokenCodeQ;public static int TokenCodeR;public static int TokenCodeS; public static int TokenCodeT; public static int TokenCodeU;public static int TokenCodeV;public static int TokenCodeW;public static int TokenCodeX;public static int TokenCodeY;
+public static int TokenCodeAB;public static int TokenCodeBB;public static int TokenCodeCB;public static int TokenCodeDB; public static int TokenCodeEB; public static int TokenCodeFB; public static int TokenCodeGB; public static int TokenCodeHB; public static int TokenCodeIB;public static int TokenCodeJB;
+public static int TokenCodeKB;public static int TokenCodeLB;public static int TokenCodeMB;public static int TokenCodeNB; public static int TokenCodeOB; public static int TokenCodePB; public static int TokenCodeQB; public static int TokenCodeRB;public static int TokenCodeSB; public static int TokenCodeTB;
+public static int TokenCodeUB;public static int TokenCodeVB;public static int TokenCodeWB;public static int TokenCodeXB;public static int TokenCodeYB;public static int TokenCodeAC;public static int TokenCodeBC;public static int TokenCodeCC;
+public static int TokenCodeDC;public static int TokenCodeEC;public static int TokenCodeFC;public static int TokenCodeGC;public static int TokenCodeHC;public static int TokenCodeIC;public static int TokenCodeJC;public static int TokenCodeKC;public static int TokenCodeLC;public static int TokenCodeMC;
+public static int TokenCodeNC;public static int TokenCodeOC;public static int TokenCodePC;public static int TokenCodeQC;public static int TokenCodeRC;public static int TokenCodeSC;public static int TokenCodeTC;public static int TokenCodeUC;public static int TokenCodeVC;
+public static int TokenCodeWC;public static int TokenCodeXC;public static int TokenCodeYC;public static int TokenCodeAD;public static int TokenCodeBD;public static int TokenCodeCD;public static int ErrorToken;public static int TokenCodeED;public static int TableLength;
+public static int MaxStackDepth;public static int TokenCodeHD;public static int ShiftLimit;public static int TokenCodeJD;public static int TokenCodeKD;public static int TokenCodeLD;public static int TokenCodeMD;public static int TokenCodeND;public static int TokenCodeOD;
+
+private int lookahead=-1;private int errorFlag=0;private int errorCount=0;public ExpressionParser2(System.Collections.ArrayList items,PageConverter converter){
+ExecutionScope=new ExprState(); RuntimeState=new ExprState(); errorFlag=0;errorCount=0;lookahead=-1;Initialize(converter);VbLexer lexer=new VbLexer(items,true); lexer.Attach(this);
+
+Parse(lexer); Reset();}private int Parse(VbLexer lexer){
+// flag is set by some rules (218, 219, 230, 231, 257, 258) and cleared by others. Rules 91 and 92
+// pass its current value to Q, so the order in which rules reduce decides what Q sees.
+int tableIndex=0;int stateTop=-1;int valueTop=-1;int top=0;int gotoIndex,rule,action;int state=0;bool flag=false;
+int[] states=new int[MaxStackDepth];ExprState[] values=new ExprState[MaxStackDepth];for (;;){try{
+// Each pass pushes a copy of ExecutionScope. Exceptions are handed to CodeContext.SetPrefix, and
+// parsing continues.
+if((stateTop=stateTop+1)>MaxStackDepth-1){ReportError("pcyacc internal stack overflow","",lexer);return 1;}states[stateTop]=state;valueTop++;if(ExecutionScope==null){values[valueTop]=ExecutionScope;}else{values[valueTop]=(ExprState)ExecutionScope.Clone();}
+bool shifted=false;
+// Shifting needs ActionBase above ShiftLimit. The lookahead is read lazily, and negative maps to 0
+// for end of input.
+for (;;){action=ActionBase[state];if ( action>ShiftLimit){if(lookahead<0){lookahead=lexer.Advance();if(lookahead<0){lookahead=0;}}
+action+=lookahead; if(action>=0&&action<TableLength){if(CheckTable[action=ActionTable[action]]==lookahead){lookahead=-1;if(RuntimeState==null){ExecutionScope=RuntimeState;}else{ExecutionScope=(ExprState)RuntimeState.Clone();}state=action;if(errorFlag>0){errorFlag--;}shifted=true;break;}}}
+// When DefaultReduce is -2, the lookahead is looked up in ExceptionTable. Entries are (-1, state)
+// headers followed by (token, action) pairs that end at a negative token.
+if((action=DefaultReduce[state])==-2){if(lookahead<0){lookahead=lexer.Advance();if(lookahead<0){lookahead=0;}} tableIndex=0;while(ExceptionTable[tableIndex]!=-1||ExceptionTable[tableIndex+1]!=state){tableIndex+=2;} tableIndex+=2;
+ while(ExceptionTable[tableIndex]>=0&&ExceptionTable[tableIndex]!=lookahead){tableIndex+=2;}if((action=ExceptionTable[tableIndex+1])<0){return 0;}}if(action!=0){break;}
+// At errorFlag 3 the token is discarded and the parse retried, but end of input gives up.
+if(errorFlag==3){if(lookahead==0){return 1;}lookahead=-1;continue;}if(errorFlag<0||errorFlag>3){break;}
+// The error count rises only on the first error. The stack unwinds to a state that shifts
+// ErrorToken.
+if(errorFlag==0){errorCount++;}errorFlag=3;while(stateTop>=0){action=ActionBase[states[stateTop]]+ErrorToken;
+if(action>=0&&action<TableLength&&CheckTable[ActionTable[action]]==ErrorToken){state=ActionTable[action];shifted=true;break;}stateTop--;valueTop--;}if(!shifted){return 1;}break;}
+if(shifted){continue;}
+// top marks the last right-hand value. With length 2 and valueTop 5, values[top-1] is at 4 and
+// values[top] at 5.
+stateTop-=RuleLength[action];top=valueTop;valueTop-=RuleLength[action];
+// The default result copies the first right-hand value. A goto entry whose CheckTable does not
+// equal -lhs falls back to the default goto.
+if(values[valueTop+1]==null){ExecutionScope=values[valueTop+1];}else{ExecutionScope=(ExprState)values[valueTop+1].Clone();}rule=action; action=RuleLhs[action]; gotoIndex=GotoBase[action]+states[stateTop]+1;if(gotoIndex>=TableLength||CheckTable[state=ActionTable[gotoIndex]]!=-action){state=ActionTable[GotoBase[action]];}
+if(CodeContext.IsOpen()){return 0;}
+ switch(rule){default:break;case 18:{CodeContext.Results.Reset();break;}
+// Rule 42 pushes rank+1 as the new scope count. Rule 43 adds the popped count to the rank: a
+// popped 2 with rank 1 pushes 3.
+case 41:{ CodeContext.Results.PushScope(0); break;}case 42:{ base.References.WriteSpacedOperands(values[top-1].Rank); CodeContext.Results.PushScope(values[top-1].Rank+1); break;}case 43:{ base.References.WriteSpacedOperandsIfAny(values[top-1].Rank);
+CodeContext.Results.PushScope(CodeContext.Results.PopScope()+values[top-1].Rank); break;}case 44:{ base.ExecutionScope.Rank=0; break;}case 45:{ base.ExecutionScope.Rank=values[top-1].Rank+1; break;}case 47:{ base.Arithmetic.R(values[top]); break;}
+case 48:{ base.Arithmetic.S(values[top]); break;}case 49:{ base.Statements.EmitBinaryOperator('+'); break;}case 50:{ base.Statements.EmitBinaryOperator('-'); break;}case 51:{ base.Statements.EmitBinaryOperator('*'); break;}
+case 52:{ base.Statements.EmitBinaryOperator('/'); break;}case 53:{ base.Statements.EmitBinaryOperator('>'); break;}case 54:{ base.Statements.EmitBinaryOperator('<'); break;}case 55:{ base.Statements.EmitBinaryOperator('\\'); break;}
+case 56:{ base.Statements.EmitBinaryOperator('='); break;}case 57:{ base.Statements.EmitBinaryOperator('^'); break;}case 58:{ base.Statements.EmitBinaryOperator('&'); break;}case 59:{ base.Statements.EmitBinaryOperator('N'); break;}
+case 60:{ base.Statements.EmitBinaryOperator('L'); break;}case 61:{ base.Statements.EmitBinaryOperator('G'); break;}case 62:{ base.Statements.EmitBinaryOperator('A'); break;}case 63:{ base.Statements.EmitBinaryOperator('O'); break;}
+case 64:{ base.Statements.EmitBinaryOperator('X'); break;}case 65:{ base.Statements.EmitBinaryOperator('Q'); break;}case 66:{ base.Statements.EmitBinaryOperator('M'); break;}case 67:{ base.Statements.EmitBinaryOperator('I'); break;}
+case 68:{ base.Statements.EmitBinaryOperator('%'); break;}case 76:{ base.Statements.EmitNumeric(values[top]); break;}
+case 77:{ base.Statements.EmitString(values[top].Text); break;}case 78:{ base.Statements.EmitBoolean("true"); break;}case 79:{ base.Statements.EmitBoolean("false"); break;}
+case 80:{ base.Statements.EmitDateTime(values[top].Text); break;}case 81:{ base.Statements.EmitEmptyString(); break;}case 82:{ base.Statements.EmitDbNull(); break;}
+// Rules 86 and 87 pop the argument count and push it back unchanged. Rule 87 also opens a scope
+// with count 0.
+case 83:{ base.Statements.EmitNull(); break;}case 84:{ CodeContext.Results.PushArgCount(0); break;}case 85:{ CodeContext.Results.PushArgCount(0); CodeContext.Results.PushScope(0); break;}case 86:{ CodeContext.Results.PushArgCount(CodeContext.Results.PopArgCount()); break;}
+case 87:{ CodeContext.Results.PushArgCount(CodeContext.Results.PopArgCount()); CodeContext.Results.PushScope(0); break;}case 88:{ base.Operators.EmitMemberExpression(values[top]); break;}case 89:{ base.Operators.EmitMemberExpression(values[top-2]); break;}
+// Rules 90, 117 and 140 to 147 mark the value resolved before it is emitted or becomes the result.
+case 90:{ values[top-1].IsResolved=true; base.Operators.EmitMemberExpression(values[top-1]); break;}
+case 91:{ base.Arithmetic. Q(values[top].Text,flag); break;}case 92:{ base.Arithmetic. Q(values[top-2].Text,flag); break;}
+case 93:{ base.References.TranslateAssignment(values[top-1].Text); break;}case 96:{ base.References.TranslateAssignment(values[top-2].Text); break;}case 97:{ base.References.TranslateAssignment(values[top-2].Text); break;}
+case 98:{ base.Operators.TryEmitNestedCall(values[top-2]); break;}case 99:{ base.Operators.TryEmitNestedCall(values[top-2]); break;}case 102:{ base.References.ApplyParameterTypes(values[top-1].Text); break;}
+case 105:{ base.Operators.EmitCallFromStack(values[top-1]); break;}case 108:{ base.Operators.TryEmitNestedCall(values[top-1]); break;}case 111:{ base.References.TranslateAssignment(values[top-1].Text); break;}
+case 112:{ base.Operators.EmitIdentifier(values[top]); break;}case 113:{ base.Operators.EmitCallExpression(values[top]); break;}case 114:{ base.ExecutionScope=values[top-1]; break;}
+case 115:{ base.ExecutionScope=base.Operators.CreateDotReference(); break;}case 116:{ base.ExecutionScope=values[top-3]; break;}
+case 117:{ base.ExecutionScope=values[top-2]; values[top-2].IsResolved=true; break;}case 118:{ base.Operators.EmitIndexedAssignmentCheck(values[top-2],true); break;}case 119:{ base.Operators.EmitCallOnStack(values[top-3],true); break;}
+case 120:{ base.References.F(values[top-2],true); break;}case 122:{ base.Arithmetic. T(values[top-3].Text); break;}case 123:{ base.Operators.EmitIndexedAssignmentCheck(values[top-2],false); break;}
+case 124:{ base.Operators.EmitCallOnStack(values[top-3],false); break;}case 125:{ base.Arithmetic. T(values[top-3].Text); break;}case 126:{ base.References.F(values[top-2],false); break;}
+case 127:{ base.Operators.EmitCallExpression(values[top]); break;}case 128:{ base.Operators.EmitNewExpression(values[top]); break;}case 129:{ base.Operators.EmitNewExpression(values[top-1]); break;}
+case 132:{ base.Operators.OperatorCodes(); break;}case 133:{ base.Operators.K(); break;}case 139:{ base.Arithmetic. W(values[top-2],true); break;}
+case 140:{ values[top-3].IsResolved=true; base.Arithmetic. W(values[top-3],true); break;}case 141:{ base.Arithmetic. P(values[top].Text); break;}case 142:{ base.Arithmetic. W(values[top-2],true); break;}
+case 143:{ values[top-3].IsResolved=true; base.Arithmetic. W(values[top-3],true); break;}case 144:{ values[top-3].IsResolved=true; base.Arithmetic. W(values[top-3],false); break;}case 145:{ values[top-3].IsResolved=true; base.Arithmetic. W(values[top-3],false); break;}
+case 146:{ values[top-3].IsResolved=true; base.Arithmetic. W(values[top-3],false); break;}case 147:{ values[top-3].IsResolved=true; base.Arithmetic. W(values[top-3],false); break;}case 155:{ base.Arithmetic. V(values[top-2]); break;}
+case 156:{ base.Arithmetic. V(values[top-2]); break;}case 162:{ base.References.G(values[top-1].Text); break;}case 163:{ base.References.InferBinaryResultType(values[top-3].Text); break;}
+case 165:{ base.ExecutionScope=values[top-3]; break;}
+case 166:{ base.ExecutionScope=values[top]; base.Arithmetic. T(values[top].Text); break;}case 168:{ base.References.InferTernaryResultType(values[top-2].Text); break;}
+case 218:{ base.Arithmetic. X(values[top],false); flag=true; break;}case 219:{ base.Arithmetic. X(values[top],false); flag=true; break;}
+// These rules clear flag so that a later Q call gets false.
+case 227:{flag=false; break;}case 228:{flag=false; break;}case 229:{flag=false; break;}
+case 230:{ base.Arithmetic. X(values[top],false); flag=true; break;}case 231:{ base.Arithmetic. X(values[top],false); flag=true; break;}case 232:{ base.Arithmetic. Q(values[top].Text,false); break;}
+case 249:{ base.Arithmetic. Y(values[top-1].Text); break;}case 250:{ base.Arithmetic. Y(values[top-1].Text); break;}
+case 251:{ CodeContext.Symbols.PopScope(); break;}
+case 212:{ CodeContext.Symbols.PopScope(); break;}
+case 224:{ CodeContext.Symbols.PopScope(); break;}
+case 270:{ CodeContext.Symbols.PopScope(); break;}
+case 257:{ flag=true; break;}case 258:{ flag=true; break;}
+case 260:{ flag=false; break;}case 261:{ flag=false; break;}case 262:{ flag=false; break;}
+case 265:{ base.Arithmetic. AB(values[top].Text,Parser.OpFlagTyped); break;}case 268:{ base.Arithmetic. AB(values[top].Text,Parser.OpFlagIndex); break;}
+case 263:{ base.Arithmetic. AB(values[top].Text,Parser.OpFlagSigned); break;}
+case 266:{ flag=false; break;}case 269:{ flag=false; break;}
+case 267:{ CodeContext.Symbols.PopScope(); break;}
+case 264:{ CodeContext.Symbols.PopScope(); break;}
+case 215:{flag=false; break;}case 216:{flag=false; break;}case 217:{flag=false; break;}}}catch(System.Exception ex){CodeContext.SetPrefix(ex.ToString());}}
+}public void ReportError(string message,string detail,VbLexer lexer){Console.WriteLine(message+detail);}
+
+} // class ExpressionParser2
