@@ -76,6 +76,7 @@ public class AdRotator
         try
         {
             adfilename = filename;
+            pros.Clear();
             String currentline = null;
             String line = null;
             FileInfo file = new FileInfo(filename);

@@ -144,7 +144,7 @@ namespace pellatia.mswc
                                 line = line.Substring(1);
                                 int index = line.IndexOf("//");
                                 if (index != -1)
-                                    line = line.Substring(0, index - 1).Trim();
+                                    line = line.Substring(0, index).Trim();
                                 weight = Convert.ToInt32(line.Trim());
                             }
                             else
@@ -153,7 +153,7 @@ namespace pellatia.mswc
                             weightslist.Add(weight);
                             weight = -1;
                         }
-                        else
+                        else if (s != null)
                         {
                             line += "\n";
                             s += line;

@@ -243,13 +243,13 @@ namespace pellatia.mswc
 					if (currentline.Length > 0)
 					{
 						// The URL ends at the first tab, or at the first space if there is no tab;
-						// the rest is the description.
+						// the rest, up to the next tab (the comment field), is the description.
 						index = currentline.IndexOf('\t');
 						if (index == -1) index = currentline.IndexOf(' ');
 						if (index != -1)
 						{
 							url = currentline.Substring(0, index);
-							description = currentline.Substring(index).Trim();
+							description = currentline.Substring(index).Trim().Split('\t')[0].Trim();
 						}
 						else
 						{

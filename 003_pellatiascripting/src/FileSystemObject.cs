@@ -192,8 +192,8 @@ namespace pellatia.scripting
 
         public TextStream CreateTextFile(string filename, bool overwrite, bool unicode)
         {
-            // Mode 2 for overwrite, else mode 1; format -1 selects Unicode, 0 ANSI.
-            int iomode = overwrite ? (int)FSystem.ForWriting : (int)FSystem.ForReading;
+            // Mode 2 for overwrite, else mode 8 (append); format -1 selects Unicode, 0 ANSI.
+            int iomode = overwrite ? (int)FSystem.ForWriting : (int)FSystem.ForAppending;
             int format = unicode ? -1 : 0;
             return new TextStream(filename, iomode, format);
         }
@@ -666,7 +666,7 @@ namespace pellatia.scripting
 
         public static TextStream CreateTextFile(string filename, bool overwrite, bool unicode)
         {
-            int iomode = overwrite ? (int) ForWriting : (int) ForReading;
+            int iomode = overwrite ? (int) ForWriting : (int) ForAppending;
             int format = unicode ? -1 : 0;
             return new TextStream(filename, iomode, format);
         }

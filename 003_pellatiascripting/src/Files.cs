@@ -33,16 +33,14 @@ namespace pellatia.scripting
         {
             get
             {
-                // BinarySearch needs the list sorted by the comparer and compares the name string
-                // against stored vbsFile objects; Directory.GetFiles order is not guaranteed
-                // sorted.
-                int loc = files.BinarySearch(name, System.Collections.CaseInsensitiveComparer.Default);
-                if (loc < 0)
+                foreach (vbsFile file in files)
                 {
-                    return null;
+                    if (string.Compare(file.Name, name, true) == 0)
+                    {
+                        return file;
+                    }
                 }
-
-                return (vbsFile)files[loc];
+                return null;
             }
         }
     }

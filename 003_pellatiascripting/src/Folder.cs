@@ -122,11 +122,8 @@ namespace pellatia.scripting
             {
                 if (parentfolder == null)
                 {
-                    // Parent.Parent is two levels up; with a trailing separator the constructor
-                    // keeps it and DirectoryInfo may treat the path differently, so the level
-                    // reached depends on how the folder was named. At a root the parent is null
-                    // and this throws.
-                    parentfolder = new Folder(dirinfo.Parent.Parent.FullName);
+                    // At a root the parent is null and this throws.
+                    parentfolder = new Folder(dirinfo.Parent.FullName);
                 }
                 return parentfolder;
             }
@@ -245,27 +242,25 @@ namespace pellatia.scripting
         {
             // The name is resolved under this folder, so a bare name creates the file inside it.
             filename = path + System.IO.Path.DirectorySeparatorChar + filename; 
-            return new TextStream (filename);
+            return new TextStream (filename, (int) FSystem.ForWriting);
         }
 
         public TextStream CreateTextFile(string filename, bool overwrite)
         {
             filename = path + System.IO.Path.DirectorySeparatorChar + filename; 
-            // This overload passes mode 1 when overwrite is true and 2 when false, the reverse of
-            // the three-argument overload below.
             if (overwrite)
             {
-                return new TextStream(filename, (int) FSystem.ForReading);
+                return new TextStream(filename, (int) FSystem.ForWriting);
             }
             else
             {
-                return new TextStream (filename, (int) FSystem.ForWriting);
+                return new TextStream (filename, (int) FSystem.ForAppending);
             }
         }
 
         public TextStream CreateTextFile(string filename, bool overwrite, bool unicode)
         {
-            int iomode = overwrite ? (int) FSystem.ForWriting : (int) FSystem.ForReading;
+            int iomode = overwrite ? (int) FSystem.ForWriting : (int) FSystem.ForAppending;
             int format = unicode ? -1 : 0;
             return new TextStream(path + System.IO.Path.DirectorySeparatorChar + filename, iomode, format);
         }

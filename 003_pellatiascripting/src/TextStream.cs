@@ -220,6 +220,7 @@ namespace pellatia.scripting
 				{
 					reader.BaseStream.Position = currentpos + str.Length + linechar.Length;
 				}
+				reader.DiscardBufferedData();
 
 				return str;
 			}
@@ -297,12 +298,12 @@ namespace pellatia.scripting
 				if(l.Length > 1) 
 				{
 					// Column becomes one past the last piece's length; for "ab\r\ncd" the last
-					// piece is "cd" and the column is 4.
-					column = l[ l.Length-1 ].Length + 2;
+					// piece is "cd" and the column is 3.
+					column = l[ l.Length-1 ].Length + 1;
 				} 
 				else if(l.Length == 1) 
 				{
-					column = column + l[0].Length + 1;
+					column = column + l[0].Length;
 				}
 			}
 		}

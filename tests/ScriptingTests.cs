@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Web;
+using pellatia.scripting;
+using Xunit;
+
+public class ScriptingTests
+{
+	static string Mapped(string page, string path)
+	{
+		WebHost.Open(page);
+		return HttpContext.Current.Server.MapPath(path);
+	}
+
+	[Fact]
+	public void FileSystemObjectManagesFilesAndFolders()
+	{
+		var fso = new FileSystemObject();
+		string data = Mapped("/fs/default.aspx", "data");
+		Folder folder = fso.CreateFolder(data);
+		Assert.True(fso.FolderExists(data));
+		Assert.Equal(Path.GetDirectoryName(data), folder.ParentFolder.Path);
+		string file = fso.BuildPath(data, "notes.txt");
+		Assert.Equal("notes", fso.GetBaseName(file));
+		TextStream created = fso.CreateTextFile(file, false);
+		created.WriteLine("first");
+		created.Close();
+		TextStream again = folder.CreateTextFile("notes.txt", false);
+		again.Write("second");
+		again.Close();
+		Assert.Equal("first" + Environment.NewLine + "second", File.ReadAllText(file));
+		fso.CopyFile(file, fso.BuildPath(data, "copy.txt"));
+		Files files = fso.GetFolder(data).Files;
+		Assert.Equal(2, files.Count);
+		Assert.Equal("copy.txt", files["COPY.TXT"].Name);
+		Assert.Null(files["moved.txt"]);
+		string archive = fso.CreateFolder(fso.BuildPath(data, "archive")).Path;
+		fso.MoveFile(fso.BuildPath(data, "copy.txt"), archive);
+		Assert.True(fso.FileExists(fso.BuildPath(archive, "copy.txt")));
+		fso.DeleteFile(fso.BuildPath(archive, "copy.txt"));
+		Assert.False(fso.FileExists(fso.BuildPath(archive, "copy.txt")));
+		fso.CopyFolder(data, data + "2");
+		Assert.Equal(1, fso.GetFolder(Path.GetDirectoryName(data)).SubFolders.Count - 1);
+		fso.GetFolder(data + "2").Delete();
+		Assert.False(fso.FolderExists(data + "2"));
+	}
+
+	[Fact]
+	public void TextStreamReadsLinesAcrossTheBuffer()
+	{
+		string path = Mapped("/default.aspx", "lines.txt");
+		string[] lines = Enumerable.Range(1, 400).Select(i => "line number " + i).ToArray();
+		File.WriteAllText(path, string.Join(Environment.NewLine, lines));
+		TextStream stream = new FileSystemObject().OpenTextFile(path);
+		var read = new System.Collections.Generic.List<string>();
+		while (!stream.AtEndOfStream)
+			read.Add(stream.ReadLine());
+		stream.Close();
+		Assert.Equal(lines, read);
+		stream = new FileSystemObject().OpenTextFile(path);
+		Assert.Equal("line", stream.Read(4));
+		Assert.Equal(5, stream.Column);
+		stream.Close();
+	}
+
+	[Fact]
+	public void DrivesDescribeTheMachine()
+	{
+		var fso = new FileSystemObject();
+		Assert.True(fso.Drives.Count > 0);
+		foreach (Drive drive in fso.Drives)
+			Assert.True(fso.DriveExists(drive.Path));
+		Folder root = fso.GetFolder(Path.GetPathRoot(WebHost.Root));
+		Assert.True(root.IsRootFolder);
+		Assert.True(root.SubFolders.Count > 0);
+	}
+
+	[Fact]
+	public void DictionaryKeepsKeysInOrderByCompareMode()
+	{
+		var dict = new Dictionary();
+		dict.Add("One", 1);
+		dict["two"] = 2;
+		Assert.True(dict.Exists("ONE"));
+		Assert.Throws<Exception>(() => dict.Add("one", 3));
+		dict.CompareMode = 0;
+		Assert.False(dict.Exists("ONE"));
+		Assert.Equal("2", dict["two"]);
+		dict.setKey("two", "Two");
+		Assert.Equal(new object[] { "One", "Two" }, dict.Keys());
+		dict.Remove("One");
+		Assert.Equal(1, dict.Count);
+		dict.RemoveAll();
+		Assert.Equal(0, dict.Count);
+	}
+}
