@@ -1,9 +1,9 @@
 public class AspxCodeBuilder : IBindingTarget {
-	public bool IsModified {
+	public bool IsReady {
 		get { return this.modified; } 
 		set { this.modified = value; }
 	}
-	public string IsReady {
+	public string Value {
 		get { return this.namespaceName; } 
 		set { if (value != null) { this.namespaceName = value.Trim(); } else { this.namespaceName = null; } }
 	}
@@ -295,7 +295,7 @@ public class AspxCodeBuilder : IBindingTarget {
 		// nested page is open. Marking the nested page as modified makes GenerateClass emit the
 		// constructor that takes the engine.
 		if (symbol.Level == 0 && this.currentNested != null && ! symbol.IsResolved && symbol.Kind != SymbolTable.KindFrozen) {
-			this.currentNested.IsModified = true;
+			this.currentNested.IsReady = true;
 			return true;
 		} 
 		return false;
@@ -542,7 +542,7 @@ public class AspxCodeBuilder : IBindingTarget {
 		}
 		// The engine-taking constructor is written only when classes are embedded and a member of
 		// this class was accessed from the outer page, as flagged by Accept.
-		if (global::BuildContext.classEmbedIn && this.IsModified) {
+		if (global::BuildContext.classEmbedIn && this.IsReady) {
 			output.Append("        private " + global::BuildContext.CurrentPage.GetEngineName() + " ");
 			output.Append("This = null;\r\n");
 			output.Append("        public " + this.className + "(");
@@ -686,14 +686,14 @@ public class AspxCodeBuilder : IBindingTarget {
 				this.converter.Source.AddIdentifier("System.Web.SessionState");
 				string classText = page.GenerateClass();
 				foreach (string imp in this.converter.Source.AllIdentifiers) {
-					if (imp == page.IsReady) {
+					if (imp == page.Value) {
 						continue;
 					}
 					line = "using ";
 					line = line + imp + ";\r\n";
 					writer.Write(line);
 				}
-				line = "namespace " + page.IsReady + " {";
+				line = "namespace " + page.Value + " {";
 				writer.WriteLine(line);
 				writer.WriteLine(classText);
 				writer.WriteLine("}\r\n");
@@ -1035,7 +1035,7 @@ public class AspxCodeBuilder : IBindingTarget {
 															if (type.SourceScope != null) {
 																if (global::BuildContext.IsReady) {
 																	if (type.SourceScope.Converter != null) {
-																		global::BuildContext.CurrentPage.AddIdentifier(type.SourceScope.Converter.A);
+																		global::BuildContext.CurrentPage.AddIdentifier(type.SourceScope.Converter.Value);
 																	}
 																}
 																return typeName;
@@ -1112,19 +1112,19 @@ public class AspxCodeBuilder : IBindingTarget {
 		if (! global::BuildContext.LicenseValid) {
 			return ;
 		}
-		this.converter.Source.Source.A(text);
+		this.converter.Source.Source.AddInclude(text);
 	}
 	public void RecordLower(string text) {
 		if (! global::BuildContext.LicenseValid) {
 			return ;
 		}
-		this.converter.Source.Source.G(text.ToLower());
+		this.converter.Source.Source.AddReference(text.ToLower());
 	}
 	public void CompilerOptions(string text) {
 		if (! global::BuildContext.LicenseValid) {
 			return ;
 		}
-		this.converter.Source.Source.F(text.ToLower());
+		this.converter.Source.Source.AddImport(text.ToLower());
 	}
 	public string GetEmptyText() {
 		return "";

@@ -592,7 +592,7 @@ public class BuildContext
         {
             try
             {
-                theCurrentClassLogic.GetEngine().I(strMessage);
+                theCurrentClassLogic.GetEngine().SetPrefix(strMessage);
                 blnReported = true;
             }
             catch
@@ -613,7 +613,7 @@ public class BuildContext
         {
             // Unlike ReportError, a failure in the page engine here is not caught and reaches the
             // caller.
-            theCurrentClassLogic.GetEngine().J(strInstr);
+            theCurrentClassLogic.GetEngine().SetNamespace(strInstr);
             return;
         }
         Messages.Add(new ErrorInfo(strInstr, "", 0, false));

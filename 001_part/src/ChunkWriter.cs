@@ -21,19 +21,19 @@ public class ChunkWriter
 	/// </summary>
 	public void WriteIndentedValue(int level) {
 		level++;
-		ValueNode buf = m_converter.Results.PopValues(1);
+		ValueNode buf = m_converter.Results.PopNodes(1);
 		for (int i=0;i<level;i++)
-			m_converter.Results.Push(" ", TypeMappings.FloatMapping);
-		m_converter.Results.Push(buf);
+			m_converter.Results.AddText(" ", TypeMappings.FloatMapping);
+		m_converter.Results.AddNode(buf);
 	}
 
 	public void WriteIndent(int level) {
 		if (level == 0)
 			return;
-		ValueNode buf = m_converter.Results.PopValues(1);
+		ValueNode buf = m_converter.Results.PopNodes(1);
 		for (int i=0;i<level;i++)
-			m_converter.Results.Push(" ", TypeMappings.FloatMapping);
-		m_converter.Results.Push(buf);
+			m_converter.Results.AddText(" ", TypeMappings.FloatMapping);
+		m_converter.Results.AddNode(buf);
 	}
 
 	public void PushNamedValue(string name) {
@@ -49,7 +49,7 @@ public class ChunkWriter
 		if (symbol.ResultType == null) {
 			symbol.Update(TypeMappings.DefaultMapping);
 		}
-		Stack args = m_converter.Results.TakeArgumentStack();
+		Stack args = m_converter.Results.DetachNodes();
 		TypeReference resultType = TypeMappings.DefaultMapping;
 		ValueNode arg = null;
 		// procedure call: bind argument types to the parameters
@@ -91,7 +91,7 @@ public class ChunkWriter
 					arg = arg.GetNext();
 				}
 			}
-			m_converter.Results.Push(symbol.Name, resultType);
+			m_converter.Results.AddText(symbol.Name, resultType);
 			return;
 		}
 		// Indexing Request yields a string; this is overridden below only when the symbol's own
@@ -123,7 +123,7 @@ public class ChunkWriter
 				}
 			}
 		}
-		m_converter.Results.Push(symbol.Name, resultType);
+		m_converter.Results.AddText(symbol.Name, resultType);
 	}
 
 	/// <summary>
@@ -135,8 +135,8 @@ public class ChunkWriter
 		SymbolNode symbol = m_converter.Symbols.Lookup(name);
 		if (symbol == null)
 			return;
-		int count = m_converter.Results.GetCount();
-		ValueNode arg = m_converter.Results.PopValues(count);
+		int count = m_converter.Results.PopScope();
+		ValueNode arg = m_converter.Results.PopNodes(count);
 		if (symbol.Kind == SymbolTable.KindPending || symbol.Kind == SymbolTable.KindVoid) {
 			if (symbol.Entries != null) {
 				for (int i = 0; i < symbol.Entries.Count; i++) {
@@ -176,7 +176,7 @@ public class ChunkWriter
 			symbol.ScopeLevel = 0;
 			symbol.Kind = SymbolTable.KindNone;
 		}
-		ValueNode value = m_converter.Results.PopValues(1);
+		ValueNode value = m_converter.Results.PopNodes(1);
 		// Resolved assignments are not recorded as sources; an unresolved value seals the symbol
 		// and is kept as a source.
 		if (resolve) {
@@ -204,14 +204,14 @@ public class ChunkWriter
 
 	/// <summary>
 	/// The operands are combined by kind order. The popped value below the two operands is
-	/// discarded. Reference or Option0 paired with a kind at or below Option6 gives the interface
+	/// discarded. Reference or Variant paired with a kind at or below Int64 gives the interface
 	/// mapping, otherwise the default; numeric kinds up to Double, or anything at or above
-	/// Option11, give the pointer mapping; otherwise the wider kind is used.
+	/// String, give the pointer mapping; otherwise the wider kind is used.
 	/// </summary>
 	public void PushCombinedTypeOfTwo(string name) {
 		SymbolNode symbol = m_converter.Symbols.Lookup(name);
-		ValueNode first = m_converter.Results.PopValues(2);
-		m_converter.Results.PopValues(1);
+		ValueNode first = m_converter.Results.PopNodes(2);
+		m_converter.Results.PopNodes(1);
 		TypeReference firstType = first.GetTypeInfo();
 		TypeReference secondType = first.GetNext().GetTypeInfo();
 		MemberFlags firstKind = firstType.Kind;
@@ -230,8 +230,8 @@ public class ChunkWriter
 		// every result here.
 		MemberFlags lower = firstKind > secondKind ? secondKind : firstKind;
 		MemberFlags upper = firstKind > secondKind ? firstKind : secondKind;
-		if (upper == MemberFlags.Reference || upper == MemberFlags.Option0) {
-			if (lower <= MemberFlags.Option6) {
+		if (upper == MemberFlags.Reference || upper == MemberFlags.Variant) {
+			if (lower <= MemberFlags.Int64) {
 				symbol.Update(TypeMappings.InterfaceMapping);
 				return;
 			}
@@ -239,14 +239,14 @@ public class ChunkWriter
 			return;
 		}
 		if (upper <= MemberFlags.Double) {
-			if (lower <= MemberFlags.Option6) {
+			if (lower <= MemberFlags.Int64) {
 				symbol.Update(TypeMappings.InterfaceMapping);
 				return;
 			}
 			symbol.Update(TypeMappings.PointerMapping);
 			return;
 		}
-		if (upper >= MemberFlags.Option11) {
+		if (upper >= MemberFlags.String) {
 			symbol.Update(TypeMappings.PointerMapping);
 			return;
 		}
@@ -255,8 +255,8 @@ public class ChunkWriter
 
 	public void PushCombinedTypeOfThree(string name) {
 		SymbolNode symbol = m_converter.Symbols.Lookup(name);
-		ValueNode first = m_converter.Results.PopValues(3);
-		m_converter.Results.PopValues(1);
+		ValueNode first = m_converter.Results.PopNodes(3);
+		m_converter.Results.PopNodes(1);
 		TypeReference firstType = first.GetTypeInfo();
 		TypeReference secondType = first.GetNext().GetTypeInfo();
 		TypeReference thirdType = first.GetNext().GetNext().GetTypeInfo();
@@ -282,24 +282,24 @@ public class ChunkWriter
 		MemberFlags upper = firstKind > secondKind ? firstKind : secondKind;
 		upper = upper > thirdKind ? upper : thirdKind;
 		lower = lower > thirdKind ? thirdKind : lower;
-		// With three operands the rules differ from the two-operand case: a Reference or Option0
+		// With three operands the rules differ from the two-operand case: a Reference or Variant
 		// upper bound always gives the default mapping.
-		if (upper == MemberFlags.Reference || upper == MemberFlags.Option0) {
+		if (upper == MemberFlags.Reference || upper == MemberFlags.Variant) {
 			symbol.Update(TypeMappings.DefaultMapping);
 			return;
 		}
-		if (upper <= MemberFlags.Option6) {
+		if (upper <= MemberFlags.Int64) {
 			symbol.Update(TypeMappings.InterfaceMapping);
 			return;
 		}
-		if (upper >= MemberFlags.Option11) {
+		if (upper >= MemberFlags.String) {
 			if (lower < MemberFlags.Double) {
 				symbol.Update(TypeMappings.PointerMapping);
 				return;
 			}
-			// When the upper kind is at or above Option11 and the lower kind lies strictly between
-			// Double and Option11, the lower kind wins.
-			if (lower < MemberFlags.Option11 && lower > MemberFlags.Double) {
+			// When the upper kind is at or above String and the lower kind lies strictly between
+			// Double and String, the lower kind wins.
+			if (lower < MemberFlags.String && lower > MemberFlags.Double) {
 				symbol.Update(new TypeReference(lower));
 				return;
 			}
@@ -310,7 +310,7 @@ public class ChunkWriter
 	}
 
 	public void ResolveReturnType(string name) {
-		ValueNode value = m_converter.Results.PopValues(1);
+		ValueNode value = m_converter.Results.PopNodes(1);
 		TypeReference type = value.GetTypeInfo();
 		SymbolNode symbol = m_converter.Symbols.Lookup(name);
 		if (symbol == null)
@@ -382,12 +382,12 @@ public class ChunkWriter
 	}
 
 	private void WriteUndefinedCall(ExprState expr) {
-		string args = m_converter.Results.GetIndexText();
+		string args = m_converter.Results.BuildCallSuffix();
 		m_converter.Writer.WriteBody(m_converter.Indent + expr.Text + args + "\r\n");
 	}
 
 	private void WriteUndefinedStatement(ExprState expr) {
-		string args = m_converter.Results.GetArgumentText();
+		string args = m_converter.Results.WrapInParens();
 		m_converter.Writer.WriteBody(m_converter.Indent + expr.Text + args + "\r\n");
 	}
 
@@ -403,7 +403,7 @@ public class ChunkWriter
 				if (ordinal != -1) {
 					// built-in function used as a statement
 					m_context.VbFunctions.TranslateFunction(ordinal, true);
-					ValueNode value = m_converter.Results.PopValues(1);
+					ValueNode value = m_converter.Results.PopNodes(1);
 					m_converter.Writer.WriteBody(m_converter.Indent + value.GetText() + "\r\n");
 					return;
 				}
@@ -411,7 +411,7 @@ public class ChunkWriter
 				m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
 				return;
 			}
-			Stack args = m_converter.Results.TakeArgumentStack();
+			Stack args = m_converter.Results.DetachNodes();
 			string str = null;
 			if (symbol.Entries != null) {
 				int count = symbol.Entries.Count;
@@ -456,7 +456,7 @@ public class ChunkWriter
 			int ordinal = VbFunctionTranslator.IndexOfFunction(expr.Text);
 			if (ordinal != -1) {
 				m_context.VbFunctions.TranslateFunction(ordinal, true);
-				ValueNode value = m_converter.Results.PopValues(1);
+				ValueNode value = m_converter.Results.PopNodes(1);
 				m_converter.Writer.WriteBody(m_converter.Indent + value.GetText() + "\r\n");
 				return;
 			}
@@ -485,9 +485,9 @@ public class ChunkWriter
 			// Every pending value is popped, and each argument is coerced to its parameter's type.
 			// If there are fewer arguments than parameters, the loop fails and the catch drops the
 			// statement.
-			int count = m_converter.Results.GetCount();
+			int count = m_converter.Results.PopScope();
 			int paramCount = symbol.Entries.Count;
-			ValueNode arg = m_converter.Results.PopValues(count);
+			ValueNode arg = m_converter.Results.PopNodes(count);
 			string str = "(";
 			for (int i = 0; i < paramCount; i++) {
 				SymbolNode param = (SymbolNode)symbol.Entries[i];
@@ -510,13 +510,13 @@ public class ChunkWriter
 		try {
 			SymbolNode symbol = m_converter.Symbols.Lookup(expr.Text);
 			if (symbol == null) {
-				ValueNode value = m_converter.Results.PopValues(1);
+				ValueNode value = m_converter.Results.PopNodes(1);
 				m_converter.Writer.WriteBody(m_converter.Indent + expr.Text + " = " + value.GetText() + "\r\n");
 				m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
 				return;
 			}
 			m_converter.Writer.RegisterField(symbol);
-			ValueNode source = m_converter.Results.PopValues(1);
+			ValueNode source = m_converter.Results.PopNodes(1);
 			if (coerce)
 				ConversionHelpers.ResolveMemberAccess(source);
 			str += m_converter.Indent;
@@ -539,7 +539,7 @@ public class ChunkWriter
 
 	public void WriteResponseWrite() {
 		string str = "";
-		ValueNode value = m_converter.Results.PopValues(1);
+		ValueNode value = m_converter.Results.PopNodes(1);
 		ConversionHelpers.ResolveMemberAccess(value);
 		// Outside any procedure, output becomes an inline <%= %> expression in the page markup
 		// instead of a Response.Write call.
@@ -567,14 +567,14 @@ public class ChunkWriter
 			m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
 		}
 		m_converter.Writer.RegisterField(symbol);
-		ValueNode value = m_converter.Results.PopValues(1);
+		ValueNode value = m_converter.Results.PopNodes(1);
 		if (coerce)
 			ConversionHelpers.ResolveMemberAccess(value);
 		ReflectionLookup members = symbol.ResultType.Members;
 		if (members == null) {
 			string line = m_converter.Indent;
 			line += m_converter.ResolveSymbol(symbol);
-			line += m_converter.Results.GetIndexText();
+			line += m_converter.Results.BuildCallSuffix();
 			line = line + " = " + value.GetText() + "\r\n";
 			m_converter.Writer.WriteBody(line);
 			return;
@@ -584,7 +584,7 @@ public class ChunkWriter
 		if (setters == null)
 			setters = members.FindMethods("Add", 2);
 		if (setters != null) {
-			Stack args = m_converter.Results.TakeArgumentStack();
+			Stack args = m_converter.Results.DetachNodes();
 			ValueNode key = (ValueNode)args.Pop();
 			key.SetNext(value);
 			int index = ConversionHelpers.BestOverloadIndex(key, setters);
@@ -605,7 +605,7 @@ public class ChunkWriter
 			string line = m_converter.Indent;
 			line += m_converter.ResolveSymbol(symbol);
 			line += ".Fields";
-			line += m_converter.Results.GetIndexText();
+			line += m_converter.Results.BuildCallSuffix();
 			if (coerce)
 				line += ".Value";
 			line = line + " = " + value.GetText() + "\r\n";
@@ -615,7 +615,7 @@ public class ChunkWriter
 		if (ConversionHelpers.IsKnownComClass(symbol.ResultType.TypeName)) {
 			string line = m_converter.Indent;
 			line += m_converter.ResolveSymbol(symbol);
-			line += m_converter.Results.GetIndexText();
+			line += m_converter.Results.BuildCallSuffix();
 			if (coerce)
 				line += ".Value";
 			line = line + " = " + value.GetText() + "\r\n";
@@ -624,7 +624,7 @@ public class ChunkWriter
 		}
 		string assignment = m_converter.Indent;
 		assignment += m_converter.ResolveSymbol(symbol);
-		assignment += m_converter.Results.GetIndexText();
+		assignment += m_converter.Results.BuildCallSuffix();
 		assignment = assignment + " = " + value.GetText() + "\r\n";
 		m_converter.Writer.WriteBody(assignment);
 	}
@@ -664,9 +664,9 @@ public class ChunkWriter
 		// STEP - parameters are pushed in reverse order
 		ValueNode stepExpr = null;
 		if (expr.IsResolved)
-			stepExpr = m_converter.Results.PopValues(1);
-		ValueNode begExpr = m_converter.Results.PopValues(2);
-		m_converter.Results.PopValues(1);
+			stepExpr = m_converter.Results.PopNodes(1);
+		ValueNode begExpr = m_converter.Results.PopNodes(2);
+		m_converter.Results.PopNodes(1);
 		begExpr.GetTypeInfo();
 		begExpr.GetNext().GetTypeInfo();
 		if (expr.IsResolved) {
@@ -695,7 +695,7 @@ public class ChunkWriter
 	}
 
 	public void WriteForEachStatement(ExprState expr) {
-		m_converter.Results.PopValues(1);
+		m_converter.Results.PopNodes(1);
 		TypeDescriptor block = new TypeDescriptor();
 		block.Id = ForBlock;
 		m_converter.ScopeStack.Push(block);
@@ -706,7 +706,7 @@ public class ChunkWriter
 			m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
 		}
 		string str = m_converter.Indent;
-		ValueNode source = m_converter.Results.PopValues(1);
+		ValueNode source = m_converter.Results.PopNodes(1);
 		TypeReference sourceType = source.GetTypeInfo();
 		if (sourceType.TypeName != null && !sourceType.IsArray && ConversionHelpers.IsCookieType(sourceType.TypeName))
 			source.Append(".Values", TypeMappings.StringMapping);
@@ -737,7 +737,7 @@ public class ChunkWriter
 		block.Id = IfBlock;
 		m_converter.ScopeStack.Push(block);
 		string str = m_converter.Indent;
-		ValueNode condExp = m_converter.Results.PopValues(1);
+		ValueNode condExp = m_converter.Results.PopNodes(1);
 		if (condExp.GetKind() == MemberFlags.Custom)
 			ConversionHelpers.ResolveMemberAccess(condExp);
 		str = str + "If " + condExp.GetText() + " Then \r\n";
@@ -755,7 +755,7 @@ public class ChunkWriter
 		}
 		string str = null;
 		str = m_converter.Indent.Substring(m_converter.IndentUnit.Length);
-		ValueNode condExp = m_converter.Results.PopValues(1);
+		ValueNode condExp = m_converter.Results.PopNodes(1);
 		str += "ElseIf ";
 		if (condExp.GetKind() == MemberFlags.Custom)
 			ConversionHelpers.ResolveMemberAccess(condExp);
@@ -802,7 +802,7 @@ public class ChunkWriter
 		m_converter.End();
 		string str = m_converter.Indent;
 		str += "Loop While ";
-		ValueNode condExp = m_converter.Results.PopValues(1);
+		ValueNode condExp = m_converter.Results.PopNodes(1);
 		if (condExp.GetKind() == MemberFlags.Custom)
 			ConversionHelpers.ResolveMemberAccess(condExp);
 		str += condExp.GetText();
@@ -819,7 +819,7 @@ public class ChunkWriter
 		m_converter.End();
 		string str = m_converter.Indent;
 		str += "Loop Until ";
-		ValueNode condExp = m_converter.Results.PopValues(1);
+		ValueNode condExp = m_converter.Results.PopNodes(1);
 		if (condExp.GetKind() == MemberFlags.Custom)
 			ConversionHelpers.ResolveMemberAccess(condExp);
 		str += condExp.GetText();
@@ -832,7 +832,7 @@ public class ChunkWriter
 		block.Id = DoConditionBlock;
 		m_converter.ScopeStack.Push(block);
 		string str = m_converter.Indent + "Do Until ";
-		ValueNode condExp = m_converter.Results.PopValues(1);
+		ValueNode condExp = m_converter.Results.PopNodes(1);
 		if (condExp.GetKind() == MemberFlags.Custom)
 			ConversionHelpers.ResolveMemberAccess(condExp);
 		str += condExp.GetText();
@@ -856,7 +856,7 @@ public class ChunkWriter
 		block.Id = DoConditionBlock;
 		m_converter.ScopeStack.Push(block);
 		string str = m_converter.Indent + "Do While ";
-		ValueNode condExp = m_converter.Results.PopValues(1);
+		ValueNode condExp = m_converter.Results.PopNodes(1);
 		if (condExp.GetKind() == MemberFlags.Custom)
 			ConversionHelpers.ResolveMemberAccess(condExp);
 		str += condExp.GetText();
@@ -870,7 +870,7 @@ public class ChunkWriter
 		block.Id = WhileBlock;
 		m_converter.ScopeStack.Push(block);
 		string str = m_converter.Indent + "While ";
-		ValueNode condExp = m_converter.Results.PopValues(1);
+		ValueNode condExp = m_converter.Results.PopNodes(1);
 		if (condExp.GetKind() == MemberFlags.Custom)
 			ConversionHelpers.ResolveMemberAccess(condExp);
 		str += condExp.GetText();
@@ -895,7 +895,7 @@ public class ChunkWriter
 	}
 
 	public void WriteSelectCase() {
-		ValueNode caseExpr = m_converter.Results.PopValues(1);
+		ValueNode caseExpr = m_converter.Results.PopNodes(1);
 		TypeDescriptor block = new TypeDescriptor();
 		block.Id = SelectBlock;
 		m_converter.ScopeStack.Push(block);
@@ -930,8 +930,8 @@ public class ChunkWriter
 			m_converter.SetPrefix(ResourceLookup.GetString("ErrSyntaxError"));
 			return;
 		}
-		int count = m_converter.Results.GetCount();
-		ValueNode value = m_converter.Results.PopValues(count);
+		int count = m_converter.Results.PopScope();
+		ValueNode value = m_converter.Results.PopNodes(count);
 		string str = m_converter.Indent;
 		str += "Case ";
 		while (value != null) {
@@ -997,7 +997,7 @@ public class ChunkWriter
 	public void WriteRandomizeWithSeed() {
 		string str = m_converter.Indent;
 		str += "Randomize(";
-		ValueNode seedExpr = m_converter.Results.PopValues(1);
+		ValueNode seedExpr = m_converter.Results.PopNodes(1);
 		str += ConversionHelpers.CoerceToVbType(seedExpr, MemberFlags.Double);
 		str += ")\r\n";
 		m_converter.Writer.WriteBody(str);
@@ -1012,12 +1012,12 @@ public class ChunkWriter
 				return;
 			}
 			// report undefined symbol
-			string s = name + m_converter.Results.GetArgumentText();
-			m_converter.Results.Push(s);
+			string s = name + m_converter.Results.WrapInParens();
+			m_converter.Results.AddText(s);
 			m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
 			return;
 		}
-		Stack args = m_converter.Results.TakeArgumentStack();
+		Stack args = m_converter.Results.DetachNodes();
 		string str = m_converter.ResolveSymbol(symbol);
 		TypeReference resultType = null;
 		ValueNode arg = null;
@@ -1040,8 +1040,8 @@ public class ChunkWriter
 		} else if (symbol.Kind == SymbolTable.KindPending || symbol.Kind == SymbolTable.KindVoid || symbol.Kind == SymbolTable.KindDeferred) {
 			// A deferred symbol is replaced by its accepted binding when one exists, so its
 			// parameters and result type come from that binding.
-			if (symbol.Kind == SymbolTable.KindDeferred && symbol.Context.Accepted != null)
-				symbol = symbol.Context.Accepted;
+			if (symbol.Kind == SymbolTable.KindDeferred && symbol.Context.ReadAccessor != null)
+				symbol = symbol.Context.ReadAccessor;
 			resultType = symbol.ResultType;
 			arg = (ValueNode)args.Pop();
 			str += "(";
@@ -1100,7 +1100,7 @@ public class ChunkWriter
 					// With any argument count other than two, Request(...) is emitted with its
 					// argument lists as written and typed as a string.
 					str = AppendArgumentLists(str, args);
-					m_converter.Results.Push(str, TypeMappings.StringMapping);
+					m_converter.Results.AddText(str, TypeMappings.StringMapping);
 					return;
 				}
 				// Request(name, index)
@@ -1133,10 +1133,10 @@ public class ChunkWriter
 		// With no type derived, the value falls back to the default mapping, so every pushed
 		// result carries a type.
 		if (resultType == null) {
-			m_converter.Results.Push(str, TypeMappings.DefaultMapping);
+			m_converter.Results.AddText(str, TypeMappings.DefaultMapping);
 			return;
 		}
-		m_converter.Results.Push(str, resultType);
+		m_converter.Results.AddText(str, resultType);
 	}
 
 	private string AppendArguments(string str, ValueNode arg) {

@@ -427,7 +427,7 @@ public class ConvertForm : System.Windows.Forms.Form {
 				pathPicker=new PathPicker();
 			}
 
-			String picked=pathPicker.B(this);
+			String picked=pathPicker.SelectFolder(this);
 			if(picked==null || picked.Length==0)
 			{
 				return;
@@ -526,7 +526,7 @@ public class ConvertForm : System.Windows.Forms.Form {
 
 				// Case-insensitive, so "C:\Site\" and "c:\site\" count as the same folder and are
 				// refused.
-				if(sourcePath.ToLower().Equals(outputPath.ToLower()))
+				if((sourcePath.TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar).ToLower().Equals(outputPath.ToLower()))
 				{
 					MessageBox.Show("In order to avoid rewriting the original INCLUDED and HTML files, \n the ASP.NET directory (output) must be the different from the \nASP file directory.","Warning",MessageBoxButtons.OK,MessageBoxIcon.Error);
 					convertButton.Enabled=true;

@@ -174,7 +174,7 @@ public class DocumentRegistry
 			// finished.
 			if (file.IsLocked)  
 			{                            
-				page.GetEngine().J(ResourceLookup.GetString("ErrEmbedinFile"));
+				page.GetEngine().SetNamespace(ResourceLookup.GetString("ErrEmbedinFile"));
 			}
 			else if (!page.IsUpgraded && !page.IsAborted)
 			{

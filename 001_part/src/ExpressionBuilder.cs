@@ -106,7 +106,7 @@ public class ExpressionBuilder
 				prev.GetDefinition().Update(TypeMappings.InterfaceMapping);
 			}
 			next = prev.Next;
-			strCount = strCount + ConversionHelpers.CoerceToVbType(prev, MemberFlags.Option5) + " + 1";
+			strCount = strCount + ConversionHelpers.CoerceToVbType(prev, MemberFlags.Int32) + " + 1";
 
 			if (i != (count - 1))
 			{

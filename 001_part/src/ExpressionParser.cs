@@ -264,39 +264,39 @@ public class ExpressionParser : TranslationContext {
                 }
                 switch (rule) {
                 case 40: {
-                    this.Arithmetic.A();
+                    this.Arithmetic.EnableFlag();
                 } break;
                 case 91: {
-                    this.Arithmetic.IB(valueStack[valueBase].Text, hasModifier);
+                    this.Arithmetic.DeclareSharedConst(valueStack[valueBase].Text, hasModifier);
                 } break;
                 case 138: {
-                    this.Arithmetic.FB(valueStack[valueBase].Text);
+                    this.Arithmetic.DeclareVariable(valueStack[valueBase].Text);
                 } break;
                 case 139: {
-                    this.Arithmetic.FB(valueStack[valueBase - 2].Text);
+                    this.Arithmetic.DeclareVariable(valueStack[valueBase - 2].Text);
                 } break;
                 case 140: {
-                    this.Arithmetic.FB(valueStack[valueBase - 3].Text);
+                    this.Arithmetic.DeclareVariable(valueStack[valueBase - 3].Text);
                 } break;
                 case 141: {
-                    this.Arithmetic.FB(valueStack[valueBase].Text);
+                    this.Arithmetic.DeclareVariable(valueStack[valueBase].Text);
                 } break;
                 case 142: {
-                    this.Arithmetic.FB(valueStack[valueBase - 2].Text);
+                    this.Arithmetic.DeclareVariable(valueStack[valueBase - 2].Text);
                 } break;
                 case 143: {
-                    this.Arithmetic.FB(valueStack[valueBase - 3].Text);
+                    this.Arithmetic.DeclareVariable(valueStack[valueBase - 3].Text);
                 } break;
                 case 155: {
-                    this.Arithmetic.GB(valueStack[valueBase - 2].Text);
+                    this.Arithmetic.DeclareArray(valueStack[valueBase - 2].Text);
                 } break;
                 case 156: {
-                    this.Arithmetic.GB(valueStack[valueBase - 2].Text);
+                    this.Arithmetic.DeclareArray(valueStack[valueBase - 2].Text);
                 } break;
                 case 212: {
-                    this.CodeContext.Symbols.F();
+                    this.CodeContext.Symbols.PopScope();
                 } break;
-                // hasModifier carries the state of the last declaration item into IB in rule 91.
+                // hasModifier carries the state of the last declaration item into DeclareSharedConst in rule 91.
                 // Each variant sets or clears it.
                 case 215: {
                     hasModifier = false;
@@ -308,15 +308,15 @@ public class ExpressionParser : TranslationContext {
                     hasModifier = false;
                 } break;
                 case 218: {
-                    this.Arithmetic.JB(valueStack[valueBase].Text, true);
+                    this.Arithmetic.DeclareClassMember(valueStack[valueBase].Text, true);
                     hasModifier = true;
                 } break;
                 case 219: {
-                    this.Arithmetic.JB(valueStack[valueBase].Text, true);
+                    this.Arithmetic.DeclareClassMember(valueStack[valueBase].Text, true);
                     hasModifier = true;
                 } break;
                 case 224: {
-                    this.CodeContext.Symbols.F();
+                    this.CodeContext.Symbols.PopScope();
                 } break;
                 case 227: {
                     hasModifier = false;
@@ -328,21 +328,21 @@ public class ExpressionParser : TranslationContext {
                     hasModifier = false;
                 } break;
                 case 230: {
-                    this.Arithmetic.JB(valueStack[valueBase].Text, false);
+                    this.Arithmetic.DeclareClassMember(valueStack[valueBase].Text, false);
                     hasModifier = true;
                 } break;
                 case 231: {
-                    this.Arithmetic.JB(valueStack[valueBase].Text, false);
+                    this.Arithmetic.DeclareClassMember(valueStack[valueBase].Text, false);
                     hasModifier = true;
                 } break;
                 case 249: {
-                    this.Arithmetic.HB(valueStack[valueBase - 1].Text);
+                    this.Arithmetic.DeclareMe(valueStack[valueBase - 1].Text);
                 } break;
                 case 250: {
-                    this.Arithmetic.HB(valueStack[valueBase - 1].Text);
+                    this.Arithmetic.DeclareMe(valueStack[valueBase - 1].Text);
                 } break;
                 case 251: {
-                    this.CodeContext.Symbols.F();
+                    this.CodeContext.Symbols.PopScope();
                 } break;
                 case 260: {
                     hasModifier = false;
@@ -354,31 +354,31 @@ public class ExpressionParser : TranslationContext {
                     hasModifier = false;
                 } break;
                 case 263: {
-                    this.Arithmetic.KB(valueStack[valueBase].Text, Parser.OpFlagSigned);
+                    this.Arithmetic.DeclareProperty(valueStack[valueBase].Text, Parser.OpFlagSigned);
                     hasModifier = true;
                 } break;
                 case 264: {
-                    this.CodeContext.Symbols.F();
+                    this.CodeContext.Symbols.PopScope();
                 } break;
                 case 265: {
-                    this.Arithmetic.KB(valueStack[valueBase].Text, Parser.OpFlagTyped);
+                    this.Arithmetic.DeclareProperty(valueStack[valueBase].Text, Parser.OpFlagTyped);
                     hasModifier = true;
                 } break;
                 case 266: {
                     hasModifier = false;
                 } break;
                 case 267: {
-                    this.CodeContext.Symbols.F();
+                    this.CodeContext.Symbols.PopScope();
                 } break;
                 case 268: {
-                    this.Arithmetic.KB(valueStack[valueBase].Text, Parser.OpFlagIndex);
+                    this.Arithmetic.DeclareProperty(valueStack[valueBase].Text, Parser.OpFlagIndex);
                     hasModifier = true;
                 } break;
                 case 269: {
                     hasModifier = false;
                 } break;
                 case 270: {
-                    this.CodeContext.Symbols.F();
+                    this.CodeContext.Symbols.PopScope();
                 } break;
                 }
             }

@@ -201,7 +201,7 @@ public class FolderNode : TreeNode {
             text = arrDrives[i];
             // Drive roots arrive as "C:\". The label drops the separator to show "C:", while
             // FolderPath keeps the full root so it can still be listed.
-            if(text.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            if(text.EndsWith(Path.DirectorySeparatorChar.ToString()) && text.Length > 1)
                 text = text.Replace(Path.DirectorySeparatorChar.ToString(), "");
             texts[i] = text;
         }
@@ -416,7 +416,7 @@ public class PathPicker : Form {
         for (j = 0; j < arrDrives.Length; j++)
         {
             desc = arrDrives[j];
-            if(desc.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            if(desc.EndsWith(Path.DirectorySeparatorChar.ToString()) && desc.Length > 1)
                 desc = desc.Replace(Path.DirectorySeparatorChar.ToString(), "");
             texts[j] = desc;
         }

@@ -38,9 +38,9 @@ public interface IPositionedNode
     /// Gets or sets the scope.
     /// </summary>
     /// <value>The scope.</value>
-    int Index
+    int ReferenceCount
     {
-        // Index is an integer position. Nothing in this interface limits its range.
+        // ReferenceCount is an integer count. Nothing in this interface limits its range.
         get;
         set;
     }

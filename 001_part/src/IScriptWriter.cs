@@ -8,6 +8,18 @@ using System.Collections;
 public interface IScriptWriter
 {
     /// <summary>
+    /// Gets the symbol table.
+    /// </summary>
+    /// <returns></returns>
+    SymbolTable GetSymbols();
+
+    /// <summary>
+    /// Scans the page.
+    /// </summary>
+    /// <param name="sb">The sb.</param>
+    void ScanPage(ArrayList sb);
+
+    /// <summary>
     /// Writes the stmt.
     /// </summary>
     /// <param name="sb">The sb.</param>

@@ -1,3 +1,5 @@
+using System.IO;
+
 public partial class LicenseState
 {
 	/// <summary>
@@ -178,6 +180,65 @@ public partial class LicenseState
 				}
 			}
 			return result;
+		}
+	}
+
+	/// <summary>
+	/// Reads the key file "license.key" in ConversionHelpers.KeyPath, one "Name=Value" line for each
+	/// of Product, Title, Subtitle, Description, Copyright, Vendor and Support, then has the key
+	/// checked. Without the file the status stays Before; an unreadable key gives After.
+	/// </summary>
+	private static void LoadLicense()
+	{
+		string keyFile = ConversionHelpers.KeyPath + "license.key";
+		if (!File.Exists(keyFile))
+		{
+			return;
+		}
+		try
+		{
+			StreamReader reader = new StreamReader(keyFile);
+			string line;
+			while ((line = reader.ReadLine()) != null)
+			{
+				int pos = line.IndexOf('=');
+				if (pos <= 0)
+				{
+					continue;
+				}
+				string value = line.Substring(pos + 1).Trim();
+				switch (line.Substring(0, pos).Trim())
+				{
+					case "Product":
+						LicenseState.productName = value;
+						break;
+					case "Title":
+						LicenseState.title = value;
+						break;
+					case "Subtitle":
+						LicenseState.subtitle = value;
+						break;
+					case "Description":
+						LicenseState.description = value;
+						break;
+					case "Copyright":
+						LicenseState.copyright = value;
+						break;
+					case "Vendor":
+						LicenseState.vendor = value;
+						break;
+					case "Support":
+						LicenseState.support = value;
+						break;
+				}
+			}
+			reader.Close();
+			LicenseState.licenseChecked = true;
+			ConversionSettings.BuildKeys();
+		}
+		catch
+		{
+			LicenseState.licenseStatus = CompareResult.After;
 		}
 	}
 

@@ -258,13 +258,13 @@ public class MainForm : Form
     else
     {
       FileItem flI=(FileItem)F;
-      string path=flI.A;      
-      bool isFolder=flI.B;
+      string path=flI.Path;      
+      bool isFolder=flI.IsDirectory;
       // Files are convertible only with an .asp or .asa extension, compared case-insensitively;
       // folders are always convertible.
       if(!isFolder)
       { 
-        string ext=Path.GetExtension(flI.A);
+        string ext=Path.GetExtension(flI.Path);
         if(ext.ToLower().Equals(".asp")||ext.ToLower().Equals(".asa"))
         {
           ConvertItem.Enabled=true;
@@ -303,25 +303,25 @@ public class MainForm : Form
 
     // The active site index and path mappings are stored statically before ConvertForm is created.
     TypeLibraryLoader.ActiveIndex=siteIndex;
-    TypeLibraryLoader.PathMappings=WC.A;
+    TypeLibraryLoader.PathMappings=SiteTreeLoader.Sites;
     ConvertForm F=new ConvertForm();
-    F.D=M;
+    F.ReportOnly=M;
     // Data-access choice passed as a code: 1 OLE, 2 SQL, 3 Oracle, 0 for the ADO RCW default.
     if(adoOleRadio.Checked)
-      F.A=1;
+      F.ProviderMode=1;
     else if(adoSqlRadio.Checked)
-      F.A=2;
+      F.ProviderMode=2;
     else if(adoOracleRadio.Checked)
-      F.A=3;
+      F.ProviderMode=3;
     else
-      F.A=0;
+      F.ProviderMode=0;
     F.SourcePath=physicalPathLabel.Text;
 
-    F.E=codeBehindRadio.Checked;
+    F.EmbedClasses=codeBehindRadio.Checked;
     F.Namespace=siteName;
-    F.B=asp20Radio.Checked;
-    F.F=xhtmlCheck.Checked;
-    F.C=csharpRadio.Checked;
+    F.IsLicensed=asp20Radio.Checked;
+    F.UseMemoryStream=xhtmlCheck.Checked;
+    F.UseCSharp=csharpRadio.Checked;
     F.ShowDialog(this);
     F=null;
   }
@@ -392,7 +392,7 @@ public class MainForm : Form
     if(F==null)
       return;
 
-    physicalPathLabel.Text=F.A;
+    physicalPathLabel.Text=F.Path;
     siteName=F.Text;
   }
 
@@ -407,10 +407,10 @@ public class MainForm : Form
       return ;
     }
 
-    // Nodes with A set, and an empty selection, disable Convert.
+    // Nodes with IsExpandable set, and an empty selection, disable Convert.
     FolderNode iisN =(FolderNode)fileTree.SelectedNode;
 
-    if(iisN.A)
+    if(iisN.IsExpandable)
       IisConvertItem.Enabled=false;
     else
       IisConvertItem.Enabled=true;
@@ -426,7 +426,7 @@ public class MainForm : Form
     }
 
     FolderNode iisN =(FolderNode)iisTree.SelectedNode;
-    if(iisN.A)
+    if(iisN.IsExpandable)
       IisConvertItem.Enabled=false;
     else
       IisConvertItem.Enabled=true;
@@ -452,14 +452,14 @@ public class MainForm : Form
       return ;
     }
 
-    if(F.B)
+    if(F.IsDirectory)
     {
       IisConvertItem.Enabled=true;
       return ;
     }
     else
     {
-      string ext=F.A.ToLower();
+      string ext=F.Path.ToLower();
 
       if(ext.EndsWith(".asp")||ext.EndsWith(".asa"))
         IisConvertItem.Enabled=true;
@@ -503,7 +503,7 @@ public class MainForm : Form
       siteIndex=value;
       try
       {
-        siteLabel.Text=WC.B(siteIndex);
+        siteLabel.Text=SiteTreeLoader.GetSiteName(siteIndex);
       }
       catch
       {
@@ -1215,7 +1215,7 @@ public class MainForm : Form
     // on empty space sets it to null.
     if(iisTree.SelectedNode!=null && iisTree.SelectedNode==iisTree.GetNodeAt(E.X,E.Y))
     {
-      physicalPathLabel.Text=((FolderNode)iisTree.SelectedNode).F;
+      physicalPathLabel.Text=((FolderNode)iisTree.SelectedNode).FolderPath;
       siteName=iisTree.SelectedNode.Text;
     }
     iisTree.SelectedNode=iisTree.GetNodeAt(E.X,E.Y);
@@ -1278,23 +1278,23 @@ public class MainForm : Form
     // alongside the new ones.
     fileList.Items.Clear();
 
-    // Children are loaded through O only when H is set, G is not and E is set; otherwise D is
-    // listed as already held.
-    if(F.H&&!F.G&&F.E)
+    // Children are loaded through LoadChildren only when HasPath is set, IsLoading is not and
+    // IsLeaf is set; otherwise ListItems is listed as already held.
+    if(F.HasPath&&!F.IsLoading&&F.IsLeaf)
     {
-      F.O();
+      F.LoadChildren();
     }
-    foreach(FileItem item in F.D)
+    foreach(FileItem item in F.ListItems)
     {
       fileList.Items.Add(item);
     }
 
 
-    physicalPathLabel.Text=F.F;
+    physicalPathLabel.Text=F.FolderPath;
     siteName=F.Text;
     // Set last, after the path and name; the setter also refreshes the site label and falls back
-    // to an empty label if WC.B throws for this index.
-    SiteIndex=F.C;
+    // to an empty label if SiteTreeLoader.GetSiteName throws for this index.
+    SiteIndex=F.Ordinal;
   }
 
   private void OnListDoubleClick(object A, System.EventArgs B)
@@ -1310,14 +1310,14 @@ public class MainForm : Form
     }
     if(F==null)
       return ;
-    // Only folder items that carry a node in C navigate; B on that node decides whether the IIS
-    // tree or the file tree receives the selection.
-    if(!F.B)
+    // Only folder items that carry a Node navigate; HasOrdinal on that node decides whether the
+    // IIS tree or the file tree receives the selection.
+    if(!F.IsDirectory)
       return ;
-    if(F.C==null)
+    if(F.Node==null)
       return ;
-    FolderNode iisN=(FolderNode)F.C;
-    if (iisN.B)
+    FolderNode iisN=(FolderNode)F.Node;
+    if (iisN.HasOrdinal)
     {
       iisTree.SelectedNode=iisN;
       iisTree.Select();
@@ -1325,7 +1325,7 @@ public class MainForm : Form
     }
     else
     {
-      fileTree.SelectedNode=F.C;
+      fileTree.SelectedNode=F.Node;
       fileTree.Select();
       return ;  
     }
@@ -1340,7 +1340,7 @@ public class MainForm : Form
   {
     if(fileTree.SelectedNode!=null && fileTree.SelectedNode==fileTree.GetNodeAt(E.X,E.Y))
     {
-      physicalPathLabel.Text=((FolderNode)fileTree.SelectedNode).F;
+      physicalPathLabel.Text=((FolderNode)fileTree.SelectedNode).FolderPath;
       siteName=fileTree.SelectedNode.Text;
     }
     fileTree.SelectedNode=fileTree.GetNodeAt(E.X,E.Y);
@@ -1394,19 +1394,19 @@ public class MainForm : Form
 
     fileList.Items.Clear();
 
-    if(iisN.H&&!iisN.G&&iisN.E)
+    if(iisN.HasPath&&!iisN.IsLoading&&iisN.IsLeaf)
     {
-      iisN.O();
+      iisN.LoadChildren();
     }
 
-    foreach(FileItem item in iisN.D)
+    foreach(FileItem item in iisN.ListItems)
     {
       fileList.Items.Add(item);
     }
 
-    physicalPathLabel.Text=iisN.F;
+    physicalPathLabel.Text=iisN.FolderPath;
     siteName=iisN.Text;
-    SiteIndex=iisN.C;
+    SiteIndex=iisN.Ordinal;
   }
   #endregion
 
@@ -1430,8 +1430,8 @@ public class MainForm : Form
   /// </summary>
   static MainForm()
   {
-    fileRoot =FolderNode.P();
-    iisRoot =WC.G();
+    fileRoot =FolderNode.CreateComputerRoot();
+    iisRoot =SiteTreeLoader.LoadSiteTree();
   }
   #endregion
 

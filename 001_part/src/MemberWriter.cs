@@ -34,7 +34,7 @@ public class MemberWriter : IPositionedNode
 		}
 	}
 
-	public int Index
+	public int ReferenceCount
 	{
 		get
 		{
@@ -150,7 +150,7 @@ public class MemberWriter : IPositionedNode
 			// For a Set accessor, the last entry is the assigned value; it takes the property's
 			// result type before the parameter list is written.
 			parameter = (SymbolNode)Owner.Entries[Owner.Entries.Count - 1];
-			parameter.ResultType = Owner.Context.fx.ResultType;
+			parameter.ResultType = Owner.Context.FirstAccessor.ResultType;
 		}
 		int count = Owner.Entries.Count;
 		if (count > 0)

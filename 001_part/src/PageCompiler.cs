@@ -25,7 +25,7 @@ public class PageCompiler : IBindingTarget
     #endregion " 실행 환경의 의존 상태 체크 및 제어 "
 
     private string source = null;
-    public string Source { set {if(value != null){ this.source = value.Trim(); }else{ this.source = null; }} get {return this.source;} }
+    public string Value { set {if(value != null){ this.source = value.Trim(); }else{ this.source = null; }} get {return this.source;} }
     public bool IsReady { set {this.isReady = value;} get {return this.isReady;} }
     private bool isReady = false;
     private StringBuilder body = null;
@@ -670,12 +670,12 @@ public class PageCompiler : IBindingTarget
                 converter.Source.AddIdentifier("System.Web.SessionState");
                 tmpS3 = tMdl.GenerateClass();
                 foreach (string imports in converter.Source.AllIdentifiers) {
-                    if (imports == tMdl.Source) continue;
+                    if (imports == tMdl.Value) continue;
                     tmpS2 = ("Imports ");
                     tmpS2 += imports;
                     writer.WriteLine(tmpS2);
                 }
-                tmpS2 = "Namespace " + tMdl.Source + "\r\n";
+                tmpS2 = "Namespace " + tMdl.Value + "\r\n";
                 writer.WriteLine(tmpS2);
                 writer.WriteLine(tmpS3);
                 writer.WriteLine("End NameSpace\r\n");
@@ -945,7 +945,7 @@ public class PageCompiler : IBindingTarget
                 if (va.SourceScope != null) {
                     if (BuildContext.IsReady) {
                         if (va.SourceScope.Converter != null) {
-                            BuildContext.CurrentPage.AddIdentifier(va.SourceScope.Converter.Source);
+                            BuildContext.CurrentPage.AddIdentifier(va.SourceScope.Converter.Value);
                         }
                     }
                     return "As " + structName;
@@ -1013,17 +1013,17 @@ public class PageCompiler : IBindingTarget
     {
         // These calls do nothing unless LicenseValid is true.
         if (!BuildContext.LicenseValid) return;
-        this.converter.Source.Source.A(name);
+        this.converter.Source.Source.AddInclude(name);
     }
     public void RegisterLowerName(string name)
     {
         if (!BuildContext.LicenseValid) return;
-        this.converter.Source.Source.G(name.ToLower());
+        this.converter.Source.Source.AddReference(name.ToLower());
     }
     public void GlobalOptions(string name)
     {
         if (!BuildContext.LicenseValid) return;
-        this.converter.Source.Source.F(name.ToLower());
+        this.converter.Source.Source.AddImport(name.ToLower());
     }
     public string GetEmptyText()
     {

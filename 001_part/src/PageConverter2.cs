@@ -64,7 +64,7 @@ public class PageConverter2 : IScriptWriter
 
 	public MemberDescriptor FindEntryAtCurrentLine()
 	{
-		int line = Location.GetLineNumber();
+		int line = Location.ReadZero();
 		foreach (MemberDescriptor entry in Entries)
 		{
 			if (entry.Position == line)
@@ -93,7 +93,7 @@ public class PageConverter2 : IScriptWriter
 	/// scope for StopsLookup pages before building its parser, so every pass starts from the same
 	/// scope state.
 	/// </summary>
-	public void BuildControls(ArrayList items)
+	public void ScanPage(ArrayList items)
 	{
 		Symbols.ResetDepth();
 		Mode = 0;
@@ -127,7 +127,7 @@ public class PageConverter2 : IScriptWriter
 		new SemanticActionParser(items, this);
 	}
 
-	public void BuildScripts(ArrayList items)
+	public void EmitMarkup(ArrayList items)
 	{
 		Symbols.ResetDepth();
 		Mode = 3;
@@ -185,7 +185,7 @@ public class PageConverter2 : IScriptWriter
 		failed = true;
 		if (Location != null)
 		{
-			Source.MarkSyntaxError(Location.GetFileName(), Location.GetLineNumber());
+			Source.MarkSyntaxError(Location.ReadNull(), Location.ReadZero());
 			return;
 		}
 		Source.MarkSyntaxError();
@@ -195,7 +195,7 @@ public class PageConverter2 : IScriptWriter
 	{
 		if (Location != null)
 		{
-			Source.ReportError(message, Location.GetFileName(), Location.GetLineNumber());
+			Source.ReportError(message, Location.ReadNull(), Location.ReadZero());
 			return;
 		}
 		Source.ReportError(message);
@@ -205,7 +205,7 @@ public class PageConverter2 : IScriptWriter
 	{
 		if (Location != null)
 		{
-			Source.ReportWarning(message, Location.GetFileName(), Location.GetLineNumber());
+			Source.ReportWarning(message, Location.ReadNull(), Location.ReadZero());
 			return;
 		}
 		Source.ReportWarning(message);

@@ -499,7 +499,7 @@ public class PageProcessor
             if ((s == null) && (IsIncluded) && (mParentEngine != null) &&
                 (mParentEngine != this))
             {
-                s = mParentEngine.GetEngine().GetSymbols().FindSymbol(name);
+                s = mParentEngine.GetEngine().GetSymbols().FindOrFallback(name);
             }
             if ((s == null) && (BuildContext.RootPage != null) &&
                 (this != BuildContext.RootPage) && (StopsLookup == false))
@@ -1419,7 +1419,7 @@ public class PageProcessor
 
             string vn = node.Name.ToLower();
 
-            dec = Engine.GetSymbols().FindLocal(vn);
+            dec = Engine.GetSymbols().Lookup(vn);
             if (dec == null)
             {
                 dec = this.FindInChildren(vn);
@@ -1428,7 +1428,7 @@ public class PageProcessor
             if ((dec == null) && (IsIncluded) && (mParentEngine != null) &&
                 (mParentEngine != this))
             {
-                dec = mParentEngine.GetEngine().GetSymbols().FindSymbol(vn);
+                dec = mParentEngine.GetEngine().GetSymbols().FindOrFallback(vn);
             }
             return (dec);
         }

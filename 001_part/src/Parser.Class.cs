@@ -302,7 +302,7 @@ public class Parser : TranslationContext
 		    {		
 					// Rule numbers not listed here have no semantic action.
 					case 17:
-						{ base.References.L ((string) valueStack [reduceTop].Text);
+						{ base.References.WriteComment ((string) valueStack [reduceTop].Text);
 								 break;				}
 					case 20:
 						{ modifiers = 0;
@@ -311,18 +311,18 @@ public class Parser : TranslationContext
 						{ modifiers = 0;
 								 break;					}
 					case 37:
-						{ base.References.M ();
+						{ base.References.WriteIndentation ();
 								 break;					}
 					case 40:
-						{ CodeContext.Results.A (0);
+						{ CodeContext.Results.PushScope (0);
 								 break;					}
 					case 41:
-						{ base.References.B (valueStack[reduceTop - 1].Rank);
-								 CodeContext.Results.A (valueStack[reduceTop - 1].Rank + 1);
+						{ base.References.WriteIndentedValue (valueStack[reduceTop - 1].Rank);
+								 CodeContext.Results.PushScope (valueStack[reduceTop - 1].Rank + 1);
 								 break;					}
 					case 42:
-						{ base.References.C (valueStack[reduceTop - 1].Rank);
-								 CodeContext.Results.A (CodeContext.Results.B () + valueStack[reduceTop - 1].Rank);
+						{ base.References.WriteIndent (valueStack[reduceTop - 1].Rank);
+								 CodeContext.Results.PushScope (CodeContext.Results.PopScope () + valueStack[reduceTop - 1].Rank);
 								 break;					}
 					case 43:
 						{ base.ExecutionScope.Rank = 0;
@@ -391,28 +391,28 @@ public class Parser : TranslationContext
 						{ base.Statements.EmitBinaryOperator ('%');
 								 break;					}
 					case 68:
-						{ base.Statements.EmitBitwiseNot ();
+						{ base.Statements.EmitNot ();
 								 break;					}
 					case 69:
 						{ base.Statements.EmitNegate ();
 								 break;					}
 					case 74:
-						{ base.Statements.L ();
+						{ base.Statements.EmitGrouping ();
 								 break;					}
 					case 75:
-						{ base.Statements.EmitNumeric (valueStack[reduceTop]);
+						{ base.Statements.EmitValueLiteral (valueStack[reduceTop]);
 								 break;					}
 					case 76:
-						{ base.Statements.EmitString ((string) valueStack[reduceTop].Text);
+						{ base.Statements.EmitStringLiteral ((string) valueStack[reduceTop].Text);
 								 break;					}
 					case 77:
-						{ base.Statements.EmitBoolean ("true");
+						{ base.Statements.EmitBooleanLiteral ("true");
 								 break;					}
 					case 78:
-						{ base.Statements.EmitBoolean ("false");
+						{ base.Statements.EmitBooleanLiteral ("false");
 								 break;					}
 					case 79:
-						{ base.Statements.EmitDateTime ((string) valueStack[reduceTop].Text);
+						{ base.Statements.EmitIdentifier ((string) valueStack[reduceTop].Text);
 								 break;					}
 					case 80:
 						{ base.Statements.EmitEmptyString ();
@@ -421,100 +421,100 @@ public class Parser : TranslationContext
 						{ base.Statements.EmitDbNull ();
 								 break;					}
 					case 82:
-						{ base.Statements.EmitNull ();
+						{ base.Statements.EmitNothing ();
 								 break;					}
 					case 83:
-						{ CodeContext.Results.D (0);
+						{ CodeContext.Results.PushArgCount (0);
 								 break;					}
 					case 84:
-						{ CodeContext.Results.D (0);
-								 CodeContext.Results.A (0);
+						{ CodeContext.Results.PushArgCount (0);
+								 CodeContext.Results.PushScope (0);
 								 break;					}
 					case 85:
-						{ CodeContext.Results.D (CodeContext.Results.E ());
+						{ CodeContext.Results.PushArgCount (CodeContext.Results.PopArgCount ());
 								 break;					}
 					case 86:
-						{ CodeContext.Results.D (CodeContext.Results.E ());
-								 CodeContext.Results.A (0);
+						{ CodeContext.Results.PushArgCount (CodeContext.Results.PopArgCount ());
+								 CodeContext.Results.PushScope (0);
 								 break;					}
 					case 87:
-						{ base.Operators.EmitMemberInvocation (valueStack[reduceTop]);
+						{ base.Operators.EmitFunctionCall (valueStack[reduceTop]);
 								 break;					}
 					case 88:
-						{ base.Operators.EmitMemberInvocation (valueStack[reduceTop - 2]);
+						{ base.Operators.EmitFunctionCall (valueStack[reduceTop - 2]);
 								 break;					}
 					case 89:
 						{ valueStack[reduceTop - 1].IsResolved = true;
-								base.Operators.EmitMemberInvocation (valueStack[reduceTop-1]);
+								base.Operators.EmitFunctionCall (valueStack[reduceTop-1]);
 					 break;					}
 					case 90:
-						{ base.Arithmetic.I ((string) valueStack[reduceTop].Text, declaring);
+						{ base.Arithmetic.EmitIdentifierReference ((string) valueStack[reduceTop].Text, declaring);
 								 break;					}
 					case 91:
-						{ base.Arithmetic.I ((string) valueStack[reduceTop - 2].Text, declaring);
+						{ base.Arithmetic.EmitIdentifierReference ((string) valueStack[reduceTop - 2].Text, declaring);
 								 break;					}
 					case 92:
-						{ base.References.YB ((string) valueStack[reduceTop - 1].Text);
+						{ base.References.WriteImplicitCall ((string) valueStack[reduceTop - 1].Text);
 								 break;					}
 					case 95:
-						{ base.References.Q (valueStack[reduceTop - 2], false);
+						{ base.References.WriteCallStatement (valueStack[reduceTop - 2], false);
 								 break;					}
 					case 96:
-						{ base.References.Q (valueStack[reduceTop - 2], false);
+						{ base.References.WriteCallStatement (valueStack[reduceTop - 2], false);
 								 break;					}
 					case 97:
-						{ base.Operators.EmitCallStatement (valueStack[reduceTop - 2]);
+						{ base.Operators.EmitSubStatement (valueStack[reduceTop - 2]);
 								 break;					}
 					case 98:
-						{ base.Operators.EmitCallStatement (valueStack[reduceTop - 2]);
+						{ base.Operators.EmitSubStatement (valueStack[reduceTop - 2]);
 								 break;					}
 					case 99:
-						{ base.References.R (valueStack[reduceTop]);
+						{ base.References.WriteSubCall (valueStack[reduceTop]);
 								 break;					}
 					case 100:
-						{ base.References.R (valueStack[reduceTop - 2]);
+						{ base.References.WriteSubCall (valueStack[reduceTop - 2]);
 								 break;					}
 					case 101:
-						{ base.References.S (valueStack[reduceTop - 1]);
+						{ base.References.WriteExecuteStatement (valueStack[reduceTop - 1]);
 								 break;					}
 					case 102:
-						{ base.Operators.EmitMethodStatement (valueStack[reduceTop]);
+						{ base.Operators.EmitCallStatement (valueStack[reduceTop]);
 								 break;					}
 					case 103:
-						{ base.Operators.EmitMethodStatement (valueStack[reduceTop - 2]);
+						{ base.Operators.EmitCallStatement (valueStack[reduceTop - 2]);
 								 break;					}
 					case 104:
-						{ base.Operators.EmitCallStatementWithArgs (valueStack[reduceTop - 1]);
+						{ base.Operators.EmitCallWithStack (valueStack[reduceTop - 1]);
 								 break;					}
 					case 105:
-						{ base.Operators.EmitMethodStatement (valueStack[reduceTop]);
+						{ base.Operators.EmitCallStatement (valueStack[reduceTop]);
 								 break;					}
 					case 106:
-						{ base.Operators.EmitMethodStatement (valueStack[reduceTop - 2]);
+						{ base.Operators.EmitCallStatement (valueStack[reduceTop - 2]);
 								 break;					}
 					case 107:
-						{ base.Operators.EmitCallStatement (valueStack[reduceTop - 1]);
+						{ base.Operators.EmitSubStatement (valueStack[reduceTop - 1]);
 								 break;					}
 					case 108:
-						{ base.References.R (valueStack[reduceTop]);
+						{ base.References.WriteSubCall (valueStack[reduceTop]);
 								 break;					}
 					case 109:
-						{ base.References.R (valueStack[reduceTop - 2]);
+						{ base.References.WriteSubCall (valueStack[reduceTop - 2]);
 								 break;					}
 					case 110:
-						{ base.References.Q (valueStack[reduceTop - 1], true);
+						{ base.References.WriteCallStatement (valueStack[reduceTop - 1], true);
 								 break;					}
 					case 111:
-						{ base.Operators.EmitObjectReference (valueStack[reduceTop]);
+						{ base.Operators.EmitObjectExpression (valueStack[reduceTop]);
 								 break;					}
 					case 112:
-						{ base.Operators.EmitMemberAccessExpression (valueStack[reduceTop]);
+						{ base.Operators.EmitValueExpression (valueStack[reduceTop]);
 								 break;					}
 					case 113:
 						{ base.ExecutionScope = valueStack[reduceTop - 1];
 								 break;					}
 					case 114:
-						{ base.ExecutionScope = base.Operators.CreateDotReference ();
+						{ base.ExecutionScope = base.Operators.CreateThisReference ();
 								 break;					}
 					case 115:
 						{ base.ExecutionScope = valueStack[reduceTop - 3];
@@ -524,82 +524,82 @@ public class Parser : TranslationContext
 						 valueStack[reduceTop-2].IsResolved = true;
 								break;					}
 					case 117:
-						{ base.Operators.EmitLetAssignment ((string) valueStack[reduceTop - 2].Text, true);
+						{ base.Operators.EmitLetStatement ((string) valueStack[reduceTop - 2].Text, true);
 								 break;					}
 					case 118:
-						{ base.Operators.EmitSetAssignment ((string) valueStack[reduceTop - 3].Text, true);
+						{ base.Operators.EmitSetStatement ((string) valueStack[reduceTop - 3].Text, true);
 								 break;					}
 					case 119:
-						{ base.References.T (valueStack[reduceTop - 2], true);
+						{ base.References.WriteLetStatement (valueStack[reduceTop - 2], true);
 								 break;					}
 					case 120:
-						{ base.References.U ();
+						{ base.References.WriteResponseWrite ();
 								 break;					}
 					case 121:
-						{ base.References.V (valueStack[reduceTop - 3], true);
+						{ base.References.WriteSetMember (valueStack[reduceTop - 3], true);
 								 break;					}
 					case 122:
-						{ base.Operators.EmitLetAssignment ((string) valueStack[reduceTop - 2].Text, false);
+						{ base.Operators.EmitLetStatement ((string) valueStack[reduceTop - 2].Text, false);
 								 break;					}
 					case 123:
-						{ base.Operators.EmitSetAssignment ((string) valueStack[reduceTop - 3].Text, false);
+						{ base.Operators.EmitSetStatement ((string) valueStack[reduceTop - 3].Text, false);
 								 break;					}
 					case 124:
-						{ base.References.V (valueStack[reduceTop - 3], false);
+						{ base.References.WriteSetMember (valueStack[reduceTop - 3], false);
 								 break;					}
 					case 125:
-						{ base.References.T (valueStack[reduceTop - 2], false);
+						{ base.References.WriteLetStatement (valueStack[reduceTop - 2], false);
 								 break;					}
 					case 126:
-						{ base.Operators.EmitMemberAccessExpression (valueStack[reduceTop]);
+						{ base.Operators.EmitValueExpression (valueStack[reduceTop]);
 								 break;					}
 					case 127:
-						{ base.Operators.EmitNewExpression (valueStack[reduceTop]);
+						{ base.Operators.EmitNewObject (valueStack[reduceTop]);
 								 break;					}
 					case 128:
-						{ base.Operators.EmitNewExpression (valueStack[reduceTop - 1]);
+						{ base.Operators.EmitNewObject (valueStack[reduceTop - 1]);
 								 break;					}
 					case 131:
-						{ base.Operators.PushFrame ();
+						{ base.Operators.WriteWithBlock ();
 								 break;					}
 					case 132:
-						{ base.Operators.PopFrameOrReportError ();
+						{ base.Operators.WriteEndWith ();
 								 break;					}
 					case 137:
-						{ base.Arithmetic.C (modifiers, (string) valueStack[reduceTop].Text);
+						{ base.Arithmetic.EmitDeclaration (modifiers, (string) valueStack[reduceTop].Text);
 								 break;					}
 					case 138:
-						{ base.Arithmetic.E (modifiers, valueStack[reduceTop-2]);
+						{ base.Arithmetic.EmitDeclareProcedure (modifiers, valueStack[reduceTop-2]);
 								 break;					}
 					case 139:
 						{ valueStack[reduceTop - 3].IsResolved = true;
-				 base.Arithmetic.E (modifiers, valueStack[reduceTop-3]) ;
+				 base.Arithmetic.EmitDeclareProcedure (modifiers, valueStack[reduceTop-3]) ;
 				break;					}
 					case 140:
-						{ base.Arithmetic.C (modifiers, (string) valueStack[reduceTop].Text);
+						{ base.Arithmetic.EmitDeclaration (modifiers, (string) valueStack[reduceTop].Text);
 								 break;					}
 					case 141:
-						{ base.Arithmetic.E (modifiers, valueStack[reduceTop-2]);
+						{ base.Arithmetic.EmitDeclareProcedure (modifiers, valueStack[reduceTop-2]);
 								 break;					}
 					case 142:
 						{ valueStack[reduceTop - 3].IsResolved = true;
-				 base.Arithmetic.E (modifiers, valueStack[reduceTop-3]);
+				 base.Arithmetic.EmitDeclareProcedure (modifiers, valueStack[reduceTop-3]);
 				 break;					}
 					case 143:
 						{ valueStack[reduceTop - 3].IsResolved = true;
-				 base.Arithmetic.F (valueStack[reduceTop-3]);
+				 base.Arithmetic.EmitReDim (valueStack[reduceTop-3]);
 								 break;					}
 					case 144:
 						{ valueStack[reduceTop - 3].IsResolved = true;
-				 base.Arithmetic.F (valueStack[reduceTop-3]);
+				 base.Arithmetic.EmitReDim (valueStack[reduceTop-3]);
 								 break;					}
 					case 145:
 						{ valueStack[reduceTop - 3].IsResolved = true;
-				 base.Arithmetic.G (valueStack[reduceTop-3]);
+				 base.Arithmetic.EmitReDimPreserve (valueStack[reduceTop-3]);
 								 break;					}
 					case 146:
 						{ valueStack[reduceTop - 3].IsResolved = true;
-				 base.Arithmetic.G (valueStack[reduceTop-3]);
+				 base.Arithmetic.EmitReDimPreserve (valueStack[reduceTop-3]);
 								 break;					}
 					case 148:
 						{ modifiers = OpFlagPointer;
@@ -617,94 +617,94 @@ public class Parser : TranslationContext
 						{ modifiers = OpFlagQuote;
 								 break;					}
 					case 154:
-						{ base.Arithmetic.H ((string) valueStack[reduceTop - 2].Text);
+						{ base.Arithmetic.EmitConst ((string) valueStack[reduceTop - 2].Text);
 								 break;					}
 					case 155:
-						{ base.Arithmetic.H ((string) valueStack[reduceTop - 2].Text);
+						{ base.Arithmetic.EmitConst ((string) valueStack[reduceTop - 2].Text);
 								 break;					}
 					case 160:
-						{ base.References.X ();
+						{ base.References.WriteExitFor ();
 								 break;					}
 					case 161:
-						{ base.References.Y (valueStack[reduceTop - 1]);
+						{ base.References.WriteForStatement (valueStack[reduceTop - 1]);
 								 break;					}
 					case 162:
 						{ valueStack[reduceTop - 3].IsResolved = true;
-				 base.References.Y (valueStack[reduceTop-3]);
+				 base.References.WriteForStatement (valueStack[reduceTop-3]);
 								 break;					}
 					case 164:
 						{ base.ExecutionScope = valueStack[reduceTop - 3];
 								 break;					}
 					case 165:
 						{ base.ExecutionScope = valueStack[reduceTop];
-								 base.Arithmetic.I ((string) valueStack[reduceTop].Text, false);
+								 base.Arithmetic.EmitIdentifierReference ((string) valueStack[reduceTop].Text, false);
 								 break;					}
 					case 166:
-						{ base.References.AB ();
+						{ base.References.WriteNextStatement ();
 								 break;					}
 					case 167:
-						{ base.Arithmetic.I ((string) valueStack[reduceTop-2].Text, false);
-				 base.References.BB (valueStack[reduceTop-2]);
+						{ base.Arithmetic.EmitIdentifierReference ((string) valueStack[reduceTop-2].Text, false);
+				 base.References.WriteForEachStatement (valueStack[reduceTop-2]);
 								 break;					}
 					case 168:
-						{ base.References.CB ();
+						{ base.References.WriteEndIf ();
 								 break;					}
 					case 175:
-						{ base.References.DB ();
+						{ base.References.WriteIfStatement ();
 								 break;					}
 					case 181:
-						{ base.References.EB ();
+						{ base.References.WriteElseIf ();
 								 break;					}
 					case 182:
-						{ base.References.FB ();
+						{ base.References.WriteElse ();
 								 break;					}
 					case 183:
-						{ base.References.CB ();
+						{ base.References.WriteEndIf ();
 								 break;					}
 					case 189:
-						{ base.References.GB ();
+						{ base.References.ExpressionHelpers ();
 								 break;					}
 					case 194:
-						{ base.References.HB ();
+						{ base.References.WriteLoopEnd ();
 								 break;					}
 					case 195:
-						{ base.References.IB ();
+						{ base.References.WriteLoopWhile ();
 								 break;					}
 					case 196:
-						{ base.References.JB ();
+						{ base.References.WriteLoopUntil ();
 								 break;					}
 					case 197:
-						{ base.References.MB ();
+						{ base.References.WriteDoWhile ();
 								 break;					}
 					case 198:
-						{ base.References.MB ();
+						{ base.References.WriteDoWhile ();
 								 break;					}
 					case 199:
-						{ base.References.KB ();
+						{ base.References.WriteDoUntil ();
 								 break;					}
 					case 200:
-						{ base.References.KB ();
+						{ base.References.WriteDoUntil ();
 								 break;					}
 					case 201:
-						{ base.References.LB ();
+						{ base.References.WriteDoLoop ();
 								 break;					}
 					case 202:
-						{ base.References.LB ();
+						{ base.References.WriteDoLoop ();
 								 break;					}
 					case 204:
-						{ base.References.OB ();
+						{ base.References.WriteWendStatement ();
 								 break;					}
 					case 205:
-						{ base.References.NB ();
+						{ base.References.WriteWhile ();
 								 break;					}
 					case 206:
-						{ base.References.NB ();
+						{ base.References.WriteWhile ();
 								 break;					}
 					case 210:
-						{ base.References.K ();
+						{ base.References.WriteExitFunctionOrSub ();
 								 break;					}
 					case 211:
-						{ base.Arithmetic.K (true);
+						{ base.Arithmetic.EmitEndSub (true);
 								 break;					}
 					case 214:
 						{ declaring = false;
@@ -714,24 +714,24 @@ public class Parser : TranslationContext
 								 break;					}
 					case 216:
 						{ declaring = false;
-				 CodeContext.Results.B ();
+				 CodeContext.Results.PopScope ();
 								 break;					}
 					case 217:
-						{ base.Arithmetic.J (valueStack[reduceTop], true, 0);
+						{ base.Arithmetic.EmitSubCall (valueStack[reduceTop], true, 0);
 				 // declaring stays true until an end-of-declaration rule resets it. Identifier
 				 // rules 90 and 91 read it to tell declarations from uses.
 				 declaring = true;
 								 break;					}
 					case 218:
-						{ base.Arithmetic.J (valueStack[reduceTop], true, modifiers);
+						{ base.Arithmetic.EmitSubCall (valueStack[reduceTop], true, modifiers);
 				 declaring = true;
 				 modifiers = 0;
 								 break;					}
 					case 222:
-						{ base.References.K ();
+						{ base.References.WriteExitFunctionOrSub ();
 								 break;					}
 					case 223:
-						{ base.Arithmetic.K (false);
+						{ base.Arithmetic.EmitEndSub (false);
 								 break;					}
 					case 226:
 						{ declaring = false;
@@ -741,52 +741,52 @@ public class Parser : TranslationContext
 								 break;					}
 					case 228:
 						{ declaring = false;
-				 CodeContext.Results.B ();
+				 CodeContext.Results.PopScope ();
 								 break;					}
 					case 229:
-						{ base.Arithmetic.J (valueStack[reduceTop], false, 0);
+						{ base.Arithmetic.EmitSubCall (valueStack[reduceTop], false, 0);
 				 declaring = true;
 								 break;					}
 					case 230:
-						{ base.Arithmetic.J (valueStack[reduceTop], false, modifiers);
+						{ base.Arithmetic.EmitSubCall (valueStack[reduceTop], false, modifiers);
 				 declaring = true;
 				 modifiers = 0;
 								 break;					}
 					case 231:
-						{ base.References.PB ((string) valueStack[reduceTop].Text);
+						{ base.References.WriteErase ((string) valueStack[reduceTop].Text);
 								 break;					}
 					case 238:
-						{ base.References.QB ();
+						{ base.References.WriteSelectCase ();
 								 break;					}
 					case 240:
-						{ base.References.SB ();
+						{ base.References.WriteCaseElse ();
 								 break;					}
 					case 241:
-						{ base.References.RB ();
+						{ base.References.WriteCaseClause ();
 								 break;					}
 					case 242:
-						{ base.References.RB ();
+						{ base.References.WriteCaseClause ();
 								 break;					}
 					case 243:
-						{ base.References.TB ();
+						{ base.References.WriteEndSelect ();
 								 break;					}
 					case 244:
-						{ base.References.UB ();
+						{ base.References.ErrorMessages ();
 								 break;					}
 					case 245:
-						{ base.References.VB ();
+						{ base.References.WriteOnErrorGoto0 ();
 								 break;					}
 					case 248:
-						{ base.Arithmetic.L ((string) valueStack[reduceTop - 1].Text);
+						{ base.Arithmetic.BeginSubDeclaration ((string) valueStack[reduceTop - 1].Text);
 								 break;					}
 					case 249:
-						{ base.Arithmetic.L ((string) valueStack[reduceTop - 1].Text);
+						{ base.Arithmetic.BeginSubDeclaration ((string) valueStack[reduceTop - 1].Text);
 								 break;					}
 					case 250:
-						{ base.Arithmetic.M ();
+						{ base.Arithmetic.EmitEndScope ();
 								 break;					}
 					case 255:
-						{ base.References.BC ();
+						{ base.References.WriteExitProperty ();
 								 break;					}
 					case 256:
 						{ declaring = true;
@@ -795,7 +795,7 @@ public class Parser : TranslationContext
 						{ declaring = true;
 								 break;					}
 					case 258:
-						{ base.Arithmetic.K (false);
+						{ base.Arithmetic.EmitEndSub (false);
 								 break;					}
 					case 259:
 						{ declaring = false;
@@ -807,31 +807,31 @@ public class Parser : TranslationContext
 						{ declaring = false;
 								 break;					}
 					case 262:
-						{ base.Arithmetic.N ((string) valueStack[reduceTop].Text, OpFlagSigned, modifiers);
+						{ base.Arithmetic.EmitPropertyAccess ((string) valueStack[reduceTop].Text, OpFlagSigned, modifiers);
 						 modifiers = 0;
 								 break;					}
 					case 264:
-						{ base.Arithmetic.N ((string) valueStack[reduceTop].Text, OpFlagTyped, modifiers);
+						{ base.Arithmetic.EmitPropertyAccess ((string) valueStack[reduceTop].Text, OpFlagTyped, modifiers);
 						 modifiers = 0;
 								 break;					}
 					case 265:
 						{ declaring = false;
 								 break;					}
 					case 267:
-						{ base.Arithmetic.N ((string) valueStack[reduceTop].Text, OpFlagIndex, modifiers);
+						{ base.Arithmetic.EmitPropertyAccess ((string) valueStack[reduceTop].Text, OpFlagIndex, modifiers);
 						 modifiers = 0;
 								 break;					}
 					case 268:
 						{ declaring = false;
 								 break;					}
 					case 270:
-						{ base.References.WB ();
+						{ base.References.WriteRandomize ();
 								 break;					}
 					case 271:
-						{ base.References.WB ();
+						{ base.References.WriteRandomize ();
 								 break;					}
 					case 272:
-						{ base.References.XB ();
+						{ base.References.WriteRandomizeWithSeed ();
 								 break;					}
 				}
 		  }

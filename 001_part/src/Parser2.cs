@@ -111,7 +111,7 @@ public class Parser2: ParserBase
         // The scanner is handed this parser before Parse runs, so it can write token values into
         // RootValue while the parse is under way.
         Scanner parser = new Scanner(tokens, false);
-        parser.JB(this);
+        parser.Attach(this);
         Parse(parser);
         parser = null;
         // Parse returns 0 or 1, and that result is thrown away here. Callers learn about syntax
@@ -172,7 +172,7 @@ public class Parser2: ParserBase
                         // from the scanner is turned into 0, and 0 stands for end of input.
                         if (lookahead < 0)
                         {
-                            lookahead = token = scanner.DB();
+                            lookahead = token = scanner.NextToken();
                             if (token < 0)
                                 lookahead = 0;
                         }
@@ -211,7 +211,7 @@ public class Parser2: ParserBase
                     {
                         if (lookahead < 0)
                         {
-                            lookahead = token = scanner.DB();
+                            lookahead = token = scanner.NextToken();
                             if (token < 0)
                                 lookahead = 0;
                         }
@@ -349,17 +349,17 @@ public class Parser2: ParserBase
                         Statements.WriteIndentOnly();
                         break;
                     case 40:
-                        Host.CurrentFrame.A(0);
+                        Host.CurrentFrame.PushScope(0);
                         break;
                     // The argument list counter stores a count as Rank, and the frame is given
                     // count + 1.
                     case 41:
                         Statements.WriteSpacedOperands(yyvaluestack[zv - 1].Rank);
-                        Host.CurrentFrame.A(yyvaluestack[zv - 1].Rank + 1);
+                        Host.CurrentFrame.PushScope(yyvaluestack[zv - 1].Rank + 1);
                         break;
                     case 42:
                         Statements.WriteSpacedOperandsIfAny(yyvaluestack[zv - 1].Rank);
-                        Host.CurrentFrame.A(Host.CurrentFrame.B() + yyvaluestack[zv - 1].Rank);
+                        Host.CurrentFrame.PushScope(Host.CurrentFrame.PopScope() + yyvaluestack[zv - 1].Rank);
                         break;
                     // Builds a count of list items: Rank starts at 0 and each extra item adds 1.
                     // For example, three items give Rank 2, which the rules above turn into frame
@@ -467,18 +467,18 @@ public class Parser2: ParserBase
                         Emitter.EmitNull();
                         break;
                     case 83:
-                        Host.CurrentFrame.D(0);
+                        Host.CurrentFrame.PushArgCount(0);
                         break;
                     case 84:
-                        Host.CurrentFrame.D(0);
-                        Host.CurrentFrame.A(0);
+                        Host.CurrentFrame.PushArgCount(0);
+                        Host.CurrentFrame.PushScope(0);
                         break;
                     case 85:
-                        Host.CurrentFrame.D(Host.CurrentFrame.E());
+                        Host.CurrentFrame.PushArgCount(Host.CurrentFrame.PopArgCount());
                         break;
                     case 86:
-                        Host.CurrentFrame.D(Host.CurrentFrame.E());
-                        Host.CurrentFrame.A(0);
+                        Host.CurrentFrame.PushArgCount(Host.CurrentFrame.PopArgCount());
+                        Host.CurrentFrame.PushScope(0);
                         break;
                     case 87:
                         Designators.EmitMemberInvocation(yyvaluestack[zv]);
@@ -773,7 +773,7 @@ public class Parser2: ParserBase
                         break;
                     case 216:
                         inProcedure = false;
-                        Host.CurrentFrame.B();
+                        Host.CurrentFrame.PopScope();
                         break;
                     // The procedure header is written first, and inProcedure is set only after
                     // that, so the header's own name is not treated as a procedure-local name.
@@ -800,7 +800,7 @@ public class Parser2: ParserBase
                         break;
                     case 228:
                         inProcedure = false;
-                        Host.CurrentFrame.B();
+                        Host.CurrentFrame.PopScope();
                         break;
                     case 229:
                         Declarations.EmitSubroutineCall(yyvaluestack[zv], false, 0);

@@ -13,6 +13,10 @@ public class ParserBase
     public StatementEmitter Designators;
     public ScriptTranslator Statements;
     public VbConstantResolver ErrorReporter;
+    static ParserBase()
+    {
+        ParserTablesData.Fill();
+    }
     /// <summary>
     /// Drops every reference so that the translators, which point back at this parser, stop being
     /// reachable once a parse has finished.

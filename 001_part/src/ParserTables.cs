@@ -115,7 +115,7 @@ public class ParserTables : ParserBase {
         // the parse runs.
         Initialize(converter);
         Scanner scanner = new Scanner(tokens, true);
-        scanner.JB(this);
+        scanner.Attach(this);
         Parse(scanner);
         scanner = null;
         ResetFields();
@@ -160,7 +160,7 @@ public class ParserTables : ParserBase {
                 // only when CheckTable confirms that the target state belongs to that token.
                 if (action > ShiftLimit) {
                     if (lookahead < 0) {
-                        lookahead = token = scanner.DB();
+                        lookahead = token = scanner.NextToken();
                         // A negative token from the scanner is treated as end of input, 0.
                         if (token < 0) lookahead = 0;
                     }
@@ -187,7 +187,7 @@ public class ParserTables : ParserBase {
                 // negative token.
                 if ((action = DefaultActions[state]) == -2) {
                     if (lookahead < 0) {
-                        lookahead = token = scanner.DB();
+                        lookahead = token = scanner.NextToken();
                         if (token < 0) lookahead = 0;
                     }
 
@@ -277,36 +277,36 @@ public class ParserTables : ParserBase {
                 switch(rule)
                 {
 				  case 40:
-				    Declarations.A();
+				    Declarations.EnableDirtyFlag();
 				    break;
 				  case 91:
 				    // topValue indexes the last symbol of the reduced rule, so topValue - 2
 				    // reaches two symbols back.
-				    Declarations.IB(values[topValue].Text, declarationFlag);
+				    Declarations.DeclareDefaultInstance(values[topValue].Text, declarationFlag);
 				    break;
 				  case 138:
-				    Declarations.FB(values[topValue].Text);
+				    Declarations.DeclareHiddenVariable(values[topValue].Text);
 				    break;
 				  case 139:
-				    Declarations.FB(values[topValue - 2].Text);
+				    Declarations.DeclareHiddenVariable(values[topValue - 2].Text);
 				    break;
 				  case 140:
-				    Declarations.FB(values[topValue - 3].Text);
+				    Declarations.DeclareHiddenVariable(values[topValue - 3].Text);
 				    break;
 				  case 141:
-				    Declarations.FB(values[topValue].Text);
+				    Declarations.DeclareHiddenVariable(values[topValue].Text);
 				    break;
 				  case 142:
-				    Declarations.FB(values[topValue - 2].Text);
+				    Declarations.DeclareHiddenVariable(values[topValue - 2].Text);
 				    break;
 				  case 143:
-				    Declarations.FB(values[topValue - 3].Text);
+				    Declarations.DeclareHiddenVariable(values[topValue - 3].Text);
 				    break;
 				  case 155:
-				    Declarations.GB(values[topValue - 2].Text);
+				    Declarations.DeclareArrayField(values[topValue - 2].Text);
 				    break;
 				  case 156:
-				    Declarations.GB(values[topValue - 2].Text);
+				    Declarations.DeclareArrayField(values[topValue - 2].Text);
 				    break;
 				  case 168:
 				  case 194:
@@ -329,11 +329,11 @@ public class ParserTables : ParserBase {
 				  case 218:
 				    // declarationFlag is set once a declared name is recorded, and cleared by the
 				    // rules that end that declaration.
-				    Declarations.JB(values[topValue].Text, true);
+				    Declarations.DeclareProcedure(values[topValue].Text, true);
 				    declarationFlag = true;
 				    break;
 				  case 219:
-				    Declarations.JB(values[topValue].Text, true);
+				    Declarations.DeclareProcedure(values[topValue].Text, true);
 				    declarationFlag = true;
 				    break;
 				  case 220:
@@ -357,18 +357,18 @@ public class ParserTables : ParserBase {
 				    declarationFlag = false;
 				    break;
 				  case 230:
-				    Declarations.JB(values[topValue].Text, false);
+				    Declarations.DeclareProcedure(values[topValue].Text, false);
 				    declarationFlag = true;
 				    break;
 				  case 231:
-				    Declarations.JB(values[topValue].Text, false);
+				    Declarations.DeclareProcedure(values[topValue].Text, false);
 				    declarationFlag = true;
 				    break;
 				  case 249:
-				    Declarations.HB(values[topValue - 1].Text);
+				    Declarations.DeclareClassInstance(values[topValue - 1].Text);
 				    break;
 				  case 250:
-				    Declarations.HB(values[topValue - 1].Text);
+				    Declarations.DeclareClassInstance(values[topValue - 1].Text);
 				    break;
 				  case 251:
                     Host.Symbols.PopScope();
@@ -394,13 +394,13 @@ public class ParserTables : ParserBase {
 				    declarationFlag = false;
 				    break;
 				  case 263:
-				    Declarations.KB(values[topValue].Text, Parser2.ParseConstant61);
+				    Declarations.BlockFrame(values[topValue].Text, Parser2.ParseConstant61);
 				    declarationFlag = true;
 				    break;
 				  case 264:
 				    break;
 				  case 265:
-				    Declarations.KB(values[topValue].Text, Parser2.ParseConstant62);
+				    Declarations.BlockFrame(values[topValue].Text, Parser2.ParseConstant62);
 				    declarationFlag = true;
 				    break;
 				  case 266:
@@ -409,7 +409,7 @@ public class ParserTables : ParserBase {
 				  case 267:
 				    break;
 				  case 268:
-				    Declarations.KB(values[topValue].Text, Parser2.ParseConstant41);
+				    Declarations.BlockFrame(values[topValue].Text, Parser2.ParseConstant41);
 				    declarationFlag = true;
 				    break;
 				  case 269:

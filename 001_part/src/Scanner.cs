@@ -65,7 +65,7 @@ public class Scanner : CodeLexer
 	public void LoadCurrentBlock()
  {
 		SourceBlock firefilm = (SourceBlock )(blocks[blockIndex]);
-		converter.BodyWriter.I(firefilm);
+		converter.BodyWriter.SetBlock(firefilm);
 
 		fileName = firefilm.FileName;
 		// Start with the block's line number and column 0 for each line.
@@ -82,7 +82,7 @@ public class Scanner : CodeLexer
 				// records the highest mode already run.
 				if (film.Order < converter.Mode) 
 				{
-					converter.Source.TB(film);
+					converter.Source.RemoveChild(film);
 					// ExpiredException ends the conversion. Any other failure is recorded through
 					// SetNamespace, and the file still counts as done for this mode.
 					try
@@ -90,15 +90,15 @@ public class Scanner : CodeLexer
 						film.Order = converter.Mode;
 						switch(converter.Mode)
 						{
-							case 0:film.EnsureTarget().IB();
+							case 0:film.EnsureTarget().RunPendingNodes();
 								break;
-							case 1:film.EnsureTarget().JB();
+							case 1:film.EnsureTarget().RunSecondaryNodes();
 								break;
-							case 2:film.EnsureTarget().KB();
+							case 2:film.EnsureTarget().RunEngineNodes();
 								break;
-							case 3:film.EnsureTarget().LB();
+							case 3:film.EnsureTarget().RunFinalNodes();
 								break;
-							case 4:film.EnsureTarget().MB();
+							case 4:film.EnsureTarget().FinishUpgrade();
 								break;
 						}
 					}
@@ -110,10 +110,10 @@ public class Scanner : CodeLexer
 					{
 						converter.SetNamespace("cs:vblexer.cs: 92: " + e.Message + " : " + e.StackTrace);
 					}
-					converter.Source.UB(film);
+					converter.Source.InsertChild(film);
 				}
 				 
-				 SymbolNode dc = converter.Symbols.mq;
+				 SymbolNode dc = converter.Symbols.CurrentScope;
 				if (dc != null)
 				{
 					// The include block at d is replaced by the target's blocks. Inserting from
@@ -121,7 +121,7 @@ public class Scanner : CodeLexer
 					// with blocks X, Y becomes [A, X, Y, B].
 					int d = blockIndex;
 					blocks.RemoveAt(d);
-					System.Collections.ArrayList arrayList1 = film.Target.hr();
+					System.Collections.ArrayList arrayList1 = film.Target.GetCommonNodes();
 					if (arrayList1 != null)
 					{
 						for (int j = arrayList1.Count; j > 0; j--)
@@ -185,8 +185,8 @@ Read the next token from the input stream.
 		
 		// Both value fields are reset on every call; only tokens that carry text or a literal set
 		// them again.
-		parser.RootValue.xx = null;			// used for variable tokens
-		parser.RootValue.F = false;			// literal flag for constant tokens
+		parser.RootValue.Text = null;			// used for variable tokens
+		parser.RootValue.IsComplete = false;			// literal flag for constant tokens
 		lineContinued = false;
 
 		lastToken = ReadNextToken();
@@ -194,18 +194,18 @@ Read the next token from the input stream.
 		{			
 			// For a comment token the rest of the line is its value, and that line is counted
 			// here.
-			parser.RootValue.xx = ReadToEndOfLine().Trim();
+			parser.RootValue.Text = ReadToEndOfLine().Trim();
 			lineStart++;
 		}
 
 		if(lineContinued)
 		{
 			lineContinued = false;
-			if(parser.RootValue.F)
+			if(parser.RootValue.IsComplete)
 			{
 				// A literal that follows a line continuation keeps its line break in the output,
 				// indented one unit past the current indent.
-				parser.RootValue.xx = "\r\n" + converter.Indent + converter.IndentUnit + parser.RootValue.xx;
+				parser.RootValue.Text = "\r\n" + converter.Indent + converter.IndentUnit + parser.RootValue.Text;
 			}
 		}
 
@@ -259,7 +259,7 @@ Read the next token from the input stream.
 			if (ch == '#')
 			{
 				string s1 = SliceFrom(start).Trim();
-				parser.RootValue.xx = s1;
+				parser.RootValue.Text = s1;
 				return Parser2.ParseConstant67;
 			}
 		}
@@ -274,7 +274,7 @@ Read the next token from the input stream.
 			{
 				Unread();
 			}
-			parser.RootValue.xx = SliceFrom(start);
+			parser.RootValue.Text = SliceFrom(start);
 			return Parser2.ParseConstant50;
 		}
 
@@ -284,7 +284,7 @@ Read the next token from the input stream.
 			
 			try
 			{
-				parser.RootValue.xx = ReadSymbol();
+				parser.RootValue.Text = ReadSymbol();
 			}
 			catch
 			{
@@ -297,7 +297,7 @@ Read the next token from the input stream.
 			}
             // ParseConstant35 is the token for "public". After it, "default" is a modifier only
             // when Sub, Function or Property follows; otherwise it is a plain identifier.
-            if (lastToken == Parser2.ParseConstant35 && parser.RootValue.xx.ToLower().Equals("default"))
+            if (lastToken == Parser2.ParseConstant35 && parser.RootValue.Text.ToLower().Equals("default"))
             {
                 string subType = PeekToken();
                 if (IsProcedureKeyword(subType))
@@ -310,28 +310,28 @@ Read the next token from the input stream.
                 }
             }
             
-			return LookupKeywordToken(parser.RootValue.xx);
+			return LookupKeywordToken(parser.RootValue.Text);
 
 		}
 
 		if (IsDigit(ch))
 		{
 			Unread();
-			parser.RootValue.xx = ReadNumericLiteral();
+			parser.RootValue.Text = ReadNumericLiteral();
 
 			// A decimal point directly before the exponent gets a zero: "1.e5" becomes "1.0e5".
 			// Likewise "5." becomes "5.0" below.
-			int ie = parser.RootValue.xx.ToLower().IndexOf(".e");
+			int ie = parser.RootValue.Text.ToLower().IndexOf(".e");
 			string speciliString;
 			if(ie != -1)
 			{
-				speciliString = parser.RootValue.xx.Substring(0, ie + 1);
+				speciliString = parser.RootValue.Text.Substring(0, ie + 1);
 				speciliString += "0";
-				speciliString += parser.RootValue.xx.Substring(ie + 1);
-				parser.RootValue.xx = speciliString;
+				speciliString += parser.RootValue.Text.Substring(ie + 1);
+				parser.RootValue.Text = speciliString;
 			}	
 
-			string d = parser.RootValue.xx;
+			string d = parser.RootValue.Text;
 			double r = 0;
 			try
 			{
@@ -341,20 +341,20 @@ Read the next token from the input stream.
 			{
 			}
 			
-			if (parser.RootValue.xx.IndexOf(".") != -1)
+			if (parser.RootValue.Text.IndexOf(".") != -1)
 			{
-				parser.RootValue.C = MemberFlags.Double;
+				parser.RootValue.Kind = MemberFlags.Double;
 			}
 			else if(!(r > Double.MaxValue))
 			{
-				parser.RootValue.C = MemberFlags.Int32;
+				parser.RootValue.Kind = MemberFlags.Int32;
 			}
 
-			parser.RootValue.F = true;
+			parser.RootValue.IsComplete = true;
 
-			if (parser.RootValue.xx.EndsWith("."))
+			if (parser.RootValue.Text.EndsWith("."))
 			{
-				parser.RootValue.xx = parser.RootValue.xx + "0";
+				parser.RootValue.Text = parser.RootValue.Text + "0";
 			}
 			
 			return Parser2.ParseConstant51;
@@ -370,9 +370,9 @@ Read the next token from the input stream.
 			{
 				Unread();
 				Unread();
-				parser.RootValue.xx = ReadNumericLiteral();
-				parser.RootValue.C = MemberFlags.Double;
-				parser.RootValue.F = true;
+				parser.RootValue.Text = ReadNumericLiteral();
+				parser.RootValue.Kind = MemberFlags.Double;
+				parser.RootValue.IsComplete = true;
 				return Parser2.ParseConstant51;
 			}
 
@@ -422,9 +422,9 @@ Read the next token from the input stream.
 
 					int i = System.Convert.ToInt32(d, 8);
 
-					parser.RootValue.xx = i.ToString();
-					parser.RootValue.C = MemberFlags.Int32;
-					parser.RootValue.F = true;
+					parser.RootValue.Text = i.ToString();
+					parser.RootValue.Kind = MemberFlags.Int32;
+					parser.RootValue.IsComplete = true;
 					return Parser2.ParseConstant51;
 				}
 			}
@@ -440,9 +440,9 @@ Read the next token from the input stream.
 				else
 				{
 					Unread();
-					parser.RootValue.xx = "0x" + ReadHexNumber();
-					parser.RootValue.C = MemberFlags.Int32;
-					parser.RootValue.F = true;
+					parser.RootValue.Text = "0x" + ReadHexNumber();
+					parser.RootValue.Kind = MemberFlags.Int32;
+					parser.RootValue.IsComplete = true;
 					return Parser2.ParseConstant51;
 				}
 			}
@@ -478,9 +478,9 @@ Read the next token from the input stream.
 		if (ch == '"')
 		{
 			Unread();
-			parser.RootValue.xx = ConvertStringLiteral(ReadSymbol());
-			parser.RootValue.C = MemberFlags.String;
-			parser.RootValue.F = true;
+			parser.RootValue.Text = ConvertStringLiteral(ReadSymbol());
+			parser.RootValue.Kind = MemberFlags.String;
+			parser.RootValue.IsComplete = true;
 			return Parser2.ParseConstant57;
 		}
 
@@ -754,6 +754,6 @@ Calculates the current line position plus 1.
 
 	public string ReadNull()
  {
-		return converter.Source.CB();
+		return converter.Source.GetFilePath();
 	}
 }

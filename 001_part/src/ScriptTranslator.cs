@@ -45,12 +45,12 @@ public class ScriptTranslator
     public void WriteSpacedOperands(int Level)
     {
         Level++;
-        ValueNode Node = mBuilder.CurrentFrame.O(1);
+        ValueNode Node = mBuilder.CurrentFrame.PopNodes(1);
         for(int i = 0; i < Level; i++)
         {
-            mBuilder.CurrentFrame.K(" ", TypeMappings.FloatMapping);
+            mBuilder.CurrentFrame.AddText(" ", TypeMappings.FloatMapping);
         }
-        mBuilder.CurrentFrame.K(Node);
+        mBuilder.CurrentFrame.AddNode(Node);
     }
 
     /// <summary>
@@ -63,12 +63,12 @@ public class ScriptTranslator
         {
             return;
         }
-        ValueNode Node = mBuilder.CurrentFrame.O(1);
+        ValueNode Node = mBuilder.CurrentFrame.PopNodes(1);
         for(int i = 0; i < Level; i++)
         {
-            mBuilder.CurrentFrame.K(" ", TypeMappings.FloatMapping);
+            mBuilder.CurrentFrame.AddText(" ", TypeMappings.FloatMapping);
         }
-        mBuilder.CurrentFrame.K(Node);
+        mBuilder.CurrentFrame.AddNode(Node);
     }
 
     /// <summary>
@@ -99,15 +99,15 @@ public class ScriptTranslator
         // IsArray cleared, so the array's own type stays unchanged.
         if(v.IsArrayKnown() && v.Kind == SymbolTable.KindNone)
         {
-            mBuilder.CurrentFrame.H();
+            mBuilder.CurrentFrame.BuildIndexList();
             TypeReference tElement = v.ResultType.Clone();
             tElement.IsArray = false;
-            mBuilder.CurrentFrame.K(v.Name, tElement);
+            mBuilder.CurrentFrame.AddText(v.Name, tElement);
             return;
         }
         // The argument lists pending on the frame. The first pop is the innermost list, meaning
         // the procedure's own arguments.
-        Stack tArguments = mBuilder.CurrentFrame.P();
+        Stack tArguments = mBuilder.CurrentFrame.DetachNodes();
         TypeReference tResult = TypeMappings.DefaultMapping;
         // For a function or sub, each declared parameter is paired with the argument in the same
         // position. Parameter types widen from the argument types, and links are recorded so a
@@ -177,7 +177,7 @@ public class ScriptTranslator
                     tNode = tNode.GetNext();
                 }
             }
-            mBuilder.CurrentFrame.K(v.Name, tResult);
+            mBuilder.CurrentFrame.AddText(v.Name, tResult);
             return;
         }
         // A bare reference to the Request object yields a string value.
@@ -229,12 +229,12 @@ public class ScriptTranslator
                 }
             }
         }
-        mBuilder.CurrentFrame.K(v.Name, tResult);
+        mBuilder.CurrentFrame.AddText(v.Name, tResult);
     }
 
     /// <summary>
     /// Performs only the parameter-type inference step of TranslateAssignment, using the argument
-    /// list counted by B(). No text is emitted. Unlike TranslateAssignment, it does not stop when
+    /// list counted by PopScope(). No text is emitted. Unlike TranslateAssignment, it does not stop when
     /// the arguments run out first.
     /// </summary>
     public void ApplyParameterTypes(String Name)
@@ -244,8 +244,8 @@ public class ScriptTranslator
         {
             return;
         }
-        int tCount = mBuilder.CurrentFrame.B();
-        ValueNode tNode = mBuilder.CurrentFrame.O(tCount);
+        int tCount = mBuilder.CurrentFrame.PopScope();
+        ValueNode tNode = mBuilder.CurrentFrame.PopNodes(tCount);
         if(v.Kind == SymbolTable.KindPending || v.Kind == SymbolTable.KindVoid)
         {
             SymbolNode tSource = null;
@@ -322,10 +322,10 @@ public class ScriptTranslator
             {
                 if(mBuilder.CanNest)
                 {
-                    ((MemberWriter2)tCurrent.Owner).ReferenceCount = 1;
+                    ((MemberWriter2)tCurrent.sub).ReferenceCount = 1;
                     return;
                 }
-                ((MemberWriter2)tCurrent.Owner).ReferenceCount = 2;
+                ((MemberWriter2)tCurrent.sub).ReferenceCount = 2;
                 return;
             }
         }
@@ -333,10 +333,10 @@ public class ScriptTranslator
         {
             if(mBuilder.CanNest)
             {
-                ((MemberWriter2)tCurrent.Owner).ReferenceCount = 1;
+                ((MemberWriter2)tCurrent.sub).ReferenceCount = 1;
                 return;
             }
-            ((MemberWriter2)tCurrent.Owner).ReferenceCount = 2;
+            ((MemberWriter2)tCurrent.sub).ReferenceCount = 2;
         }
     }
 
@@ -354,7 +354,7 @@ public class ScriptTranslator
             v.ScopeLevel = 0;
             v.Kind = SymbolTable.KindNone;
         }
-        ValueNode tNode = mBuilder.CurrentFrame.O(1);
+        ValueNode tNode = mBuilder.CurrentFrame.PopNodes(1);
         if(IsTyped)
         {
             global::ConversionHelpers.ResolveMemberAccess(tNode);
@@ -400,10 +400,10 @@ public class ScriptTranslator
     public void InferBinaryResultType(String Name)
     {
         SymbolNode v = mBuilder.Symbols.Lookup(Name);
-        ValueNode tLeft = mBuilder.CurrentFrame.O(2);
+        ValueNode tLeft = mBuilder.CurrentFrame.PopNodes(2);
         // Pops the second operand, leaving the first in tLeft and the second reachable through
         // GetNext.
-        mBuilder.CurrentFrame.O(1);
+        mBuilder.CurrentFrame.PopNodes(1);
         TypeReference tLeftType = tLeft.GetTypeInfo();
         TypeReference tRightType = tLeft.GetNext().GetTypeInfo();
         MemberFlags tLeftKind = tLeftType.Kind;
@@ -471,8 +471,8 @@ public class ScriptTranslator
     public void InferTernaryResultType(String Name)
     {
         SymbolNode v = mBuilder.Symbols.Lookup(Name);
-        ValueNode tFirst = mBuilder.CurrentFrame.O(3);
-        mBuilder.CurrentFrame.O(1);
+        ValueNode tFirst = mBuilder.CurrentFrame.PopNodes(3);
+        mBuilder.CurrentFrame.PopNodes(1);
         TypeReference tFirstType = tFirst.GetTypeInfo();
         TypeReference tSecondType = tFirst.GetNext().GetTypeInfo();
         TypeReference tThirdType = tFirst.GetNext().GetNext().GetTypeInfo();
@@ -537,7 +537,7 @@ public class ScriptTranslator
     /// </summary>
     public void InferTypeOfOperand(String Name)
     {
-        ValueNode tNode = mBuilder.CurrentFrame.O(1);
+        ValueNode tNode = mBuilder.CurrentFrame.PopNodes(1);
         TypeReference tType = tNode.GetTypeInfo();
         SymbolNode v = mBuilder.Symbols.Lookup(Name);
         if(v == null)
@@ -638,17 +638,17 @@ public class ScriptTranslator
 
     /// <summary>
     /// Fallbacks for calls that cannot be resolved. The name is emitted as written, with the
-    /// frame's argument text from J() or F(), or with empty parentheses.
+    /// frame's argument text from BuildCallSuffix() or WrapInParens(), or with empty parentheses.
     /// </summary>
     private void WriteUnresolvedCall(ExprState Call)
     {
-        string tArguments = mBuilder.CurrentFrame.J();
+        string tArguments = mBuilder.CurrentFrame.BuildCallSuffix();
         mBuilder.BodyWriter.WriteOutput(mBuilder.Indent + Call.Text + tArguments + ";\r\n");
     }
 
     private void WriteUnresolvedFunction(ExprState Call)
     {
-        string tArguments = mBuilder.CurrentFrame.F();
+        string tArguments = mBuilder.CurrentFrame.WrapInParens();
         mBuilder.BodyWriter.WriteOutput(mBuilder.Indent + Call.Text + tArguments + ";\r\n");
     }
 
@@ -673,7 +673,7 @@ public class ScriptTranslator
                 if(tIndex != -1)
                 {
                     mMaker.Expressions.ConvertFunctionCall(tIndex, true);
-                    ValueNode tResult = mBuilder.CurrentFrame.O(1);
+                    ValueNode tResult = mBuilder.CurrentFrame.PopNodes(1);
                     mBuilder.BodyWriter.WriteOutput(mBuilder.Indent + tResult.GetText() + ";\r\n");
                     return;
                 }
@@ -681,7 +681,7 @@ public class ScriptTranslator
                 mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Call.Text }));
                 return;
             }
-            Stack tArguments = mBuilder.CurrentFrame.P();
+            Stack tArguments = mBuilder.CurrentFrame.DetachNodes();
             int tCount = 0;
             SymbolNode tParam = null;
             ValueNode tNode = null;
@@ -770,7 +770,7 @@ public class ScriptTranslator
             if(tIndex != -1)
             {
                 mMaker.Expressions.ConvertFunctionCall(tIndex, true);
-                ValueNode tResult = mBuilder.CurrentFrame.O(1);
+                ValueNode tResult = mBuilder.CurrentFrame.PopNodes(1);
                 mBuilder.BodyWriter.WriteOutput(mBuilder.Indent + tResult.GetText() + ";\r\n");
                 return;
             }
@@ -808,10 +808,10 @@ public class ScriptTranslator
                 }
                 return;
             }
-            int tCount = mBuilder.CurrentFrame.B();
+            int tCount = mBuilder.CurrentFrame.PopScope();
             int tParamCount = v.Entries.Count;
             SymbolNode tParam = null;
-            ValueNode tNode = mBuilder.CurrentFrame.O(tCount);
+            ValueNode tNode = mBuilder.CurrentFrame.PopNodes(tCount);
             String caller = "(";
             for(int i = 0; i < tParamCount; i++)
             {
@@ -861,12 +861,12 @@ public class ScriptTranslator
         {
             if(tCurrent.Context != null && object.ReferenceEquals(tCurrent.Context, v.Context))
             {
-                return ((MemberWriter2)tCurrent.Owner).Index;
+                return ((MemberWriter2)tCurrent.sub).Index;
             }
         }
         else if(v == tCurrent)
         {
-            return ((MemberWriter2)tCurrent.Owner).Index;
+            return ((MemberWriter2)tCurrent.sub).Index;
         }
         return false;
     }
@@ -884,20 +884,20 @@ public class ScriptTranslator
             SymbolNode v = mBuilder.Symbols.Lookup(Expression.Text);
             if(v == null)
             {
-                ValueNode tNode = mBuilder.CurrentFrame.O(1);
+                ValueNode tNode = mBuilder.CurrentFrame.PopNodes(1);
                 mBuilder.BodyWriter.WriteOutput(mBuilder.Indent + Expression.Text + " = " + tNode.GetText() + ";\r\n");
                 mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Expression.Text }));
                 return;
             }
             mBuilder.BodyWriter.RegisterMember(v);
-            ValueNode tValue = mBuilder.CurrentFrame.O(1);
+            ValueNode tValue = mBuilder.CurrentFrame.PopNodes(1);
             if(IsTyped)
             {
                 global::ConversionHelpers.ResolveMemberAccess(tValue);
             }
             if(IsSelfReference(v))
             {
-                MemberWriter2 tWriter = (MemberWriter2)mBuilder.Symbols.CurrentScope.Owner;
+                MemberWriter2 tWriter = (MemberWriter2)mBuilder.Symbols.CurrentScope.sub;
                 tWriter.ValueText = tValue.GetText();
             }
             else
@@ -935,7 +935,7 @@ public class ScriptTranslator
     public void TranslateOutputExpression()
     {
         String caller = "";
-        ValueNode tNode = mBuilder.CurrentFrame.O(1);
+        ValueNode tNode = mBuilder.CurrentFrame.PopNodes(1);
         global::ConversionHelpers.ResolveMemberAccess(tNode);
         if(mBuilder.Symbols.CurrentScope != null)
         {
@@ -958,7 +958,7 @@ public class ScriptTranslator
     /// <summary>
     /// Used for type tracking only, with no text written. The target is sealed when the assignment
     /// is typed. Only an array symbol takes the value's type, after dropping the top frame entry
-    /// via H().
+    /// via BuildIndexList().
     /// </summary>
     public void TranslateSetStatement(ExprState Expression, bool IsTyped)
     {
@@ -969,7 +969,7 @@ public class ScriptTranslator
             v.ScopeLevel = 0;
             v.Kind = SymbolTable.KindNone;
         }
-        ValueNode tNode = mBuilder.CurrentFrame.O(1);
+        ValueNode tNode = mBuilder.CurrentFrame.PopNodes(1);
         if(IsTyped)
         {
             global::ConversionHelpers.ResolveMemberAccess(tNode);
@@ -980,7 +980,7 @@ public class ScriptTranslator
         }
         if(v.IsArrayKnown())
         {
-            mBuilder.CurrentFrame.H();
+            mBuilder.CurrentFrame.BuildIndexList();
             v.Update(tNode.GetTypeInfo());
         }
     }
@@ -997,14 +997,14 @@ public class ScriptTranslator
         if(v == null)
         {
             mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Expression.Text }));
-            ValueNode tNode = mBuilder.CurrentFrame.O(1);
-            string tIndexes = mBuilder.CurrentFrame.F();
+            ValueNode tNode = mBuilder.CurrentFrame.PopNodes(1);
+            string tIndexes = mBuilder.CurrentFrame.WrapInParens();
             string tText = mBuilder.Indent + Expression.Text + tIndexes + " = " + tNode.GetText() + ";\r\n";
             mBuilder.BodyWriter.WriteOutput(tText);
             return;
         }
         mBuilder.BodyWriter.RegisterMember(v);
-        ValueNode tValue = mBuilder.CurrentFrame.O(1);
+        ValueNode tValue = mBuilder.CurrentFrame.PopNodes(1);
         if(IsTyped)
         {
             global::ConversionHelpers.ResolveMemberAccess(tValue);
@@ -1016,11 +1016,11 @@ public class ScriptTranslator
             tLine += mBuilder.ResolveReference(v);
             if(v.IsArrayKnown())
             {
-                tLine += mBuilder.CurrentFrame.G();
+                tLine += mBuilder.CurrentFrame.WrapInBrackets();
             }
             else
             {
-                tLine += mBuilder.CurrentFrame.J();
+                tLine += mBuilder.CurrentFrame.BuildCallSuffix();
             }
             tLine = tLine + " = " + global::ConversionHelpers.CoerceToTypeRef(tValue, v.ResultType) + ";\r\n";
             mBuilder.BodyWriter.WriteOutput(tLine);
@@ -1035,7 +1035,7 @@ public class ScriptTranslator
         {
             // The index list popped here becomes the first argument, and the assigned value is
             // chained after it as the second. The overload is then picked from that pair.
-            Stack tStack = mBuilder.CurrentFrame.P();
+            Stack tStack = mBuilder.CurrentFrame.DetachNodes();
             ValueNode tKey = (ValueNode)tStack.Pop();
             tKey.SetNext(tValue);
             int tBest = global::ConversionHelpers.BestOverloadIndex(tKey, tMethods);
@@ -1057,7 +1057,7 @@ public class ScriptTranslator
             caller = mBuilder.Indent;
             caller += mBuilder.ResolveReference(v);
             caller += ".Fields";
-            caller += mBuilder.CurrentFrame.G();
+            caller += mBuilder.CurrentFrame.WrapInBrackets();
             if(IsTyped)
             {
                 caller += ".Value";
@@ -1070,7 +1070,7 @@ public class ScriptTranslator
         {
             caller = mBuilder.Indent;
             caller += mBuilder.ResolveReference(v);
-            caller += mBuilder.CurrentFrame.G();
+            caller += mBuilder.CurrentFrame.WrapInBrackets();
             if(IsTyped)
             {
                 caller += ".Value";
@@ -1081,7 +1081,7 @@ public class ScriptTranslator
         }
         caller = mBuilder.Indent;
         caller += mBuilder.ResolveReference(v);
-        caller += mBuilder.CurrentFrame.G();
+        caller += mBuilder.CurrentFrame.WrapInBrackets();
         caller = caller + " = " + tValue.GetText() + ";\r\n";
         mBuilder.BodyWriter.WriteOutput(caller);
     }
@@ -1140,7 +1140,7 @@ public class ScriptTranslator
         int tDirection = 0;
         if(Loop.IsResolved)
         {
-            tStep = mBuilder.CurrentFrame.O(1);
+            tStep = mBuilder.CurrentFrame.PopNodes(1);
             if(tStep.IsFlagged)
             {
                 double d = tStep.GetNumericValue();
@@ -1153,7 +1153,7 @@ public class ScriptTranslator
         }
         // From and To are read as a pair after the optional step is popped, because the step was
         // pushed last.
-        ValueNode tRange = mBuilder.CurrentFrame.O(2);
+        ValueNode tRange = mBuilder.CurrentFrame.PopNodes(2);
         tRange.GetTypeInfo();
         tRange.GetNext().GetTypeInfo();
         if(Loop.IsResolved)
@@ -1226,7 +1226,7 @@ public class ScriptTranslator
         int tDirection = 0;
         if(Loop.IsResolved)
         {
-            tStep = mBuilder.CurrentFrame.O(1);
+            tStep = mBuilder.CurrentFrame.PopNodes(1);
             if(tStep.IsFlagged)
             {
                 double d = tStep.GetNumericValue();
@@ -1237,7 +1237,7 @@ public class ScriptTranslator
                 tDirection = 100;
             }
         }
-        ValueNode tRange = mBuilder.CurrentFrame.O(2);
+        ValueNode tRange = mBuilder.CurrentFrame.PopNodes(2);
         TypeReference tFromType = tRange.GetTypeInfo();
         TypeReference tToType = tRange.GetNext().GetTypeInfo();
         TypeReference tStepType = null;
@@ -1421,7 +1421,7 @@ public class ScriptTranslator
     /// </summary>
     public void TranslateForEach(ExprState Loop)
     {
-        mBuilder.CurrentFrame.O(1);
+        mBuilder.CurrentFrame.PopNodes(1);
         TypeDescriptor tCreator = new TypeDescriptor();
         tCreator.Id = ForMark;
         mBuilder.ScopeStack.Push(tCreator);
@@ -1436,7 +1436,7 @@ public class ScriptTranslator
         // Incremented before the name is built, so the first For Each in this translator uses
         // "__each1".
         mIndentLevel++;
-        ValueNode tCollection = mBuilder.CurrentFrame.O(1);
+        ValueNode tCollection = mBuilder.CurrentFrame.PopNodes(1);
         TypeReference tType = tCollection.GetTypeInfo();
         if(tType.TypeName != null && !tType.IsArray && global::ConversionHelpers.IsCookieType(tType.TypeName))
         {
@@ -1492,7 +1492,7 @@ public class ScriptTranslator
         string v;
         v = mBuilder.Indent;
 
-        ValueNode Node = mBuilder.CurrentFrame.O(1);
+        ValueNode Node = mBuilder.CurrentFrame.PopNodes(1);
 
         MemberFlags tCode = Node.GetKind();
 
@@ -1528,7 +1528,7 @@ public class ScriptTranslator
         String j = mBuilder.Indent.Substring(mBuilder.IndentUnit.Length);
         caller = j;
 
-        ValueNode v2 = mBuilder.CurrentFrame.O(1);
+        ValueNode v2 = mBuilder.CurrentFrame.PopNodes(1);
 
         caller = caller + "}\r\n";
         caller = caller + j + "else if( ";
@@ -1607,7 +1607,7 @@ public class ScriptTranslator
 
         String caller = mBuilder.Indent;
         caller += "} while(";
-        ValueNode node = mBuilder.CurrentFrame.O(1);
+        ValueNode node = mBuilder.CurrentFrame.PopNodes(1);
         MemberFlags tCode = node.GetKind();
         if(tCode == MemberFlags.Custom)
         {
@@ -1631,7 +1631,7 @@ public class ScriptTranslator
 
         String caller = mBuilder.Indent;
         caller += "} while(!(";
-        ValueNode node = mBuilder.CurrentFrame.O(1);
+        ValueNode node = mBuilder.CurrentFrame.PopNodes(1);
         MemberFlags tCode = node.GetKind();
         if(tCode == MemberFlags.Custom)
         {
@@ -1652,7 +1652,7 @@ public class ScriptTranslator
         mBuilder.ScopeStack.Push(v);
 
         String caller = mBuilder.Indent + "while(!(";
-        ValueNode node = mBuilder.CurrentFrame.O(1);
+        ValueNode node = mBuilder.CurrentFrame.PopNodes(1);
 
         MemberFlags tCode = node.GetKind();
         if(tCode == MemberFlags.Custom)
@@ -1691,7 +1691,7 @@ public class ScriptTranslator
         mBuilder.ScopeStack.Push(v);
 
         String caller = mBuilder.Indent + "while(";
-        ValueNode node = mBuilder.CurrentFrame.O(1);
+        ValueNode node = mBuilder.CurrentFrame.PopNodes(1);
 
         MemberFlags tCode = node.GetKind();
         if(tCode == MemberFlags.Custom)
@@ -1720,7 +1720,7 @@ public class ScriptTranslator
         mBuilder.ScopeStack.Push(tCreator);
 
         String caller = mBuilder.Indent + "while(";
-        ValueNode node = mBuilder.CurrentFrame.O(1);
+        ValueNode node = mBuilder.CurrentFrame.PopNodes(1);
 
         MemberFlags tCode = node.GetKind();
         if(tCode == MemberFlags.Custom)
@@ -1812,7 +1812,7 @@ public class ScriptTranslator
     /// </summary>
     private void MakeSelectWithSeq()
     {
-        ValueNode tRB = mBuilder.CurrentFrame.O(1);
+        ValueNode tRB = mBuilder.CurrentFrame.PopNodes(1);
 
         if(tRB.GetKind() == MemberFlags.Custom)
         {
@@ -1875,8 +1875,8 @@ public class ScriptTranslator
             mBuilder.SetPrefix(ResourceLookup.GetString("ErrSyntaxError"));
         }
 
-        int tCount = mBuilder.CurrentFrame.B();
-        ValueNode tNode = mBuilder.CurrentFrame.O(tCount);
+        int tCount = mBuilder.CurrentFrame.PopScope();
+        ValueNode tNode = mBuilder.CurrentFrame.PopNodes(tCount);
 
         String tVisual = mBuilder.Indent + "case ";
         MemberFlags tCode = tCreator.Record.GetTypeInfo().Kind;
@@ -1963,7 +1963,7 @@ public class ScriptTranslator
     /// </summary>
     private void MakeSelectWithIf()
     {
-        ValueNode tRB = mBuilder.CurrentFrame.O(1);
+        ValueNode tRB = mBuilder.CurrentFrame.PopNodes(1);
         if(tRB.GetKind() == MemberFlags.Custom)
         {
             global::ConversionHelpers.ResolveMemberAccess(tRB);
@@ -2007,8 +2007,8 @@ public class ScriptTranslator
             mBuilder.SetPrefix(ResourceLookup.GetString("ErrSyntaxError"));
         }
 
-        int tCount = mBuilder.CurrentFrame.B();
-        ValueNode tNode = mBuilder.CurrentFrame.O(tCount);
+        int tCount = mBuilder.CurrentFrame.PopScope();
+        ValueNode tNode = mBuilder.CurrentFrame.PopNodes(tCount);
 
         String caller = mBuilder.Indent;
         if(IsExitCaseElse)
@@ -2112,18 +2112,18 @@ public class ScriptTranslator
     public void WriteRandomize()
     {
         String v = mBuilder.Indent;
-        BuildContext.CurrentPage.T("Microsoft.VisualBasic");
+        BuildContext.CurrentPage.AddIdentifier("Microsoft.VisualBasic");
         v += "VBMath.Randomize();\r\n";
         mBuilder.BodyWriter.WriteOutput(v);
     }
 
     public void CommonTypes()
     {
-        BuildContext.CurrentPage.T("Microsoft.VisualBasic");
+        BuildContext.CurrentPage.AddIdentifier("Microsoft.VisualBasic");
 
         String v = mBuilder.Indent;
         v += "VBMath.Randomize(";
-        ValueNode node = mBuilder.CurrentFrame.O(1);
+        ValueNode node = mBuilder.CurrentFrame.PopNodes(1);
         v += global::ConversionHelpers.CoerceToVbType(node, MemberFlags.Double);
         v += ");\r\n";
         mBuilder.BodyWriter.WriteOutput(v);
@@ -2145,13 +2145,13 @@ public class ScriptTranslator
                 mMaker.Expressions.ConvertFunctionCall(cFunc, true);
                 return;
             }
-            String tName = Name + mBuilder.CurrentFrame.F();
-            mBuilder.CurrentFrame.K(tName);
+            String tName = Name + mBuilder.CurrentFrame.WrapInParens();
+            mBuilder.CurrentFrame.AddText(tName);
             mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Name }));
             return;
         }
 
-        Stack v_andTree = mBuilder.CurrentFrame.P();
+        Stack v_andTree = mBuilder.CurrentFrame.DetachNodes();
 
         String caller = null;
         ValueNode v_node = null;
@@ -2344,7 +2344,7 @@ public class ScriptTranslator
                         caller += "]";
                     }
                     tType = TypeMappings.StringMapping;
-                    mBuilder.CurrentFrame.K(caller, tType);
+                    mBuilder.CurrentFrame.AddText(caller, tType);
                     return;
                 }
             }
@@ -2389,10 +2389,10 @@ public class ScriptTranslator
         // When nothing determined a type, the default mapping is pushed.
         if(tType == null)
         {
-            mBuilder.CurrentFrame.K(caller, TypeMappings.DefaultMapping);
+            mBuilder.CurrentFrame.AddText(caller, TypeMappings.DefaultMapping);
             return;
         }
-        mBuilder.CurrentFrame.K(caller, tType);
+        mBuilder.CurrentFrame.AddText(caller, tType);
     }
 
     /// <summary>
@@ -2459,8 +2459,8 @@ public class ScriptTranslator
         {
             return;
         }
-        int tCount = mBuilder.CurrentFrame.B();
-        ValueNode tNode = mBuilder.CurrentFrame.O(tCount);
+        int tCount = mBuilder.CurrentFrame.PopScope();
+        ValueNode tNode = mBuilder.CurrentFrame.PopNodes(tCount);
 
         if(!v_v.Member.IsOptional)
         {
@@ -2481,7 +2481,7 @@ public class ScriptTranslator
     /// </summary>
     public void BeginSelectStatement()
     {
-        ValueNode tNode = mBuilder.CurrentFrame.O(1);
+        ValueNode tNode = mBuilder.CurrentFrame.PopNodes(1);
         if(tNode.GetKind() == MemberFlags.Custom)
         {
             global::ConversionHelpers.ResolveMemberAccess(tNode);
@@ -2491,7 +2491,7 @@ public class ScriptTranslator
         v.Record = tNode;
         mBuilder.ScopeStack.Push(v);
         MemberDescriptor tEntry = new MemberDescriptor();
-        tEntry.Position = mBuilder.Location.BB();
+        tEntry.Position = mBuilder.Location.ReadZero();
         v.Member = tEntry;
         mBuilder.Entries.Add(tEntry);
         MemberFlags tCode = tNode.GetKind();

@@ -237,7 +237,7 @@ public class SourceFile
     {
         try
         {
-            SymbolTable aSymbolTable = Target.GetEngine().A();
+            SymbolTable aSymbolTable = Target.GetEngine().GetSymbols();
             // IsInitialized works as a re-entrancy guard. A nested lookup for the same table
             // returns null instead of recursing.
             if (aSymbolTable.IsInitialized)

@@ -32,7 +32,7 @@ public class StatementConverter
 			// is just "." so the generated With statement supplies the object, while its type
 			// still drives member lookup.
 			ValueNode r = (ValueNode) m_withStack.Peek();
-			m_data.Results.K( ".", r.GetTypeInfo() );
+			m_data.Results.AddText( ".", r.GetTypeInfo() );
 			return;
 		}
 
@@ -46,13 +46,13 @@ public class StatementConverter
 			var.ResultType = TypeMappings.DefaultMapping;
 			var.SetSealed( true );
 			m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUndefined_Variable", new object[] { inExpr.Text } ) );
-			m_data.Results.K( inExpr.Text, TypeMappings.DefaultMapping );
+			m_data.Results.AddText( inExpr.Text, TypeMappings.DefaultMapping );
 			return;
 		}
 
 		object iArr = null;
 		if( inExpr.IsResolved )
-			iArr = m_data.Results.J();
+			iArr = m_data.Results.BuildCallSuffix();
 		string result = "";
 		if( iArr!=null )
 		{
@@ -62,13 +62,13 @@ public class StatementConverter
 			{
 				result = var.Name+".QueryString.GetValues";
 				result += iArr;
-				m_data.Results.K( result, new TypeReference("System.Object[]") );
+				m_data.Results.AddText( result, new TypeReference("System.Object[]") );
 				return;
 			}
 			if( var.IsArrayKnown() )
 			{
 				result += m_data.ResolveSymbol(var)+iArr;
-				m_data.Results.K( result, TypeMappings.ByteMapping );
+				m_data.Results.AddText( result, TypeMappings.ByteMapping );
 				return;
 			}
 			String strTypeName = var.ResultType.TypeName;
@@ -85,7 +85,7 @@ public class StatementConverter
 				else if( ConversionHelpers.IsKnownComClass( strTypeName ) )
 					varType = new TypeReference( ConversionHelpers.MapFieldCollectionToObject( strTypeName ) );
 			}
-			m_data.Results.K( var.Name, varType );
+			m_data.Results.AddText( var.Name, varType );
 			return;
 		}
 
@@ -98,7 +98,7 @@ public class StatementConverter
 		if( var.ResultType == null )
 			var.ResultType = TypeMappings.DefaultMapping; //unknown type;
 
-		m_data.Results.K( result, var.ResultType );
+		m_data.Results.AddText( result, var.ResultType );
 	}
 
 	/// <summary>
@@ -116,7 +116,7 @@ public class StatementConverter
 		{
 			// The top of the argument stack is the list for this member; its nodes are counted to
 			// choose fields, properties and overloads by arity.
-			args = m_data.Results.P();
+			args = m_data.Results.DetachNodes();
 			c = (ValueNode) args.Peek();
 			ValueNode cTemp;
 			for( cTemp=c; cTemp!=null; cTemp=cTemp.GetNext() )
@@ -124,7 +124,7 @@ public class StatementConverter
 		}
 
 		// 1. get the base data;
-		ValueNode first = m_data.Results.O(1);
+		ValueNode first = m_data.Results.PopNodes(1);
 		TypeReference firstType = first.GetTypeInfo();
 		// Members of script-defined classes go through the procedure path, which binds argument
 		// types to the class's own parameters; reflection is used only for known library types.
@@ -270,20 +270,20 @@ public class StatementConverter
 								coObject = c.GetUnquotedText();
 								// The created class name is recorded with the writer before the
 								// expression is replaced.
-								m_data.Writer.SB( coObject );
+								m_data.Writer.RegisterLowerName( coObject );
 
 								if( ConversionHelpers.IsBrowserTypeProgId( coObject ) )
 								{
 									methodDefine = "Request.Browser";
 									propType = new TypeReference( "System.Web.HttpBrowserCapabilities" );
-									m_data.Results.K( methodDefine, propType );
+									m_data.Results.AddText( methodDefine, propType );
 									return;
 								}
 								else
 								{
 									propType = new TypeReference( coObject );
 									methodDefine = ConversionHelpers.BuildCreateObjectExpression( propType );
-									m_data.Results.K( methodDefine, propType );
+									m_data.Results.AddText( methodDefine, propType );
 									return;
 								}
 							}
@@ -322,7 +322,7 @@ public class StatementConverter
 					// We need dynamic check if it's Array.
 					methodDefine = first.GetText();
 					methodDefine +=".Length";
-					m_data.Results.K( methodDefine, TypeMappings.InterfaceMapping );
+					m_data.Results.AddText( methodDefine, TypeMappings.InterfaceMapping );
 					return;
 				}
 			}
@@ -332,7 +332,7 @@ public class StatementConverter
 		if( propType == null )
 			propType = TypeMappings.DefaultMapping;//default to variant
 
-		m_data.Results.K( methodDefine, propType );
+		m_data.Results.AddText( methodDefine, propType );
 	}
 
 	public void EmitMemberAccess(ExprState inExpr)
@@ -344,7 +344,7 @@ public class StatementConverter
 
 		if( inExpr.IsResolved )
 		{
-			args = m_data.Results.P();
+			args = m_data.Results.DetachNodes();
 			c = (ValueNode) args.Peek();
 			ValueNode cTemp;
 			for( cTemp=c; cTemp!=null; cTemp=cTemp.GetNext() )
@@ -352,7 +352,7 @@ public class StatementConverter
 		}
 
 		// 1. get the base data;
-		ValueNode first = m_data.Results.O(1);
+		ValueNode first = m_data.Results.PopNodes(1);
 		TypeReference firstType = first.GetTypeInfo();
 		if( firstType.SourceScope!=null )
 		{
@@ -374,7 +374,7 @@ public class StatementConverter
 				// We need dynamic check if it's Array.
 				methodDefine = first.GetText();
 				methodDefine +=".Length";
-				m_data.Results.K( methodDefine, TypeMappings.InterfaceMapping );
+				m_data.Results.AddText( methodDefine, TypeMappings.InterfaceMapping );
 				return;
 			}
 			res = TypeMappings.DefaultMapping;
@@ -553,20 +553,20 @@ public class StatementConverter
 							if( c.IsFlagged )
 							{
 								coObject = c.GetUnquotedText();
-								m_data.Writer.SB( coObject );
+								m_data.Writer.RegisterLowerName( coObject );
 
 								if( ConversionHelpers.IsBrowserTypeProgId( coObject ) )
 								{
 									methodDefine = "Request.Browser";
 									res = new TypeReference( "System.Web.HttpBrowserCapabilities" );
-									m_data.Results.K( methodDefine, res );
+									m_data.Results.AddText( methodDefine, res );
 									return;
 								}
 								else
 								{
 									res = new TypeReference( coObject );
 									methodDefine = ConversionHelpers.BuildCreateObjectExpression( res );
-									m_data.Results.K( methodDefine, res );
+									m_data.Results.AddText( methodDefine, res );
 									return;
 								}
 							}
@@ -606,7 +606,7 @@ public class StatementConverter
 					// We need dynamic check if it's Array.
 					methodDefine = first.GetText();
 					methodDefine +=".Length";
-					m_data.Results.K( methodDefine, TypeMappings.InterfaceMapping );
+					m_data.Results.AddText( methodDefine, TypeMappings.InterfaceMapping );
 					return;
 				}
 			}
@@ -615,14 +615,14 @@ public class StatementConverter
 		if( res == null )
 			res =  TypeMappings.DefaultMapping;//default to variant
 
-		m_data.Results.K( methodDefine, res );
+		m_data.Results.AddText( methodDefine, res );
 	}
 
 	public void EmitGuardedCall(ExprState inExpr)
 	{
 		try
 		{
-			System.Collections.Stack outStack = m_data.Results.P();
+			System.Collections.Stack outStack = m_data.Results.DetachNodes();
 			ValueNode nArgs = (ValueNode) outStack.Peek();
 			ValueNode eTemp = nArgs;
 			int i = 0;
@@ -630,7 +630,7 @@ public class StatementConverter
 			for( ; nArgs!=null; nArgs=nArgs.GetNext() )
 				i++;
 
-			ValueNode first = m_data.Results.O(1);
+			ValueNode first = m_data.Results.PopNodes(1);
 
 			TypeReference firstType = first.GetTypeInfo();
 
@@ -649,11 +649,11 @@ public class StatementConverter
 
 	public void EmitObjectCall(ExprState inExpr)
 	{
-		// B() gives the argument count, and the argument list is read at that depth below the base
+		// PopScope() gives the argument count, and the argument list is read at that depth below the base
 		// object.
-		int nArgs = m_data.Results.B();
-		ValueNode arg = m_data.Results.O(nArgs);
-		ValueNode base_ = m_data.Results.O(1);
+		int nArgs = m_data.Results.PopScope();
+		ValueNode arg = m_data.Results.PopNodes(nArgs);
+		ValueNode base_ = m_data.Results.PopNodes(1);
 		TypeReference baseType = base_.GetTypeInfo();
 		if( baseType.SourceScope != null )
 		{
@@ -664,7 +664,7 @@ public class StatementConverter
 
 	public void EmitBoundSet( ExprState inExpr, bool resolve )
 	{
-		ValueNode firstOpnd = m_data.Results.O(2);
+		ValueNode firstOpnd = m_data.Results.PopNodes(2);
 		TypeReference firstType = firstOpnd.GetTypeInfo();
 		if( firstType.SourceScope != null )
 		{
@@ -681,11 +681,11 @@ public class StatementConverter
 
 	public void EmitBoundAssign( ExprState inExpr, bool resolve )
 	{
-		ValueNode value = m_data.Results.O(1);
+		ValueNode value = m_data.Results.PopNodes(1);
 		// The value is taken first, then the argument lists, then the target, matching their stack
 		// order.
-		System.Collections.Stack args = m_data.Results.P();
-		ValueNode target = m_data.Results.O(1);
+		System.Collections.Stack args = m_data.Results.DetachNodes();
+		ValueNode target = m_data.Results.PopNodes(1);
 		TypeReference targetType = target.GetTypeInfo();
 		if( targetType.SourceScope != null )
 		{
@@ -703,29 +703,29 @@ public class StatementConverter
 		// A name with no global class definition is created as "New name()"; regular expressions
 		// map to their .NET class.
 		SymbolNode classDef = m_data.Symbols.FindGlobal( inExpr.Text );
-		m_data.Writer.SB( inExpr.Text );
+		m_data.Writer.RegisterLowerName( inExpr.Text );
 		if( classDef == null )
 		{
 			if( ConversionHelpers.IsRegExpProgId( inExpr.Text ) )
 			{
-				m_data.Results.K( "New "+ConversionHelpers.RegExpClassName()+"()", new TypeReference( ConversionHelpers.RegExpClassName() ) );
+				m_data.Results.AddText( "New "+ConversionHelpers.RegExpClassName()+"()", new TypeReference( ConversionHelpers.RegExpClassName() ) );
 				return;
 			}
-			m_data.Results.K( "New "+inExpr.Text+"()", TypeMappings.ByteMapping );
+			m_data.Results.AddText( "New "+inExpr.Text+"()", TypeMappings.ByteMapping );
 			return;
 		}
 		if( classDef.Converter != null )
 		{
 			// The class definition's source is emitted first; embedded classes that are ready
 			// receive the page through "(Me)".
-			m_data.Source.T( classDef.Converter.Value );
+			m_data.Source.AddIdentifier( classDef.Converter.Value );
 			if( BuildContext.classEmbedIn && classDef.Converter.IsReady )
 			{
-				m_data.Results.K( "New "+m_data.ResolveSymbol( classDef )+"(Me)", new TypeReference( classDef ) );
+				m_data.Results.AddText( "New "+m_data.ResolveSymbol( classDef )+"(Me)", new TypeReference( classDef ) );
 				return;
 			}
 		}
-		m_data.Results.K( "New "+m_data.ResolveSymbol( classDef )+"()", new TypeReference( classDef ) );
+		m_data.Results.AddText( "New "+m_data.ResolveSymbol( classDef )+"()", new TypeReference( classDef ) );
 	}
 
 	public ExprState CreateThisReference()
@@ -745,7 +745,7 @@ public class StatementConverter
 		{
 			m_withStack = new Stack();
 		}
-		ValueNode fcvar = m_data.Results.O(1);
+		ValueNode fcvar = m_data.Results.PopNodes(1);
 		m_withStack.Push( fcvar );
 	}
 
@@ -762,14 +762,14 @@ public class StatementConverter
 		{
 			m_withStack = new Stack();
 		}
-		ValueNode fcvar = m_data.Results.O(1);
+		ValueNode fcvar = m_data.Results.PopNodes(1);
 		m_withStack.Push( fcvar );
 		// The With object is pushed before writing so that "." references inside the block resolve
 		// to it; Begin then indents the block.
 		string str = m_data.Indent+"With ";
 		str += fcvar.GetText();
 		str += "\r\n";
-		m_data.Writer.L(str);
+		m_data.Writer.WriteBody(str);
 		m_data.Begin();
 	}
 
@@ -786,7 +786,7 @@ public class StatementConverter
 		m_data.End();
 		string str = m_data.Indent;
 		str += "End With\r\n";
-		m_data.Writer.L(str);
+		m_data.Writer.WriteBody(str);
 	}
 
 	public void EmitFunctionCall( ExprState inExpr )
@@ -800,7 +800,7 @@ public class StatementConverter
 
 			if( inExpr.IsResolved )
 			{
-				args = m_data.Results.P();
+				args = m_data.Results.DetachNodes();
 				c = (ValueNode) args.Peek();
 				ValueNode cTemp;
 				for( cTemp=c; cTemp!=null; cTemp=cTemp.GetNext() )
@@ -808,7 +808,7 @@ public class StatementConverter
 			}
 
 			// 1. get the base data;
-			ValueNode first = m_data.Results.O(1);
+			ValueNode first = m_data.Results.PopNodes(1);
 			SymbolNode definition = first.GetDefinition();
 			TypeReference firstType = first.GetTypeInfo();
 			if( firstType.SourceScope != null )
@@ -831,7 +831,7 @@ public class StatementConverter
 					// We need dynamic check if it's Array.
 					methodDefine = first.GetText();
 					methodDefine +=".Length";
-					m_data.Results.K( methodDefine, TypeMappings.InterfaceMapping );
+					m_data.Results.AddText( methodDefine, TypeMappings.InterfaceMapping );
 					return;
 				}
 				res = TypeMappings.DefaultMapping;
@@ -1069,20 +1069,20 @@ public class StatementConverter
 								if( c.IsFlagged )
 								{
 									coObject = c.GetUnquotedText();
-									m_data.Writer.SB( coObject );
+									m_data.Writer.RegisterLowerName( coObject );
 
 									if( ConversionHelpers.IsBrowserTypeProgId( coObject ) )
 									{
 										methodDefine = "Request.Browser";
 										res = new TypeReference( "System.Web.HttpBrowserCapabilities" );
-										m_data.Results.K( methodDefine, res );
+										m_data.Results.AddText( methodDefine, res );
 										return;
 									}
 									else
 									{
 										res = new TypeReference( coObject );
 										methodDefine = ConversionHelpers.BuildCreateObjectExpression( res );
-										m_data.Results.K( methodDefine, res );
+										m_data.Results.AddText( methodDefine, res );
 										return;
 									}
 								}
@@ -1133,7 +1133,7 @@ public class StatementConverter
 							// We need dynamic check if it's Array.
 							methodDefine = first.GetText();
 							methodDefine +=".Length";
-							m_data.Results.K( methodDefine, TypeMappings.InterfaceMapping );
+							m_data.Results.AddText( methodDefine, TypeMappings.InterfaceMapping );
 							return;
 						}
 						res = TypeMappings.DefaultMapping;
@@ -1178,7 +1178,7 @@ public class StatementConverter
 			if( res == null )
 				res = TypeMappings.DefaultMapping;//default to variant
 
-			m_data.Results.K( methodDefine, res );
+			m_data.Results.AddText( methodDefine, res );
 		}
 		catch(Exception ee)
 		{
@@ -1190,7 +1190,7 @@ public class StatementConverter
 	{
 		try
 		{
-			System.Collections.Stack outStack = m_data.Results.P();
+			System.Collections.Stack outStack = m_data.Results.DetachNodes();
 			ValueNode nArgs = (ValueNode) outStack.Peek();
 			// Arguments of Write are resolved first so that custom-kind members print their
 			// values.
@@ -1204,7 +1204,7 @@ public class StatementConverter
 				i++;
 
 			string methodDefine = "";
-			ValueNode first = m_data.Results.O(1);
+			ValueNode first = m_data.Results.PopNodes(1);
 			SymbolNode definition = first.GetDefinition();
 			TypeReference firstType = first.GetTypeInfo();
 
@@ -1212,9 +1212,9 @@ public class StatementConverter
 			if( firstType.IsVariant() )
 			{
 				this.PushMemberFallback( first, inExpr.Text, outStack );
-				m_data.Writer.L( m_data.Indent );
-				m_data.Writer.L( m_data.Results.O(1).GetText() );
-				m_data.Writer.L( "\r\n" );
+				m_data.Writer.WriteBody( m_data.Indent );
+				m_data.Writer.WriteBody( m_data.Results.PopNodes(1).GetText() );
+				m_data.Writer.WriteBody( "\r\n" );
 				return;
 			}
 
@@ -1229,9 +1229,9 @@ public class StatementConverter
 				if( XmlNameMapper.IsXmlSpecialMethod( inExpr.Text ) )
 				{
 					XmlNameMapper.EmitXmlCall( m_data, inExpr.Text, first, eTemp, i );
-					m_data.Writer.L( m_data.Indent );
-					m_data.Writer.L( m_data.Results.O(1).GetText() );
-					m_data.Writer.L( "\r\n" );
+					m_data.Writer.WriteBody( m_data.Indent );
+					m_data.Writer.WriteBody( m_data.Results.PopNodes(1).GetText() );
+					m_data.Writer.WriteBody( "\r\n" );
 					return;
 				}
 				inExpr.Text = XmlNameMapper.MapPropertyName( firstType.TypeName, inExpr.Text );
@@ -1269,14 +1269,14 @@ public class StatementConverter
 						}
 					}
 					methodDefine +=")";
-					m_data.Writer.L( m_data.Indent+methodDefine+"\r\n" );
+					m_data.Writer.WriteBody( m_data.Indent+methodDefine+"\r\n" );
 					return;
 				}
 				m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 				this.PushMemberFallback( first, inExpr.Text, outStack );
-				m_data.Writer.L( m_data.Indent );
-				m_data.Writer.L( m_data.Results.O(1).GetText() );
-				m_data.Writer.L( "\r\n" );
+				m_data.Writer.WriteBody( m_data.Indent );
+				m_data.Writer.WriteBody( m_data.Results.PopNodes(1).GetText() );
+				m_data.Writer.WriteBody( "\r\n" );
 				return;
 			}
 
@@ -1318,7 +1318,7 @@ public class StatementConverter
 				}
 				methodDefine +=")";
 			}
-			m_data.Writer.L( m_data.Indent+methodDefine+"\r\n" );
+			m_data.Writer.WriteBody( m_data.Indent+methodDefine+"\r\n" );
 		}
 		catch(Exception ee)
 		{
@@ -1328,7 +1328,7 @@ public class StatementConverter
 
 	public void EmitCallStatement( ExprState inExpr )
 	{
-		ValueNode first = m_data.Results.O(1);
+		ValueNode first = m_data.Results.PopNodes(1);
 		string methodDefine = null;
 		TypeReference firstType = first.GetTypeInfo();
 		SymbolNode definition = first.GetDefinition();
@@ -1336,9 +1336,9 @@ public class StatementConverter
 		if( firstType.IsVariant() )
 		{
 			this.PushMemberFallback( first, inExpr.Text, null );
-			m_data.Writer.L( m_data.Indent );
-			m_data.Writer.L( m_data.Results.O(1).GetText() );
-			m_data.Writer.L( "\r\n" );
+			m_data.Writer.WriteBody( m_data.Indent );
+			m_data.Writer.WriteBody( m_data.Results.PopNodes(1).GetText() );
+			m_data.Writer.WriteBody( "\r\n" );
 			return;
 		}
 		if( firstType.SourceScope != null )
@@ -1352,9 +1352,9 @@ public class StatementConverter
 			if( XmlNameMapper.IsXmlSpecialMethod( inExpr.Text ) )
 			{
 				XmlNameMapper.EmitXmlCall( m_data, inExpr.Text, first, null, 0 );
-				m_data.Writer.L( m_data.Indent );
-				m_data.Writer.L( m_data.Results.O(1).GetText() );
-				m_data.Writer.L( "\r\n" );
+				m_data.Writer.WriteBody( m_data.Indent );
+				m_data.Writer.WriteBody( m_data.Results.PopNodes(1).GetText() );
+				m_data.Writer.WriteBody( "\r\n" );
 				return;
 			}
 			inExpr.Text = XmlNameMapper.MapPropertyName( firstType.TypeName, inExpr.Text );
@@ -1420,7 +1420,7 @@ public class StatementConverter
 			m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectType", new object[] { first.GetText() } ) );
 		}
 		methodDefine += "\r\n";
-		m_data.Writer.L( m_data.Indent+methodDefine );
+		m_data.Writer.WriteBody( m_data.Indent+methodDefine );
 	}
 
 	public void EmitObjectExpression( ExprState inExpr )
@@ -1430,7 +1430,7 @@ public class StatementConverter
 			// Same as in EmitVariable, but with empty text, because the generated member access
 			// will start with its own "." after the With object.
 			ValueNode r = (ValueNode) m_withStack.Peek();
-			m_data.Results.K( "", r.GetTypeInfo() );
+			m_data.Results.AddText( "", r.GetTypeInfo() );
 			return;
 		}
 
@@ -1441,11 +1441,11 @@ public class StatementConverter
 			var.ResultType = TypeMappings.DefaultMapping;
 			m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrObject_Required", new object[] { inExpr.Text } ) );
 		}
-		m_data.Writer.O( var );
+		m_data.Writer.RegisterField( var );
 
 		object iArr = null;
 		if( inExpr.IsResolved )
-			iArr = m_data.Results.J();
+			iArr = m_data.Results.BuildCallSuffix();
 		string result = "";
 		if( iArr!=null )
 		{
@@ -1453,13 +1453,13 @@ public class StatementConverter
 			{
 				result = var.Name+".QueryString.GetValues";
 				result += iArr;
-				m_data.Results.K( result, new TypeReference("System.Object[]") );
+				m_data.Results.AddText( result, new TypeReference("System.Object[]") );
 				return;
 			}
 			if( var.IsArrayKnown() )
 			{
 				result += m_data.ResolveSymbol(var)+iArr;
-				m_data.Results.K( result, TypeMappings.ByteMapping );
+				m_data.Results.AddText( result, TypeMappings.ByteMapping );
 				return;
 			}
 			result = m_data.ResolveSymbol(var)+iArr;
@@ -1474,16 +1474,16 @@ public class StatementConverter
 				else if( ConversionHelpers.IsKnownComClass( strTypeName ) )
 					varType = new TypeReference( ConversionHelpers.MapFieldCollectionToObject( strTypeName ) );
 			}
-			m_data.Results.K( result, varType );
+			m_data.Results.AddText( result, varType );
 			return;
 		}
 		// A pending symbol is pushed as its type name rather than its resolved name.
 		if( var.IsPending )
 		{
-			m_data.Results.K( var.ResultType.TypeName, var.ResultType );
+			m_data.Results.AddText( var.ResultType.TypeName, var.ResultType );
 			return;
 		}
-		m_data.Results.M( var, m_data.ResolveSymbol( var ) );
+		m_data.Results.AddObjectReference( var, m_data.ResolveSymbol( var ) );
 	}
 
 	public void EmitValueExpression( ExprState inExpr )
@@ -1495,7 +1495,7 @@ public class StatementConverter
 
 		if( inExpr.IsResolved )
 		{
-			args = m_data.Results.P();
+			args = m_data.Results.DetachNodes();
 			c = (ValueNode) args.Peek();
 			ValueNode cTemp;
 			for( cTemp=c; cTemp!=null; cTemp=cTemp.GetNext() )
@@ -1503,7 +1503,7 @@ public class StatementConverter
 		}
 
 		// 1. get the base data;
-		ValueNode first = m_data.Results.O(1);
+		ValueNode first = m_data.Results.PopNodes(1);
 		SymbolNode definition = first.GetDefinition();
 		TypeReference firstType = first.GetTypeInfo();
 		if( firstType.SourceScope != null )
@@ -1667,20 +1667,20 @@ public class StatementConverter
 							if( c.IsFlagged )
 							{
 								coObject = c.GetUnquotedText();
-								m_data.Writer.SB( coObject );
+								m_data.Writer.RegisterLowerName( coObject );
 
 								if( ConversionHelpers.IsBrowserTypeProgId( coObject ) )
 								{
 									methodDefine = "Request.Browser";
 									propType = new TypeReference( "System.Web.HttpBrowserCapabilities" );
-									m_data.Results.K( methodDefine, propType );
+									m_data.Results.AddText( methodDefine, propType );
 									return;
 								}
 								else
 								{
 									propType = new TypeReference( coObject );
 									methodDefine = ConversionHelpers.BuildCreateObjectExpression( propType );
-									m_data.Results.K( methodDefine, propType );
+									m_data.Results.AddText( methodDefine, propType );
 									return;
 								}
 							}
@@ -1857,20 +1857,20 @@ public class StatementConverter
 							if( c.IsFlagged )
 							{
 								coObject = c.GetUnquotedText();
-								m_data.Writer.SB( coObject );
+								m_data.Writer.RegisterLowerName( coObject );
 
 								if( ConversionHelpers.IsBrowserTypeProgId( coObject ) )
 								{
 									methodDefine = "Request.Browser";
 									propType = new TypeReference( "System.Web.HttpBrowserCapabilities" );
-									m_data.Results.K( methodDefine, propType );
+									m_data.Results.AddText( methodDefine, propType );
 									return;
 								}
 								else
 								{
 									propType = new TypeReference( coObject );
 									methodDefine = ConversionHelpers.BuildCreateObjectExpression( propType );
-									m_data.Results.K( methodDefine, propType );
+									m_data.Results.AddText( methodDefine, propType );
 									return;
 								}
 							}
@@ -1925,14 +1925,14 @@ public class StatementConverter
 		if( propType == null )
 			propType = TypeMappings.DefaultMapping;//default to variant
 
-		m_data.Results.K( methodDefine, propType );
+		m_data.Results.AddText( methodDefine, propType );
 	}
 
 	public void EmitLetStatement( string name, bool resolve )
 	{
 		try
 		{
-			ValueNode firstOpnd = m_data.Results.O(2);
+			ValueNode firstOpnd = m_data.Results.PopNodes(2);
 			TypeReference firstType = firstOpnd.GetTypeInfo();
 			// Custom-kind right-hand values are resolved before the target is inspected so that
 			// the type bound or written afterwards reflects the resolved member.
@@ -2025,9 +2025,9 @@ public class StatementConverter
 						ExprState openExpr = new ExprState();
 						openExpr.Text = name;
 						openExpr.IsResolved = false;
-						m_data.Results.K( firstOpnd );
-						m_data.Results.K( firstOpnd.GetNext() );
-						m_data.Results.A(0);
+						m_data.Results.AddNode( firstOpnd );
+						m_data.Results.AddNode( firstOpnd.GetNext() );
+						m_data.Results.PushScope(0);
 						this.EmitCallWithStack( openExpr );
 						return;
 					}
@@ -2042,7 +2042,7 @@ public class StatementConverter
 				methodDefine += " = "+firstOpnd.GetNext().GetText();
 			}
 			methodDefine += "\r\n";
-			m_data.Writer.L( methodDefine );
+			m_data.Writer.WriteBody( methodDefine );
 		}
 		catch(Exception ee)
 		{
@@ -2054,8 +2054,8 @@ public class StatementConverter
 	{
 		try
 		{
-			ValueNode value = m_data.Results.O(1);
-			System.Collections.Stack args = m_data.Results.P();
+			ValueNode value = m_data.Results.PopNodes(1);
+			System.Collections.Stack args = m_data.Results.DetachNodes();
 			// listCount records the number of argument lists before any are popped, since the
 			// cookie branch needs it after popping.
 			int listCount = args.Count;
@@ -2071,7 +2071,7 @@ public class StatementConverter
 				for( ; c!=null; c=c.GetNext() )
 					i++;
 			}
-			ValueNode first = m_data.Results.O(1);
+			ValueNode first = m_data.Results.PopNodes(1);
 			SymbolNode definition = first.GetDefinition();
 			TypeReference firstType = first.GetTypeInfo();
 			// Variant targets and targets without a reflected type are written untyped.
@@ -2326,7 +2326,7 @@ public class StatementConverter
 				}
 			}
 			methodDefine += "\r\n";
-			m_data.Writer.L( methodDefine );
+			m_data.Writer.WriteBody( methodDefine );
 		}
 		catch
 		{
@@ -2336,14 +2336,14 @@ public class StatementConverter
 
 	public void EmitCallWithStack( ExprState inExpr )
 	{
-		int i = m_data.Results.B();
-		ValueNode nArgs = m_data.Results.O(i);
+		int i = m_data.Results.PopScope();
+		ValueNode nArgs = m_data.Results.PopNodes(i);
 		if( inExpr.Text.ToLower().Equals("write") )
 		{
 			this.MarkByRefArguments( nArgs );
 		}
 		string methodDefine = "";
-		ValueNode first = m_data.Results.O(1);
+		ValueNode first = m_data.Results.PopNodes(1);
 		SymbolNode definition = first.GetDefinition();
 		TypeReference firstType = first.GetTypeInfo();
 
@@ -2354,9 +2354,9 @@ public class StatementConverter
 			System.Collections.Stack foo = new System.Collections.Stack();
 			foo.Push( nArgs );
 			this.PushMemberFallback( first, inExpr.Text, foo );
-			m_data.Writer.L( m_data.Indent );
-			m_data.Writer.L( m_data.Results.O(1).GetText() );
-			m_data.Writer.L( "\r\n" );
+			m_data.Writer.WriteBody( m_data.Indent );
+			m_data.Writer.WriteBody( m_data.Results.PopNodes(1).GetText() );
+			m_data.Writer.WriteBody( "\r\n" );
 			return;
 		}
 
@@ -2372,9 +2372,9 @@ public class StatementConverter
 			if( XmlNameMapper.IsXmlSpecialMethod( inExpr.Text ) )
 			{
 				XmlNameMapper.EmitXmlCall( m_data, inExpr.Text, first, nArgs, i );
-				m_data.Writer.L( m_data.Indent );
-				m_data.Writer.L( m_data.Results.O(1).GetText() );
-				m_data.Writer.L( "\r\n" );
+				m_data.Writer.WriteBody( m_data.Indent );
+				m_data.Writer.WriteBody( m_data.Results.PopNodes(1).GetText() );
+				m_data.Writer.WriteBody( "\r\n" );
 				return;
 			}
 			inExpr.Text = XmlNameMapper.MapPropertyName( firstType.TypeName, inExpr.Text );
@@ -2430,12 +2430,12 @@ public class StatementConverter
 			System.Collections.Stack foo = new System.Collections.Stack();
 			foo.Push( nArgs );
 			this.PushMemberFallback( first, inExpr.Text, foo );
-			m_data.Writer.L( m_data.Indent );
-			m_data.Writer.L( m_data.Results.O(1).GetText() );
-			m_data.Writer.L( "\r\n" );
+			m_data.Writer.WriteBody( m_data.Indent );
+			m_data.Writer.WriteBody( m_data.Results.PopNodes(1).GetText() );
+			m_data.Writer.WriteBody( "\r\n" );
 			return;
 		}
-		m_data.Writer.L( m_data.Indent+methodDefine+"\r\n" );
+		m_data.Writer.WriteBody( m_data.Indent+methodDefine+"\r\n" );
 	}
 
 	/// <summary>
@@ -2458,10 +2458,10 @@ public class StatementConverter
 		}
 		if( member.Kind == SymbolTable.KindPending || member.Kind == SymbolTable.KindVoid || member.Kind == SymbolTable.KindDeferred )
 		{
-			// A deferred member redirects to its Context.C entry before its parameters are read,
+			// A deferred member redirects to its Context.ReadAccessor entry before its parameters are read,
 			// so types are bound to that procedure's parameters.
-			if( member.IsDeferred && member.Context.C != null )
-				member = member.Context.C;
+			if( member.IsDeferred && member.Context.ReadAccessor != null )
+				member = member.Context.ReadAccessor;
 			ValueNode arg = args;
 			SymbolNode param = null;
 			SymbolNode source = null;
@@ -2525,7 +2525,7 @@ public class StatementConverter
 					methodDefine += ", ";
 			}
 			methodDefine += ")";
-			m_data.Writer.L( methodDefine+"\r\n" );
+			m_data.Writer.WriteBody( methodDefine+"\r\n" );
 			m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 			return;
 		}
@@ -2535,8 +2535,8 @@ public class StatementConverter
 		}
 		else if( member.Kind == SymbolTable.KindPending || member.Kind == SymbolTable.KindVoid || member.Kind == SymbolTable.KindDeferred )
 		{
-			if( member.Kind == SymbolTable.KindDeferred && member.Context.C != null )
-				member = member.Context.C;
+			if( member.Kind == SymbolTable.KindDeferred && member.Context.ReadAccessor != null )
+				member = member.Context.ReadAccessor;
 			methodDefine += member.Name;
 			methodDefine += "(";
 			TypeReference argType = null;
@@ -2572,7 +2572,7 @@ public class StatementConverter
 			}
 			methodDefine += ")";
 		}
-		m_data.Writer.L( methodDefine+"\r\n" );
+		m_data.Writer.WriteBody( methodDefine+"\r\n" );
 	}
 
 	public void EmitPropertyLetStatement( ValueNode var, string name, SymbolNode scope, System.Collections.Stack args, ValueNode value )
@@ -2586,7 +2586,7 @@ public class StatementConverter
 			{
 				methodDefine += name;
 				methodDefine += " = "+value.GetText();
-				m_data.Writer.L( methodDefine+"\r\n" );
+				m_data.Writer.WriteBody( methodDefine+"\r\n" );
 				m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
 				return;
 			}
@@ -2597,10 +2597,10 @@ public class StatementConverter
 			}
 			else if( member.Kind == SymbolTable.KindPending || member.Kind == SymbolTable.KindVoid || member.Kind == SymbolTable.KindDeferred )
 			{
-				// For a property assignment the deferred member redirects to Context.A, while call
-				// paths use Context.C.
-				if( member.IsDeferred && member.Context.A != null )
-					member = member.Context.A;
+				// For a property assignment the deferred member redirects to Context.EffectiveAccessor, while call
+				// paths use Context.ReadAccessor.
+				if( member.IsDeferred && member.Context.EffectiveAccessor != null )
+					member = member.Context.EffectiveAccessor;
 				methodDefine += member.Name;
 				string argList = null;
 				ValueNode arg = null;
@@ -2621,7 +2621,7 @@ public class StatementConverter
 				methodDefine += value.GetText();
 				methodDefine += "\r\n";
 			}
-			m_data.Writer.L( methodDefine );
+			m_data.Writer.WriteBody( methodDefine );
 		}
 		catch{}
 	}
@@ -2653,7 +2653,7 @@ public class StatementConverter
 		}
 		// The fallback result is typed with the byte mapping, as are unknown created objects and
 		// array elements.
-		m_data.Results.K( methodDefine, TypeMappings.ByteMapping );
+		m_data.Results.AddText( methodDefine, TypeMappings.ByteMapping );
 	}
 
 	/// <summary>
@@ -2686,7 +2686,7 @@ public class StatementConverter
 		}
 		methodDefine = methodDefine + " = " + value.GetText();
 		methodDefine += "\r\n";
-		m_data.Writer.L( methodDefine );
+		m_data.Writer.WriteBody( methodDefine );
 	}
 
 	public void BindArguments( ValueNode var, string name, SymbolNode scope, System.Collections.Stack args, ValueNode value )
@@ -2709,9 +2709,9 @@ public class StatementConverter
 		}
 		else if( member.Kind == SymbolTable.KindPending || member.Kind == SymbolTable.KindVoid || member.Kind == SymbolTable.KindDeferred )
 		{
-			// Assignment binding always follows Context.A for deferred members.
+			// Assignment binding always follows Context.EffectiveAccessor for deferred members.
 			if( member.Kind == SymbolTable.KindDeferred )
-				member = member.Context.A;
+				member = member.Context.EffectiveAccessor;
 			ValueNode arg = null;
 			if( args != null )
 				arg = (ValueNode) args.Pop();
@@ -2796,7 +2796,7 @@ public class StatementConverter
 				methodDefine += ")";
 			}
 			// Unknown members are pushed without type information and reported.
-			m_data.Results.K( methodDefine );
+			m_data.Results.AddText( methodDefine );
 			m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 			return;
 		}
@@ -2827,9 +2827,9 @@ public class StatementConverter
 		else if( member.Kind == SymbolTable.KindDeferred )
 		{
 			methodDefine += member.Name;
-			// A deferred member without a Context.C entry is reported as an invalid property call
+			// A deferred member without a Context.ReadAccessor entry is reported as an invalid property call
 			// and is written without arguments.
-			if( member.Context.C == null )
+			if( member.Context.ReadAccessor == null )
 			{
 				m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrInvalid_PropertyCall", new object[] { member.LookupKey } ) );
 			}
@@ -2870,7 +2870,7 @@ public class StatementConverter
 			methodDefine += ")";
 		}
 		// The result carries the member's declared type for later member lookups.
-		m_data.Results.K( methodDefine, member.ResultType );
+		m_data.Results.AddText( methodDefine, member.ResultType );
 	}
 
 	public void EmitProcedureInvocation( ValueNode var, ExprState inExpr, SymbolNode scope, int nArgs, System.Collections.Stack args )
@@ -2907,9 +2907,9 @@ public class StatementConverter
 		}
 		else if( member.Kind == SymbolTable.KindPending || member.Kind == SymbolTable.KindVoid || member.Kind == SymbolTable.KindDeferred )
 		{
-			// The missing Context.C entry is only reported; the member is still written as a call
+			// The missing Context.ReadAccessor entry is only reported; the member is still written as a call
 			// with its arguments bound.
-			if( member.Kind == SymbolTable.KindDeferred && member.Context.C == null )
+			if( member.Kind == SymbolTable.KindDeferred && member.Context.ReadAccessor == null )
 			{
 				m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrInvalid_PropertyCall", new object[] { member.LookupKey } ) );
 			}
@@ -2959,6 +2959,6 @@ public class StatementConverter
 			}
 		}
 		// The pushed expression takes the member's own result type.
-		m_data.Results.K( methodDefine, member.ResultType );
+		m_data.Results.AddText( methodDefine, member.ResultType );
 	}
 }

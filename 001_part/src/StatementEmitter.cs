@@ -24,7 +24,7 @@ public class StatementEmitter
         // VBScript's Err object maps to a Visual Basic runtime type, so its namespace must be
         // imported into the page.
         if (Expression.Text.ToLower().Equals("err"))
-            BuildContext.CurrentPage.AddImport("Microsoft.VisualBasic");
+            BuildContext.CurrentPage.AddIdentifier("Microsoft.VisualBasic");
 
         // The "." placeholder made by CreateDotReference stands for the object of the innermost
         // With block. Its type is taken from the top of the With stack, and only "." is pushed,
@@ -32,7 +32,7 @@ public class StatementEmitter
         if ((int)Expression.Kind == Parser2.ParseConstant64)
         {
             ValueNode WithElement = (ValueNode)EndWith.Peek();
-            Converter.CurrentFrame.Push(".", WithElement.GetTypeInfo());
+            Converter.CurrentFrame.AddText(".", WithElement.GetTypeInfo());
             return;
         }
 
@@ -46,13 +46,13 @@ public class StatementEmitter
             Var.ResultType = TypeMappings.DefaultMapping;
             Var.SetSealed(true);
             Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Expression.Text }));
-            Converter.CurrentFrame.Push(Expression.Text, TypeMappings.DefaultMapping);
+            Converter.CurrentFrame.AddText(Expression.Text, TypeMappings.DefaultMapping);
             return;
         }
 
         object Parameters = null;
         if (Expression.IsResolved)
-            Parameters = Converter.CurrentFrame.PopArgumentList();
+            Parameters = Converter.CurrentFrame.BuildCallSuffix();
 
         string FuncCode = "";
         if (Parameters != null)
@@ -63,7 +63,7 @@ public class StatementEmitter
             {
                 FuncCode = Var.Name + ".QueryString.GetValues";
                 FuncCode = string.Concat(FuncCode, Parameters);
-                Converter.CurrentFrame.Push(FuncCode, new TypeReference("System.Object[]"));
+                Converter.CurrentFrame.AddText(FuncCode, new TypeReference("System.Object[]"));
                 return;
             }
             // Indexing a known array produces one element. The element gets the byte mapping type
@@ -71,7 +71,7 @@ public class StatementEmitter
             if (Var.IsArrayKnown())
             {
                 FuncCode = string.Concat(FuncCode, Converter.ResolveReference(Var), Parameters);
-                Converter.CurrentFrame.Push(FuncCode, TypeMappings.ByteMapping);
+                Converter.CurrentFrame.AddText(FuncCode, TypeMappings.ByteMapping);
                 return;
             }
 
@@ -90,7 +90,7 @@ public class StatementEmitter
                     retType = new TypeReference(ConversionHelpers.MapFieldCollectionToObject(sClType));
             }
 
-            Converter.CurrentFrame.Push(Var.Name, retType);
+            Converter.CurrentFrame.AddText(Var.Name, retType);
             return;
         }
 
@@ -102,7 +102,7 @@ public class StatementEmitter
         FuncCode += Converter.ResolveReference(Var);
         if (Var.ResultType == null)
             Var.ResultType = TypeMappings.DefaultMapping;
-        Converter.CurrentFrame.Push(FuncCode, Var.ResultType);
+        Converter.CurrentFrame.AddText(FuncCode, Var.ResultType);
     }
 
     public void EmitObjectReference(ExprState Expression)
@@ -112,7 +112,7 @@ public class StatementEmitter
         if ((int)Expression.Kind == Parser2.ParseConstant64)
         {
             ValueNode WithElement = (ValueNode)EndWith.Peek();
-            Converter.CurrentFrame.Push(WithElement.GetText(), WithElement.GetTypeInfo());
+            Converter.CurrentFrame.AddText(WithElement.GetText(), WithElement.GetTypeInfo());
             return;
         }
 
@@ -123,7 +123,7 @@ public class StatementEmitter
             Var.ResultType = TypeMappings.DefaultMapping;
             Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrObject_Required", new object[] { Expression.Text }));
         }
-        Converter.BodyWriter.DeclareSymbol(Var);
+        Converter.BodyWriter.RegisterMember(Var);
 
         object Parameters = null;
         if (Expression.IsResolved)
@@ -131,9 +131,9 @@ public class StatementEmitter
             // Arrays take an index list and everything else takes an argument list, because the
             // two are popped differently from the frame.
             if (Var.IsArrayKnown())
-                Parameters = Converter.CurrentFrame.PopIndexList();
+                Parameters = Converter.CurrentFrame.WrapInBrackets();
             else
-                Parameters = Converter.CurrentFrame.PopArgumentList();
+                Parameters = Converter.CurrentFrame.BuildCallSuffix();
         }
 
         string FuncCode = null;
@@ -143,13 +143,13 @@ public class StatementEmitter
             {
                 FuncCode = Var.Name + ".QueryString.GetValues";
                 FuncCode = string.Concat(FuncCode, Parameters);
-                Converter.CurrentFrame.Push(FuncCode, new TypeReference("System.Object[]"));
+                Converter.CurrentFrame.AddText(FuncCode, new TypeReference("System.Object[]"));
                 return;
             }
             if (Var.IsArrayKnown())
             {
                 FuncCode = string.Concat(FuncCode, Converter.ResolveReference(Var), Parameters);
-                Converter.CurrentFrame.Push(FuncCode, TypeMappings.ByteMapping);
+                Converter.CurrentFrame.AddText(FuncCode, TypeMappings.ByteMapping);
                 return;
             }
 
@@ -189,7 +189,7 @@ public class StatementEmitter
             else
                 FuncCode = string.Concat(FuncCode, Converter.ResolveReference(Var), Parameters);
 
-            Converter.CurrentFrame.Push(FuncCode, retType);
+            Converter.CurrentFrame.AddText(FuncCode, retType);
             return;
         }
 
@@ -197,10 +197,10 @@ public class StatementEmitter
         // as the text.
         if (Var.IsPending)
         {
-            Converter.CurrentFrame.Push(Var.ResultType.TypeName, Var.ResultType);
+            Converter.CurrentFrame.AddText(Var.ResultType.TypeName, Var.ResultType);
             return;
         }
-        Converter.CurrentFrame.PushSymbol(Var, Converter.ResolveReference(Var));
+        Converter.CurrentFrame.AddObjectReference(Var, Converter.ResolveReference(Var));
     }
 
     public void EmitNewExpression(ExprState Expression)
@@ -208,32 +208,32 @@ public class StatementEmitter
         // A class declared in the page is created through its resolved C# name. Unknown ProgIDs
         // become a plain "new" of the literal text.
         SymbolNode ClassSymbol = Converter.Symbols.FindGlobal(Expression.Text);
-        Converter.BodyWriter.AddProgId(Expression.Text);
+        Converter.BodyWriter.RecordLower(Expression.Text);
         if (ClassSymbol == null)
         {
             if (ConversionHelpers.IsRegExpProgId(Expression.Text))
             {
-                Converter.CurrentFrame.Push("new " + ConversionHelpers.RegExpClassName() + "()", new TypeReference(ConversionHelpers.RegExpClassName()));
+                Converter.CurrentFrame.AddText("new " + ConversionHelpers.RegExpClassName() + "()", new TypeReference(ConversionHelpers.RegExpClassName()));
                 return;
             }
             // An unknown class still gets the regular-expression type as its type info. Member
             // lookups that follow resolve against that type.
-            Converter.CurrentFrame.Push("new " + Expression.Text + "()", new TypeReference(ConversionHelpers.RegExpClassName()));
+            Converter.CurrentFrame.AddText("new " + Expression.Text + "()", new TypeReference(ConversionHelpers.RegExpClassName()));
             return;
         }
 
         if (ClassSymbol.Converter != null)
         {
-            Converter.Source.RegisterClass(ClassSymbol.Converter.ClassName);
+            Converter.Source.AddIdentifier(ClassSymbol.Converter.Value);
             // Classes that need their owning page get "this" passed to the constructor, but only
             // when classes are embedded in the page.
-            if (ClassSymbol.Converter.NeedsOwner && BuildContext.classEmbedIn)
+            if (ClassSymbol.Converter.IsReady && BuildContext.classEmbedIn)
             {
-                Converter.CurrentFrame.Push("new " + Converter.ResolveReference(ClassSymbol) + "(this)", new TypeReference(ClassSymbol));
+                Converter.CurrentFrame.AddText("new " + Converter.ResolveReference(ClassSymbol) + "(this)", new TypeReference(ClassSymbol));
                 return;
             }
         }
-        Converter.CurrentFrame.Push("new " + Converter.ResolveReference(ClassSymbol) + "()", new TypeReference(ClassSymbol));
+        Converter.CurrentFrame.AddText("new " + Converter.ResolveReference(ClassSymbol) + "()", new TypeReference(ClassSymbol));
     }
 
     /// <summary>
@@ -256,7 +256,7 @@ public class StatementEmitter
     {
         if (EndWith == null)
             EndWith = new Stack();
-        ValueNode WithElement = Converter.CurrentFrame.Nth(1);
+        ValueNode WithElement = Converter.CurrentFrame.PopNodes(1);
         EndWith.Push(WithElement);
     }
 
@@ -274,7 +274,7 @@ public class StatementEmitter
     {
         if (EndWith == null)
             EndWith = new Stack();
-        ValueNode WithElement = Converter.CurrentFrame.Nth(1);
+        ValueNode WithElement = Converter.CurrentFrame.PopNodes(1);
         EndWith.Push(WithElement);
     }
 
@@ -312,13 +312,13 @@ public class StatementEmitter
             // The argument stack holds one list per parenthesised group. Only the first group
             // belongs to this member; the count of its items drives overload and property
             // matching.
-            Params = Converter.CurrentFrame.PopArgumentStack();
+            Params = Converter.CurrentFrame.DetachNodes();
             Parameters = (ValueNode)Params.Peek();
             for (ValueNode Parameter = Parameters; Parameter != null; Parameter = Parameter.GetNext())
                 StackSize++;
         }
 
-        ValueNode ObjExpression = Converter.CurrentFrame.Nth(1);
+        ValueNode ObjExpression = Converter.CurrentFrame.PopNodes(1);
         TypeReference ObjType = ObjExpression.GetTypeInfo();
         // Objects of script-defined classes are resolved through the symbol table, not reflection,
         // so they go to the indexed-call path before the argument list is consumed.
@@ -447,7 +447,7 @@ public class StatementEmitter
                         if (FuncCode.ToLower().Equals("server.createobject") && Parameters.IsFlagged)
                         {
                             string ProgId = Parameters.GetUnquotedText();
-                            Converter.BodyWriter.AddProgId(ProgId);
+                            Converter.BodyWriter.RecordLower(ProgId);
                             if (ConversionHelpers.IsBrowserTypeProgId(ProgId))
                             {
                                 FuncCode = "Request.Browser";
@@ -458,7 +458,7 @@ public class StatementEmitter
                                 Type = new TypeReference(ProgId);
                                 FuncCode = ConversionHelpers.BuildCreateObjectExpression(Type);
                             }
-                            Converter.CurrentFrame.Push(FuncCode, Type);
+                            Converter.CurrentFrame.AddText(FuncCode, Type);
                             return;
                         }
 
@@ -487,7 +487,7 @@ public class StatementEmitter
                 {
                     FuncCode = ObjExpression.GetText();
                     FuncCode += ".Length";
-                    Converter.CurrentFrame.Push(FuncCode, TypeMappings.InterfaceMapping);
+                    Converter.CurrentFrame.AddText(FuncCode, TypeMappings.InterfaceMapping);
                     return;
                 }
             }
@@ -496,7 +496,7 @@ public class StatementEmitter
         if (Type == null)
             Type = TypeMappings.DefaultMapping;
 
-        Converter.CurrentFrame.Push(FuncCode, Type);
+        Converter.CurrentFrame.AddText(FuncCode, Type);
     }
 
     /// <summary>
@@ -511,13 +511,13 @@ public class StatementEmitter
         int StackSize = 0;
         if (Expression.IsResolved)
         {
-            Params = Converter.CurrentFrame.PopArgumentStack();
+            Params = Converter.CurrentFrame.DetachNodes();
             Parameters = (ValueNode)Params.Peek();
             for (ValueNode Parameter = Parameters; Parameter != null; Parameter = Parameter.GetNext())
                 StackSize++;
         }
 
-        ValueNode ObjExpression = Converter.CurrentFrame.Nth(1);
+        ValueNode ObjExpression = Converter.CurrentFrame.PopNodes(1);
         TypeReference ObjType = ObjExpression.GetTypeInfo();
         if (ObjType.SourceScope != null)
         {
@@ -536,7 +536,7 @@ public class StatementEmitter
             {
                 FuncCode = ObjExpression.GetText();
                 FuncCode += ".Length";
-                Converter.CurrentFrame.Push(FuncCode, TypeMappings.InterfaceMapping);
+                Converter.CurrentFrame.AddText(FuncCode, TypeMappings.InterfaceMapping);
                 return;
             }
             Type = TypeMappings.DefaultMapping;
@@ -548,16 +548,16 @@ public class StatementEmitter
             // before lookup.
             if (ConversionHelpers.IsBrowserCapabilitiesType(Lookup.TypeName))
                 Expression.Text = ConversionHelpers.MapVersionProperty(Expression.Text);
-            else if (ScriptObjectMapper.IsMappedType(Lookup.TypeName))
+            else if (XmlMemberMapper.IsXmlNamespace(Lookup.TypeName))
             {
                 // Some members of mapped script objects cannot be expressed as a rename. The
                 // mapper writes them itself and this method stops.
-                if (ScriptObjectMapper.IsSpecialMember(Expression.Text))
+                if (XmlMemberMapper.IsSpecialXmlMember(Expression.Text))
                 {
-                    ScriptObjectMapper.EmitSpecialMember(Converter, Expression.Text, ObjExpression, Parameters, StackSize);
+                    XmlMemberMapper.EmitMemberCall(Converter, Expression.Text, ObjExpression, Parameters, StackSize);
                     return;
                 }
-                Expression.Text = ScriptObjectMapper.MapMemberName(Lookup.TypeName, Expression.Text);
+                Expression.Text = XmlMemberMapper.MapMemberName(Lookup.TypeName, Expression.Text);
             }
 
             if (ConversionHelpers.IsSpecialCollectionType(Lookup.TypeName) && Expression.Text.ToLower().Equals("key"))
@@ -701,7 +701,7 @@ public class StatementEmitter
                         if (FuncCode.ToLower().Equals("server.createobject") && Parameters.IsFlagged)
                         {
                             string ProgId = Parameters.GetUnquotedText();
-                            Converter.BodyWriter.AddProgId(ProgId);
+                            Converter.BodyWriter.RecordLower(ProgId);
                             if (ConversionHelpers.IsBrowserTypeProgId(ProgId))
                             {
                                 FuncCode = "Request.Browser";
@@ -712,7 +712,7 @@ public class StatementEmitter
                                 Type = new TypeReference(ProgId);
                                 FuncCode = ConversionHelpers.BuildCreateObjectExpression(Type);
                             }
-                            Converter.CurrentFrame.Push(FuncCode, Type);
+                            Converter.CurrentFrame.AddText(FuncCode, Type);
                             return;
                         }
 
@@ -744,7 +744,7 @@ public class StatementEmitter
                 {
                     FuncCode = ObjExpression.GetText();
                     FuncCode += ".Length";
-                    Converter.CurrentFrame.Push(FuncCode, TypeMappings.InterfaceMapping);
+                    Converter.CurrentFrame.AddText(FuncCode, TypeMappings.InterfaceMapping);
                     return;
                 }
             }
@@ -753,7 +753,7 @@ public class StatementEmitter
         if (Type == null)
             Type = TypeMappings.DefaultMapping;
 
-        Converter.CurrentFrame.Push(FuncCode, Type);
+        Converter.CurrentFrame.AddText(FuncCode, Type);
     }
 
     /// <summary>
@@ -765,14 +765,14 @@ public class StatementEmitter
     {
         try
         {
-            Stack Params = Converter.CurrentFrame.PopArgumentStack();
+            Stack Params = Converter.CurrentFrame.DetachNodes();
             ValueNode Parameters = (ValueNode)Params.Peek();
             ValueNode FirstParameter = Parameters;
             int StackSize = 0;
             for (; Parameters != null; Parameters = Parameters.GetNext())
                 StackSize++;
 
-            ValueNode ObjExpression = Converter.CurrentFrame.Nth(1);
+            ValueNode ObjExpression = Converter.CurrentFrame.PopNodes(1);
             TypeReference ObjType = ObjExpression.GetTypeInfo();
             // Variant objects have no known members to bind against.
             if (ObjType.IsVariant())
@@ -794,9 +794,9 @@ public class StatementEmitter
     /// </summary>
     public void EmitCallFromStack(ExprState Expression)
     {
-        int StackSize = Converter.CurrentFrame.ArgumentCount();
-        ValueNode Parameters = Converter.CurrentFrame.Nth(StackSize);
-        ValueNode ObjExpression = Converter.CurrentFrame.Nth(1);
+        int StackSize = Converter.CurrentFrame.PopScope();
+        ValueNode Parameters = Converter.CurrentFrame.PopNodes(StackSize);
+        ValueNode ObjExpression = Converter.CurrentFrame.PopNodes(1);
         TypeReference ObjType = ObjExpression.GetTypeInfo();
         if (ObjType.SourceScope != null)
             BindParameterValues(ObjExpression, Expression, ObjType.SourceScope, StackSize, Parameters);
@@ -808,7 +808,7 @@ public class StatementEmitter
     /// </summary>
     public void EmitIndexedAssignmentCheck(ExprState Expression, bool PopFirst)
     {
-        ValueNode LastElement = Converter.CurrentFrame.Nth(2);
+        ValueNode LastElement = Converter.CurrentFrame.PopNodes(2);
         TypeReference Type = LastElement.GetTypeInfo();
         if (Type.SourceScope != null)
         {
@@ -826,9 +826,9 @@ public class StatementEmitter
     /// </summary>
     public void EmitCallOnStack(ExprState Expression, bool PopFirst)
     {
-        ValueNode Value = Converter.CurrentFrame.Nth(1);
-        Stack Params = Converter.CurrentFrame.PopArgumentStack();
-        ValueNode ObjExpression = Converter.CurrentFrame.Nth(1);
+        ValueNode Value = Converter.CurrentFrame.PopNodes(1);
+        Stack Params = Converter.CurrentFrame.DetachNodes();
+        ValueNode ObjExpression = Converter.CurrentFrame.PopNodes(1);
         TypeReference ObjType = ObjExpression.GetTypeInfo();
         if (ObjType.SourceScope != null)
         {
@@ -853,13 +853,13 @@ public class StatementEmitter
             int StackSize = 0;
             if (Expression.IsResolved)
             {
-                Params = Converter.CurrentFrame.PopArgumentStack();
+                Params = Converter.CurrentFrame.DetachNodes();
                 Parameters = (ValueNode)Params.Peek();
                 for (ValueNode Parameter = Parameters; Parameter != null; Parameter = Parameter.GetNext())
                     StackSize++;
             }
 
-            ValueNode ObjExpression = Converter.CurrentFrame.Nth(1);
+            ValueNode ObjExpression = Converter.CurrentFrame.PopNodes(1);
             SymbolNode ObjSymbol = ObjExpression.GetDefinition();
             TypeReference ObjType = ObjExpression.GetTypeInfo();
             if (ObjType.SourceScope != null)
@@ -879,7 +879,7 @@ public class StatementEmitter
                 {
                     FuncCode = ObjExpression.GetText();
                     FuncCode += ".Length";
-                    Converter.CurrentFrame.Push(FuncCode, TypeMappings.InterfaceMapping);
+                    Converter.CurrentFrame.AddText(FuncCode, TypeMappings.InterfaceMapping);
                     return;
                 }
 
@@ -920,14 +920,14 @@ public class StatementEmitter
             {
                 if (ConversionHelpers.IsBrowserCapabilitiesType(Lookup.TypeName))
                     Expression.Text = ConversionHelpers.MapVersionProperty(Expression.Text);
-                else if (ScriptObjectMapper.IsMappedType(Lookup.TypeName))
+                else if (XmlMemberMapper.IsXmlNamespace(Lookup.TypeName))
                 {
-                    if (ScriptObjectMapper.IsSpecialMember(Expression.Text))
+                    if (XmlMemberMapper.IsSpecialXmlMember(Expression.Text))
                     {
-                        ScriptObjectMapper.EmitSpecialMember(Converter, Expression.Text, ObjExpression, Parameters, StackSize);
+                        XmlMemberMapper.EmitMemberCall(Converter, Expression.Text, ObjExpression, Parameters, StackSize);
                         return;
                     }
-                    Expression.Text = ScriptObjectMapper.MapMemberName(Lookup.TypeName, Expression.Text);
+                    Expression.Text = XmlMemberMapper.MapMemberName(Lookup.TypeName, Expression.Text);
                 }
 
                 FieldInfo Field = Lookup.FindField(Expression.Text);
@@ -1120,7 +1120,7 @@ public class StatementEmitter
                             if (FuncCode.ToLower().Equals("server.createobject") && Parameters.IsFlagged)
                             {
                                 string ProgId = Parameters.GetUnquotedText();
-                                Converter.BodyWriter.AddProgId(ProgId);
+                                Converter.BodyWriter.RecordLower(ProgId);
                                 if (ConversionHelpers.IsBrowserTypeProgId(ProgId))
                                 {
                                     FuncCode = "Request.Browser";
@@ -1131,7 +1131,7 @@ public class StatementEmitter
                                     Type = new TypeReference(ProgId);
                                     FuncCode = ConversionHelpers.BuildCreateObjectExpression(Type);
                                 }
-                                Converter.CurrentFrame.Push(FuncCode, Type);
+                                Converter.CurrentFrame.AddText(FuncCode, Type);
                                 return;
                             }
 
@@ -1186,7 +1186,7 @@ public class StatementEmitter
                         {
                             FuncCode = ObjExpression.GetText();
                             FuncCode += ".Length";
-                            Converter.CurrentFrame.Push(FuncCode, TypeMappings.InterfaceMapping);
+                            Converter.CurrentFrame.AddText(FuncCode, TypeMappings.InterfaceMapping);
                             return;
                         }
 
@@ -1232,7 +1232,7 @@ public class StatementEmitter
             if (Type == null)
                 Type = TypeMappings.DefaultMapping;
 
-            Converter.CurrentFrame.Push(FuncCode, Type);
+            Converter.CurrentFrame.AddText(FuncCode, Type);
         }
         catch
         {
@@ -1247,7 +1247,7 @@ public class StatementEmitter
     {
         try
         {
-            Stack Params = Converter.CurrentFrame.PopArgumentStack();
+            Stack Params = Converter.CurrentFrame.DetachNodes();
             ValueNode Parameters = (ValueNode)Params.Peek();
             // Arguments of Write are resolved fully before being emitted, so pending member
             // accesses print as values.
@@ -1260,7 +1260,7 @@ public class StatementEmitter
                 StackSize++;
 
             string FuncCode = null;
-            ValueNode ObjExpression = Converter.CurrentFrame.Nth(1);
+            ValueNode ObjExpression = Converter.CurrentFrame.PopNodes(1);
             SymbolNode ObjSymbol = ObjExpression.GetDefinition();
             TypeReference ObjType = ObjExpression.GetTypeInfo();
 
@@ -1269,9 +1269,9 @@ public class StatementEmitter
             if (ObjType.IsVariant())
             {
                 PushLateBoundCall(ObjExpression, Expression.Text, Params);
-                Converter.BodyWriter.Write(Converter.Indent);
-                Converter.BodyWriter.Write(Converter.CurrentFrame.Nth(1).GetText());
-                Converter.BodyWriter.Write(";\r\n");
+                Converter.BodyWriter.WriteOutput(Converter.Indent);
+                Converter.BodyWriter.WriteOutput(Converter.CurrentFrame.PopNodes(1).GetText());
+                Converter.BodyWriter.WriteOutput(";\r\n");
                 return;
             }
             if (ObjType.SourceScope != null)
@@ -1279,17 +1279,17 @@ public class StatementEmitter
                 EmitProcedureCall(ObjExpression, Expression, ObjType.SourceScope, StackSize, FirstParameter);
                 return;
             }
-            if (ScriptObjectMapper.IsMappedType(ObjType.TypeName))
+            if (XmlMemberMapper.IsXmlNamespace(ObjType.TypeName))
             {
-                if (ScriptObjectMapper.IsSpecialMember(Expression.Text))
+                if (XmlMemberMapper.IsSpecialXmlMember(Expression.Text))
                 {
-                    ScriptObjectMapper.EmitSpecialMember(Converter, Expression.Text, ObjExpression, FirstParameter, StackSize);
-                    Converter.BodyWriter.Write(Converter.Indent);
-                    Converter.BodyWriter.Write(Converter.CurrentFrame.Nth(1).GetText());
-                    Converter.BodyWriter.Write(";\r\n");
+                    XmlMemberMapper.EmitMemberCall(Converter, Expression.Text, ObjExpression, FirstParameter, StackSize);
+                    Converter.BodyWriter.WriteOutput(Converter.Indent);
+                    Converter.BodyWriter.WriteOutput(Converter.CurrentFrame.PopNodes(1).GetText());
+                    Converter.BodyWriter.WriteOutput(";\r\n");
                     return;
                 }
-                Expression.Text = ScriptObjectMapper.MapMemberName(ObjType.TypeName, Expression.Text);
+                Expression.Text = XmlMemberMapper.MapMemberName(ObjType.TypeName, Expression.Text);
             }
 
             ReflectionLookup Lookup = ObjType.Members;
@@ -1320,15 +1320,15 @@ public class StatementEmitter
                         }
                     }
                     FuncCode += ")";
-                    Converter.BodyWriter.Write(Converter.Indent + FuncCode + ";\r\n");
+                    Converter.BodyWriter.WriteOutput(Converter.Indent + FuncCode + ";\r\n");
                     return;
                 }
 
                 Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
                 PushLateBoundCall(ObjExpression, Expression.Text, Params);
-                Converter.BodyWriter.Write(Converter.Indent);
-                Converter.BodyWriter.Write(Converter.CurrentFrame.Nth(1).GetText());
-                Converter.BodyWriter.Write(";\r\n");
+                Converter.BodyWriter.WriteOutput(Converter.Indent);
+                Converter.BodyWriter.WriteOutput(Converter.CurrentFrame.PopNodes(1).GetText());
+                Converter.BodyWriter.WriteOutput(";\r\n");
                 return;
             }
 
@@ -1370,7 +1370,7 @@ public class StatementEmitter
                 FuncCode += ")";
             }
 
-            Converter.BodyWriter.Write(Converter.Indent + FuncCode + ";\r\n");
+            Converter.BodyWriter.WriteOutput(Converter.Indent + FuncCode + ";\r\n");
         }
         catch
         {
@@ -1383,7 +1383,7 @@ public class StatementEmitter
     /// </summary>
     public void EmitMethodStatement(ExprState Expression)
     {
-        ValueNode ObjExpression = Converter.CurrentFrame.Nth(1);
+        ValueNode ObjExpression = Converter.CurrentFrame.PopNodes(1);
         string FuncCode = null;
         TypeReference ObjType = ObjExpression.GetTypeInfo();
         SymbolNode ObjSymbol = ObjExpression.GetDefinition();
@@ -1391,9 +1391,9 @@ public class StatementEmitter
         if (ObjType.IsVariant())
         {
             PushLateBoundCall(ObjExpression, Expression.Text, null);
-            Converter.BodyWriter.Write(Converter.Indent);
-            Converter.BodyWriter.Write(Converter.CurrentFrame.Nth(1).GetText());
-            Converter.BodyWriter.Write(";\r\n");
+            Converter.BodyWriter.WriteOutput(Converter.Indent);
+            Converter.BodyWriter.WriteOutput(Converter.CurrentFrame.PopNodes(1).GetText());
+            Converter.BodyWriter.WriteOutput(";\r\n");
             return;
         }
         if (ObjType.SourceScope != null)
@@ -1403,17 +1403,17 @@ public class StatementEmitter
         }
 
         ReflectionLookup Lookup = ObjType.Members;
-        if (ScriptObjectMapper.IsMappedType(ObjType.TypeName))
+        if (XmlMemberMapper.IsXmlNamespace(ObjType.TypeName))
         {
-            if (ScriptObjectMapper.IsSpecialMember(Expression.Text))
+            if (XmlMemberMapper.IsSpecialXmlMember(Expression.Text))
             {
-                ScriptObjectMapper.EmitSpecialMember(Converter, Expression.Text, ObjExpression, null, 0);
-                Converter.BodyWriter.Write(Converter.Indent);
-                Converter.BodyWriter.Write(Converter.CurrentFrame.Nth(1).GetText());
-                Converter.BodyWriter.Write(";\r\n");
+                XmlMemberMapper.EmitMemberCall(Converter, Expression.Text, ObjExpression, null, 0);
+                Converter.BodyWriter.WriteOutput(Converter.Indent);
+                Converter.BodyWriter.WriteOutput(Converter.CurrentFrame.PopNodes(1).GetText());
+                Converter.BodyWriter.WriteOutput(";\r\n");
                 return;
             }
-            Expression.Text = ScriptObjectMapper.MapMemberName(ObjType.TypeName, Expression.Text);
+            Expression.Text = XmlMemberMapper.MapMemberName(ObjType.TypeName, Expression.Text);
         }
 
         FuncCode = ObjExpression.GetText() + ".";
@@ -1487,7 +1487,7 @@ public class StatementEmitter
         }
 
         FuncCode += ";\r\n";
-        Converter.BodyWriter.Write(Converter.Indent + FuncCode);
+        Converter.BodyWriter.WriteOutput(Converter.Indent + FuncCode);
     }
 
     /// <summary>
@@ -1502,13 +1502,13 @@ public class StatementEmitter
         int StackSize = 0;
         if (Expression.IsResolved)
         {
-            Params = Converter.CurrentFrame.PopArgumentStack();
+            Params = Converter.CurrentFrame.DetachNodes();
             Parameters = (ValueNode)Params.Peek();
             for (ValueNode Parameter = Parameters; Parameter != null; Parameter = Parameter.GetNext())
                 StackSize++;
         }
 
-        ValueNode ObjExpression = Converter.CurrentFrame.Nth(1);
+        ValueNode ObjExpression = Converter.CurrentFrame.PopNodes(1);
         SymbolNode ObjSymbol = ObjExpression.GetDefinition();
         TypeReference ObjType = ObjExpression.GetTypeInfo();
         if (ObjType.SourceScope != null)
@@ -1543,14 +1543,14 @@ public class StatementEmitter
         }
         else if (Lookup != null)
         {
-            if (ScriptObjectMapper.IsMappedType(Lookup.TypeName))
+            if (XmlMemberMapper.IsXmlNamespace(Lookup.TypeName))
             {
-                if (ScriptObjectMapper.IsSpecialMember(Expression.Text))
+                if (XmlMemberMapper.IsSpecialXmlMember(Expression.Text))
                 {
-                    ScriptObjectMapper.EmitSpecialMember(Converter, Expression.Text, ObjExpression, Parameters, StackSize);
+                    XmlMemberMapper.EmitMemberCall(Converter, Expression.Text, ObjExpression, Parameters, StackSize);
                     return;
                 }
-                Expression.Text = ScriptObjectMapper.MapMemberName(Lookup.TypeName, Expression.Text);
+                Expression.Text = XmlMemberMapper.MapMemberName(Lookup.TypeName, Expression.Text);
             }
 
             FieldInfo Field = Lookup.FindField(Expression.Text);
@@ -1662,7 +1662,7 @@ public class StatementEmitter
                         if (FuncCode.ToLower().Equals("server.createobject") && Parameters.IsFlagged)
                         {
                             string ProgId = Parameters.GetUnquotedText();
-                            Converter.BodyWriter.AddProgId(ProgId);
+                            Converter.BodyWriter.RecordLower(ProgId);
                             if (ConversionHelpers.IsBrowserTypeProgId(ProgId))
                             {
                                 FuncCode = "Request.Browser";
@@ -1673,7 +1673,7 @@ public class StatementEmitter
                                 Type = new TypeReference(ProgId);
                                 FuncCode = ConversionHelpers.BuildCreateObjectExpression(Type);
                             }
-                            Converter.CurrentFrame.Push(FuncCode, Type);
+                            Converter.CurrentFrame.AddText(FuncCode, Type);
                             return;
                         }
 
@@ -1812,7 +1812,7 @@ public class StatementEmitter
                         if (FuncCode.ToLower().Equals("server.createobject") && Parameters.IsFlagged)
                         {
                             string ProgId = Parameters.GetUnquotedText();
-                            Converter.BodyWriter.AddProgId(ProgId);
+                            Converter.BodyWriter.RecordLower(ProgId);
                             if (ConversionHelpers.IsBrowserTypeProgId(ProgId))
                             {
                                 FuncCode = "Request.Browser";
@@ -1823,7 +1823,7 @@ public class StatementEmitter
                                 Type = new TypeReference(ProgId);
                                 FuncCode = ConversionHelpers.BuildCreateObjectExpression(Type);
                             }
-                            Converter.CurrentFrame.Push(FuncCode, Type);
+                            Converter.CurrentFrame.AddText(FuncCode, Type);
                             return;
                         }
 
@@ -1870,7 +1870,7 @@ public class StatementEmitter
         if (Type == null)
             Type = TypeMappings.DefaultMapping;
 
-        Converter.CurrentFrame.Push(FuncCode, Type);
+        Converter.CurrentFrame.AddText(FuncCode, Type);
     }
 
     /// <summary>
@@ -1879,10 +1879,10 @@ public class StatementEmitter
     /// </summary>
     public void EmitCallStatementWithArgs(ExprState Expression)
     {
-        int StackSize = Converter.CurrentFrame.ArgumentCount();
-        ValueNode Parameters = Converter.CurrentFrame.Nth(StackSize);
+        int StackSize = Converter.CurrentFrame.PopScope();
+        ValueNode Parameters = Converter.CurrentFrame.PopNodes(StackSize);
         string FuncCode = "";
-        ValueNode ObjExpression = Converter.CurrentFrame.Nth(1);
+        ValueNode ObjExpression = Converter.CurrentFrame.PopNodes(1);
         SymbolNode ObjSymbol = ObjExpression.GetDefinition();
         TypeReference ObjType = ObjExpression.GetTypeInfo();
 
@@ -1901,9 +1901,9 @@ public class StatementEmitter
                     WriteCode += ", ";
             }
             WriteCode += ")";
-            Converter.BodyWriter.Write(Converter.Indent);
-            Converter.BodyWriter.Write(WriteCode);
-            Converter.BodyWriter.Write(";\r\n");
+            Converter.BodyWriter.WriteOutput(Converter.Indent);
+            Converter.BodyWriter.WriteOutput(WriteCode);
+            Converter.BodyWriter.WriteOutput(";\r\n");
             return;
         }
 
@@ -1915,9 +1915,9 @@ public class StatementEmitter
             Stack LateParams = new Stack();
             LateParams.Push(Parameters);
             PushLateBoundCall(ObjExpression, Expression.Text, LateParams);
-            Converter.BodyWriter.Write(Converter.Indent);
-            Converter.BodyWriter.Write(Converter.CurrentFrame.Nth(1).GetText());
-            Converter.BodyWriter.Write(";\r\n");
+            Converter.BodyWriter.WriteOutput(Converter.Indent);
+            Converter.BodyWriter.WriteOutput(Converter.CurrentFrame.PopNodes(1).GetText());
+            Converter.BodyWriter.WriteOutput(";\r\n");
             return;
         }
         if (ObjType.SourceScope != null)
@@ -1927,17 +1927,17 @@ public class StatementEmitter
         }
 
         ReflectionLookup Lookup = ObjType.Members;
-        if (ScriptObjectMapper.IsMappedType(ObjType.TypeName))
+        if (XmlMemberMapper.IsXmlNamespace(ObjType.TypeName))
         {
-            if (ScriptObjectMapper.IsSpecialMember(Expression.Text))
+            if (XmlMemberMapper.IsSpecialXmlMember(Expression.Text))
             {
-                ScriptObjectMapper.EmitSpecialMember(Converter, Expression.Text, ObjExpression, Parameters, StackSize);
-                Converter.BodyWriter.Write(Converter.Indent);
-                Converter.BodyWriter.Write(Converter.CurrentFrame.Nth(1).GetText());
-                Converter.BodyWriter.Write(";\r\n");
+                XmlMemberMapper.EmitMemberCall(Converter, Expression.Text, ObjExpression, Parameters, StackSize);
+                Converter.BodyWriter.WriteOutput(Converter.Indent);
+                Converter.BodyWriter.WriteOutput(Converter.CurrentFrame.PopNodes(1).GetText());
+                Converter.BodyWriter.WriteOutput(";\r\n");
                 return;
             }
-            Expression.Text = ScriptObjectMapper.MapMemberName(ObjType.TypeName, Expression.Text);
+            Expression.Text = XmlMemberMapper.MapMemberName(ObjType.TypeName, Expression.Text);
         }
 
         ArrayList Methodes = null;
@@ -1991,13 +1991,13 @@ public class StatementEmitter
             Stack LateParams = new Stack();
             LateParams.Push(Parameters);
             PushLateBoundCall(ObjExpression, Expression.Text, LateParams);
-            Converter.BodyWriter.Write(Converter.Indent);
-            Converter.BodyWriter.Write(Converter.CurrentFrame.Nth(1).GetText());
-            Converter.BodyWriter.Write(";\r\n");
+            Converter.BodyWriter.WriteOutput(Converter.Indent);
+            Converter.BodyWriter.WriteOutput(Converter.CurrentFrame.PopNodes(1).GetText());
+            Converter.BodyWriter.WriteOutput(";\r\n");
             return;
         }
 
-        Converter.BodyWriter.Write(Converter.Indent + FuncCode + ";\r\n");
+        Converter.BodyWriter.WriteOutput(Converter.Indent + FuncCode + ";\r\n");
     }
 
     #endregion MethodProperty
@@ -2012,7 +2012,7 @@ public class StatementEmitter
     {
         try
         {
-            ValueNode LastElement = Converter.CurrentFrame.Nth(2);
+            ValueNode LastElement = Converter.CurrentFrame.PopNodes(2);
             TypeReference Type = LastElement.GetTypeInfo();
             // Resolving a pending member-access value first makes its final type and text
             // available to the assignment.
@@ -2031,8 +2031,8 @@ public class StatementEmitter
             }
 
             ReflectionLookup Lookup = Type.Members;
-            if (ScriptObjectMapper.IsMappedType(Type.TypeName))
-                ExpressionName = ScriptObjectMapper.MapMemberName(Type.TypeName, ExpressionName);
+            if (XmlMemberMapper.IsXmlNamespace(Type.TypeName))
+                ExpressionName = XmlMemberMapper.MapMemberName(Type.TypeName, ExpressionName);
 
             string FuncCode = Converter.Indent;
             MethodInfo Meth = null;
@@ -2089,7 +2089,7 @@ public class StatementEmitter
                 }
                 else
                 {
-                    if (ConversionHelpers.IsArrayOrObjectType(Type.TypeName) || ScriptObjectMapper.IsMappedType(Type.TypeName))
+                    if (ConversionHelpers.IsArrayOrObjectType(Type.TypeName) || XmlMemberMapper.IsXmlNamespace(Type.TypeName))
                     {
                         Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
                     }
@@ -2104,9 +2104,9 @@ public class StatementEmitter
                             ExprState FakeExpression = new ExprState();
                             FakeExpression.Text = ExpressionName;
                             FakeExpression.IsResolved = false;
-                            Converter.CurrentFrame.Push(LastElement);
-                            Converter.CurrentFrame.Push(LastElement.GetNext());
-                            Converter.CurrentFrame.Swap(0);
+                            Converter.CurrentFrame.AddNode(LastElement);
+                            Converter.CurrentFrame.AddNode(LastElement.GetNext());
+                            Converter.CurrentFrame.PushScope(0);
                             EmitCallStatementWithArgs(FakeExpression);
                             return;
                         }
@@ -2124,7 +2124,7 @@ public class StatementEmitter
             }
 
             FuncCode += ";\r\n";
-            Converter.BodyWriter.Write(FuncCode);
+            Converter.BodyWriter.WriteOutput(FuncCode);
         }
         catch (Exception e)
         {
@@ -2141,8 +2141,8 @@ public class StatementEmitter
     {
         try
         {
-            ValueNode Value = Converter.CurrentFrame.Nth(1);
-            Stack Params = Converter.CurrentFrame.PopArgumentStack();
+            ValueNode Value = Converter.CurrentFrame.PopNodes(1);
+            Stack Params = Converter.CurrentFrame.DetachNodes();
             // The number of argument lists decides the shape. One list is a plain index, and two
             // on a cookie are a cookie name plus a sub-key.
             int DeclareSize = Params.Count;
@@ -2159,7 +2159,7 @@ public class StatementEmitter
                     FuncSize++;
             }
 
-            ValueNode LastElement = Converter.CurrentFrame.Nth(1);
+            ValueNode LastElement = Converter.CurrentFrame.PopNodes(1);
             SymbolNode Var = LastElement.GetDefinition();
             TypeReference Type = LastElement.GetTypeInfo();
             if (Type.IsVariant())
@@ -2181,8 +2181,8 @@ public class StatementEmitter
                 EmitLateBoundAssignment(LastElement, ExpressionName, Params, Value);
                 return;
             }
-            if (ScriptObjectMapper.IsMappedType(Type.TypeName))
-                ExpressionName = ScriptObjectMapper.MapMemberName(Type.TypeName, ExpressionName);
+            if (XmlMemberMapper.IsXmlNamespace(Type.TypeName))
+                ExpressionName = XmlMemberMapper.MapMemberName(Type.TypeName, ExpressionName);
 
             FuncCode += LastElement.GetText();
 
@@ -2393,7 +2393,7 @@ public class StatementEmitter
             }
             else
             {
-                if (ConversionHelpers.IsArrayOrObjectType(Type.TypeName) || ScriptObjectMapper.IsMappedType(Type.TypeName))
+                if (ConversionHelpers.IsArrayOrObjectType(Type.TypeName) || XmlMemberMapper.IsXmlNamespace(Type.TypeName))
                 {
                     Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
                     EmitLateBoundAssignment(LastElement, ExpressionName, Params, Value);
@@ -2435,7 +2435,7 @@ public class StatementEmitter
             }
 
             FuncCode += ";\r\n";
-            Converter.BodyWriter.Write(FuncCode);
+            Converter.BodyWriter.WriteOutput(FuncCode);
         }
         catch (Exception e)
         {
@@ -2543,7 +2543,7 @@ public class StatementEmitter
                     FuncCode += ", ";
             }
             FuncCode += ")";
-            Converter.BodyWriter.Write(FuncCode + ";\r\n");
+            Converter.BodyWriter.WriteOutput(FuncCode + ";\r\n");
             Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
             return;
         }
@@ -2556,8 +2556,8 @@ public class StatementEmitter
         {
             // A deferred member stands for a property. Calling it reads through its getter when
             // one exists.
-            if (Member.IsDeferred && Member.Context.Getter != null)
-                Member = Member.Context.Getter;
+            if (Member.IsDeferred && Member.Context.ReadAccessor != null)
+                Member = Member.Context.ReadAccessor;
             FuncCode += Member.Name;
             FuncCode += "(";
             if (Member.Entries != null)
@@ -2592,7 +2592,7 @@ public class StatementEmitter
             }
             FuncCode += ")";
         }
-        Converter.BodyWriter.Write(FuncCode + ";\r\n");
+        Converter.BodyWriter.WriteOutput(FuncCode + ";\r\n");
     }
 
     /// <summary>
@@ -2612,7 +2612,7 @@ public class StatementEmitter
             {
                 FuncCode += ExpressionName;
                 FuncCode = FuncCode + " = " + Value.GetText();
-                Converter.BodyWriter.Write(FuncCode + ";\r\n");
+                Converter.BodyWriter.WriteOutput(FuncCode + ";\r\n");
                 Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
                 return;
             }
@@ -2625,8 +2625,8 @@ public class StatementEmitter
             {
                 // A deferred member stands for a property, so assignment goes through its setter
                 // when one exists.
-                if (Member.IsDeferred && Member.Context.Setter != null)
-                    Member = Member.Context.Setter;
+                if (Member.IsDeferred && Member.Context.EffectiveAccessor != null)
+                    Member = Member.Context.EffectiveAccessor;
                 FuncCode += Member.Name;
 
                 string Arguments = null;
@@ -2659,7 +2659,7 @@ public class StatementEmitter
                 }
                 FuncCode += ";\r\n";
             }
-            Converter.BodyWriter.Write(FuncCode);
+            Converter.BodyWriter.WriteOutput(FuncCode);
         }
         catch
         {
@@ -2690,7 +2690,7 @@ public class StatementEmitter
                 FuncCode += ")";
             }
         }
-        Converter.CurrentFrame.Push(FuncCode, TypeMappings.ByteMapping);
+        Converter.CurrentFrame.AddText(FuncCode, TypeMappings.ByteMapping);
     }
 
     /// <summary>
@@ -2718,7 +2718,7 @@ public class StatementEmitter
         }
         FuncCode = FuncCode + " = " + Value.GetText();
         FuncCode += ";\r\n";
-        Converter.BodyWriter.Write(FuncCode);
+        Converter.BodyWriter.WriteOutput(FuncCode);
     }
 
     /// <summary>
@@ -2745,8 +2745,8 @@ public class StatementEmitter
         }
         else if (Member.Kind == SymbolTable.KindPending || Member.Kind == SymbolTable.KindVoid || Member.Kind == SymbolTable.KindDeferred)
         {
-            if (Member.IsDeferred && Member.Context.Setter != null)
-                Member = Member.Context.Setter;
+            if (Member.IsDeferred && Member.Context.EffectiveAccessor != null)
+                Member = Member.Context.EffectiveAccessor;
 
             ValueNode Argument = null;
             if (Params != null)
@@ -2838,7 +2838,7 @@ public class StatementEmitter
                     }
                     FuncCode += ")";
                 }
-                Converter.CurrentFrame.Push(FuncCode);
+                Converter.CurrentFrame.AddText(FuncCode);
                 Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
                 return;
             }
@@ -2870,7 +2870,7 @@ public class StatementEmitter
             {
                 // Reading a property that has only a setter is reported, but the call is still
                 // emitted.
-                if (Member.IsDeferred && Member.Context.Getter == null)
+                if (Member.IsDeferred && Member.Context.ReadAccessor == null)
                     Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_PropertyCall", new object[] { Member.LookupKey }));
 
                 FuncCode += Member.Name;
@@ -2912,7 +2912,7 @@ public class StatementEmitter
                     FuncCode += ")";
                 }
             }
-            Converter.CurrentFrame.Push(FuncCode, Member.ResultType);
+            Converter.CurrentFrame.AddText(FuncCode, Member.ResultType);
         }
         catch (Exception e)
         {
@@ -3007,7 +3007,7 @@ public class StatementEmitter
                 }
             }
         }
-        Converter.CurrentFrame.Push(FuncCode, Member.ResultType);
+        Converter.CurrentFrame.AddText(FuncCode, Member.ResultType);
     }
 
     private SymbolNode GetOptionalOutSymbol(string ParameterName, string TypeName)
@@ -3074,7 +3074,7 @@ public class StatementEmitter
                     SymbolNode OutSymbol = GetOptionalOutSymbol(Param.Name, Param.ParameterType.ToString());
                     if (OutSymbol != null)
                     {
-                        Converter.BodyWriter.DeclareSymbol(OutSymbol);
+                        Converter.BodyWriter.RegisterMember(OutSymbol);
                         // The variable is declared on the body writer before its name is used, so
                         // the generated code compiles even when several calls reuse it.
                         return "out " + OutSymbol.Name;
@@ -3166,7 +3166,7 @@ public class StatementEmitter
     /// </summary>
     private string GetParameterCode(ValueNode Parameter, ParameterInfo Param)
     {
-        if (Parameter.GetKind() == MemberFlags.Missing)
+        if (Parameter.GetKind() == MemberFlags.Option15)
             return GetDefaultParameterValue(Param);
         return ValueConverter.ConvertEnumOrObject(Parameter, Param.ParameterType);
     }

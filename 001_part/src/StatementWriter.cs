@@ -17,7 +17,7 @@ public class StatementWriter {
         converter = owner.Host;
     }
     public void EnableDirtyFlag() {
-        converter.Source.A = true;
+        converter.Source.IsEnabled = true;
     }
 
     /// <summary>
@@ -25,12 +25,12 @@ public class StatementWriter {
     /// the current source's. The list is created on first use.
     /// </summary>
     public void TrackReference(SymbolNode symbol) {
-        if (converter.Source.gw && symbol.Namespace != null && !symbol.Namespace.Equals(converter.Source.CB())) {
-            if (converter.Source.hi == null) {
-                converter.Source.hi = new ArrayList();
+        if (converter.Source.IsIncluded && symbol.Namespace != null && !symbol.Namespace.Equals(converter.Source.GetFilePath())) {
+            if (converter.Source.Cache == null) {
+                converter.Source.Cache = new ArrayList();
             }
-            if (!converter.Source.hi.Contains(symbol)) {
-                converter.Source.hi.Add(symbol);
+            if (!converter.Source.Cache.Contains(symbol)) {
+                converter.Source.Cache.Add(symbol);
             }
         }
     }
@@ -87,7 +87,7 @@ public class StatementWriter {
         text = text + ValueConverter.BuildArrayBrackets(symbol.ArrayRank) + " ";
         text += symbol.Name;
         if (expr.IsResolved) {
-            text = text + " = new " + text2 + converter.CurrentFrame.H();
+            text = text + " = new " + text2 + converter.CurrentFrame.BuildIndexList();
         } else {
             text += " = null";
         }
@@ -107,9 +107,9 @@ public class StatementWriter {
             }
             converter.BodyWriter.RegisterMember(symbol);
             symbol.IsMarked = true;
-            // C() is read once here. Its result sets both the recorded rank and the bounds H()
-            // writes next.
-            int num = converter.CurrentFrame.C();
+            // PeekScope() is read once here. Its result sets both the recorded rank and the bounds
+            // BuildIndexList() writes next.
+            int num = converter.CurrentFrame.PeekScope();
             symbol.ArrayRank = num;
             if (symbol.ResultType == null) {
                 symbol.ResultType = TypeMappings.DefaultMapping;
@@ -122,7 +122,7 @@ public class StatementWriter {
                 symbol.Name,
                 " = new ",
                 AspxCodeBuilder.GetCSharpType(symbol.ResultType),
-                converter.CurrentFrame.H()
+                converter.CurrentFrame.BuildIndexList()
             };
             text = string.Concat(array);
             text += ";\r\n";
@@ -138,9 +138,9 @@ public class StatementWriter {
                 symbol = converter.Symbols.Declare(expr.Text);
             }
             converter.BodyWriter.RegisterMember(symbol);
-            // C() is called for its effect on the frame even though the rank is discarded.
-            // Skipping it would leave H() reading the wrong state.
-            converter.CurrentFrame.C();
+            // PeekScope() is called for its effect on the frame even though the rank is discarded.
+            // Skipping it would leave BuildIndexList() reading the wrong state.
+            converter.CurrentFrame.PeekScope();
             string text = converter.Indent + "//TODO Redim Preserve not supported.\r\n";
             converter.BodyWriter.WriteOutput(text);
             string text2 = converter.Indent;
@@ -151,7 +151,7 @@ public class StatementWriter {
                 symbol.Name,
                 " = new ",
                 AspxCodeBuilder.GetCSharpType(symbol.ResultType),
-                converter.CurrentFrame.H()
+                converter.CurrentFrame.BuildIndexList()
             };
             text2 = string.Concat(array);
             text2 += ";\r\n";
@@ -162,7 +162,7 @@ public class StatementWriter {
 
     public void EmitConstant(string name) {
         SymbolNode symbol = converter.Symbols.Lookup(name);
-        ValueNode node = converter.CurrentFrame.O(1);
+        ValueNode node = converter.CurrentFrame.PopNodes(1);
         // The type lookup uses symbol before the null check below, so the else branch is reached
         // only if GetCSharpType tolerates a null argument.
         string text = "const " + AspxCodeBuilder.GetCSharpType(symbol.ResultType) + " ";
@@ -194,12 +194,12 @@ public class StatementWriter {
                 parser.ErrorReporter.ResolveConstant(name);
                 return;
             }
-            if (converter.Source.A(name)) {
-                name = converter.Source.C(name);
+            if (converter.Source.ContainsIdentifier(name)) {
+                name = converter.Source.ResolveIdentifier(name);
                 string typeName = null;
                 int num2 = name.LastIndexOf(".");
                 typeName = name.Substring(0, num2);
-                converter.CurrentFrame.K(name, new TypeReference(typeName));
+                converter.CurrentFrame.AddText(name, new TypeReference(typeName));
                 return;
             }
         }
@@ -207,10 +207,10 @@ public class StatementWriter {
             // A pending function named outside its own body is a call, so "()" is appended. Inside
             // its own body the name means the return slot and is written as a member reference.
             if (symbol.Kind == SymbolTable.KindPending && symbol != converter.Symbols.CurrentScope) {
-                converter.CurrentFrame.K(converter.ResolveReference(symbol) + "()");
+                converter.CurrentFrame.AddText(converter.ResolveReference(symbol) + "()");
             } else {
                 converter.BodyWriter.RegisterMember(symbol);
-                converter.CurrentFrame.M(symbol, converter.ResolveReference(symbol));
+                converter.CurrentFrame.AddObjectReference(symbol, converter.ResolveReference(symbol));
             }
         }
     }
@@ -231,7 +231,7 @@ public class StatementWriter {
         }
         int num = 0;
         if (symbol.sub != null) {
-            num = symbol.sub.Index;
+            num = symbol.sub.ReferenceCount;
         }
         MemberWriter2 section = new MemberWriter2(symbol);
         converter.BodyWriter.AttachSection(section);
@@ -255,8 +255,8 @@ public class StatementWriter {
         converter.SaveIndent();
         converter.Begin();
         section.ReferenceCount = num;
-        // Members of a class get a second Begin, unless the source flag hf suppresses it.
-        if (symbol.Parent != null && symbol.Parent.Kind == SymbolTable.KindClosed && !converter.Source.hf) {
+        // Members of a class get a second Begin, unless the source flag StopsLookup suppresses it.
+        if (symbol.Parent != null && symbol.Parent.Kind == SymbolTable.KindClosed && !converter.Source.StopsLookup) {
             converter.Begin();
         }
         converter.ScopeStack.Push(new TypeDescriptor());
@@ -285,20 +285,20 @@ public class StatementWriter {
         }
         builder.Assign(symbol.Name);
         if (symbol.Converter != null) {
-            builder.IsModified = symbol.Converter.IsReady;
+            builder.IsReady = symbol.Converter.IsReady;
         }
         symbol.Converter = builder;
         if (BuildContext.IsReady) {
-            string text = converter.Source.AC();
+            string text = converter.Source.GetRelativeNamespace();
             if (!BuildContext.classEmbedIn) {
                 // With no namespace text, the class is named after the source file alone.
                 // Otherwise the result is "namespace.file".
                 if (text == null || text.Trim().Length == 0) {
-                    builder.IsReady = Path.GetFileNameWithoutExtension(converter.Source.FB());
+                    builder.Value = Path.GetFileNameWithoutExtension(converter.Source.GetRootFolder());
                 } else {
-                    builder.IsReady = text.Trim() + "." + Path.GetFileNameWithoutExtension(converter.Source.FB());
+                    builder.Value = text.Trim() + "." + Path.GetFileNameWithoutExtension(converter.Source.GetRootFolder());
                 }
-                converter.Source.T(builder.IsReady);
+                converter.Source.AddIdentifier(builder.Value);
             }
         }
         converter.SaveIndent();
@@ -350,7 +350,7 @@ public class StatementWriter {
         }
         int num = 0;
         if (target.sub != null) {
-            num = target.sub.Index;
+            num = target.sub.ReferenceCount;
         }
         MemberWriter2 section = new MemberWriter2(target);
         converter.BodyWriter.AttachSection(section);
@@ -365,7 +365,7 @@ public class StatementWriter {
     public void EmitIdentifierRef(string name, bool skip) {
         // Any use of "err", in any case, adds the Microsoft.VisualBasic import to the page.
         if (name.ToLower().Equals("err")) {
-            BuildContext.CurrentPage.T("Microsoft.VisualBasic");
+            BuildContext.CurrentPage.AddIdentifier("Microsoft.VisualBasic");
         }
         SymbolNode symbol = converter.Symbols.Lookup(name);
         if (symbol != null) {
@@ -382,17 +382,17 @@ public class StatementWriter {
                 parser.ErrorReporter.ResolveConstant(name);
                 return;
             }
-            if (converter.Source.A(name)) {
-                name = converter.Source.C(name);
+            if (converter.Source.ContainsIdentifier(name)) {
+                name = converter.Source.ResolveIdentifier(name);
                 string typeName = null;
                 int num2 = name.LastIndexOf(".");
                 typeName = name.Substring(0, num2);
-                converter.CurrentFrame.K(name, new TypeReference(typeName));
+                converter.CurrentFrame.AddText(name, new TypeReference(typeName));
                 return;
             }
         }
         if (symbol != null) {
-            converter.CurrentFrame.M(symbol, converter.ResolveReference(symbol));
+            converter.CurrentFrame.AddObjectReference(symbol, converter.ResolveReference(symbol));
         }
     }
 
@@ -421,12 +421,12 @@ public class StatementWriter {
                     parser.ErrorReporter.ResolveConstant(name);
                     return;
                 }
-                if (converter.Source.A(name)) {
-                    name = converter.Source.C(name);
+                if (converter.Source.ContainsIdentifier(name)) {
+                    name = converter.Source.ResolveIdentifier(name);
                     string typeName = null;
                     int num2 = name.LastIndexOf(".");
                     typeName = name.Substring(0, num2);
-                    converter.CurrentFrame.K(name, new TypeReference(typeName));
+                    converter.CurrentFrame.AddText(name, new TypeReference(typeName));
                     return;
                 }
                 symbol = converter.Symbols.Declare(name);
@@ -434,7 +434,7 @@ public class StatementWriter {
                 symbol.Kind = SymbolTable.KindNone;
             }
             if (symbol != null) {
-                converter.CurrentFrame.M(symbol, converter.ResolveReference(symbol));
+                converter.CurrentFrame.AddObjectReference(symbol, converter.ResolveReference(symbol));
             }
         } catch (Exception ex) {
             BuildContext.WriteLog(ex.ToString());
@@ -471,7 +471,7 @@ public class StatementWriter {
             symbol.Kind = SymbolTable.KindNone;
         }
         if (symbol != null) {
-            converter.CurrentFrame.M(symbol, converter.ResolveReference(symbol));
+            converter.CurrentFrame.AddObjectReference(symbol, converter.ResolveReference(symbol));
         }
     }
 
@@ -512,7 +512,7 @@ public class StatementWriter {
         // A frozen kind keeps later assignments from changing the element type taken from the
         // frame.
         symbol.Kind = SymbolTable.KindFrozen;
-        ValueNode node = converter.CurrentFrame.O(1);
+        ValueNode node = converter.CurrentFrame.PopNodes(1);
         symbol.ResultType = node.GetTypeInfo();
     }
 
@@ -523,11 +523,11 @@ public class StatementWriter {
             symbol.Kind = SymbolTable.KindNone;
         }
         symbol.ArrayRankKnown = true;
-        symbol.ArrayRank = converter.CurrentFrame.C();
-        // F() consumes the bounds expression only when it was resolved, so the frame stays
+        symbol.ArrayRank = converter.CurrentFrame.PeekScope();
+        // WrapInParens() consumes the bounds expression only when it was resolved, so the frame stays
         // balanced for the next statement.
         if (expr.IsResolved) {
-            converter.CurrentFrame.F();
+            converter.CurrentFrame.WrapInParens();
         }
         symbol.Update(TypeReference.FromKind(MemberFlags.Variant));
     }
@@ -542,7 +542,7 @@ public class StatementWriter {
     }
 
     public void EmitVariableAccess(string name) {
-        converter.Source.go = true;
+        converter.Source.ClientCodeFlag = true;
         SymbolNode symbol = converter.Symbols.Lookup(name);
         if (symbol == null) {
             converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
@@ -636,10 +636,10 @@ public class StatementWriter {
                 if (VbConstantResolver.IsVbConstant(name)) {
                     return;
                 }
-                if (converter.Source.A(name)) {
+                if (converter.Source.ContainsIdentifier(name)) {
                     return;
                 }
-                if (converter.Source.A) {
+                if (converter.Source.IsEnabled) {
                     converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
                 }
                 symbol = converter.Symbols.Declare(name);
@@ -658,7 +658,7 @@ public class StatementWriter {
                 if (VbConstantResolver.IsVbConstant(name)) {
                     return;
                 }
-                if (converter.Source.A) {
+                if (converter.Source.IsEnabled) {
                     converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
                 }
                 // Inside a top-level procedure, the undeclared name is declared one scope up. The
@@ -753,7 +753,7 @@ public class StatementWriter {
                 accessors = symbol.Context;
             }
             SymbolNode accessor = new SymbolNode(name);
-            accessor.Namespace = converter.Source.CB();
+            accessor.Namespace = converter.Source.GetFilePath();
             accessor.Parent = current;
             accessor.Level = current.Level + 1;
             accessor.Context = accessors;

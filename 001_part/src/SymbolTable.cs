@@ -265,11 +265,11 @@ public class SymbolTable
     {
         SymbolTable e = null;
         IScriptWriter g = null;
-        if (Host.GetEngine().A() == this) g = Host.GetSecondaryEngine();
-        if (Host.GetSecondaryEngine() != null && Host.GetSecondaryEngine().A() == this) g = Host.GetEngine();
+        if (Host.GetEngine().GetSymbols() == this) g = Host.GetSecondaryEngine();
+        if (Host.GetSecondaryEngine() != null && Host.GetSecondaryEngine().GetSymbols() == this) g = Host.GetEngine();
         if (g != null)
         {
-            e = g.A();
+            e = g.GetSymbols();
             return e.FindInTree(e.RootScope, s);
         }
         return null;

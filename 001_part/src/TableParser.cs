@@ -459,11 +459,11 @@ public class TableParser:TranslationContext
                 case 42:
                     // The argument count comes from the value one below the rule's last symbol.
                     // The scope pushed is one more than that count.
-                    References.WriteSpacedOperands(valueStack[top - 1].Rank);
+                    References.WriteIndentedValue(valueStack[top - 1].Rank);
                     CodeContext.Results.PushScope(valueStack[top - 1].Rank + 1);
                     break;
                 case 43:
-                    References.WriteSpacedOperandsIfAny(valueStack[top - 1].Rank);
+                    References.WriteIndent(valueStack[top - 1].Rank);
                     // Replaces the top scope with its old value plus this rank, so counts add up
                     // across repetitions.
                     CodeContext.Results.PushScope(CodeContext.Results.PopScope() + valueStack[top - 1].Rank);
@@ -477,10 +477,10 @@ public class TableParser:TranslationContext
                     ExecutionScope.Rank = valueStack[top - 1].Rank + 1;
                     break;
                 case 47:
-                    Arithmetic.R(valueStack[top]);
+                    Arithmetic.MarkUsageRead(valueStack[top]);
                     break;
                 case 48:
-                    Arithmetic.S(valueStack[top]);
+                    Arithmetic.MarkUsageWrite(valueStack[top]);
                     break;
                 case 49:
                     Statements.EmitBinaryOperator('+');
@@ -543,25 +543,25 @@ public class TableParser:TranslationContext
                     Statements.EmitBinaryOperator('%');
                     break;
                 case 69:
-                    Statements.EmitBitwiseNot();
+                    Statements.EmitNot();
                     break;
                 case 70:
                     Statements.EmitNegate();
                     break;
                 case 76:
-                    Statements.EmitNumeric(valueStack[top]);
+                    Statements.EmitValueLiteral(valueStack[top]);
                     break;
                 case 77:
-                    Statements.EmitString(valueStack[top].Text);
+                    Statements.EmitStringLiteral(valueStack[top].Text);
                     break;
                 case 78:
-                    Statements.EmitBoolean("true");
+                    Statements.EmitBooleanLiteral("true");
                     break;
                 case 79:
-                    Statements.EmitBoolean("false");
+                    Statements.EmitBooleanLiteral("false");
                     break;
                 case 80:
-                    Statements.EmitDateTime(valueStack[top].Text);
+                    Statements.EmitIdentifier(valueStack[top].Text);
                     break;
                 case 81:
                     Statements.EmitEmptyString();
@@ -570,7 +570,7 @@ public class TableParser:TranslationContext
                     Statements.EmitDbNull();
                     break;
                 case 83:
-                    Statements.EmitNull();
+                    Statements.EmitNothing();
                     break;
                 case 84:
                     CodeContext.Results.PushArgCount(0);
@@ -588,65 +588,65 @@ public class TableParser:TranslationContext
                     CodeContext.Results.PushScope(0);
                     break;
                 case 88:
-                    Operators.EmitMemberExpression(valueStack[top]);
+                    Operators.EmitMemberAccess(valueStack[top]);
                     break;
                 case 89:
-                    Operators.EmitMemberExpression(valueStack[top - 2]);
+                    Operators.EmitMemberAccess(valueStack[top - 2]);
                     break;
                 case 90:
                     valueStack[top - 1].IsResolved = true;
-                    Operators.EmitMemberExpression(valueStack[top - 1]);
+                    Operators.EmitMemberAccess(valueStack[top - 1]);
                     break;
                 case 91:
-                    Arithmetic.O(valueStack[top].Text, byReference);
+                    Arithmetic.EmitVariableReference(valueStack[top].Text, byReference);
                     break;
                 case 92:
-                    Arithmetic.O(valueStack[top - 2].Text, byReference);
+                    Arithmetic.EmitVariableReference(valueStack[top - 2].Text, byReference);
                     break;
                 case 93:
-                    References.TranslateAssignment(valueStack[top - 1].Text);
+                    References.PushNamedValue(valueStack[top - 1].Text);
                     break;
                 case 96:
-                    References.TranslateAssignment(valueStack[top - 2].Text);
+                    References.PushNamedValue(valueStack[top - 2].Text);
                     break;
                 case 97:
-                    References.TranslateAssignment(valueStack[top - 2].Text);
+                    References.PushNamedValue(valueStack[top - 2].Text);
                     break;
                 case 98:
-                    Operators.TryEmitNestedCall(valueStack[top - 2]);
+                    Operators.EmitGuardedCall(valueStack[top - 2]);
                     break;
                 case 99:
-                    Operators.TryEmitNestedCall(valueStack[top - 2]);
+                    Operators.EmitGuardedCall(valueStack[top - 2]);
                     break;
                 case 100:
-                    Arithmetic.O(valueStack[top].Text, false);
+                    Arithmetic.EmitVariableReference(valueStack[top].Text, false);
                     break;
                 case 101:
-                    Arithmetic.O(valueStack[top - 2].Text, false);
+                    Arithmetic.EmitVariableReference(valueStack[top - 2].Text, false);
                     break;
                 case 102:
-                    References.ApplyParameterTypes(valueStack[top - 1].Text);
+                    References.ApplyArgumentTypes(valueStack[top - 1].Text);
                     break;
                 case 105:
-                    Operators.EmitCallFromStack(valueStack[top - 1]);
+                    Operators.EmitObjectCall(valueStack[top - 1]);
                     break;
                 case 108:
-                    Operators.TryEmitNestedCall(valueStack[top - 1]);
+                    Operators.EmitGuardedCall(valueStack[top - 1]);
                     break;
                 case 109:
-                    Arithmetic.O(valueStack[top - 1].Text, false);
+                    Arithmetic.EmitVariableReference(valueStack[top - 1].Text, false);
                     break;
                 case 110:
-                    Arithmetic.O(valueStack[top - 2].Text, false);
+                    Arithmetic.EmitVariableReference(valueStack[top - 2].Text, false);
                     break;
                 case 111:
-                    References.TranslateAssignment(valueStack[top - 1].Text);
+                    References.PushNamedValue(valueStack[top - 1].Text);
                     break;
                 case 112:
-                    Operators.EmitIdentifier(valueStack[top]);
+                    Operators.EmitVariable(valueStack[top]);
                     break;
                 case 113:
-                    Operators.EmitCallExpression(valueStack[top]);
+                    Operators.EmitMemberReference(valueStack[top]);
                     break;
                 case 114:
                     // Assigned directly, not cloned, so the result shares its object with that
@@ -654,7 +654,7 @@ public class TableParser:TranslationContext
                     ExecutionScope = valueStack[top - 1];
                     break;
                 case 115:
-                    ExecutionScope = Operators.CreateDotReference();
+                    ExecutionScope = Operators.CreateThisReference();
                     break;
                 case 116:
                     ExecutionScope = valueStack[top - 3];
@@ -665,49 +665,49 @@ public class TableParser:TranslationContext
                     valueStack[top - 2].IsResolved = true;
                     break;
                 case 118:
-                    Operators.EmitIndexedAssignmentCheck(valueStack[top - 2], true);
+                    Operators.EmitBoundSet(valueStack[top - 2], true);
                     break;
                 case 119:
-                    Operators.EmitCallOnStack(valueStack[top - 3], true);
+                    Operators.EmitBoundAssign(valueStack[top - 3], true);
                     break;
                 case 120:
-                    References.F(valueStack[top - 2], true);
+                    References.AssignValue(valueStack[top - 2], true);
                     break;
                 case 122:
-                    Arithmetic.T(valueStack[top - 3].Text);
+                    Arithmetic.EmitSymbolUse(valueStack[top - 3].Text);
                     break;
                 case 123:
-                    Operators.EmitIndexedAssignmentCheck(valueStack[top - 2], false);
+                    Operators.EmitBoundSet(valueStack[top - 2], false);
                     break;
                 case 124:
-                    Operators.EmitCallOnStack(valueStack[top - 3], false);
+                    Operators.EmitBoundAssign(valueStack[top - 3], false);
                     break;
                 case 125:
-                    Arithmetic.T(valueStack[top - 3].Text);
+                    Arithmetic.EmitSymbolUse(valueStack[top - 3].Text);
                     break;
                 case 126:
-                    References.F(valueStack[top - 2], false);
+                    References.AssignValue(valueStack[top - 2], false);
                     break;
                 case 127:
-                    Operators.EmitCallExpression(valueStack[top]);
+                    Operators.EmitMemberReference(valueStack[top]);
                     break;
                 case 128:
-                    Operators.EmitNewExpression(valueStack[top]);
+                    Operators.EmitNewObject(valueStack[top]);
                     break;
                 case 129:
-                    Operators.EmitNewExpression(valueStack[top - 1]);
+                    Operators.EmitNewObject(valueStack[top - 1]);
                     break;
                 case 132:
-                    Operators.OperatorCodes();
+                    Operators.BeginWithBlock();
                     break;
                 case 133:
-                    Operators.K();
+                    Operators.EndWithScope();
                     break;
                 case 162:
-                    References.G(valueStack[top - 1].Text);
+                    References.PushCombinedTypeOfTwo(valueStack[top - 1].Text);
                     break;
                 case 163:
-                    References.InferBinaryResultType(valueStack[top - 3].Text);
+                    References.PushCombinedTypeOfThree(valueStack[top - 3].Text);
                     break;
                 case 165:
                     ExecutionScope = valueStack[top - 3];
@@ -716,16 +716,16 @@ public class TableParser:TranslationContext
                     // The result takes the last symbol's value itself instead of the default copy
                     // of the first.
                     ExecutionScope = valueStack[top];
-                    Arithmetic.T(valueStack[top].Text);
+                    Arithmetic.EmitSymbolUse(valueStack[top].Text);
                     break;
                 case 168:
-                    References.InferTernaryResultType(valueStack[top - 2].Text);
+                    References.ResolveReturnType(valueStack[top - 2].Text);
                     break;
                 case 211:
-                    References.NoOperation();
+                    References.NoOp();
                     break;
                 case 212:
-                    Arithmetic.K(true);
+                    Arithmetic.EmitEndSub(true);
                     break;
                 case 215:
                     byReference = false;
@@ -740,20 +740,20 @@ public class TableParser:TranslationContext
                     CodeContext.Results.PopScope();
                     break;
                 case 218:
-                    Arithmetic.J(valueStack[top], true);
-                    // Every reduction that calls J also sets byReference, and later O calls pass
-                    // it on.
+                    Arithmetic.EmitSubCall(valueStack[top], true);
+                    // Every reduction that calls EmitSubCall also sets byReference, and later
+                    // EmitVariableReference calls pass it on.
                     byReference = true;
                     break;
                 case 219:
-                    Arithmetic.J(valueStack[top], true);
+                    Arithmetic.EmitSubCall(valueStack[top], true);
                     byReference = true;
                     break;
                 case 223:
-                    References.NoOperation();
+                    References.NoOp();
                     break;
                 case 224:
-                    Arithmetic.K(false);
+                    Arithmetic.EmitEndSub(false);
                     break;
                 case 227:
                     byReference = false;
@@ -766,21 +766,21 @@ public class TableParser:TranslationContext
                     CodeContext.Results.PopScope();
                     break;
                 case 230:
-                    Arithmetic.J(valueStack[top], false);
+                    Arithmetic.EmitSubCall(valueStack[top], false);
                     byReference = true;
                     break;
                 case 231:
-                    Arithmetic.J(valueStack[top], false);
+                    Arithmetic.EmitSubCall(valueStack[top], false);
                     byReference = true;
                     break;
                 case 249:
-                    Arithmetic.L(valueStack[top - 1].Text);
+                    Arithmetic.BeginSubDeclaration(valueStack[top - 1].Text);
                     break;
                 case 250:
-                    Arithmetic.L(valueStack[top - 1].Text);
+                    Arithmetic.BeginSubDeclaration(valueStack[top - 1].Text);
                     break;
                 case 251:
-                    Arithmetic.M();
+                    Arithmetic.EmitEndScope();
                     break;
                 case 257:
                     byReference = true;
@@ -798,13 +798,13 @@ public class TableParser:TranslationContext
                     byReference = false;
                     break;
                 case 263:
-                    Arithmetic.N(valueStack[top].Text, Parser.OpFlagSigned);
+                    Arithmetic.EmitPropertyAccess(valueStack[top].Text, Parser.OpFlagSigned);
                     break;
                 case 264:
                     CodeContext.Symbols.PopScope();
                     break;
                 case 265:
-                    Arithmetic.N(valueStack[top].Text, Parser.OpFlagTyped);
+                    Arithmetic.EmitPropertyAccess(valueStack[top].Text, Parser.OpFlagTyped);
                     break;
                 case 266:
                     byReference = false;
@@ -813,7 +813,7 @@ public class TableParser:TranslationContext
                     CodeContext.Symbols.PopScope();
                     break;
                 case 268:
-                    Arithmetic.N(valueStack[top].Text, Parser.OpFlagIndex);
+                    Arithmetic.EmitPropertyAccess(valueStack[top].Text, Parser.OpFlagIndex);
                     break;
                 case 269:
                     byReference = false;

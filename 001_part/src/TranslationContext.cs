@@ -11,6 +11,10 @@ public class TranslationContext {
 	public StatementConverter Operators = null;
 	public ChunkWriter References = null;
 
+	static TranslationContext() {
+		ParserTablesData.Fill();
+	}
+
 	public void Reset() {
 		CodeContext = null;
 		RuntimeState = null;

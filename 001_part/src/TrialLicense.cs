@@ -15,6 +15,15 @@ public class TrialLicense
 	{
 	}
 
+	/// <summary>
+	/// Points CheckTrial at the trial record in the machine-wide application data folder. It creates
+	/// no record: without one, CheckTrial reports the trial as expired.
+	/// </summary>
+	public static void A()
+	{
+		licenseFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "asp2aspx.dat");
+	}
+
 	public static bool CheckTrial(MainForm form)
 	{
 		try

@@ -171,7 +171,7 @@ public class TypeLibraryLoader
 		if (PathMappings.Count > numStartDir && numStartDir != -1)
 		{
 			mp = (TypeLibEntry)PathMappings[numStartDir];
-			ht = mp.D;
+			ht = mp.ListItems;
 			if (ht != null && ht.ContainsKey(dir))
 			{
 				return ht[dir].ToString() + Path.DirectorySeparatorChar + tempName.Replace("/", "\\");
@@ -179,7 +179,7 @@ public class TypeLibraryLoader
 		}
 		foreach (TypeLibEntry m in PathMappings)
 		{
-			ht = m.D;
+			ht = m.ListItems;
 			if (ht.ContainsKey(dir))
 			{
 				return ht[dir].ToString() + Path.DirectorySeparatorChar + tempName.Replace("/", "\\");

@@ -13,16 +13,16 @@ public class VbCodeEmitter {
 	}
 
 	public void EnableFlag () {
-		converter.Source.OptionExplicit = true;
+		converter.Source.IsEnabled = true;
 	}
 
 	public void AddToPendingList (SymbolNode node) {
-		if (converter.Source.CollectExternalRefs && node.Namespace != null
-				&& !node.Namespace.Equals (converter.Source.GetNamespace ())) {
-			if (converter.Source.ExternalRefs == null)
-				converter.Source.ExternalRefs = new ArrayList ();
-			if (!converter.Source.ExternalRefs.Contains (node))
-				converter.Source.ExternalRefs.Add (node);
+		if (converter.Source.IsIncluded && node.Namespace != null
+				&& !node.Namespace.Equals (converter.Source.GetFilePath ())) {
+			if (converter.Source.Cache == null)
+				converter.Source.Cache = new ArrayList ();
+			if (!converter.Source.Cache.Contains (node))
+				converter.Source.Cache.Add (node);
 		}
 	}
 
@@ -54,7 +54,7 @@ public class VbCodeEmitter {
 		SymbolNode sym = converter.Symbols.Lookup (expr.Text);
 		str += sym.Name;
 		if (expr.IsResolved)
-			str += converter.Results.PopArgumentList ();
+			str += converter.Results.BuildCallSuffix ();
 		else
 			str += "()";
 		str += " " + PageCompiler.GetVbType (sym.ResultType);
@@ -83,8 +83,8 @@ public class VbCodeEmitter {
 	}
 
 	private void writeReDim (SymbolNode sym, string keyword) {
-		int rank = converter.Results.PopCount ();
-		ValueNode bound = converter.Results.PopValues (rank);
+		int rank = converter.Results.PopScope ();
+		ValueNode bound = converter.Results.PopNodes (rank);
 		sym.ArrayRank = rank;
 		if (sym.ResultType == null)
 			sym.ResultType = TypeMappings.DefaultMapping;
@@ -101,7 +101,7 @@ public class VbCodeEmitter {
 
 	public void EmitConst (string name) {
 		SymbolNode sym = converter.Symbols.Lookup (name);
-		ValueNode value = converter.Results.PopValues (1);
+		ValueNode value = converter.Results.PopNodes (1);
 		string str = "Const ";
 		if (sym != null) {
 			str += sym.Name;
@@ -122,11 +122,11 @@ public class VbCodeEmitter {
 
 		if (!skip && sym != null) {
 			if (sym.Kind == SymbolTable.KindPending && sym != converter.Symbols.CurrentScope) {
-				converter.Results.PushValue (converter.ResolveSymbol (sym) + "()", sym.ResultType);
+				converter.Results.AddText (converter.ResolveSymbol (sym) + "()", sym.ResultType);
 				return;
 			}
 			converter.Writer.RegisterField (sym);
-			converter.Results.PushSymbol (sym, converter.ResolveSymbol (sym));
+			converter.Results.AddObjectReference (sym, converter.ResolveSymbol (sym));
 		}
 	}
 
@@ -147,7 +147,7 @@ public class VbCodeEmitter {
 		converter.Symbols.PushScope (sym);
 		converter.ResetIndent ();
 		converter.Begin ();
-		if (sym.Parent != null && sym.Parent.Kind == SymbolTable.KindClosed && !converter.Source.SuppressClassIndent)
+		if (sym.Parent != null && sym.Parent.Kind == SymbolTable.KindClosed && !converter.Source.StopsLookup)
 			converter.Begin ();
 		converter.ScopeStack.Push (new TypeDescriptor ());
 	}
@@ -179,14 +179,14 @@ public class VbCodeEmitter {
 		sym.Converter = compiler;
 
 		if (BuildContext.IsReady) {
-			string ns = converter.Source.GetRootNamespace ();
+			string ns = converter.Source.GetRelativeNamespace ();
 			if (!BuildContext.classEmbedIn) {
 				string fileName = Path.GetFileNameWithoutExtension (converter.Source.GetFilePath ());
 				if (ns == null || ns.Trim ().Length == 0)
-					compiler.Source = fileName;
+					compiler.Value = fileName;
 				else
-					compiler.Source = ns.Trim () + "." + fileName;
-				converter.Source.SetClassName (compiler.Source);
+					compiler.Value = ns.Trim () + "." + fileName;
+				converter.Source.AddIdentifier (compiler.Value);
 			}
 		}
 		converter.ResetIndent ();
@@ -241,15 +241,15 @@ public class VbCodeEmitter {
 			}
 			index = VbConstants.FindConstant (name);
 			if (index != -1)
-				converter.Results.PushValue (VbConstants.GetConstantText (index), VbConstants.GetConstantKind (index));
-			if (converter.Source.IsKnownObject (name)) {
-				converter.Results.PushValue (converter.Source.GetKnownObject (name), TypeMappings.InterfaceMapping);
+				converter.Results.AddText (VbConstants.GetConstantText (index), VbConstants.GetConstantKind (index));
+			if (converter.Source.ContainsIdentifier (name)) {
+				converter.Results.AddText (converter.Source.ResolveIdentifier (name), TypeMappings.InterfaceMapping);
 				return;
 			}
 		}
 
 		if (sym != null)
-			converter.Results.PushSymbol (sym, converter.ResolveSymbol (sym));
+			converter.Results.AddObjectReference (sym, converter.ResolveSymbol (sym));
 	}
 
 	public void EmitComment (string text) {
@@ -266,7 +266,7 @@ public class VbCodeEmitter {
 					return;
 				sym = declareLocal (name);
 			}
-			converter.Results.PushSymbol (sym, converter.ResolveSymbol (sym));
+			converter.Results.AddObjectReference (sym, converter.ResolveSymbol (sym));
 		}
 		catch {
 			converter.SetNamespace (name + "  error ");
@@ -294,14 +294,14 @@ public class VbCodeEmitter {
 		if (sym == null)
 			sym = declareLocal (name);
 		sym.Update (new TypeReference ((MemberFlags)kind));
-		converter.Results.PushSymbol (sym, converter.ResolveSymbol (sym));
+		converter.Results.AddObjectReference (sym, converter.ResolveSymbol (sym));
 	}
 
 	public void EmitSymbolUse (string name) {
 		SymbolNode sym = converter.Symbols.Lookup (name);
 		if (sym == null)
 			sym = declareLocal (name);
-		converter.Results.PushSymbol (sym, converter.ResolveSymbol (sym));
+		converter.Results.AddObjectReference (sym, converter.ResolveSymbol (sym));
 	}
 
 	public void AssignStringValue (string varName, string className) {
@@ -329,7 +329,7 @@ public class VbCodeEmitter {
 	public void MarkAsArray (ExprState expr) {
 		SymbolNode sym = lookupOrDeclare (expr.Text);
 		sym.Kind = SymbolTable.KindFrozen;
-		ValueNode value = converter.Results.PopValues (1);
+		ValueNode value = converter.Results.PopNodes (1);
 		sym.ResultType = value.GetTypeInfo ();
 	}
 
@@ -341,7 +341,7 @@ public class VbCodeEmitter {
 		}
 		sym.ArrayRankKnown = true;
 		if (expr.IsResolved)
-			converter.Results.PopArgumentList ();
+			converter.Results.BuildCallSuffix ();
 		sym.Update (new TypeReference (MemberFlags.Array));
 	}
 
@@ -355,7 +355,7 @@ public class VbCodeEmitter {
 	}
 
 	public void EnterVariableScope (string name) {
-		converter.Source.UsesVariableScope = true;
+		converter.Source.ClientCodeFlag = true;
 		SymbolNode sym = converter.Symbols.Lookup (name);
 		if (sym == null)
 			reportError ("ErrUndefined_Variable", name);
@@ -397,9 +397,9 @@ public class VbCodeEmitter {
 					return;
 				if (VbConstants.FindConstant (name) != -1)
 					return;
-				if (converter.Source.IsKnownObject (name))
+				if (converter.Source.ContainsIdentifier (name))
 					return;
-				if (converter.Source.OptionExplicit)
+				if (converter.Source.IsEnabled)
 					reportError ("ErrUndefined_Variable", name);
 				declareLocal (name);
 				return;
@@ -414,7 +414,7 @@ public class VbCodeEmitter {
 				return;
 			if (VbConstants.FindConstant (name) != -1)
 				return;
-			if (converter.Source.OptionExplicit)
+			if (converter.Source.IsEnabled)
 				reportError ("ErrUndefined_Variable", name);
 			if (converter.Symbols.CurrentScope.Parent == null) {
 				SymbolNode scope = converter.Symbols.CurrentScope;
@@ -503,7 +503,7 @@ public class VbCodeEmitter {
 		SymbolNode accessor = new SymbolNode (name);
 		accessor.Parent = owner;
 		accessor.Level = owner.Level + 1;
-		accessor.Namespace = converter.Source.GetNamespace ();
+		accessor.Namespace = converter.Source.GetFilePath ();
 		accessor.Context = accessors;
 
 		if (kind == Parser.OpFlagSigned) {
@@ -575,11 +575,11 @@ public class VbCodeEmitter {
 		}
 		index = VbConstants.FindConstant (name);
 		if (index != -1) {
-			converter.Results.PushValue (VbConstants.GetConstantText (index), VbConstants.GetConstantKind (index));
+			converter.Results.AddText (VbConstants.GetConstantText (index), VbConstants.GetConstantKind (index));
 			return true;
 		}
-		if (converter.Source.IsKnownObject (name)) {
-			converter.Results.PushValue (converter.Source.GetKnownObject (name), TypeMappings.InterfaceMapping);
+		if (converter.Source.ContainsIdentifier (name)) {
+			converter.Results.AddText (converter.Source.ResolveIdentifier (name), TypeMappings.InterfaceMapping);
 			return true;
 		}
 		return false;

@@ -116,13 +116,13 @@ public class VbConstantResolver
 
 		if ( constants == null )
 		{
-			this.host.CurrentFrame.K( name );
+			this.host.CurrentFrame.AddText( name );
 			return ;
 		}
 
 		if ( ! constants.Contains( name ) )
 		{
-			this.host.CurrentFrame.K( name );
+			this.host.CurrentFrame.AddText( name );
 			return;
 		}
 
@@ -177,7 +177,7 @@ public class VbConstantResolver
 			}
 		}
 
-		this.host.CurrentFrame.K( value, new TypeReference( assembly ) );
+		this.host.CurrentFrame.AddText( value, new TypeReference( assembly ) );
 	}
 
 

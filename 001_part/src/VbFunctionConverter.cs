@@ -341,7 +341,7 @@ public class VbFunctionConverter
 			// to the current page.
 			if (!this.MapsToFramework(index))
 			{
-				BuildContext.CurrentPage.T("Microsoft.VisualBasic");
+				BuildContext.CurrentPage.AddIdentifier("Microsoft.VisualBasic");
 			}
 			
 			// The top of the popped stack is the argument list, linked through GetNext. Any
@@ -350,7 +350,7 @@ public class VbFunctionConverter
 			// argument throws and ends in the catch block.
 			if (hasArguments)
 			{
-				indexStack = page.CurrentFrame.P();
+				indexStack = page.CurrentFrame.DetachNodes();
 				argument = (ValueNode)indexStack.Pop();
 				for (ValueNode node = argument; node != null; node = node.GetNext())
 				{
@@ -366,7 +366,7 @@ public class VbFunctionConverter
 			int overloadIndex = 0;
 			string code = "";
 			bool dateArguments = false;
-			page.BodyWriter.RB(FunctionNames[index]);
+			page.BodyWriter.RecordExact(FunctionNames[index]);
 			#region Codegeneration
 			// The cast relies on each DomNodeKind value used here equalling the FunctionNames
 			// position it handles. For example, the case that looks up Math "Atan" sits at the
@@ -420,7 +420,7 @@ public class VbFunctionConverter
 						resultType = TypeMappings.ByteMapping;
 					}
 					
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option2:
 					resultType = TypeMappings.EnumMapping;
@@ -430,21 +430,21 @@ public class VbFunctionConverter
 					code = "(short)(";
 					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
 					code = code + "[0])";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option3:
 					resultType = TypeMappings.ClassMapping;
 					code = "(byte)(";
 					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
 					code = code + "[0])";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option4:
 					resultType = TypeMappings.InterfaceMapping;
 					code = "(int)(";
 					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
 					code = code + "[0])";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option5:
 					// The script name Atn looks up Math "Atan", so the emitted name comes from the
@@ -488,7 +488,7 @@ public class VbFunctionConverter
 					break;
 				case DomNodeKind.Option9:
 					resultType = TypeMappings.BooleanMapping;
-					page.Source.go = true;
+					page.Source.ClientCodeFlag = true;
 					code = ConversionHelpers.DateTimeConversionName();
 					break;
 				case DomNodeKind.Option10:
@@ -504,7 +504,7 @@ public class VbFunctionConverter
 				case DomNodeKind.Option12:
 					code = "(char)(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32) + ")";
 					resultType = TypeMappings.DelegateMapping;
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option13:
 					
@@ -512,7 +512,7 @@ public class VbFunctionConverter
 					// 65.
 					code = "(char)(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32) + " & 65535)";
 					resultType = TypeMappings.DelegateMapping;
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option14:
 					resultType = TypeMappings.InterfaceMapping;
@@ -549,7 +549,7 @@ public class VbFunctionConverter
 					{
 						
 						string progId = argument.GetUnquotedText();
-						page.BodyWriter.SB(progId);
+						page.BodyWriter.RecordLower(progId);
 						if (ConversionHelpers.IsBrowserTypeProgId(progId))
 						{
 							code = "Request.Browser";
@@ -560,11 +560,11 @@ public class VbFunctionConverter
 							resultType = new TypeReference(progId);
 							code = ConversionHelpers.BuildCreateObjectExpression(resultType);
 						}
-						page.CurrentFrame.K(code, resultType);
+						page.CurrentFrame.AddText(code, resultType);
 						return ;
 					}
 					
-					page.Source.gp = true;
+					page.Source.ServerCodeFlag = true;
 					resultType = TypeMappings.CharMapping;
 					code = "Server.CreateObject";
 					break;
@@ -584,7 +584,7 @@ public class VbFunctionConverter
 				case DomNodeKind.Option20:
 					resultType = TypeMappings.BooleanMapping;
 					code = "DateTime.Today";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option21:
 					resultType = TypeMappings.BooleanMapping;
@@ -645,7 +645,7 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option23:
 					resultType = TypeMappings.InterfaceMapping;
@@ -685,7 +685,7 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option24:
 					resultType = TypeMappings.BooleanMapping;
@@ -707,7 +707,7 @@ public class VbFunctionConverter
 					if (page.Mode == 4)
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"DateTime"}));
 					
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option25:
 					resultType = TypeMappings.BooleanMapping;
@@ -721,7 +721,7 @@ public class VbFunctionConverter
 					resultType = TypeMappings.InterfaceMapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Day";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option27:
 					resultType = TypeMappings.ByteMapping;
@@ -803,13 +803,13 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option30:
 					resultType = TypeMappings.InterfaceMapping;
 					// The C# cast truncates toward zero, so -2.7 becomes -2.
 					code = "(int)" + argument.GetText();
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option31:
 					resultType = TypeMappings.StringMapping;
@@ -878,7 +878,7 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option32:
 					resultType = TypeMappings.StringMapping;
@@ -897,7 +897,7 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option33:
 					resultType = TypeMappings.StringMapping;
@@ -965,7 +965,7 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option34:
 					resultType = TypeMappings.StringMapping;
@@ -1030,14 +1030,14 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option35:
 					resultType = TypeMappings.InterfaceMapping;
 					// This reads the session's LCID, so the emitted code needs a current HTTP
 					// context with session state at run time.
 					code = "System.Web.HttpContext.Current.Session.LCID";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option36:
 					overloads = interactionType.FindMethods("GetObject", argumentCount);
@@ -1068,12 +1068,12 @@ public class VbFunctionConverter
 							
 							resultType = new TypeReference(globalObject);
 							code = ConversionHelpers.BuildCreateObjectExpression(resultType);
-							page.CurrentFrame.K(code, resultType);
+							page.CurrentFrame.AddText(code, resultType);
 							return ;
 						}
 						
 						code = code + "(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.String) + ", \"\")";
-						page.CurrentFrame.K(code, resultType);
+						page.CurrentFrame.AddText(code, resultType);
 						return ;
 					}
 					
@@ -1097,13 +1097,13 @@ public class VbFunctionConverter
 					resultType = TypeMappings.StringMapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
 					code = code + ".ToString(\"X\")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option39:
 					resultType = TypeMappings.InterfaceMapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Hour";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option40:
 					resultType = TypeMappings.StringMapping;
@@ -1213,7 +1213,7 @@ public class VbFunctionConverter
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"IndexOf"}));
 					}
 					
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option43:
 					resultType = TypeMappings.InterfaceMapping;
@@ -1306,7 +1306,7 @@ public class VbFunctionConverter
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"LastIndexOf"}));
 					}
 					
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option44:
 					overloads = conversionType.FindMethods("Int", argumentCount);
@@ -1359,7 +1359,7 @@ public class VbFunctionConverter
 					}
 					
 					code = "String.Join(" + separator + ", " + items + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option52:
 					resultType = TypeMappings.InterfaceMapping;
@@ -1386,7 +1386,7 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option53:
 					// A Null-kind argument is passed on unchanged, keeping the script rule that
@@ -1394,7 +1394,7 @@ public class VbFunctionConverter
 					// the string cases below.
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
@@ -1411,13 +1411,13 @@ public class VbFunctionConverter
 					}
 
 					code = code + ".ToLower()";
-					page.CurrentFrame.K(code, TypeMappings.StringMapping);
+					page.CurrentFrame.AddText(code, TypeMappings.StringMapping);
 					return ;
 				case DomNodeKind.Option54:
 				case DomNodeKind.Option55:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
@@ -1440,13 +1440,13 @@ public class VbFunctionConverter
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"Substring"}));
 					}
 					
-					page.CurrentFrame.K(code, TypeMappings.StringMapping);
+					page.CurrentFrame.AddText(code, TypeMappings.StringMapping);
 					return ;
 				case DomNodeKind.Option56:
 				case DomNodeKind.Option57:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
@@ -1460,7 +1460,7 @@ public class VbFunctionConverter
 					}
 
 					code = code + ".Length";
-					page.CurrentFrame.K(code, TypeMappings.InterfaceMapping);
+					page.CurrentFrame.AddText(code, TypeMappings.InterfaceMapping);
 					return ;
 				case DomNodeKind.Option58:
 					resultType = TypeMappings.CharMapping;
@@ -1476,7 +1476,7 @@ public class VbFunctionConverter
 				case DomNodeKind.Option60:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
@@ -1491,13 +1491,13 @@ public class VbFunctionConverter
 					
 					code = code + ".TrimStart()";
 					resultType = TypeMappings.StringMapping;
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option61:
 				case DomNodeKind.Option62:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
@@ -1533,31 +1533,31 @@ public class VbFunctionConverter
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"Substring"}));
 					}
 					
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option63:
 					resultType = TypeMappings.InterfaceMapping;
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Minute";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option64:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
 					resultType = TypeMappings.InterfaceMapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Month";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option65:
 					resultType = TypeMappings.StringMapping;
@@ -1575,7 +1575,7 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option66:
 					resultType = TypeMappings.ByteMapping;
@@ -1584,18 +1584,18 @@ public class VbFunctionConverter
 				case DomNodeKind.Option67:
 					resultType = TypeMappings.BooleanMapping;
 					code = "DateTime.Now";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option68:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
 					resultType = TypeMappings.StringMapping;
 					code = "Convert.ToString(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32) + ", 8)";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option69:
 					resultType = TypeMappings.StringMapping;
@@ -1677,7 +1677,7 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option70:
 					resultType = TypeMappings.InterfaceMapping;
@@ -1690,7 +1690,7 @@ public class VbFunctionConverter
 				case DomNodeKind.Option72:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
@@ -1715,7 +1715,7 @@ public class VbFunctionConverter
 					}
 					
 					resultType = TypeMappings.StringMapping;
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option73:
 					resultType = TypeMappings.ObjectMapping;
@@ -1738,7 +1738,7 @@ public class VbFunctionConverter
 				case DomNodeKind.Option75:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
@@ -1753,7 +1753,7 @@ public class VbFunctionConverter
 					
 					code = code + ".TrimEnd()";
 					resultType = TypeMappings.StringMapping;
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option76:
 					resultType = TypeMappings.StringMapping;
@@ -1787,7 +1787,7 @@ public class VbFunctionConverter
 					resultType = TypeMappings.InterfaceMapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Second";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option81:
 					if (page.Mode == 4)
@@ -1817,7 +1817,7 @@ public class VbFunctionConverter
 					resultType = TypeMappings.StringMapping;
 					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option85:
 					code = "Strings.Split(";
@@ -1900,7 +1900,7 @@ public class VbFunctionConverter
 						resultType = TypeMappings.StringMapping;
 					}
 					
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option86:
 					overloads = mathType.FindMethods("Sqrt", argumentCount);
@@ -1933,7 +1933,7 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option88:
 					// Only the character argument is checked for the Null kind. String(3, "ab")
@@ -1941,7 +1941,7 @@ public class VbFunctionConverter
 					// a non-empty character string.
 					if (argument.GetNext().GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument.GetNext());
+						page.CurrentFrame.AddNode(argument.GetNext());
 						return ;
 					}
 					
@@ -1953,7 +1953,7 @@ public class VbFunctionConverter
 					code = code + ", ";
 					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32);
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option89:
 					overloads = stringsType.FindMethods("StrReverse", argumentCount);
@@ -1972,13 +1972,13 @@ public class VbFunctionConverter
 				case DomNodeKind.Option91:
 					code = "DateTime.Now.TimeOfDay";
 					resultType = TypeMappings.BooleanMapping;
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option92:
 					// Seconds since midnight as a double, including fractions.
 					code = "DateTime.Now.TimeOfDay.TotalSeconds";
 					resultType = TypeMappings.PointerMapping;
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option93:
 					resultType = TypeMappings.BooleanMapping;
@@ -1993,12 +1993,12 @@ public class VbFunctionConverter
 						}
 					}
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option94:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
@@ -2011,7 +2011,7 @@ public class VbFunctionConverter
 				case DomNodeKind.Option95:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
@@ -2026,7 +2026,7 @@ public class VbFunctionConverter
 
 					code = code + ".Trim()";
 					resultType = TypeMappings.StringMapping;
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option96:
 					resultType = TypeMappings.StringMapping;
@@ -2055,12 +2055,12 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option98:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
@@ -2075,7 +2075,7 @@ public class VbFunctionConverter
 
 					code = code + ".ToUpper()";
 					resultType = TypeMappings.StringMapping;
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option99:
 					resultType = TypeMappings.InterfaceMapping;
@@ -2086,7 +2086,7 @@ public class VbFunctionConverter
 				case DomNodeKind.Option100:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
@@ -2106,7 +2106,7 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option101:
 					resultType = TypeMappings.StringMapping;
@@ -2137,19 +2137,19 @@ public class VbFunctionConverter
 					}
 					
 					code = code + ")";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option102:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
-						page.CurrentFrame.K(argument);
+						page.CurrentFrame.AddNode(argument);
 						return ;
 					}
 					
 					resultType = TypeMappings.InterfaceMapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Year";
-					page.CurrentFrame.K(code, resultType);
+					page.CurrentFrame.AddText(code, resultType);
 					return ;
 			}
 			#endregion
@@ -2231,7 +2231,7 @@ public class VbFunctionConverter
 				resultType = TypeMappings.ByteMapping;
 			}
 			
-			page.CurrentFrame.K(code, resultType);
+			page.CurrentFrame.AddText(code, resultType);
 		}
 		catch (System.Exception ex)
 		{

@@ -93,7 +93,7 @@ public class VbFunctionTranslator
             {
                 // The popped stack holds the argument list on top, and any index lists applied to
                 // the call's result below it.
-                prs = (Stack)(pageConverter.Results.P());
+                prs = (Stack)(pageConverter.Results.DetachNodes());
                 x = (ValueNode)prs.Pop();
                 ps = x;
                 // Counts the arguments. The count n picks the overloads that reflection lookups
@@ -112,7 +112,7 @@ public class VbFunctionTranslator
             string r = "";
             bool ctf = false;
             // Records the source function name before any case can return early.
-            pageConverter.Writer.RB(FunctionNames[index]);
+            pageConverter.Writer.RegisterName(FunctionNames[index]);
             switch ((XmlNodeKind)index)
             {
                 case XmlNodeKind.Option0:
@@ -138,7 +138,7 @@ public class VbFunctionTranslator
                     }
                     r += "}";
                     y= new TypeReference(typeof(Object[]).FullName);
-                    pageConverter.Results.K(r,y);
+                    pageConverter.Results.AddText(r,y);
                     return;
                 case XmlNodeKind.Option2:
                 case XmlNodeKind.Option3:
@@ -186,7 +186,7 @@ public class VbFunctionTranslator
                 case XmlNodeKind.Option9:
                     y = new TypeReference(typeof(DateTime).FullName);
                     // Sets a page-level flag on the source; what it turns on is handled elsewhere.
-                    this.pageConverter.Source.go = true;
+                    this.pageConverter.Source.ClientCodeFlag = true;
                     r = ConversionHelpers.DateTimeConversionName();
                     break;
                 case XmlNodeKind.Option10:
@@ -236,7 +236,7 @@ public class VbFunctionTranslator
                     if (x.IsFlagged)
                     {
                         string d = x.GetUnquotedText();
-                        pageConverter.Writer.SB(d);
+                        pageConverter.Writer.RegisterLowerName(d);
 
                         // Browser-capability ProgIDs map straight to the ASP.NET Request.Browser
                         // object instead of a created component.
@@ -244,14 +244,14 @@ public class VbFunctionTranslator
                         {
                             r = "Request.Browser";
                             y = new TypeReference("System.Web.HttpBrowserCapabilities");
-                            pageConverter.Results.K(r, y);
+                            pageConverter.Results.AddText(r, y);
                             return;
                         }
                         else
                         {
                             y = new TypeReference(d);
                             r = ConversionHelpers.BuildCreateObjectExpression(y);
-                            pageConverter.Results.K(r, y);
+                            pageConverter.Results.AddText(r, y);
                             return;
                         }
                     }
@@ -259,7 +259,7 @@ public class VbFunctionTranslator
                     {
                         // A computed ProgID cannot be resolved while converting, so the call stays
                         // a late-bound CreateObject returning Object, and a page flag is set.
-                        pageConverter.Source.gp= true;
+                        pageConverter.Source.ServerCodeFlag= true;
                         y = new TypeReference(typeof(Object).FullName);
                         r = "CreateObject";
                     }
@@ -387,7 +387,7 @@ public class VbFunctionTranslator
                         else
                             r += x.GetText();
                         r += ")";
-                        pageConverter.Results.K(r, y);
+                        pageConverter.Results.AddText(r, y);
                         return;
                     }
                     else
@@ -425,7 +425,7 @@ public class VbFunctionTranslator
                     // GetLocale becomes a read of the session's LCID and skips the argument list
                     // entirely.
                     r = "System.Web.HttpContext.Current.Session.LCID";
-                    pageConverter.Results.K(r, TypeMappings.InterfaceMapping);
+                    pageConverter.Results.AddText(r, TypeMappings.InterfaceMapping);
                     return;
                 case XmlNodeKind.Option36:
                     y = TypeMappings.CharMapping;
@@ -446,7 +446,7 @@ public class VbFunctionTranslator
                             {
                                 y = new TypeReference(idMatch);
                                 r = ConversionHelpers.BuildCreateObjectExpression(y);
-                                pageConverter.Results.K(r, y);
+                                pageConverter.Results.AddText(r, y);
                                 return;
                             }
                         }
@@ -721,7 +721,7 @@ public class VbFunctionTranslator
                     r += ", ";
                     r += x.GetText();
                     r += ")";
-                    pageConverter.Results.K(r, y);
+                    pageConverter.Results.AddText(r, y);
                     return;
                 case XmlNodeKind.Option89:
                     y = new TypeReference(typeof(string).FullName);
@@ -866,7 +866,7 @@ public class VbFunctionTranslator
                     y = new TypeReference(typeof(Object).FullName);
                 }
             }
-            pageConverter.Results.K(r, y);
+            pageConverter.Results.AddText(r, y);
         }
         catch(Exception f)
         {

@@ -72,26 +72,26 @@ public class VbLexer : CodeLexer
 				// stops repeated work when the same include appears more than once.
 				if (file.Order < this.page.Phase)
 				{
-					this.page.Source.TB(file);
+					this.page.Source.RemoveChild(file);
 					try
 					{
 						file.Order = this.page.Phase;
 						switch (this.page.Phase)
 						{
 						case 0:
-							file.EnsureTarget().IB();
+							file.EnsureTarget().RunPendingNodes();
 							break;
 						case 1:
-							file.EnsureTarget().JB();
+							file.EnsureTarget().RunSecondaryNodes();
 							break;
 						case 2:
-							file.EnsureTarget().KB();
+							file.EnsureTarget().RunEngineNodes();
 							break;
 						case 3:
-							file.EnsureTarget().LB();
+							file.EnsureTarget().RunFinalNodes();
 							break;
 						case 4:
-							file.EnsureTarget().MB();
+							file.EnsureTarget().FinishUpgrade();
 							break;
 						}
 					}
@@ -105,14 +105,14 @@ public class VbLexer : CodeLexer
 					{
 						Console.WriteLine(ex.StackTrace);
 					}
-					this.page.Source.UB(file);
+					this.page.Source.InsertChild(file);
 				}
 				SymbolNode scope = this.page.Symbols.CurrentScope;
 				if (scope != null)
 				{
 					int index = this.blockIndex;
 					this.blocks.RemoveAt(index);
-					ArrayList included = file.Target.hr();
+					ArrayList included = file.Target.GetCommonNodes();
 					if (included != null)
 					{
 						// The blocks are inserted in reverse at the same index, so they end up in
@@ -601,7 +601,7 @@ public class VbLexer : CodeLexer
 	{
 		if (this.fileName == null)
 		{
-			return this.page.Source.CB();
+			return this.page.Source.GetFilePath();
 		}
 		return this.fileName;
 	}

@@ -80,7 +80,7 @@ private static string[,] NamedNodeMapMembers = {	//<sortable >
 
     /// <summary>
     /// Builds the expression text for an XML member use and pushes it, with its result type,
-    /// through CurrentFrame.K.
+    /// through CurrentFrame.AddText.
     /// </summary>
     public static void EmitMemberCall(PageConverter2 converter, string memberName, ValueNode target, ValueNode arguments, int argumentCount)
     {
@@ -103,7 +103,7 @@ private static string[,] NamedNodeMapMembers = {	//<sortable >
                     text1 = text1 + "Specified";
                 }
 
-                converter.CurrentFrame.K(text1, TypeMappings.StructMapping);
+                converter.CurrentFrame.AddText(text1, TypeMappings.StructMapping);
                 return;
             }
             if (memberName.ToLower().Equals("splittext"))
@@ -124,7 +124,7 @@ private static string[,] NamedNodeMapMembers = {	//<sortable >
                     text1 = text1 + ")";
                 }
 
-                converter.CurrentFrame.K(text1, new TypeReference("System.Xml.XmlText"));
+                converter.CurrentFrame.AddText(text1, new TypeReference("System.Xml.XmlText"));
                 return;
             }
             // Any other member becomes a call on the XmlUtil helper with the target as the first
@@ -147,7 +147,7 @@ private static string[,] NamedNodeMapMembers = {	//<sortable >
             }
 
             text1 = text1 + ")";
-            converter.CurrentFrame.K(text1, new TypeReference(methodInfo1.ReturnType.FullName));
+            converter.CurrentFrame.AddText(text1, new TypeReference(methodInfo1.ReturnType.FullName));
         }
         catch (System.Exception exception1)
         {

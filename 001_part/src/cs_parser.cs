@@ -72,19 +72,19 @@ if(values[valueTop+1]==null){ExecutionScope=values[valueTop+1];}else{ExecutionSc
 if(CodeContext.IsOpen()){return 0;}
  // Case numbers are rule numbers in the generated tables and must change with them. Offsets from
  // top count back from the last right-hand symbol.
- switch(rule){ default:break;case 91:{ base.Arithmetic.EB(values[top].Text); break;}
-case 92:{ base.Arithmetic.EB(values[top-2].Text); break;}case 93:{ base.Arithmetic.EB(values[top-1].Text); break;}case 112:{ base.Arithmetic.EB(values[top].Text); break;}
+ switch(rule){ default:break;case 91:{ base.Arithmetic.EmitIdentifier(values[top].Text); break;}
+case 92:{ base.Arithmetic.EmitIdentifier(values[top-2].Text); break;}case 93:{ base.Arithmetic.EmitIdentifier(values[top-1].Text); break;}case 112:{ base.Arithmetic.EmitIdentifier(values[top].Text); break;}
 // Rule 115 makes the last value the result and sets its text to ".".
-case 115:{ base.ExecutionScope=values[top];values[top].Text=".";break;}case 120:{ base.Arithmetic.EB(values[top-2].Text); break;}
-case 122:{ base.Arithmetic.EB(values[top-3].Text); break;}
-case 125:{ base.Arithmetic.EB(values[top-3].Text); break;}case 126:{ base.Arithmetic.EB(values[top-2].Text); break;}case 144:{ base.Arithmetic.EB(values[top-3].Text); break;}
-case 145:{ base.Arithmetic.EB(values[top-3].Text); break;}case 146:{ base.Arithmetic.EB(values[top-3].Text); break;}case 147:{ base.Arithmetic.EB(values[top-3].Text); break;}case 166:{ base.Arithmetic.EB(values[top].Text); break;}
-case 168:{ base.Arithmetic.EB(values[top-2].Text); break;}
-case 249:{ base.Arithmetic.CB(values[top-1].Text); break;}case 263:{ base.Arithmetic.BB(values[top].Text,Parser.OpFlagSigned); break;}case 265:{ base.Arithmetic.BB(values[top].Text,Parser.OpFlagTyped); break;}
-case 268:{ base.Arithmetic.BB(values[top].Text,Parser.OpFlagIndex); break;}
-case 230:{ base.Arithmetic. DB(values[top].Text,false); break;}case 231:{ base.Arithmetic. DB(values[top].Text,false); break;}case 232:{ base.Arithmetic. EB(values[top].Text); break;}
-case 250:{ base.Arithmetic.CB(values[top-1].Text); break;}
-case 218:{ base.Arithmetic. DB(values[top].Text,false); break;}case 219:{ base.Arithmetic. DB(values[top].Text,false); break;}
+case 115:{ base.ExecutionScope=values[top];values[top].Text=".";break;}case 120:{ base.Arithmetic.EmitIdentifier(values[top-2].Text); break;}
+case 122:{ base.Arithmetic.EmitIdentifier(values[top-3].Text); break;}
+case 125:{ base.Arithmetic.EmitIdentifier(values[top-3].Text); break;}case 126:{ base.Arithmetic.EmitIdentifier(values[top-2].Text); break;}case 144:{ base.Arithmetic.EmitIdentifier(values[top-3].Text); break;}
+case 145:{ base.Arithmetic.EmitIdentifier(values[top-3].Text); break;}case 146:{ base.Arithmetic.EmitIdentifier(values[top-3].Text); break;}case 147:{ base.Arithmetic.EmitIdentifier(values[top-3].Text); break;}case 166:{ base.Arithmetic.EmitIdentifier(values[top].Text); break;}
+case 168:{ base.Arithmetic.EmitIdentifier(values[top-2].Text); break;}
+case 249:{ base.Arithmetic.ResolveVariable(values[top-1].Text); break;}case 263:{ base.Arithmetic.EmitPropertyWrite(values[top].Text,Parser.OpFlagSigned); break;}case 265:{ base.Arithmetic.EmitPropertyWrite(values[top].Text,Parser.OpFlagTyped); break;}
+case 268:{ base.Arithmetic.EmitPropertyWrite(values[top].Text,Parser.OpFlagIndex); break;}
+case 230:{ base.Arithmetic.ResolveSubroutine(values[top].Text,false); break;}case 231:{ base.Arithmetic.ResolveSubroutine(values[top].Text,false); break;}case 232:{ base.Arithmetic.EmitIdentifier(values[top].Text); break;}
+case 250:{ base.Arithmetic.ResolveVariable(values[top-1].Text); break;}
+case 218:{ base.Arithmetic.ResolveSubroutine(values[top].Text,false); break;}case 219:{ base.Arithmetic.ResolveSubroutine(values[top].Text,false); break;}
 // These rules close a symbol scope and must pair with the scope opened earlier in the same
 // construct.
 case 251:{ CodeContext.Symbols.PopScope(); break;}
@@ -118,7 +118,7 @@ ExecutionScope=new ExprState(); RuntimeState=new ExprState(); errorFlag=0;errorC
 
 Parse(lexer); Reset();}private int Parse(VbLexer lexer){
 // flag is set by some rules (218, 219, 230, 231, 257, 258) and cleared by others. Rules 91 and 92
-// pass its current value to Q, so the order in which rules reduce decides what Q sees.
+// pass its current value to EmitSafeReference, so the order in which rules reduce decides what it sees.
 int tableIndex=0;int stateTop=-1;int valueTop=-1;int top=0;int gotoIndex,rule,action;int state=0;bool flag=false;
 int[] states=new int[MaxStackDepth];ExprState[] values=new ExprState[MaxStackDepth];for (;;){try{
 // Each pass pushes a copy of ExecutionScope. Exceptions are handed to CodeContext.SetPrefix, and
@@ -150,52 +150,52 @@ if(CodeContext.IsOpen()){return 0;}
  switch(rule){default:break;case 18:{CodeContext.Results.Reset();break;}
 // Rule 42 pushes rank+1 as the new scope count. Rule 43 adds the popped count to the rank: a
 // popped 2 with rank 1 pushes 3.
-case 41:{ CodeContext.Results.PushScope(0); break;}case 42:{ base.References.WriteSpacedOperands(values[top-1].Rank); CodeContext.Results.PushScope(values[top-1].Rank+1); break;}case 43:{ base.References.WriteSpacedOperandsIfAny(values[top-1].Rank);
-CodeContext.Results.PushScope(CodeContext.Results.PopScope()+values[top-1].Rank); break;}case 44:{ base.ExecutionScope.Rank=0; break;}case 45:{ base.ExecutionScope.Rank=values[top-1].Rank+1; break;}case 47:{ base.Arithmetic.R(values[top]); break;}
-case 48:{ base.Arithmetic.S(values[top]); break;}case 49:{ base.Statements.EmitBinaryOperator('+'); break;}case 50:{ base.Statements.EmitBinaryOperator('-'); break;}case 51:{ base.Statements.EmitBinaryOperator('*'); break;}
+case 41:{ CodeContext.Results.PushScope(0); break;}case 42:{ base.References.WriteIndentedValue(values[top-1].Rank); CodeContext.Results.PushScope(values[top-1].Rank+1); break;}case 43:{ base.References.WriteIndent(values[top-1].Rank);
+CodeContext.Results.PushScope(CodeContext.Results.PopScope()+values[top-1].Rank); break;}case 44:{ base.ExecutionScope.Rank=0; break;}case 45:{ base.ExecutionScope.Rank=values[top-1].Rank+1; break;}case 47:{ base.Arithmetic.MarkUsageRead(values[top]); break;}
+case 48:{ base.Arithmetic.MarkUsageWrite(values[top]); break;}case 49:{ base.Statements.EmitBinaryOperator('+'); break;}case 50:{ base.Statements.EmitBinaryOperator('-'); break;}case 51:{ base.Statements.EmitBinaryOperator('*'); break;}
 case 52:{ base.Statements.EmitBinaryOperator('/'); break;}case 53:{ base.Statements.EmitBinaryOperator('>'); break;}case 54:{ base.Statements.EmitBinaryOperator('<'); break;}case 55:{ base.Statements.EmitBinaryOperator('\\'); break;}
 case 56:{ base.Statements.EmitBinaryOperator('='); break;}case 57:{ base.Statements.EmitBinaryOperator('^'); break;}case 58:{ base.Statements.EmitBinaryOperator('&'); break;}case 59:{ base.Statements.EmitBinaryOperator('N'); break;}
 case 60:{ base.Statements.EmitBinaryOperator('L'); break;}case 61:{ base.Statements.EmitBinaryOperator('G'); break;}case 62:{ base.Statements.EmitBinaryOperator('A'); break;}case 63:{ base.Statements.EmitBinaryOperator('O'); break;}
 case 64:{ base.Statements.EmitBinaryOperator('X'); break;}case 65:{ base.Statements.EmitBinaryOperator('Q'); break;}case 66:{ base.Statements.EmitBinaryOperator('M'); break;}case 67:{ base.Statements.EmitBinaryOperator('I'); break;}
-case 68:{ base.Statements.EmitBinaryOperator('%'); break;}case 76:{ base.Statements.EmitNumeric(values[top]); break;}
-case 77:{ base.Statements.EmitString(values[top].Text); break;}case 78:{ base.Statements.EmitBoolean("true"); break;}case 79:{ base.Statements.EmitBoolean("false"); break;}
-case 80:{ base.Statements.EmitDateTime(values[top].Text); break;}case 81:{ base.Statements.EmitEmptyString(); break;}case 82:{ base.Statements.EmitDbNull(); break;}
+case 68:{ base.Statements.EmitBinaryOperator('%'); break;}case 76:{ base.Statements.EmitValueLiteral(values[top]); break;}
+case 77:{ base.Statements.EmitStringLiteral(values[top].Text); break;}case 78:{ base.Statements.EmitBooleanLiteral("true"); break;}case 79:{ base.Statements.EmitBooleanLiteral("false"); break;}
+case 80:{ base.Statements.EmitIdentifier(values[top].Text); break;}case 81:{ base.Statements.EmitEmptyString(); break;}case 82:{ base.Statements.EmitDbNull(); break;}
 // Rules 86 and 87 pop the argument count and push it back unchanged. Rule 87 also opens a scope
 // with count 0.
-case 83:{ base.Statements.EmitNull(); break;}case 84:{ CodeContext.Results.PushArgCount(0); break;}case 85:{ CodeContext.Results.PushArgCount(0); CodeContext.Results.PushScope(0); break;}case 86:{ CodeContext.Results.PushArgCount(CodeContext.Results.PopArgCount()); break;}
-case 87:{ CodeContext.Results.PushArgCount(CodeContext.Results.PopArgCount()); CodeContext.Results.PushScope(0); break;}case 88:{ base.Operators.EmitMemberExpression(values[top]); break;}case 89:{ base.Operators.EmitMemberExpression(values[top-2]); break;}
+case 83:{ base.Statements.EmitNothing(); break;}case 84:{ CodeContext.Results.PushArgCount(0); break;}case 85:{ CodeContext.Results.PushArgCount(0); CodeContext.Results.PushScope(0); break;}case 86:{ CodeContext.Results.PushArgCount(CodeContext.Results.PopArgCount()); break;}
+case 87:{ CodeContext.Results.PushArgCount(CodeContext.Results.PopArgCount()); CodeContext.Results.PushScope(0); break;}case 88:{ base.Operators.EmitMemberAccess(values[top]); break;}case 89:{ base.Operators.EmitMemberAccess(values[top-2]); break;}
 // Rules 90, 117 and 140 to 147 mark the value resolved before it is emitted or becomes the result.
-case 90:{ values[top-1].IsResolved=true; base.Operators.EmitMemberExpression(values[top-1]); break;}
-case 91:{ base.Arithmetic. Q(values[top].Text,flag); break;}case 92:{ base.Arithmetic. Q(values[top-2].Text,flag); break;}
-case 93:{ base.References.TranslateAssignment(values[top-1].Text); break;}case 96:{ base.References.TranslateAssignment(values[top-2].Text); break;}case 97:{ base.References.TranslateAssignment(values[top-2].Text); break;}
-case 98:{ base.Operators.TryEmitNestedCall(values[top-2]); break;}case 99:{ base.Operators.TryEmitNestedCall(values[top-2]); break;}case 102:{ base.References.ApplyParameterTypes(values[top-1].Text); break;}
-case 105:{ base.Operators.EmitCallFromStack(values[top-1]); break;}case 108:{ base.Operators.TryEmitNestedCall(values[top-1]); break;}case 111:{ base.References.TranslateAssignment(values[top-1].Text); break;}
-case 112:{ base.Operators.EmitIdentifier(values[top]); break;}case 113:{ base.Operators.EmitCallExpression(values[top]); break;}case 114:{ base.ExecutionScope=values[top-1]; break;}
-case 115:{ base.ExecutionScope=base.Operators.CreateDotReference(); break;}case 116:{ base.ExecutionScope=values[top-3]; break;}
-case 117:{ base.ExecutionScope=values[top-2]; values[top-2].IsResolved=true; break;}case 118:{ base.Operators.EmitIndexedAssignmentCheck(values[top-2],true); break;}case 119:{ base.Operators.EmitCallOnStack(values[top-3],true); break;}
-case 120:{ base.References.F(values[top-2],true); break;}case 122:{ base.Arithmetic. T(values[top-3].Text); break;}case 123:{ base.Operators.EmitIndexedAssignmentCheck(values[top-2],false); break;}
-case 124:{ base.Operators.EmitCallOnStack(values[top-3],false); break;}case 125:{ base.Arithmetic. T(values[top-3].Text); break;}case 126:{ base.References.F(values[top-2],false); break;}
-case 127:{ base.Operators.EmitCallExpression(values[top]); break;}case 128:{ base.Operators.EmitNewExpression(values[top]); break;}case 129:{ base.Operators.EmitNewExpression(values[top-1]); break;}
-case 132:{ base.Operators.OperatorCodes(); break;}case 133:{ base.Operators.K(); break;}case 139:{ base.Arithmetic. W(values[top-2],true); break;}
-case 140:{ values[top-3].IsResolved=true; base.Arithmetic. W(values[top-3],true); break;}case 141:{ base.Arithmetic. P(values[top].Text); break;}case 142:{ base.Arithmetic. W(values[top-2],true); break;}
-case 143:{ values[top-3].IsResolved=true; base.Arithmetic. W(values[top-3],true); break;}case 144:{ values[top-3].IsResolved=true; base.Arithmetic. W(values[top-3],false); break;}case 145:{ values[top-3].IsResolved=true; base.Arithmetic. W(values[top-3],false); break;}
-case 146:{ values[top-3].IsResolved=true; base.Arithmetic. W(values[top-3],false); break;}case 147:{ values[top-3].IsResolved=true; base.Arithmetic. W(values[top-3],false); break;}case 155:{ base.Arithmetic. V(values[top-2]); break;}
-case 156:{ base.Arithmetic. V(values[top-2]); break;}case 162:{ base.References.G(values[top-1].Text); break;}case 163:{ base.References.InferBinaryResultType(values[top-3].Text); break;}
+case 90:{ values[top-1].IsResolved=true; base.Operators.EmitMemberAccess(values[top-1]); break;}
+case 91:{ base.Arithmetic.EmitSafeReference(values[top].Text,flag); break;}case 92:{ base.Arithmetic.EmitSafeReference(values[top-2].Text,flag); break;}
+case 93:{ base.References.PushNamedValue(values[top-1].Text); break;}case 96:{ base.References.PushNamedValue(values[top-2].Text); break;}case 97:{ base.References.PushNamedValue(values[top-2].Text); break;}
+case 98:{ base.Operators.EmitGuardedCall(values[top-2]); break;}case 99:{ base.Operators.EmitGuardedCall(values[top-2]); break;}case 102:{ base.References.ApplyArgumentTypes(values[top-1].Text); break;}
+case 105:{ base.Operators.EmitObjectCall(values[top-1]); break;}case 108:{ base.Operators.EmitGuardedCall(values[top-1]); break;}case 111:{ base.References.PushNamedValue(values[top-1].Text); break;}
+case 112:{ base.Operators.EmitVariable(values[top]); break;}case 113:{ base.Operators.EmitMemberReference(values[top]); break;}case 114:{ base.ExecutionScope=values[top-1]; break;}
+case 115:{ base.ExecutionScope=base.Operators.CreateThisReference(); break;}case 116:{ base.ExecutionScope=values[top-3]; break;}
+case 117:{ base.ExecutionScope=values[top-2]; values[top-2].IsResolved=true; break;}case 118:{ base.Operators.EmitBoundSet(values[top-2],true); break;}case 119:{ base.Operators.EmitBoundAssign(values[top-3],true); break;}
+case 120:{ base.References.AssignValue(values[top-2],true); break;}case 122:{ base.Arithmetic.EmitSymbolUse(values[top-3].Text); break;}case 123:{ base.Operators.EmitBoundSet(values[top-2],false); break;}
+case 124:{ base.Operators.EmitBoundAssign(values[top-3],false); break;}case 125:{ base.Arithmetic.EmitSymbolUse(values[top-3].Text); break;}case 126:{ base.References.AssignValue(values[top-2],false); break;}
+case 127:{ base.Operators.EmitMemberReference(values[top]); break;}case 128:{ base.Operators.EmitNewObject(values[top]); break;}case 129:{ base.Operators.EmitNewObject(values[top-1]); break;}
+case 132:{ base.Operators.BeginWithBlock(); break;}case 133:{ base.Operators.EndWithScope(); break;}case 139:{ base.Arithmetic.MarkAsLocked(values[top-2],true); break;}
+case 140:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],true); break;}case 141:{ base.Arithmetic.EmitComment(values[top].Text); break;}case 142:{ base.Arithmetic.MarkAsLocked(values[top-2],true); break;}
+case 143:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],true); break;}case 144:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],false); break;}case 145:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],false); break;}
+case 146:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],false); break;}case 147:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],false); break;}case 155:{ base.Arithmetic.MarkAsArray(values[top-2]); break;}
+case 156:{ base.Arithmetic.MarkAsArray(values[top-2]); break;}case 162:{ base.References.PushCombinedTypeOfTwo(values[top-1].Text); break;}case 163:{ base.References.PushCombinedTypeOfThree(values[top-3].Text); break;}
 case 165:{ base.ExecutionScope=values[top-3]; break;}
-case 166:{ base.ExecutionScope=values[top]; base.Arithmetic. T(values[top].Text); break;}case 168:{ base.References.InferTernaryResultType(values[top-2].Text); break;}
-case 218:{ base.Arithmetic. X(values[top],false); flag=true; break;}case 219:{ base.Arithmetic. X(values[top],false); flag=true; break;}
+case 166:{ base.ExecutionScope=values[top]; base.Arithmetic.EmitSymbolUse(values[top].Text); break;}case 168:{ base.References.ResolveReturnType(values[top-2].Text); break;}
+case 218:{ base.Arithmetic.EnterSubroutine(values[top],false); flag=true; break;}case 219:{ base.Arithmetic.EnterSubroutine(values[top],false); flag=true; break;}
 // These rules clear flag so that a later Q call gets false.
 case 227:{flag=false; break;}case 228:{flag=false; break;}case 229:{flag=false; break;}
-case 230:{ base.Arithmetic. X(values[top],false); flag=true; break;}case 231:{ base.Arithmetic. X(values[top],false); flag=true; break;}case 232:{ base.Arithmetic. Q(values[top].Text,false); break;}
-case 249:{ base.Arithmetic. Y(values[top-1].Text); break;}case 250:{ base.Arithmetic. Y(values[top-1].Text); break;}
+case 230:{ base.Arithmetic.EnterSubroutine(values[top],false); flag=true; break;}case 231:{ base.Arithmetic.EnterSubroutine(values[top],false); flag=true; break;}case 232:{ base.Arithmetic.EmitSafeReference(values[top].Text,false); break;}
+case 249:{ base.Arithmetic.EnterVariableScope(values[top-1].Text); break;}case 250:{ base.Arithmetic.EnterVariableScope(values[top-1].Text); break;}
 case 251:{ CodeContext.Symbols.PopScope(); break;}
 case 212:{ CodeContext.Symbols.PopScope(); break;}
 case 224:{ CodeContext.Symbols.PopScope(); break;}
 case 270:{ CodeContext.Symbols.PopScope(); break;}
 case 257:{ flag=true; break;}case 258:{ flag=true; break;}
 case 260:{ flag=false; break;}case 261:{ flag=false; break;}case 262:{ flag=false; break;}
-case 265:{ base.Arithmetic. AB(values[top].Text,Parser.OpFlagTyped); break;}case 268:{ base.Arithmetic. AB(values[top].Text,Parser.OpFlagIndex); break;}
-case 263:{ base.Arithmetic. AB(values[top].Text,Parser.OpFlagSigned); break;}
+case 265:{ base.Arithmetic.EmitPropertyRead(values[top].Text,Parser.OpFlagTyped); break;}case 268:{ base.Arithmetic.EmitPropertyRead(values[top].Text,Parser.OpFlagIndex); break;}
+case 263:{ base.Arithmetic.EmitPropertyRead(values[top].Text,Parser.OpFlagSigned); break;}
 case 266:{ flag=false; break;}case 269:{ flag=false; break;}
 case 267:{ CodeContext.Symbols.PopScope(); break;}
 case 264:{ CodeContext.Symbols.PopScope(); break;}

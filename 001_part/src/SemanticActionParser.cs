@@ -1,0 +1,440 @@
+using System;
+using System.Collections;
+/// <summary>
+/// Third pass of the C# conversion, with the same driver as ShiftReduceParser and its own tables.
+/// Its reduce actions evaluate expressions on the host's frame to infer the types of variables,
+/// parameters, arrays and constants. No code is written.
+/// </summary>
+public class SemanticActionParser : ParserBase {
+    public static int[] SpecialTable, TargetTable, ActionBase, GotoBase, RuleSymbols, RuleLengths, CheckTable, DefaultActions;
+    public static int SymbolCodeI, SymbolCodeJ, SymbolCodeK, SymbolCodeL, SymbolCodeBg, SymbolCodeN, SymbolCodeO, SymbolCodeP, SymbolCodeQ, SymbolCodeR,
+        SymbolCodeS, SymbolCodeT, SymbolCodeU, SymbolCodeV, SymbolCodeW, SymbolCodeX, SymbolCodeY, SymbolCodeAB, SymbolCodeBB, SymbolCodeCB,
+        SymbolCodeDB, SymbolCodeEB, SymbolCodeFB, ExpressionHelper, SymbolCodeHB, SymbolCodeIB, SymbolCodeJB, SymbolCodeKB, SymbolCodeLB, SymbolCodeMB,
+        SymbolCodeNB, SymbolCodeOB, SymbolCodePB, SymbolCodeQB, SymbolCodeRB, SymbolCodeSB, SymbolCodeTB, Messages, SymbolCodeVB, SymbolCodeWB,
+        SymbolCodeXB, SymbolCodeYB, SymbolCodeAC, SymbolCodeBC, SymbolCodeCC, SymbolCodeDC, SymbolCodeEC, SymbolCodeFC, SymbolCodeGC, SymbolCodeHC,
+        SymbolCodeIC, SymbolCodeJC, ResultKind, SymbolCodeLC, SymbolCodeMC, SymbolCodeNC, SymbolCodeOC, SymbolCodePC, SymbolCodeQC, SymbolCodeRC,
+        SymbolCodeSC, SymbolCodeTC, SymbolCodeUC, SymbolCodeVC, SymbolCodeWC, SymbolCodeXC, SymbolCodeYC, SymbolCodeAD, SymbolCodeBD, SymbolCodeCD,
+        ErrorToken, SymbolCodeED, TableSize, StackDepth, SymbolCodeHD, ShiftLimit, SymbolCodeJD, SymbolCodeKD, SymbolCodeLD, SymbolCodeMD,
+        SymbolCodeND, SymbolCodeOD;
+    /// <summary>
+    /// The value -1 means no lookahead token has been read yet, and 0 means end of input.
+    /// </summary>
+    int lookahead = -1;
+    /// <summary>
+    /// Counts down from 3 after an error. While it is above zero, a new error is not counted again.
+    /// </summary>
+    int errorRecovery = 0;
+    int errorCount = 0;
+    public SemanticActionParser(ArrayList items, PageConverter2 host) {
+        base.CurrentValue = new ExprState();
+        base.RootValue = new ExprState();
+        errorRecovery = 0;
+        errorCount = 0;
+        lookahead = -1;
+        // Initialize must bind the host before the scanner is attached and the parse runs.
+        Initialize(host);
+        Scanner scanner = new Scanner(items, true);
+        scanner.Attach(this);
+        Parse(scanner);
+        scanner = null;
+        ResetFields();
+    }
+    /// <summary>
+    /// Returns 0 on accept or when the host reports open, and 1 on stack overflow or an error it
+    /// cannot recover from.
+    /// </summary>
+    private int Parse(Scanner scanner) {
+        int errorIndex = 0;
+        int stateTop = -1;
+        int valueTop = -1;
+        int topValue = 0;
+        int gotoIndex;
+        int rule;
+        int action;
+        int state = 0;
+        bool declarationFlag = false;
+        // The state stack and value stack move together. Both are capped at StackDepth.
+        int[] states = new int[StackDepth];
+        ExprState[] values = new ExprState[StackDepth];
+        while (true) {
+        try {
+            if ((stateTop = stateTop + 1) > StackDepth - 1) {
+                ReportError("pcyacc internal stack overflow", "", scanner);
+                return 1;
+            }
+            states[stateTop] = state;
+            valueTop++;
+            if (base.CurrentValue == null) {
+                values[valueTop] = base.CurrentValue;
+            } else {
+                values[valueTop] = (ExprState)base.CurrentValue.Clone();
+            }
+            bool shifted = false;
+            while (true) {
+                action = ActionBase[state];
+                // Actions above ShiftLimit index TargetTable by the lookahead. A shift is valid
+                // only when CheckTable confirms that the target state belongs to that token.
+                if (action > ShiftLimit) {
+                    if (lookahead < 0) {
+                        lookahead = scanner.NextToken();
+                        if (lookahead < 0) lookahead = 0;
+                    }
+                    action = action + lookahead;
+                    if (action >= 0 && action < TableSize && CheckTable[action = TargetTable[action]] == lookahead) {
+                        lookahead = -1;
+                        if (base.RootValue == null) {
+                            base.CurrentValue = base.RootValue;
+                        } else {
+                            base.CurrentValue = (ExprState)base.RootValue.Clone();
+                        }
+                        state = action;
+                        if (errorRecovery > 0) {
+                            errorRecovery--;
+                        }
+                        shifted = true;
+                        break;
+                    }
+                }
+                // -2 marks a state whose actions are listed in SpecialTable as (-1, state) followed
+                // by (token, action) pairs up to a negative token.
+                if ((action = DefaultActions[state]) == -2) {
+                    if (lookahead < 0) {
+                        lookahead = scanner.NextToken();
+                        if (lookahead < 0) lookahead = 0;
+                    }
+                    errorIndex = 0;
+                    while (SpecialTable[errorIndex] != -1 || SpecialTable[errorIndex + 1] != state) {
+                        errorIndex += 2;
+                    }
+                    while (SpecialTable[errorIndex = errorIndex + 2] >= 0) {
+                        if (SpecialTable[errorIndex] == lookahead) break;
+                    }
+                    // A negative action means accept, so the parse ends with 0.
+                    if ((action = SpecialTable[errorIndex + 1]) < 0) { return 0; }
+                }
+                // A nonzero action here is a rule to reduce. Zero means a syntax error.
+                if (action != 0) break;
+                // At 3 no token has shifted since the last error: the bad lookahead is discarded,
+                // and reaching end of input here stops the parse.
+                if (errorRecovery == 3) {
+                    if (lookahead == 0) return 1;
+                    lookahead = -1;
+                    continue;
+                }
+                if (errorRecovery == 0) errorCount++;
+                errorRecovery = 3;
+                // Unwinds the stacks until some state can shift the error token.
+                while (stateTop >= 0) {
+                    action = ActionBase[states[stateTop]] + ErrorToken;
+                    if (action >= 0 && action < TableSize && CheckTable[TargetTable[action]] == ErrorToken) {
+                        state = TargetTable[action];
+                        shifted = true;
+                        break;
+                    }
+                    stateTop--;
+                    valueTop--;
+                }
+                if (!shifted) return 1;
+                break;
+            }
+            if (shifted) continue;
+            // On a reduction, the rule's length of entries is popped from both stacks. topValue
+            // indexes the rule's last symbol, and CurrentValue starts as a copy of its first.
+            stateTop = stateTop - RuleLengths[action];
+            topValue = valueTop;
+            valueTop = valueTop - RuleLengths[action];
+            if (values[valueTop + 1] == null) {
+                base.CurrentValue = values[valueTop + 1];
+            } else {
+                base.CurrentValue = (ExprState)values[valueTop + 1].Clone();
+            }
+            rule = action;
+            action = RuleSymbols[action];
+            // The goto target is checked against -symbol in CheckTable, else the symbol's default
+            // goto is used.
+            gotoIndex = GotoBase[action] + states[stateTop] + 1;
+            if (gotoIndex >= TableSize || CheckTable[state = TargetTable[gotoIndex]] != -action) {
+                state = TargetTable[GotoBase[action]];
+            }
+            if (Host.IsOpen()) return 0;
+            switch (rule) {
+                case 18:
+                    Host.CurrentFrame.Reset();
+                    break;
+                case 41:
+                    Host.CurrentFrame.PushScope(0);
+                    break;
+                // A list of n items reaches Rank n-1 through rules 44 and 45. Rule 42 opens the
+                // count with Rank + 1, and rule 43 adds Rank to the count already open.
+                case 42:
+                    Statements.WriteSpacedOperands(values[topValue - 1].Rank);
+                    Host.CurrentFrame.PushScope(values[topValue - 1].Rank + 1);
+                    break;
+                case 43:
+                    Statements.WriteSpacedOperandsIfAny(values[topValue - 1].Rank);
+                    Host.CurrentFrame.PushScope(Host.CurrentFrame.PopScope() + values[topValue - 1].Rank);
+                    break;
+                case 44:
+                    base.CurrentValue.Rank = 0;
+                    break;
+                case 45:
+                    base.CurrentValue.Rank = values[topValue - 1].Rank + 1;
+                    break;
+                case 47:
+                    Declarations.MarkAsReferenced(values[topValue]);
+                    break;
+                case 48:
+                    Declarations.MarkAsWritten(values[topValue]);
+                    break;
+                case 49: Emitter.EmitBinaryOperator('+'); break;
+                case 50: Emitter.EmitBinaryOperator('-'); break;
+                case 51: Emitter.EmitBinaryOperator('*'); break;
+                case 52: Emitter.EmitBinaryOperator('/'); break;
+                case 53: Emitter.EmitBinaryOperator('>'); break;
+                case 54: Emitter.EmitBinaryOperator('<'); break;
+                case 55: Emitter.EmitBinaryOperator('\\'); break;
+                case 56: Emitter.EmitBinaryOperator('='); break;
+                case 57: Emitter.EmitBinaryOperator('^'); break;
+                case 58: Emitter.EmitBinaryOperator('&'); break;
+                case 59: Emitter.EmitBinaryOperator('N'); break;
+                case 60: Emitter.EmitBinaryOperator('L'); break;
+                case 61: Emitter.EmitBinaryOperator('G'); break;
+                case 62: Emitter.EmitBinaryOperator('A'); break;
+                case 63: Emitter.EmitBinaryOperator('O'); break;
+                case 64: Emitter.EmitBinaryOperator('X'); break;
+                case 65: Emitter.EmitBinaryOperator('Q'); break;
+                case 66: Emitter.EmitBinaryOperator('M'); break;
+                case 67: Emitter.EmitBinaryOperator('I'); break;
+                case 68: Emitter.EmitBinaryOperator('%'); break;
+                case 76:
+                    Emitter.EmitNumeric(values[topValue]);
+                    break;
+                case 77:
+                    Emitter.EmitString(values[topValue].Text);
+                    break;
+                case 78:
+                    Emitter.EmitBoolean("true");
+                    break;
+                case 79:
+                    Emitter.EmitBoolean("false");
+                    break;
+                case 80:
+                    Emitter.EmitDateTime(values[topValue].Text);
+                    break;
+                case 81:
+                    Emitter.EmitEmptyString();
+                    break;
+                case 82:
+                    Emitter.EmitDbNull();
+                    break;
+                case 83:
+                    Emitter.EmitNull();
+                    break;
+                case 84:
+                    Host.CurrentFrame.PushArgCount(0);
+                    break;
+                case 85:
+                    Host.CurrentFrame.PushArgCount(0);
+                    Host.CurrentFrame.PushScope(0);
+                    break;
+                case 86:
+                    Host.CurrentFrame.PushArgCount(Host.CurrentFrame.PopArgCount());
+                    break;
+                case 87:
+                    Host.CurrentFrame.PushArgCount(Host.CurrentFrame.PopArgCount());
+                    Host.CurrentFrame.PushScope(0);
+                    break;
+                case 88:
+                    Designators.EmitMemberExpression(values[topValue]);
+                    break;
+                case 89:
+                    Designators.EmitMemberExpression(values[topValue - 2]);
+                    break;
+                // Rules 90, 117, 140 and 143 to 147 mark the value as having an argument list
+                // before it is used.
+                case 90:
+                    values[topValue - 1].IsResolved = true;
+                    Designators.EmitMemberExpression(values[topValue - 1]);
+                    break;
+                case 91:
+                    Declarations.EmitNameReference(values[topValue].Text, declarationFlag);
+                    break;
+                case 92:
+                    Declarations.EmitNameReference(values[topValue - 2].Text, declarationFlag);
+                    break;
+                case 93:
+                case 111:
+                    Statements.TranslateAssignment(values[topValue - 1].Text);
+                    break;
+                case 96:
+                case 97:
+                    Statements.TranslateAssignment(values[topValue - 2].Text);
+                    break;
+                case 98:
+                case 99:
+                    Designators.TryEmitNestedCall(values[topValue - 2]);
+                    break;
+                case 102:
+                    Statements.ApplyParameterTypes(values[topValue - 1].Text);
+                    break;
+                case 105:
+                    Designators.EmitCallFromStack(values[topValue - 1]);
+                    break;
+                case 108:
+                    Designators.TryEmitNestedCall(values[topValue - 1]);
+                    break;
+                case 112:
+                    Designators.EmitIdentifier(values[topValue]);
+                    break;
+                case 113:
+                case 127:
+                    Designators.EmitCallExpression(values[topValue]);
+                    break;
+                case 114:
+                    base.CurrentValue = values[topValue - 1];
+                    break;
+                case 115:
+                    base.CurrentValue = Designators.CreateDotReference();
+                    break;
+                case 116:
+                    base.CurrentValue = values[topValue - 3];
+                    break;
+                case 117:
+                    base.CurrentValue = values[topValue - 2];
+                    values[topValue - 2].IsResolved = true;
+                    break;
+                case 118:
+                    Designators.EmitIndexedAssignmentCheck(values[topValue - 2], true);
+                    break;
+                case 119:
+                    Designators.EmitCallOnStack(values[topValue - 3], true);
+                    break;
+                case 120:
+                    Statements.KeywordTable(values[topValue - 2], true);
+                    break;
+                case 122:
+                case 125:
+                    Declarations.BuiltinCheck(values[topValue - 3].Text);
+                    break;
+                case 123:
+                    Designators.EmitIndexedAssignmentCheck(values[topValue - 2], false);
+                    break;
+                case 124:
+                    Designators.EmitCallOnStack(values[topValue - 3], false);
+                    break;
+                case 126:
+                    Statements.KeywordTable(values[topValue - 2], false);
+                    break;
+                case 128:
+                    Designators.EmitNewExpression(values[topValue]);
+                    break;
+                case 129:
+                    Designators.EmitNewExpression(values[topValue - 1]);
+                    break;
+                case 132:
+                    Designators.OperatorCodes();
+                    break;
+                case 133:
+                    Designators.PopFrame();
+                    break;
+                case 139:
+                case 142:
+                    Declarations.EmitDimDeclaration(values[topValue - 2], true);
+                    break;
+                case 140:
+                case 143:
+                    values[topValue - 3].IsResolved = true;
+                    Declarations.EmitDimDeclaration(values[topValue - 3], true);
+                    break;
+                case 141:
+                    Declarations.EmitNoOp(values[topValue].Text);
+                    break;
+                case 144:
+                case 145:
+                case 146:
+                case 147:
+                    values[topValue - 3].IsResolved = true;
+                    Declarations.EmitDimDeclaration(values[topValue - 3], false);
+                    break;
+                case 155:
+                case 156:
+                    Declarations.SetArrayType(values[topValue - 2]);
+                    break;
+                // For loops: the counter takes the combined type of From and To, or of From, To and
+                // Step; a For Each variable takes the element type of its collection.
+                case 162:
+                    Statements.InferBinaryResultType(values[topValue - 1].Text);
+                    break;
+                case 163:
+                    Statements.InferTernaryResultType(values[topValue - 3].Text);
+                    break;
+                case 165:
+                    base.CurrentValue = values[topValue - 3];
+                    break;
+                case 166:
+                    base.CurrentValue = values[topValue];
+                    Declarations.BuiltinCheck(values[topValue].Text);
+                    break;
+                case 168:
+                    Statements.InferTypeOfOperand(values[topValue - 2].Text);
+                    break;
+                // declarationFlag is set by the procedure headers and rules 257 and 258, and
+                // cleared by the rules that end a declaration. Rules 91 and 92 pass it on.
+                case 218:
+                case 219:
+                case 230:
+                case 231:
+                    Declarations.EmitGoSubCall(values[topValue], false);
+                    declarationFlag = true;
+                    break;
+                case 257:
+                case 258:
+                    declarationFlag = true;
+                    break;
+                case 215:
+                case 216:
+                case 217:
+                case 227:
+                case 228:
+                case 229:
+                case 260:
+                case 261:
+                case 262:
+                case 266:
+                case 269:
+                    declarationFlag = false;
+                    break;
+                case 232:
+                    Declarations.EmitNameReference(values[topValue].Text, false);
+                    break;
+                case 249:
+                case 250:
+                    Declarations.EmitVariableAccess(values[topValue - 1].Text);
+                    break;
+                case 263:
+                    Declarations.EmitPropertyLet(values[topValue].Text, Parser2.ParseConstant61);
+                    break;
+                case 265:
+                    Declarations.EmitPropertyLet(values[topValue].Text, Parser2.ParseConstant62);
+                    break;
+                case 268:
+                    Declarations.EmitPropertyLet(values[topValue].Text, Parser2.ParseConstant41);
+                    break;
+                case 212:
+                case 224:
+                case 251:
+                case 264:
+                case 267:
+                case 270:
+                    Host.Symbols.PopScope();
+                    break;
+            }
+        } catch (Exception ex) {
+            Host.SetPrefix(ex.ToString());
+        }
+        }
+    }
+    public void ReportError(string message, string detail, Scanner scanner) {
+        System.Console.WriteLine(message + detail);
+    }
+}
