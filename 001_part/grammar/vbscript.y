@@ -120,11 +120,14 @@
  *   (84/86 args: '(' expr ')') and a call whose first argument is parenthesised
  *   (74 expr: '(' expr ')'). gen-tables settles that reduce/reduce conflict for 84/86 wherever
  *   the next token allows both, so "a(1) = 2" and "f(x)" keep their parentheses while
- *   "f (x) + 1, y" still reads as two arguments.
+ *   "f (x) + 1, y" still reads as two arguments. Likewise "With a.b" takes rule 126, not the
+ *   member value 87.
  * - A comment ends a line like a line break: the lexers read the rest of the line into the REM
  *   token, so REM is one of the line ends (17).
- * - Parameter lists of Sub, Function and Property reuse the argument-list rules: the header's
- *   action sets the parser's "declaring" flag, so a plain name (90) in the list is declared.
+ * - Parameter lists of Sub and Function reuse the argument-list rules (their actions 216 and
+ *   228 pop the list's count again); Property parameter lists are plain lists (252, 253), as no
+ *   Property action pops a count. The header's action sets the parser's "declaring" flag, so a
+ *   plain name (90) in the list is declared rather than used.
  */
 
 program       : lines                                        ; /* 1 */
@@ -256,7 +259,7 @@ assign_stmt   : SET IDENT '=' expr                           ; /* 125 */
 with_target   : obj IDENT                                    ; /* 126 */
 new_expr      : NEW IDENT                                    ; /* 127 */
 new_expr      : NEW IDENT args                               ; /* 128 */
-with_target   : value                                        ; /* 129 */
+with_target   : expr                                         ; /* 129 */
 with_stmt     : with_head eol lines with_end                 ; /* 130 */
 with_head     : WITH with_target                             ; /* 131 */
 with_end      : END WITH                                     ; /* 132 */
@@ -379,8 +382,8 @@ class_head    : CLASS IDENT eol                              ; /* 248 */
 class_head    : CLASS IDENT RESERVED                         ; /* 249 */
 class_end     : END CLASS                                    ; /* 250 */
 class_decl    : class_head lines class_end                   ; /* 251 */
-reserved      : RESERVED SELECT                              ; /* 252: no construct, keeps the numbering */
-reserved      : RESERVED SET                                 ; /* 253: no construct, keeps the numbering */
+prop_params   : expr                                         ; /* 252 */
+prop_params   : prop_params ',' expr                         ; /* 253 */
 reserved      : RESERVED STEP                                ; /* 254: no construct, keeps the numbering */
 stmt          : EXIT PROPERTY                                ; /* 255 */
 prop_kw       : PROPERTY                                     ; /* 256 */
@@ -388,14 +391,14 @@ prop_kw       : scope PROPERTY                               ; /* 257 */
 prop_end      : END PROPERTY                                 ; /* 258 */
 get_params    : %empty                                       ; /* 259 */
 get_params    : '(' ')'                                      ; /* 260 */
-get_params    : '(' arglist ')'                              ; /* 261 */
+get_params    : '(' prop_params ')'                          ; /* 261 */
 get_head      : prop_kw GET IDENT                            ; /* 262 */
 prop_decl     : get_head get_params eol lines prop_end       ; /* 263 */
 let_head      : prop_kw LET IDENT                            ; /* 264 */
-let_params    : '(' arglist ')'                              ; /* 265 */
+let_params    : '(' prop_params ')'                          ; /* 265 */
 prop_decl     : let_head let_params eol lines prop_end       ; /* 266 */
 set_head      : prop_kw SET IDENT                            ; /* 267 */
-set_params    : '(' arglist ')'                              ; /* 268 */
+set_params    : '(' prop_params ')'                          ; /* 268 */
 prop_decl     : set_head set_params eol lines prop_end       ; /* 269 */
 stmt          : RANDOMIZE                                    ; /* 270 */
 stmt          : RANDOMIZE '(' ')'                            ; /* 271 */
