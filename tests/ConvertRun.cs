@@ -18,6 +18,8 @@ public static class ConvertRun
 	{
 		Environment.SetEnvironmentVariable("PATH", Stubs + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
 		Environment.SetEnvironmentVariable("IEXPLORE_LOG", BrowserLog);
+		// A registry folder of the run's own, set before anything reads the registry (Mono reads it once).
+		Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "reg-" + Guid.NewGuid().ToString("N")));
 	}
 
 	/// <summary>A fresh copy of a sample under tests/data, so that every run starts from the same files.</summary>

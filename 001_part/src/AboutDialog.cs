@@ -144,11 +144,12 @@ public class AboutDialog : System.Windows.Forms.Form
 	}
 
 	/// <summary>
-	/// The Visible check prevents closing on focus changes that happen before the form is shown.
+	/// The Visible check prevents closing on focus changes that happen before the form is shown;
+	/// the Disposing check, on the focus loss that Dispose itself raises (re-entered, it recurses).
 	/// </summary>
 	private void AboutDlg_LostFocus(object sender, System.EventArgs e)
 	{
-		if(this.Visible)
+		if(this.Visible && !this.Disposing)
 			this.Dispose(true);
 
 	}

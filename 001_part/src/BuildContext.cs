@@ -373,8 +373,6 @@ public class BuildContext
     //---------------------------------------------------------------
     public static void AddReference(String strFile)
     {
-        // Paths are lowercased so the same file with different casing is recorded only once.
-        strFile = strFile.ToLower();
         if (!References.Contains(strFile))
         {
             References.Add(strFile);
@@ -497,7 +495,6 @@ public class BuildContext
         {
             refferencedDlls = new ArrayList();
         }
-        strFile = strFile.ToLower();
         if (!refferencedDlls.Contains(strFile))
         {
             refferencedDlls.Add(strFile);

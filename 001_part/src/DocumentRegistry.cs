@@ -5,8 +5,7 @@ using System.Text;
 public class DocumentRegistry 
 {
 	/// <summary>
-	/// Find and Contains lowercase the name before lookup, so an entry is only reachable if its
-	/// Name was stored in lower case.
+	/// Keyed by the lowercased name; Find and Contains lowercase the name before lookup.
 	/// </summary>
 	private static Hashtable documents = new Hashtable();
 
@@ -84,7 +83,7 @@ public class DocumentRegistry
 			return;
 		
 		// Hashtable.Add throws ArgumentException if the same name is registered twice.
-		documents.Add(file.Name, file);
+		documents.Add(file.Name.ToLower(), file);
 	}
 
 	/*

@@ -102,7 +102,7 @@ public class IncludeParser {
                 fullPath = Path.GetFullPath(fileInSharedDir);
             } else
             {
-                this.host.ReportError(ResourceLookup.GetFormattedString("ErrNotFound_IncludedFile", new object[] { fileName }), FileName, lineIndex);   //E00039=Can't find the included file '{0}'
+                this.host.ReportError(ResourceLookup.GetFormattedString("ErrNotFound_IncludedFile", new object[] { fileName }), FileName, lineIndex + 1);   //E00039=Can't find the included file '{0}'
             }
         }
 
@@ -249,7 +249,7 @@ public class IncludeParser {
         isFirstBlock = true;
         
         // 소스의 파일 디렉토리 경로 양식에 맞게 반환
-        int idx = bplName.LastIndexOf("\\");
+        int idx = bplName.LastIndexOf(Path.DirectorySeparatorChar);
         if (idx != -1) {
             directory = bplName.Substring(0, idx);
         } else {

@@ -1022,7 +1022,8 @@ public class ScriptTranslator
             {
                 tLine += mBuilder.CurrentFrame.BuildCallSuffix();
             }
-            tLine = tLine + " = " + global::ConversionHelpers.CoerceToTypeRef(tValue, v.ResultType) + ";\r\n";
+            // An array element takes the element's kind, not the array type.
+            tLine = tLine + " = " + (v.IsArrayKnown() ? global::ConversionHelpers.CoerceToVbType(tValue, v.ResultType.Kind) : global::ConversionHelpers.CoerceToTypeRef(tValue, v.ResultType)) + ";\r\n";
             mBuilder.BodyWriter.WriteOutput(tLine);
             return;
         }

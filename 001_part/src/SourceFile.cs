@@ -15,9 +15,9 @@ public class SourceFile
 
     public SourceFile(String name, PageProcessor owner, bool useProjectRoot)
     {
-        // Names are lowercased. Making this file also removes any page with the same path from the
-        // build list.
-        Name = name.ToLower();
+        // The name keeps its case, so the file can still be read on a case-sensitive file system.
+        // Making this file also removes any page with the same path from the build list.
+        Name = name;
         blnDedicateTS = useProjectRoot;
         Target = null;
         if (blnDedicateTS)

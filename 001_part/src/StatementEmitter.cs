@@ -2874,7 +2874,8 @@ public class StatementEmitter
                     Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_PropertyCall", new object[] { Member.LookupKey }));
 
                 FuncCode += Member.Name;
-                if (Member.Ordinal == 0)
+                // A property (deferred member) is read as a C# property, without a call.
+                if (Member.Ordinal == 0 && !Member.IsDeferred)
                 {
                     FuncCode += "(";
                     ValueNode Parameters = null;

@@ -634,7 +634,7 @@ public class TableParser:TranslationContext
                     Operators.EmitGuardedCall(valueStack[top - 1]);
                     break;
                 case 109:
-                    Arithmetic.EmitVariableReference(valueStack[top - 1].Text, false);
+                    Arithmetic.EmitVariableReference(valueStack[top].Text, false);
                     break;
                 case 110:
                     Arithmetic.EmitVariableReference(valueStack[top - 2].Text, false);

@@ -174,7 +174,7 @@ public class TypeLibraryLoader
 			ht = mp.ListItems;
 			if (ht != null && ht.ContainsKey(dir))
 			{
-				return ht[dir].ToString() + Path.DirectorySeparatorChar + tempName.Replace("/", "\\");
+				return ht[dir].ToString() + Path.DirectorySeparatorChar + tempName.Replace('/', Path.DirectorySeparatorChar);
 			}
 		}
 		foreach (TypeLibEntry m in PathMappings)
@@ -182,7 +182,7 @@ public class TypeLibraryLoader
 			ht = m.ListItems;
 			if (ht.ContainsKey(dir))
 			{
-				return ht[dir].ToString() + Path.DirectorySeparatorChar + tempName.Replace("/", "\\");
+				return ht[dir].ToString() + Path.DirectorySeparatorChar + tempName.Replace('/', Path.DirectorySeparatorChar);
 			}
 		}
 		return basePath + Path.DirectorySeparatorChar + virtualPath;
@@ -313,7 +313,15 @@ public class TypeLibraryLoader
 					}
 				}
 			}
-			Type t2 = Type.GetTypeFromProgID(node.TypeName);
+			Type t2 = null;
+			// Mono has no COM registry: it throws here where Windows returns null for an unregistered ProgID.
+			try
+			{
+				t2 = Type.GetTypeFromProgID(node.TypeName);
+			}
+			catch (NotImplementedException)
+			{
+			}
 			if (t2 != null)
 			{
 				if (node.IsSearchable)

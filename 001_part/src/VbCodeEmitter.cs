@@ -54,7 +54,7 @@ public class VbCodeEmitter {
 		SymbolNode sym = converter.Symbols.Lookup (expr.Text);
 		str += sym.Name;
 		if (expr.IsResolved)
-			str += converter.Results.BuildCallSuffix ();
+			str += converter.Results.WrapInParens ();
 		else
 			str += "()";
 		str += " " + PageCompiler.GetVbType (sym.ResultType);
@@ -341,7 +341,7 @@ public class VbCodeEmitter {
 		}
 		sym.ArrayRankKnown = true;
 		if (expr.IsResolved)
-			converter.Results.BuildCallSuffix ();
+			converter.Results.WrapInParens ();
 		sym.Update (new TypeReference (MemberFlags.Array));
 	}
 

@@ -1,0 +1,2 @@
+<% Response.Write "x" %>
+<!-- #include file="nothere.inc" -->

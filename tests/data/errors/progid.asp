@@ -1,0 +1,5 @@
+<%
+Dim o
+Set o = Server.CreateObject("No.Such.Thing")
+o.Go
+%>

@@ -1,0 +1,5 @@
+<%
+Dim a
+a = (1 +
+Response.Write a
+%>

@@ -1,0 +1,1 @@
+function go(page) { window.location = page + ".asp"; }

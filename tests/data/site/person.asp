@@ -1,0 +1,25 @@
+<%@ Language=VBScript %>
+<!-- #include file="inc/header.inc" -->
+<%
+Class Person
+  Private m_name
+  Public Property Get Name()
+    Name = m_name
+  End Property
+  Public Property Let Name(value)
+    m_name = value
+  End Property
+  Public Function Greeting()
+    Greeting = "Hello, " & m_name
+  End Function
+End Class
+Sub Separator
+  Response.Write "<hr>"
+End Sub
+Dim p
+Set p = New Person
+p.Name = "Ann"
+Response.Write PageTitle(p.Name) & ": " & p.Greeting()
+Call Separator
+%>
+<!-- #include virtual="/inc/footer.inc" -->
