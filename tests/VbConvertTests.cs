@@ -75,6 +75,7 @@ public class VbConvertTests
 		string nuget = Environment.GetEnvironmentVariable("NUGET_PACKAGES") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".nuget", "packages");
 		string refs = Path.Combine(nuget, "microsoft.netframework.referenceassemblies.net48", "1.0.3", "build", ".NETFramework", "v4.8");
 
+		// ASP.NET compiles page code with System.Web and System.Web.SessionState among its default imports.
 		string args = "-nologo -noconfig -nostdlib -target:library -sdkpath:\"" + refs + "\" -out:\"" + Path.Combine(output, "page.dll") + "\""
 			+ " -imports:System.Web,System.Web.SessionState";
 		foreach (string r in new[] { "mscorlib", "System", "System.Web", "Microsoft.VisualBasic" })
@@ -110,6 +111,8 @@ public class VbConvertTests
 		Assert.Contains("Sub Application_OnStart()", Read(inline, "Global.asax"));
 		// An include keeps its own script block when the code stays inline.
 		Assert.Contains("Function PageTitle(name As Object) As String", Read(inline, "inc/header.inc"));
+		// A class's constructor is public even when its Class_Initialize is private.
+		Assert.Contains("Public Sub New()", Read(inline, "person.aspx"));
 
 		string behind11 = ConvertRun.Run(source, codeBehind: true, output: source + ".11");
 		Assert.Contains("src=\"default.aspx.vb\" Inherits=\"Sample.default_aspx_vb\"", Read(behind11, "default.aspx"));

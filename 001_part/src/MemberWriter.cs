@@ -222,7 +222,8 @@ public class MemberWriter : IPositionedNode
 		}
 		else if (Owner.Kind == SymbolTable.KindVoid)
 		{
-			code = code + indent + GetAccessModifier(Owner.ScopeLevel);
+			// The constructor made from Class_Initialize is public, so the page can create the class.
+			code = code + indent + (name.Equals("New") ? "Public " : GetAccessModifier(Owner.ScopeLevel));
 			code = code + "Sub " + name;
 			closing = closing + indent + "End Sub";
 		}

@@ -275,7 +275,7 @@ public class ScriptPass : ParserBase {
                     Declarations.EmitIdentifierRef(values[topValue].Text, false);
                     break;
                 case 109:
-                    Declarations.EmitIdentifierRef(values[topValue - 1].Text, false);
+                    Declarations.EmitIdentifierRef(values[topValue].Text, false);
                     break;
                 case 101:
                 case 110:

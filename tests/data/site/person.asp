@@ -3,6 +3,9 @@
 <%
 Class Person
   Private m_name
+  Private Sub Class_Initialize()
+    Session("people") = Session("people") + 1
+  End Sub
   Public Property Get Name()
     Name = m_name
   End Property
