@@ -18,7 +18,10 @@ public class CSharpConvertTests
 		Assert.Contains("pellatia.scripting.FileSystemObject fso = null;", page);
 		Assert.Contains("fso = new pellatia.scripting.FileSystemObject();", page);
 		Assert.Contains("public class Person", File.ReadAllText(Path.Combine(output, "person.aspx")));
-		Assert.Contains("void Session_OnStart()", File.ReadAllText(Path.Combine(output, "Global.asax")));
+		string global = File.ReadAllText(Path.Combine(output, "Global.asax"));
+		Assert.Contains("void Session_OnStart()", global);
+		// global.asa's OBJECT tag (read upper-cased) names the library class as the library spells it.
+		Assert.Contains("class=\"pellatia.scripting.Dictionary\"", global);
 	}
 
 	[Fact]
@@ -43,17 +46,22 @@ public class CSharpConvertTests
 	[Fact]
 	public void ArrayElementGetsTheValueWholeArrayTheCast()
 	{
-		string page = ConvertPage("Dim arr(3), i\r\nFor i = 0 To 3\r\n  arr(i) = i * 2\r\nNext\r\narr = Session(\"list\")");
+		string page = ConvertPage("Dim arr(3), i\r\nFor i = 0 To 3\r\n  arr(i) = i * 2\r\nNext\r\narr = Session(\"list\")"
+			+ "\r\nDim parts\r\nparts = Split(\"a,b\", \",\")\r\nparts(0) = Trim(parts(1))");
 		Assert.Contains("arr[i] = i * 2;", page);
 		Assert.Contains("arr = ((object[])Session[\"list\"]);", page);
+		// An element assigned in the fourth pass leaves the array the type Split gave it.
+		Assert.Contains("string[] parts = null;", page);
 	}
 
 	[Fact]
 	public void ScriptClassPropertyIsReadWithoutACall()
 	{
 		string page = ConvertPage("Class Box\r\n  Private m\r\n  Public Property Get Size()\r\n    Size = m\r\n  End Property\r\nEnd Class\r\n"
-			+ "Dim b\r\nSet b = New Box\r\nResponse.Write b.Size");
+			+ "Dim b\r\nSet b = Nothing\r\nSet b = New Box\r\nResponse.Write b.Size");
 		Assert.Contains("Response.Write(b.Size);", page);
+		// Nothing before the class does not make the variable late-bound.
+		Assert.Contains("Box b = null;", page);
 	}
 
 	[Fact]

@@ -47,6 +47,7 @@ public class VbConvertTests
 		Assert.Contains("dict = New pellatia.scripting.Dictionary()", objects);
 		Assert.Contains("ad = New pellatia.mswc.AdRotator()", objects);
 		Assert.Contains("counters = New pellatia.mswc.Counters()", objects);
+		Assert.Contains("Response.Write(CDate(\"2020-01-02\"))", objects);
 		Assert.Contains("Public folder As pellatia.scripting.Folder", Read(output, "objects.aspx.vb"));
 		Assert.True(File.Exists(Path.Combine(output, "bin", "pellatia.scripting.dll")));
 		Assert.True(File.Exists(Path.Combine(output, "bin", "pellatia.mswc.dll")));

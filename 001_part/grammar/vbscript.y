@@ -1,6 +1,6 @@
 /*
  * VBScript grammar of the five conversion passes (ExpressionParser/ParserTables,
- * ExpressionParser2/ShiftReduceParser, DefinitionParser/SemanticActionParser,
+ * DefinitionParser/ShiftReduceParser, ExpressionParser2/SemanticActionParser,
  * TableParser/ScriptPass, Parser/Parser2).
  *
  * The rule numbers are the "case N:" numbers of the parsers' reduce actions, so every rule

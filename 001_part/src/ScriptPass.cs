@@ -331,12 +331,9 @@ public class ScriptPass : ParserBase {
                 case 120:
                     Statements.KeywordTable(values[topValue - 2], true);
                     break;
-                // An indexed assignment gives an array the type of the value assigned to it.
                 case 122:
-                    Statements.TranslateSetStatement(values[topValue - 3], true);
-                    break;
                 case 125:
-                    Statements.TranslateSetStatement(values[topValue - 3], false);
+                    Declarations.BuiltinCheck(values[topValue - 3].Text);
                     break;
                 case 123:
                     Designators.EmitIndexedAssignmentCheck(values[topValue - 2], false);

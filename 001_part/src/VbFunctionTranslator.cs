@@ -187,7 +187,7 @@ public class VbFunctionTranslator
                     y = new TypeReference(typeof(DateTime).FullName);
                     // Sets a page-level flag on the source; what it turns on is handled elsewhere.
                     this.pageConverter.Source.ClientCodeFlag = true;
-                    r = ConversionHelpers.DateTimeConversionName();
+                    r = "CDate";
                     break;
                 case XmlNodeKind.Option10:
                     y = new TypeReference(typeof(double).FullName);

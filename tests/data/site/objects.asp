@@ -17,4 +17,5 @@ ad.Border = 0
 Response.Write ad.GetAdvertisement("adrot.txt")
 Set counters = Server.CreateObject("MSWC.Counters")
 Response.Write "Hits: " & counters.Increment("hits")
+Response.Write CDate("2020-01-02")
 %>
