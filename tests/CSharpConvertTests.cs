@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 public class CSharpConvertTests
@@ -28,17 +26,8 @@ public class CSharpConvertTests
 	public void ConvertedCodeBehindPagesCompile()
 	{
 		string output = ConvertRun.Run(ConvertRun.Sample("site"), csharp: true, codeBehind: true);
-		string refs = ReferenceAssemblies();
-		string args = "\"" + Csc() + "\" -nologo -noconfig -nostdlib -target:library -out:\"" + Path.Combine(output, "page.dll") + "\"";
-		foreach (string r in new[] { "mscorlib", "System", "System.Data", "System.Drawing", "System.Web", "System.Xml", "Microsoft.VisualBasic" })
-			args += " -r:\"" + Path.Combine(refs, r + ".dll") + "\"";
-		foreach (string lib in new[] { "pellatia.mswc.dll", "pellatia.scripting.dll" })
-			args += " -r:\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, lib) + "\"";
-		foreach (string page in Directory.GetFiles(output, "*.aspx.cs"))
-			args += " \"" + page + "\"";
-		int exitCode;
-		string log = Execute(Dotnet(), args, out exitCode);
-		Assert.True(exitCode == 0, log);
+		var result = ConvertRun.Compile("csc", output, "", Directory.GetFiles(output, "*.aspx.cs"));
+		Assert.True(result.Item1 == 0, result.Item2);
 	}
 
 	// Rules on the C# side.
@@ -90,43 +79,5 @@ public class CSharpConvertTests
 		Directory.CreateDirectory(folder);
 		File.WriteAllText(Path.Combine(folder, "page.asp"), "<%\r\n" + script + "\r\n%>\r\n");
 		return File.ReadAllText(Path.Combine(ConvertRun.Run(folder, csharp: true), "page.aspx"));
-	}
-
-	static string Dotnet()
-	{
-		string host = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH");
-		return host != null && File.Exists(host) ? host : "dotnet";
-	}
-
-	/// <summary>The newest SDK's compiler; "dotnet --list-sdks" lines read "10.0.401 [/usr/share/dotnet/sdk]".</summary>
-	static string Csc()
-	{
-		int exitCode;
-		string last = Execute(Dotnet(), "--list-sdks", out exitCode).Trim().Split('\n').Last().Trim();
-		int bracket = last.IndexOf(" [");
-		return Path.Combine(last.Substring(bracket + 2, last.Length - bracket - 3), last.Substring(0, bracket), "Roslyn", "bincore", "csc.dll");
-	}
-
-	static string ReferenceAssemblies()
-	{
-		string packages = Environment.GetEnvironmentVariable("NUGET_PACKAGES")
-			?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".nuget", "packages");
-		string package = Directory.GetDirectories(Path.Combine(packages, "microsoft.netframework.referenceassemblies.net48")).Max();
-		return Path.Combine(package, "build", ".NETFramework", "v4.8");
-	}
-
-	static string Execute(string file, string args, out int exitCode)
-	{
-		ProcessStartInfo start = new ProcessStartInfo(file, args);
-		start.UseShellExecute = false;
-		start.RedirectStandardOutput = true;
-		start.RedirectStandardError = true;
-		using (Process p = Process.Start(start))
-		{
-			string text = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
-			p.WaitForExit();
-			exitCode = p.ExitCode;
-			return text;
-		}
 	}
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 
@@ -66,5 +68,42 @@ public static class ConvertRun
 	static object Field(object o, string name)
 	{
 		return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+	}
+
+	/// <summary>
+	/// Compiles converted code as ASP.NET would, with the SDK's own compiler ("csc" or "vbc") against
+	/// the net48 reference assemblies and the two libraries; gives the exit code and what the
+	/// compiler printed.
+	/// </summary>
+	public static Tuple<int, string> Compile(string compiler, string output, string options, params string[] sources)
+	{
+		string dotnet = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH");
+		if (dotnet == null || !File.Exists(dotnet)) dotnet = "dotnet";
+		// "dotnet --list-sdks" lines read "10.0.401 [/usr/share/dotnet/sdk]"; the newest is last.
+		string sdk = Execute(dotnet, "--list-sdks").Item2.Trim().Split('\n').Last().Trim();
+		string dll = Path.Combine(sdk.Substring(sdk.IndexOf('[') + 1).TrimEnd(']'), sdk.Substring(0, sdk.IndexOf(' ')), "Roslyn", "bincore", compiler + ".dll");
+		string nuget = Environment.GetEnvironmentVariable("NUGET_PACKAGES") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".nuget", "packages");
+		string refs = Path.Combine(nuget, "microsoft.netframework.referenceassemblies.net48", "1.0.3", "build", ".NETFramework", "v4.8");
+		string args = "\"" + dll + "\" -nologo -noconfig -nostdlib -target:library -out:\"" + Path.Combine(output, "page.dll") + "\" " + options;
+		if (compiler == "vbc")
+			args += " -sdkpath:\"" + refs + "\"";
+		foreach (string r in new[] { "mscorlib", "System", "System.Data", "System.Drawing", "System.Web", "System.Xml", "Microsoft.VisualBasic" })
+			args += " -r:\"" + Path.Combine(refs, r + ".dll") + "\"";
+		foreach (string lib in new[] { "pellatia.mswc.dll", "pellatia.scripting.dll" })
+			args += " -r:\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, lib) + "\"";
+		foreach (string source in sources)
+			args += " \"" + source + "\"";
+		return Execute(dotnet, args);
+	}
+
+	static Tuple<int, string> Execute(string file, string args)
+	{
+		var start = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+		using (Process p = Process.Start(start))
+		{
+			string text = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+			p.WaitForExit();
+			return Tuple.Create(p.ExitCode, text);
+		}
 	}
 }

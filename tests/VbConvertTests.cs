@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 /// <summary>Job 3, Convert, to VB.NET: the sample site under tests/data/site and the rules its output rests on.</summary>
@@ -67,37 +65,10 @@ public class VbConvertTests
 	{
 		string output = ConvertRun.Run(ConvertRun.Sample("site"), codeBehind: true, aspNet20: true);
 
-		// The SDK that runs these tests: its dotnet and its VB compiler.
-		string dotnet = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH");
-		if (dotnet == null || !File.Exists(dotnet)) dotnet = "dotnet";
-		string sdks = Execute(dotnet, "--list-sdks").Item2.Trim().Split('\n').Last();
-		string sdk = sdks.Substring(sdks.IndexOf('[') + 1).TrimEnd(']', '\r');
-		string vbc = Path.Combine(sdk, sdks.Substring(0, sdks.IndexOf(' ')), "Roslyn", "bincore", "vbc.dll");
-		string nuget = Environment.GetEnvironmentVariable("NUGET_PACKAGES") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".nuget", "packages");
-		string refs = Path.Combine(nuget, "microsoft.netframework.referenceassemblies.net48", "1.0.3", "build", ".NETFramework", "v4.8");
-
 		// ASP.NET compiles page code with System.Web and System.Web.SessionState among its default imports.
-		string args = "-nologo -noconfig -nostdlib -target:library -sdkpath:\"" + refs + "\" -out:\"" + Path.Combine(output, "page.dll") + "\""
-			+ " -imports:System.Web,System.Web.SessionState";
-		foreach (string r in new[] { "mscorlib", "System", "System.Web", "Microsoft.VisualBasic" })
-			args += " -r:\"" + Path.Combine(refs, r + ".dll") + "\"";
-		foreach (string r in new[] { "pellatia.scripting.dll", "pellatia.mswc.dll" })
-			args += " -r:\"" + Path.Combine(output, "bin", r) + "\"";
-		args += " \"" + Path.Combine(output, "person.aspx.vb") + "\" \"" + Path.Combine(output, "objects.aspx.vb") + "\"";
-
-		var result = Execute(dotnet, "\"" + vbc + "\" " + args);
+		var result = ConvertRun.Compile("vbc", output, "-imports:System.Web,System.Web.SessionState",
+			Path.Combine(output, "person.aspx.vb"), Path.Combine(output, "objects.aspx.vb"));
 		Assert.True(result.Item1 == 0, result.Item2);
-	}
-
-	static Tuple<int, string> Execute(string file, string args)
-	{
-		var start = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-		using (Process p = Process.Start(start))
-		{
-			string text = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
-			p.WaitForExit();
-			return Tuple.Create(p.ExitCode, text);
-		}
 	}
 
 	[Fact]
