@@ -21,7 +21,8 @@ public class GrammarTests
 			"Case 1 ,2", "Case Else", "End Select", "Do While total < LIMIT", "Loop Until total = 0", "End While",
 			"word = word & \"!\"", "For Each item In list", "Exit For", "For i = 10 To 0 Step - 2", "total = total + i Mod 3",
 			".Add(\"k\", word)", "End With", "Erase list", "On Error Resume Next", "Randomize()",
-			"CInt(CDbl(total) ^ 2) \\ 2 + Len(word) - CInt(Not true) Or CInt(false And i <> 1) Xor CInt(i >= 2)" })
+			"CInt((CDbl(total) ^ 2)) \\ 2 + Len(word) - CInt(Not true) Or CInt(false And (i <> 1)) Xor CInt((i >= 2))",
+			"Response.Write(\"<p>\" & (total - 5) * 2 & (Not d Is Nothing) & \"</p>\")", "CDbl(LIMIT) - (i - CDbl(total))" })
 			Assert.Contains(line, page);
 	}
 

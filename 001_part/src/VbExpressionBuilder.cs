@@ -591,19 +591,11 @@ public class VbExpressionBuilder {
         }
     }
     /// <summary>
-    /// A grouping with more than one argument is reported as a syntax error. A grouping with
-    /// exactly one argument is re-emitted in parentheses with its type kept. A grouping with zero
-    /// arguments emits nothing.
+    /// A grouping is re-emitted in parentheses with its type kept.
     /// </summary>
     public void EmitGrouping() {
-        int count = this.sink.Results.PopArgCount();
-        if (count > 1) {
-            this.sink.SetNamespace(ResourceLookup.GetString("ErrSyntaxError"));
-        } else if (count == 1) {
-            int depth = this.sink.Results.PopScope();
-            ValueNode node = this.sink.Results.PopNodes(depth);
-            string text = "(" + node.GetText() + ")";
-            this.sink.Results.AddText(text, node.GetTypeInfo());
-        }
+        ValueNode node = this.sink.Results.PopNodes(1);
+        string text = "(" + node.GetText() + ")";
+        this.sink.Results.AddText(text, node.GetTypeInfo());
     }
 }

@@ -36,4 +36,6 @@ total = (total ^ 2) \ 2 + Len(word) - Not True Or False And (i <> 1) Xor (i >= 2
 Erase list
 On Error GoTo 0
 Response.Write word & total
+Response.Write "<p>" & (total - 5) * 2 & (Not d Is Nothing) & "</p>"
+Response.Write LIMIT - (i - total)
 %>
