@@ -84,8 +84,9 @@ public class WindowTests
 			for (int i = 0; i < 50 && !(File.Exists(ConvertRun.BrowserLog) && File.ReadAllText(ConvertRun.BrowserLog).Contains("http")); i++)
 				System.Threading.Thread.Sleep(100);
 			Assert.Contains("http", File.ReadAllText(ConvertRun.BrowserLog));
-			// About closes on a click.
+			// About closes on a click and gives the window back.
 			Assert.Equal(new[] { "ASP to ASP.NET" }, WithDialogs(() => Call(m, "OnAbout"), d => Call(d, "AboutDlg_Click")));
+			Assert.True(m.Enabled);
 		}
 		finally
 		{

@@ -135,22 +135,20 @@ public class AboutDialog : System.Windows.Forms.Form
 	#endregion
 
 	/// <summary>
-	/// Dispose is called directly rather than Close, so the form's resources are released as soon
-	/// as it is clicked.
+	/// Close rather than Dispose: a modal form that disposes itself leaves its owner disabled on Mono.
 	/// </summary>
 	private void AboutDlg_Click(object sender, System.EventArgs e)
 	{
-		this.Dispose(true);
+		this.Close();
 	}
 
 	/// <summary>
-	/// The Visible check prevents closing on focus changes that happen before the form is shown;
-	/// the Disposing check, on the focus loss that Dispose itself raises (re-entered, it recurses).
+	/// The Visible check prevents closing on focus changes that happen before the form is shown.
 	/// </summary>
 	private void AboutDlg_LostFocus(object sender, System.EventArgs e)
 	{
-		if(this.Visible && !this.Disposing)
-			this.Dispose(true);
+		if(this.Visible)
+			this.Close();
 
 	}
 
@@ -161,30 +159,30 @@ public class AboutDialog : System.Windows.Forms.Form
 	private void label4_Click(object sender, System.EventArgs e)
 	{
 		if(this.Visible)
-			this.Dispose(true);
+			this.Close();
 	}
 
 	private void label1_Click(object sender, System.EventArgs e)
 	{		
 		if(this.Visible)
-			this.Dispose(true);
+			this.Close();
 	}
 
 	private void label2_Click(object sender, System.EventArgs e)
 	{
 		if(this.Visible)
-			this.Dispose(true);
+			this.Close();
 	}
 
 	private void pictureBox2_Click(object sender, System.EventArgs e)
 	{
 		if(this.Visible)
-			this.Dispose(true);
+			this.Close();
 	}
 
 	private void lbVersion_Click(object sender, System.EventArgs e)
 	{
 		if(this.Visible)
-			this.Dispose(true);
+			this.Close();
 	}
 }
