@@ -55,12 +55,26 @@ public class ReportTests
 		Assert.Contains("Public Class Calc", code);
 		Assert.Contains("Function AddTwo(a As Object, b As Object)", code);
 		Assert.Contains("Public Property Total As ", code);
-		Assert.EndsWith("vbc.exe /out:..\\bin\\wsc.dll /target:library /imports:Microsoft.VisualBasic Sample.Calc.vb",
-			File.ReadAllText(Path.Combine(output, "App_Code", "buildwsc.bat")).Trim());
+		// A property's get and put without internalName are get_Name and put_Name.
+		code = File.ReadAllText(Path.Combine(output, "App_Code", "Sample.Greeter.vb"));
+		Assert.Contains("Public Property Name As Object\r\n      Get\r\n        Return get_Name()", code);
+		Assert.Contains("Set(v As Object)\r\n        put_Name(v)", code);
+		string build = File.ReadAllText(Path.Combine(output, "App_Code", "buildwsc.bat"));
+		Assert.Contains("vbc.exe /out:..\\bin\\wsc.dll /target:library /imports:Microsoft.VisualBasic Sample.", build);
+		Assert.Contains(" Sample.Calc.vb", build);
 
 		output = ConvertRun.Run(ConvertRun.Sample("wsc"), aspNet20: true);
 		Assert.True(File.Exists(Path.Combine(output, "App_Code", "Sample.Calc.vb")));
 		Assert.False(File.Exists(Path.Combine(output, "App_Code", "buildwsc.bat")));
+	}
+
+	[Fact]
+	public void ConvertsAScriptletToACSharpClass()
+	{
+		string output = ConvertRun.Run(ConvertRun.Sample("wsc"), csharp: true, codeBehind: true, aspNet20: true);
+		string code = File.ReadAllText(Path.Combine(output, "App_Code", "Sample.Greeter.cs"));
+		Assert.Contains("public object Name { \r\n      get\r\n      {\r\n        return get_Name();", code);
+		Assert.Contains("put_Name(value);", code);
 	}
 
 	[Fact]

@@ -807,9 +807,9 @@ public class PageConverter2 : IScriptWriter
                 }
                 else
                 {
-                    // With get or put children, a property is written if either has an
-                    // internalName; the getter calls the target with "()" only when its symbol
-                    // kind is pending, and the setter always passes value as an argument.
+                    // With get or put children, a property is written over their internalName (or
+                    // get_/put_ and its name); the getter calls the target with "()" only when its
+                    // symbol kind is pending, and the setter always passes value as an argument.
                     string getM = null; string setM = null;
                     strTag = null;
                     foreach (XmlNode childNode in node.ChildNodes)
@@ -821,12 +821,20 @@ public class PageConverter2 : IScriptWriter
                             {
                                 getM = ((XmlNode)childNode.Attributes["internalName"]).Value;
                             }
+                            else
+                            {
+                                getM = "get_" + varName;
+                            }
                         }
                         else if (strTag.Equals("put"))
                         {
                             if (childNode.Attributes["internalName"] != null)
                             {
                                 setM = ((XmlNode)childNode.Attributes["internalName"]).Value;
+                            }
+                            else
+                            {
+                                setM = "put_" + varName;
                             }
                         }
                     }

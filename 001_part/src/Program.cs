@@ -391,8 +391,8 @@ public class PageConverter : IScriptWriter {
 
                 strTmp = ((XmlNode)chdNode.Attributes["name"]).Value;
 
-                // The public name is looked up under the first child of the root scope. The result
-                // is used without a null check, so the symbol must exist.
+                // The public name is looked up under the first child of the root scope, where
+                // ScriptletComponent.ApplyMembers declared it.
                 @public = Symbols.FindInTree(Symbols.RootScope.FirstChild, strTmp);
 
                 strTmp1 = PageCompiler.GetVbType(@public.ResultType);
@@ -434,10 +434,14 @@ public class PageConverter : IScriptWriter {
                         if(childNodeName.Equals("get")){
                             if(chdChdNode.Attributes["internalName"] !=null){
                                 inGet = ((XmlNode)chdChdNode.Attributes["internalName"]).Value;
+                            }else{
+                                inGet = "get_" + strTmp;
                             }
                         }else if(childNodeName.Equals("put")){
                             if(chdChdNode.Attributes["internalName"] !=null){
                                 inPut = ((XmlNode)chdChdNode.Attributes["internalName"]).Value;
+                            }else{
+                                inPut = "put_" + strTmp;
                             }
                         }
                     }//end foreach.

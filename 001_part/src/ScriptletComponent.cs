@@ -368,12 +368,20 @@ public class ScriptletComponent : PageProcessor
 								{
 									getName = accessorNode.Attributes["internalName"].Value;
 								}
+								else
+								{
+									getName = "get_" + memberName;
+								}
 							}
 							else
 							{
 								if (accessorName.Equals("put") && accessorNode.Attributes["internalName"] != null)
 								{
 									putName = accessorNode.Attributes["internalName"].Value;
+								}
+								else if (accessorName.Equals("put"))
+								{
+									putName = "put_" + memberName;
 								}
 							}
 						}
