@@ -23,6 +23,7 @@ public class ScriptingTests
 		Assert.Equal(Path.GetDirectoryName(data), folder.ParentFolder.Path);
 		string file = fso.BuildPath(data, "notes.txt");
 		Assert.Equal("notes", fso.GetBaseName(file));
+		Assert.Equal("txt", fso.GetExtensionName(file));
 		TextStream created = fso.CreateTextFile(file, false);
 		created.WriteLine("first");
 		created.Close();
@@ -31,6 +32,7 @@ public class ScriptingTests
 		again.Close();
 		Assert.Equal("first" + Environment.NewLine + "second", File.ReadAllText(file));
 		fso.CopyFile(file, fso.BuildPath(data, "copy.txt"));
+		fso.CopyFile(file, fso.BuildPath(data, "copy.txt"), true);
 		Files files = fso.GetFolder(data).Files;
 		Assert.Equal(2, files.Count);
 		Assert.Equal("copy.txt", files["COPY.TXT"].Name);
@@ -38,12 +40,17 @@ public class ScriptingTests
 		string archive = fso.CreateFolder(fso.BuildPath(data, "archive")).Path;
 		fso.MoveFile(fso.BuildPath(data, "copy.txt"), archive);
 		Assert.True(fso.FileExists(fso.BuildPath(archive, "copy.txt")));
-		fso.DeleteFile(fso.BuildPath(archive, "copy.txt"));
-		Assert.False(fso.FileExists(fso.BuildPath(archive, "copy.txt")));
+		fso.MoveFile(fso.BuildPath(archive, "copy.txt"), fso.BuildPath(archive, "moved.txt"));
+		fso.MoveFolder(archive, fso.BuildPath(data, "kept"));
+		Assert.True(fso.FileExists(fso.BuildPath(data, "kept/moved.txt")));
+		Assert.Equal(2 * new FileInfo(file).Length, fso.GetFolder(data).Size);
 		fso.CopyFolder(data, data + "2");
 		Assert.Equal(1, fso.GetFolder(Path.GetDirectoryName(data)).SubFolders.Count - 1);
 		fso.GetFolder(data + "2").Delete();
 		Assert.False(fso.FolderExists(data + "2"));
+		fso.DeleteFolder(fso.BuildPath(data, "kept"), true);
+		fso.DeleteFolder(data + "*", true);
+		Assert.False(fso.FolderExists(data));
 	}
 
 	[Fact]
@@ -65,6 +72,20 @@ public class ScriptingTests
 	}
 
 	[Fact]
+	public void TextStreamReadsCrLfAndByteOrderMarkFiles()
+	{
+		foreach (string text in new[] { "first\r\nsecond\r\nthird\r\n", "\uFEFFfirst\nsecond\nthird" })
+		{
+			TextStream stream = new FileSystemObject().OpenTextFile(WebHost.File("ends.txt", text));
+			var read = new System.Collections.Generic.List<string>();
+			while (!stream.AtEndOfStream)
+				read.Add(stream.ReadLine());
+			stream.Close();
+			Assert.Equal(new[] { "first", "second", "third" }, read);
+		}
+	}
+
+	[Fact]
 	public void DrivesDescribeTheMachine()
 	{
 		var fso = new FileSystemObject();
@@ -73,6 +94,10 @@ public class ScriptingTests
 			Assert.True(fso.DriveExists(drive.Path));
 		Folder root = fso.GetFolder(Path.GetPathRoot(WebHost.Root));
 		Assert.True(root.IsRootFolder);
+		Assert.False(fso.GetFolder(WebHost.Root).IsRootFolder);
+		Drive disk = fso.GetDrive(root.Drive);
+		Assert.Equal(new DriveInfo(disk.Path).TotalSize, disk.TotalSize);
+		Assert.True(disk.FreeSpace > 0 && disk.AvailableSpace > 0);
 		Assert.True(root.SubFolders.Count > 0);
 	}
 
@@ -86,7 +111,7 @@ public class ScriptingTests
 		Assert.Throws<Exception>(() => dict.Add("one", 3));
 		dict.CompareMode = 0;
 		Assert.False(dict.Exists("ONE"));
-		Assert.Equal("2", dict["two"]);
+		Assert.Equal(2, dict["two"]);
 		dict.setKey("two", "Two");
 		Assert.Equal(new object[] { "One", "Two" }, dict.Keys());
 		dict.Remove("One");

@@ -128,9 +128,7 @@ namespace pellatia.scripting
 
                 if (i != -1)
                 {
-                    // Values are returned as their string form, so a stored number comes back as
-                    // text; a null stored value throws here.
-                    return ((string)values[i].ToString());
+                    return values[i];
                 }
                 else
                 {

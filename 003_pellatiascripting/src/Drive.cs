@@ -5,13 +5,12 @@ using System.IO;
 namespace pellatia.scripting
 {
     /// <summary>
-    /// Most properties here return fixed values (0, true, empty or null) rather than querying the
-    /// volume; only the letter, path and root folder come from the given name.
+    /// Most properties here return fixed values (0, true, empty or null); the letter, path and root
+    /// folder come from the given name, and the three sizes from the volume (DriveInfo).
     /// </summary>
     public class Drive
     {
         
-        long totalspace;
         string drive;
         string path;
      
@@ -22,8 +21,7 @@ namespace pellatia.scripting
         {
             get
             {
-                // totalspace is never assigned in this class, so this reports 0.
-                return totalspace;
+                return new DriveInfo(path).AvailableFreeSpace;
             }
         }
 
@@ -55,7 +53,7 @@ namespace pellatia.scripting
         {
             get
             {
-                return 0;
+                return new DriveInfo(path).TotalFreeSpace;
             }
         }
 
@@ -107,7 +105,7 @@ namespace pellatia.scripting
         {
             get
             {
-                return 0;
+                return new DriveInfo(path).TotalSize;
             }
         }
 

@@ -49,7 +49,7 @@ namespace pellatia.scripting
 
         public string GetExtensionName(string path)
         {
-            return System.IO.Path.GetExtension(path);
+            return System.IO.Path.GetExtension(path).TrimStart('.');
         }
 
         public string GetAbsolutePathName(string path)
@@ -295,7 +295,7 @@ namespace pellatia.scripting
 
         public static string GetExtensionName(string path)
         {
-            return System.IO.Path.GetExtension(path);
+            return System.IO.Path.GetExtension(path).TrimStart('.');
         }
 
         public static string GetAbsolutePathName(string path)
@@ -401,8 +401,7 @@ namespace pellatia.scripting
         }
 
         /// <summary>
-        /// force is not used; a non-empty folder makes Directory.Delete throw since it is called
-        /// non-recursively.
+        /// force is not used; the folder is deleted with its contents.
         /// </summary>
         public static void DeleteFolder(string folderspec, bool force)
         {
@@ -414,12 +413,12 @@ namespace pellatia.scripting
                 string[] list = Directory.GetDirectories(path, pattern);
                 foreach (string directory in list)
                 {
-                    Directory.Delete(directory);
+                    Directory.Delete(directory, true);
                 }
                 return;
             }
 
-            System.IO.Directory.Delete(folderspec);
+            System.IO.Directory.Delete(folderspec, true);
         }
 
         public static void MoveFile(string filespec, string destination)
@@ -444,8 +443,13 @@ namespace pellatia.scripting
                 return;
             }
 
-            // destination is always treated as a folder: the file keeps its name, e.g.
-            // ("C:\a\x.txt", "D:\b") moves to "D:\b\x.txt".
+            // An existing folder receives the file under its name, e.g. ("C:\a\x.txt", "D:\b") moves
+            // to "D:\b\x.txt"; any other destination not ending in a separator is the new name.
+            if (!Directory.Exists(destination) && !destination.EndsWith(DirectorySeparator))
+            {
+                File.Move(filespec, destination);
+                return;
+            }
             File.Move(filespec, destination + System.IO.Path.DirectorySeparatorChar + 
                 System.IO.Path.GetFileName (filespec));
         }
@@ -489,9 +493,12 @@ namespace pellatia.scripting
                 return;
             }
 
-            if (!Directory.Exists(destination))
+            // A destination that is not an existing folder and does not end in a separator is the
+            // folder's new name.
+            if (!Directory.Exists(destination) && !destination.EndsWith(DirectorySeparator))
             {
-                Directory.CreateDirectory(destination);
+                Directory.Move(filespec, destination);
+                return;
             }
 
             string name = null;
@@ -568,9 +575,7 @@ namespace pellatia.scripting
                 return;
             }
 
-            // This call does not overwrite, so an existing target file throws regardless of
-            // overwrite.
-            File.Copy(source, destination);
+            File.Copy(source, destination, overwrite);
         }   
 
         public static void CopyFolder(string source, string destination)

@@ -157,7 +157,12 @@ namespace pellatia.scripting
         {
             get
             {
-                // size is never assigned in this class, so Size reports 0.
+                // The bytes of the files in this folder and all its subfolders.
+                size = 0;
+                foreach (FileInfo file in dirinfo.GetFiles("*", SearchOption.AllDirectories))
+                {
+                    size += (int)file.Length;
+                }
                 return size;
             }
         }
@@ -200,8 +205,8 @@ namespace pellatia.scripting
             name = dirinfo.Name;
             path = dirinfo.FullName;
             attributes = (int) dirinfo.Attributes;
-            // True for any absolute path, not only a drive root; "C:\a" counts as rooted.
-            isrootfolder = System.IO.Path.IsPathRooted(foldername);
+            // Only a root, e.g. "C:\", has no parent.
+            isrootfolder = dirinfo.Parent == null;
         }
 
         public void Copy(string destination)

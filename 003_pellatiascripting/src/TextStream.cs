@@ -202,15 +202,20 @@ namespace pellatia.scripting
 			if (reader != null)
 			{
 				long currentpos = reader.BaseStream.Position;
-				// ReadLine returns null at end of stream, so str.Length throws unless
+				// ReadLine returns null at end of stream, so the byte count below throws unless
 				// AtEndOfStream is checked first.
 				string str = reader.ReadLine();
 				line++;
 				column = 1;
 				atendofline = false;
-				// Assumes one byte per character and a line ending of linechar's length; for
-				// Unicode or multi-byte text the computed position drifts from the true one.
-				if((currentpos + str.Length + linechar.Length) >= reader.BaseStream.Length) 
+				// The next position adds the bytes of a byte order mark the reader skipped (its
+				// encoding then differs from the chosen one), of the line and of its own line end.
+				Encoding enc = reader.CurrentEncoding;
+				long nextpos = currentpos + (currentpos == 0 && enc != encode ? enc.GetPreamble().Length : 0) + enc.GetByteCount(str);
+				reader.BaseStream.Position = nextpos;
+				reader.DiscardBufferedData();
+				nextpos += enc.GetByteCount(reader.Read() == '\r' && reader.Peek() == '\n' ? "\r\n" : "\n");
+				if(nextpos >= reader.BaseStream.Length) 
 				{
 					atendofline = true;
 					atendofstream = true;
@@ -218,7 +223,7 @@ namespace pellatia.scripting
 				} 
 				else 
 				{
-					reader.BaseStream.Position = currentpos + str.Length + linechar.Length;
+					reader.BaseStream.Position = nextpos;
 				}
 				reader.DiscardBufferedData();
 
