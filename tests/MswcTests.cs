@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using pellatia.mswc;
 using Xunit;
 
@@ -8,34 +10,46 @@ public class MswcTests
 	[Fact]
 	public void AdRotatorReadsEachScheduleFileAfresh()
 	{
-		WebHost.File("ads/one.txt", "REDIRECT /go.asp\nWIDTH 440\nHEIGHT 60\nBORDER 1\n*\nbanner1.gif\nhttp://one.example/\nFirst ad\n1\n");
-		WebHost.File("ads/two.txt", "REDIRECT /go.asp\nWIDTH 0\nHEIGHT 0\nBORDER 0\n*\nbanner2.gif\n-\nSecond ad\n1\n");
+		WebHost.File("ads/one.txt", "REDIRECT /go.asp\nWIDTH 440\nHEIGHT 60\nBORDER 1\n*\nbanner1.gif\nhttp://one.example/\nBorder Collie puppies\n1\n");
+		WebHost.File("ads/two.txt", "REDIRECT /go.asp\nWIDTH 0\nHEIGHT 0\nBORDER 0\n*\nbanner2.gif\n-\nTop 5* hotels\n1\n");
 		WebHost.Open("/default.aspx");
 		var rotator = new AdRotator();
 		rotator.Clickable = true;
 		string first = rotator.GetAdvertisement("/ads/one.txt");
-		Assert.Equal("<A HREF=\"/go.asp?url=http://one.example/&image=banner1.gif\" ><IMG SRC=\"banner1.gif\" ALT=\"First ad\" WIDTH=440 HEIGHT=60 BORDER= 1 ></A>", first);
+		Assert.Equal("<A HREF=\"/go.asp?url=http://one.example/&image=banner1.gif\" ><IMG SRC=\"banner1.gif\" ALT=\"Border Collie puppies\" WIDTH=440 HEIGHT=60 BORDER= 1 ></A>", first);
 		for (int i = 0; i < 10; i++)
-			Assert.Equal("<IMG SRC=\"banner2.gif\" ALT=\"Second ad\" BORDER=1 >", rotator.GetAdvertisement("/ads/two.txt"));
+			Assert.Equal("<IMG SRC=\"banner2.gif\" ALT=\"Top 5* hotels\" BORDER=1 >", rotator.GetAdvertisement("/ads/two.txt"));
+	}
+
+	[Fact]
+	public void AdRotatorPicksAdsByWeight()
+	{
+		WebHost.File("ads/weights.txt", "WIDTH 0\nHEIGHT 0\nBORDER 0\n*\nzero.gif\n-\nZero\n0\none.gif\n-\nOne\n1\nalso.gif\n-\nAlso\n1\ntwo.gif\n-\nTwo\n2\n");
+		WebHost.Open("/default.aspx");
+		var rotator = new AdRotator();
+		var ads = Enumerable.Range(0, 4000).Select(i => rotator.GetAdvertisement("/ads/weights.txt")).ToList();
+		Assert.DoesNotContain("", ads);
+		Assert.InRange(ads.Count(ad => ad.Contains("two.gif")), 1700, 2300);
+		Assert.InRange(ads.Count(ad => ad.Contains("one.gif")), 800, 1200);
 	}
 
 	[Fact]
 	public void ContentRotatorWritesWeightedBlocks()
 	{
-		WebHost.File("content.txt", "ignored preface\n%% #10// comment\n<b>Ten</b>\n%% #2//x\n<i>Two</i>\n%%\nOne\n");
+		WebHost.File("content.txt", "ignored preface\n%% #0// comment\n<b>Zero</b>\n%% #2//x\n<i>Two</i>\n%%\nOne\n");
 		var output = WebHost.Open("/default.aspx");
 		new ContentRotator().GetAllContent("/content.txt");
-		Assert.Equal("<HR><b>Ten</b>\n<HR><i>Two</i>\n<HR>One\n<HR>", WebHost.Flush(output));
-		int ten = 0;
-		for (int i = 0; i < 200; i++)
+		Assert.Equal("<HR><b>Zero</b>\n<HR><i>Two</i>\n<HR>One\n<HR>", WebHost.Flush(output));
+		int two = 0;
+		for (int i = 0; i < 3000; i++)
 		{
 			output = WebHost.Open("/default.aspx");
 			new ContentRotator().ChooseContent("/content.txt");
 			string block = WebHost.Flush(output);
-			Assert.Contains(block, new[] { "<b>Ten</b>\n", "<i>Two</i>\n", "One\n" });
-			if (block.StartsWith("<b>")) ten++;
+			Assert.Contains(block, new[] { "<i>Two</i>\n", "One\n" });
+			if (block.StartsWith("<i>")) two++;
 		}
-		Assert.InRange(ten, 120, 200);
+		Assert.InRange(two, 1700, 2300);
 	}
 
 	[Fact]
@@ -49,7 +63,9 @@ public class MswcTests
 		Assert.Equal(6, Counters.Get("VISITS"));
 		Counters.Remove("other");
 		Assert.Equal(0, Counters.Get("other"));
-		Assert.Equal("visits:6", File.ReadAllText(Path.Combine(WebHost.Root, "Counters.txt")).Trim());
+		Parallel.For(0, 1000, i => Counters.Increment("visits"));
+		Assert.Equal(1006, Counters.Get("VISITS"));
+		Assert.Equal("visits:1006", File.ReadAllText(Path.Combine(WebHost.Root, "Counters.txt")).Trim());
 	}
 
 	[Fact]

@@ -67,9 +67,8 @@ public class AdRotator
     }
 
     /// <summary>
-    /// Header lines are matched by keyword anywhere in the upper-cased line, so an ad line
-    /// containing REDIRECT, WIDTH, HEIGHT or BORDER is taken as a header. Lines containing "*" are
-    /// skipped, and every fourth ad line completes one ad; a trailing partial group is dropped.
+    /// Before the "*" line, a line beginning (upper-cased) with REDIRECT, WIDTH, HEIGHT or BORDER
+    /// is a header; after it every fourth line completes one ad; a trailing partial group is dropped.
     /// </summary>
     private void readAdFile(String filename)
     {
@@ -93,38 +92,38 @@ public class AdRotator
                 {
                     line = line.Trim();
                     currentline = line.ToUpper();
-                    if (currentline.IndexOf("REDIRECT") != -1)
+                    if (!record && currentline.StartsWith("REDIRECT"))
                     {
                         // The value is everything after the first space; a header with no space
                         // throws and the rest of the file is not read.
                         adinfo[0] = line.Substring(line.IndexOf(" ")).Trim();
                     }
-                    else if (currentline.IndexOf("WIDTH") != -1)
+                    else if (!record && currentline.StartsWith("WIDTH"))
                     {
                         adinfo[1] = line.Substring(line.IndexOf(" ")).Trim();
                     }
                     else
-                        if (currentline.IndexOf("HEIGHT") != -1)
+                        if (!record && currentline.StartsWith("HEIGHT"))
                     {
                         adinfo[2] = line.Substring(line.IndexOf(" ")).Trim();
                     }
                     else
-                        if (currentline.IndexOf("BORDER") != -1)
+                        if (!record && currentline.StartsWith("BORDER"))
                     {
                         adinfo[3] = line.Substring(line.IndexOf(" ")).Trim();
                     }
                     else
-                            if (currentline.IndexOf("*") == -1)
+                            if (record || currentline.Equals("*"))
                     {
                         if (!record)
                         {
                             record = true;
-                            line_length = 0;
+                            line_length = -1;
                             adpro = new string[4];
                         }
 
-                        // line_length also counts header and "*" lines, so the slot depends on all
-                        // non-blank lines seen since the first ad line.
+                        // line_length counts from the "*" line, whose slot -1 matches no case, so
+                        // the slot is that of each non-blank line after it.
                         line_num = line_length % 4;
                         switch (line_num)
                         {
@@ -175,17 +174,17 @@ public class AdRotator
     }
 
     /// <summary>
-    /// Walks the cumulative weights; with weights 2 and 3 (total 5), r of 0 to 2 picks index 0 and
-    /// 3 to 5 picks index 1. The +0.3 means r can round up to total but never exceed it.
+    /// Walks the cumulative weights; with weights 2 and 3 (total 5), r of 0 or 1 picks index 0 and
+    /// 2 to 4 picks index 1, so a weight of 0 is never picked.
     /// </summary>
     private int getIndex()
     {
         int i = 0;
-        int r = (int)((new System.Random()).NextDouble() * total + 0.3);
+        int r = (int)((new System.Random()).NextDouble() * total);
         int s = 0;
         for (; i < len; i++)
         {
-            if (r <= (s + whs[i]))
+            if (r < (s + whs[i]))
                 return i;
             else
                 s = s + whs[i];

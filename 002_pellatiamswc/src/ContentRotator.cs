@@ -58,14 +58,14 @@ namespace pellatia.mswc
 		private int getIndex()
 		{
 			int index;
-			// The +0.5 rounds r to the nearest integer, 0 to total; with weights 1 and 1, r of 0
-			// or 1 gives index 0 and 2 gives index 1.
-			int r = (int) ((new System.Random()).NextDouble() * total + 0.5);
+			// r runs from 0 to total - 1; with weights 1 and 1, r of 0 gives index 0 and 1 gives
+			// index 1, and a weight of 0 is never picked.
+			int r = (int) ((new System.Random()).NextDouble() * total);
 			index = 0;
 			int s = 0;
 			for (; index < len; index++)
 			{
-				if (r <= (s + weights[index]))
+				if (r < (s + weights[index]))
 					return index;
 				else
 					s = s + weights[index];

@@ -71,9 +71,12 @@ public class Counters
     /// <param name="newvalue">The value to which you are setting the counter.</param>
     public static void Set(String countername, int newvalue)
     {
-		// Stores under the lower-cased name, so names are case-insensitive.
-		counter[countername.ToLower()] = newvalue;
-		changed();
+		lock (obj)
+		{
+			// Stores under the lower-cased name, so names are case-insensitive.
+			counter[countername.ToLower()] = newvalue;
+			changed();
+		}
     }
 
 	/// <summary>
@@ -101,8 +104,11 @@ public class Counters
 	/// <param name="countername">The name you are setting a counter to monitor.</param>
     public static void Remove(String countername)
     {
-		counter.Remove(countername.ToLower());
-		changed();
+		lock (obj)
+		{
+			counter.Remove(countername.ToLower());
+			changed();
+		}
     }
 
 	/// <summary>
@@ -111,19 +117,22 @@ public class Counters
 	/// <param name="countername">The name you are setting a counter to monitor.</param>
     public static String Increment(String countername)
     {
-		int val=0;
-		countername=countername.ToLower();
-		if (counter.ContainsKey(countername.ToLower()))
-		{	
-			String temp = counter[countername].ToString();
-			val = Convert.ToInt32(temp.Trim()) + 1;
-			counter[countername]=val;
-		}
-		else
-			counter.Add(countername,1);
+		lock (obj)
+		{
+			int val=0;
+			countername=countername.ToLower();
+			if (counter.ContainsKey(countername.ToLower()))
+			{	
+				String temp = counter[countername].ToString();
+				val = Convert.ToInt32(temp.Trim()) + 1;
+				counter[countername]=val;
+			}
+			else
+				counter.Add(countername,1);
 
-		changed();
-		return counter[countername].ToString();
+			changed();
+			return counter[countername].ToString();
+		}
     }
 
 	/// <summary>
