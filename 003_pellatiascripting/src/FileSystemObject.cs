@@ -501,6 +501,11 @@ namespace pellatia.scripting
                 return;
             }
 
+            if (!Directory.Exists(destination))
+            {
+                Directory.CreateDirectory(destination);
+            }
+
             string name = null;
             string filespec2 = filespec;
             if (filespec.EndsWith(DirectorySeparator))
