@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -56,9 +57,8 @@ public class ReportTests
 		Assert.Contains("Function AddTwo(a As Object, b As Object)", code);
 		Assert.Contains("Public Property Total As ", code);
 		// A property's get and put without internalName are get_Name and put_Name.
-		code = File.ReadAllText(Path.Combine(output, "App_Code", "Sample.Greeter.vb"));
-		Assert.Contains("Public Property Name As Object\r\n      Get\r\n        Return get_Name()", code);
-		Assert.Contains("Set(v As Object)\r\n        put_Name(v)", code);
+		Assert.Equal("Dan Hi Dan", CallGreeter("vbc", Path.Combine(output, "App_Code", "Sample.Greeter.vb"),
+			"Public Class Caller\n Public Shared Function Run() As String\n  Dim g As New Sample.Greeter()\n  g.Name = \"Dan\"\n  Return g.Name & \" \" & g.Hello()\n End Function\nEnd Class\n"));
 		string build = File.ReadAllText(Path.Combine(output, "App_Code", "buildwsc.bat"));
 		Assert.Contains("vbc.exe /out:..\\bin\\wsc.dll /target:library /imports:Microsoft.VisualBasic Sample.", build);
 		Assert.Contains(" Sample.Calc.vb", build);
@@ -71,10 +71,23 @@ public class ReportTests
 	[Fact]
 	public void ConvertsAScriptletToACSharpClass()
 	{
-		string output = ConvertRun.Run(ConvertRun.Sample("wsc"), csharp: true, codeBehind: true, aspNet20: true);
-		string code = File.ReadAllText(Path.Combine(output, "App_Code", "Sample.Greeter.cs"));
-		Assert.Contains("public object Name { \r\n      get\r\n      {\r\n        return get_Name();", code);
-		Assert.Contains("put_Name(value);", code);
+		string output = ConvertRun.Run(ConvertRun.Sample("wsc"), csharp: true, aspNet20: true);
+		Assert.Equal("Dan Hi Dan", CallGreeter("csc", Path.Combine(output, "App_Code", "Sample.Greeter.cs"),
+			"public static class Caller { public static string Run() { var g = new Sample.Greeter(); g.Name = \"Dan\"; return g.Name + \" \" + g.Hello(); } }"));
+	}
+
+	/// <summary>
+	/// Compiles a scriptlet's class with a caller from outside it, as the site's pages reach it;
+	/// gives what the caller's Run returns.
+	/// </summary>
+	static string CallGreeter(string compiler, string classFile, string caller)
+	{
+		string folder = Path.GetDirectoryName(classFile);
+		string callerFile = Path.Combine(folder, compiler == "vbc" ? "caller.vb" : "caller.cs");
+		File.WriteAllText(callerFile, caller);
+		var result = ConvertRun.Compile(compiler, folder, compiler == "vbc" ? "-imports:Microsoft.VisualBasic" : "", classFile, callerFile);
+		Assert.True(result.Item1 == 0, result.Item2);
+		return (string)Assembly.Load(File.ReadAllBytes(Path.Combine(folder, "page.dll"))).GetType("Caller").GetMethod("Run").Invoke(null, null);
 	}
 
 	[Fact]

@@ -308,11 +308,11 @@ public class MemberWriter2: IPositionedNode
 
 	private static string getModifier( int modifier )
 	{
-		// Scope 0 is public only when classes are embedded; otherwise no modifier, leaving the C#
-		// default.
+		// Scope 0 is public when classes are embedded or the page is a class body (StopsLookup), as
+		// its fields are; otherwise no modifier, leaving the C# default.
 		if ( modifier == 0 )
 		{
-			if ( BuildContext.EmbedClasses )
+			if ( BuildContext.EmbedClasses || BuildContext.CurrentPage.StopsLookup )
 				return "public " ;
 			else
 				return "" ;

@@ -398,6 +398,13 @@ public class ScriptletComponent : PageProcessor
 								if (accessor != null)
 								{
 									member.ResultType = accessor.ResultType;
+									// .NET reserves get_<name> for the property's own getter, so the
+									// script's function is written as __get_<name>, as a name that
+									// clashes with a keyword is; LookupKey keeps the script's name.
+									if (String.Compare(getName, "get_" + memberName, true) == 0)
+									{
+										accessor.Name = "__" + accessor.Name;
+									}
 								}
 								else
 								{
