@@ -55,8 +55,15 @@ public class MswcTests
 	[Fact]
 	public void CountersKeepNamedValuesInTheSiteFile()
 	{
+		// The file is read once, on the first construction, as after a restart; a name may hold ':'.
+		WebHost.File("Counters.txt", "download:manual.pdf:4\ndownload:report.pdf:3\nvisits:1\n");
 		WebHost.Open("/default.aspx");
 		new Counters();
+		Assert.Equal(4, Counters.Get("download:manual.pdf"));
+		Assert.Equal(3, Counters.Get("download:report.pdf"));
+		Assert.Equal(1, Counters.Get("visits"));
+		Counters.Remove("download:manual.pdf");
+		Counters.Remove("download:report.pdf");
 		Counters.Set("Visits", 5);
 		Assert.Equal("6", Counters.Increment("visits"));
 		Assert.Equal(1, Convert.ToInt32(Counters.Increment("other")));
@@ -86,6 +93,9 @@ public class MswcTests
 	[Fact]
 	public void PageCounterCountsHitsPerPage()
 	{
+		// The file is read once, on the first construction, as after a restart; a path may hold spaces.
+		string pages = Path.Combine(WebHost.Root, "my pages").ToLower();
+		WebHost.File("pagecounter.txt", pages + "/c.asp 2\n" + pages + "/d.asp 1\n");
 		WebHost.Open("/counted.asp");
 		var counter = new PageCounter();
 		counter.PageHit();
@@ -95,6 +105,8 @@ public class MswcTests
 		var other = new PageCounter();
 		Assert.Equal(0, other.Hits());
 		Assert.Equal(2, other.Hits("/counted.asp"));
+		Assert.Equal(2, other.Hits("/my pages/c.asp"));
+		Assert.Equal(1, other.Hits("/my pages/d.asp"));
 		other.Reset("/counted.asp");
 		Assert.Equal(0, counter.Hits());
 		Assert.Contains(" 0", File.ReadAllText(Path.Combine(WebHost.Root, "pagecounter.txt")));

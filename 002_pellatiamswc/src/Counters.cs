@@ -45,10 +45,11 @@ public class Counters
 					{
 						if (line.Trim().Length > 0)
 						{
-							// Each line is "name:value"; a line without ":" or a duplicate name
-							// throws and stops the load.
-							String[] ss = line.Split(new char[]{':'});
-							counter.Add(ss[0],ss[1]);	
+							// Each line is "name:value", the value after the last ":", so a name
+							// may hold ":"; a line without ":" or a duplicate name throws and
+							// stops the load.
+							int sep = line.LastIndexOf(':');
+							counter.Add(line.Substring(0,sep),line.Substring(sep+1));	
 						}
 					}
 

@@ -115,8 +115,7 @@ public class PageCounter
 			    StreamWriter sw = new StreamWriter(File.Create(filename));
 			    foreach(String s in pages.Keys)
 			    {
-				    // Stored as "path hits" with one space, so a path containing a space is split
-				    // wrongly on the next load.
+				    // Stored as "path hits", the hits after the line's last space.
 				    sw.WriteLine(s+" "+pages[s]);
 			    }
 			    sw.Flush();
@@ -137,10 +136,10 @@ public class PageCounter
 				    {
 					    if (line.Trim().Length > 0)
 					    {
-						    // Only the first two fields are used; a duplicate path throws and
-						    // stops the load.
-						    String[] ss = line.Split(new char[]{' '});
-						    pages.Add(ss[0],ss[1]);	
+						    // The hits follow the line's last space, so a path may hold spaces; a
+						    // line without one or a duplicate path throws and stops the load.
+						    int sp = line.LastIndexOf(' ');
+						    pages.Add(line.Substring(0,sp),line.Substring(sp+1));	
 					    }
 				    }
 				    sr.Close();
