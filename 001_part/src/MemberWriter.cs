@@ -134,7 +134,7 @@ public class MemberWriter : IPositionedNode
 		string closing = indent + "  ";
 		if (header != null)
 		{
-			code += header.Replace("Y_URI_ZA_NE", "    " + indent);
+			code += header.Replace("P_ANXIN_ZO_U", "    " + indent);
 		}
 		code = code + indent + "  ";
 		SymbolNode parameter = null;
@@ -203,7 +203,7 @@ public class MemberWriter : IPositionedNode
 		string closing = "";
 		if (header != null)
 		{
-			code += header.Replace("Y_URI_ZA_NE", indent);
+			code += header.Replace("P_ANXIN_ZO_U", indent);
 		}
 		string name = Owner.Name;
 		if (inClass && Owner.Name.ToLower().Equals("class_initialize"))

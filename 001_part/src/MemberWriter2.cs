@@ -68,7 +68,7 @@ public class MemberWriter2: IPositionedNode
 
 	public void AppendSource( string code )
 	{
-		// Text collected here is emitted first, ahead of the signature; the P_ANXIN_ZO_U marker in
+		// Text collected here is emitted first, ahead of the signature; the P_SYNOVEL_ZO_U marker in
 		// it is later replaced by the current indentation.
 		if ( headCode == null )
 		{
@@ -120,7 +120,7 @@ public class MemberWriter2: IPositionedNode
 
 		if ( headCode != null )
 		{
-			tmp = tmp + headCode.Replace("P_ANXIN_ZO_U", t);
+			tmp = tmp + headCode.Replace("P_SYNOVEL_ZO_U", t);
 		}
 		
 		tmp = tmp + t;
@@ -187,7 +187,7 @@ public class MemberWriter2: IPositionedNode
 
 		if ( headCode != null )
 		{
-			tmp = tmp + headCode.Replace("P_ANXIN_ZO_U", t);
+			tmp = tmp + headCode.Replace("P_SYNOVEL_ZO_U", t);
 		}
 		
 		string name = Owner.Name;
