@@ -396,7 +396,7 @@ public class CodeLexer
 					{
 						;
 					}
-					else if ( ! this.IsDigit( ch ) )
+					else if ( ! this.IsDigit( ch ) && ch != '\0' )
 					{
 						this.Unread() ;
 					}
@@ -462,7 +462,8 @@ public class CodeLexer
 				}
 				if ( ch != '\"' )
 				{
-					this.Unread();
+					if ( this.IsNewLine( ch ) )
+						this.Unread();
 					break;
 				}
 				ch = this.ReadChar();
@@ -540,7 +541,8 @@ public class CodeLexer
 				}
 				if ( ch != '\"' )
 				{
-					this.Unread();
+					if ( this.IsNewLine( ch ) )
+						this.Unread();
 					break;
 				}
 				ch = this.ReadChar();
