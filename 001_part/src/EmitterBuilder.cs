@@ -22,7 +22,7 @@ public class EmitterBuilder {
     /// </summary>
     public void EmitNumeric(ExprState value) {
         try {
-            this.converter.CurrentFrame.AddTypedValue(value.Text, double.Parse(value.Text), new TypeReference(value.Kind));
+            this.converter.CurrentFrame.AddTypedValue(value.Text, double.Parse(value.Text, System.Globalization.CultureInfo.InvariantCulture), new TypeReference(value.Kind));
         } catch {
             this.converter.CurrentFrame.AddTypedValue(value.Text, 0.0, new TypeReference(value.Kind));
         }
@@ -206,7 +206,7 @@ public class EmitterBuilder {
             }
             else if (highKind == MemberFlags.Char) {
                 highKind = MemberFlags.String;
-                code = "Convert.ToString(" + operand.GetText() + " + " + operand.GetNext().GetText() + ")";
+                code = "string.Concat(" + operand.GetText() + ", " + operand.GetNext().GetText() + ")";
             }
             else if (highKind == MemberFlags.Variant || highKind == MemberFlags.Reference) {
                 // Two Variant or Reference operands are added without coercion. When only one is
