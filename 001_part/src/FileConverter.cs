@@ -193,9 +193,9 @@ public class FileConverter
                 if (IsLetter(chGotChars[aspFound + 4]) ||
                 IsDigit(chGotChars[aspFound + 4]))
                 {
-                    // The search here uses the original casing, unlike the first search, so after
-                    // a skip only lowercase ".asp" is found.
-                    aspFound = data.IndexOf(asp, aspFound + 1);
+                    // The search here uses the lowercased copy, like the first search, so after
+                    // a skip ".ASP" is also found.
+                    aspFound = lData.IndexOf(asp, aspFound + 1);
                     continue;
                 }
             }
@@ -204,7 +204,7 @@ public class FileConverter
             strRetrunStr += aspx;
 
             startPosition = aspFound + 4;
-            aspFound = data.IndexOf(asp, startPosition);
+            aspFound = lData.IndexOf(asp, startPosition);
         }
 
         if ((aspFound == -1))
