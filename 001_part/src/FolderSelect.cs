@@ -386,7 +386,7 @@ public class PathPicker : Form {
 
     public string SelectFolder(Form f) {
         DialogResult x = this.ShowDialog(f);
-        if (x != DialogResult.OK)
+        if (x == DialogResult.OK)
             return m_selectedstring;
         else
             return null;
@@ -516,6 +516,7 @@ public class PathPicker : Form {
                 return;
             // The "My Computer" root has no FolderPath, so selecting it stores null.
             m_selectedstring = ((FolderNode)folderView.SelectedNode).FolderPath;
+            this.DialogResult = DialogResult.OK;
             this.Close();
         }
         catch (Exception exception) {
