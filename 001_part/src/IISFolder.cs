@@ -10,7 +10,7 @@ public class SiteTreeLoader {
     public SiteTreeLoader() {  	}
 
     /// <summary>
-    /// Static and shared by every load. This class only appends to it, and GetSiteName reads it by
+    /// Static and shared by every load. Each load empties it before adding sites, and GetSiteName reads it by
     /// position.
     /// </summary>
     private static ArrayList a_roots = new ArrayList();
@@ -87,9 +87,8 @@ public class SiteTreeLoader {
                 if (val.IndexOf(",") != -1)
                     val = val.Substring(0, val.IndexOf(","));
 
-                // AddEntry uses Hashtable.Add, which throws on a key already present, compared
-                // case-insensitively. The catch then ends loading and returns what was built so
-                // far.
+                // AddEntry stores the key with the indexer, compared case-insensitively, so a
+                // virtual root replaces a subfolder mapping of the same name.
                 wr.AddEntry(s, val);
                 if (s.Equals("/")) {
                     wr.FolderPath = val;
@@ -112,8 +111,8 @@ public class SiteTreeLoader {
                             fullname1 = fname;
                             if (fname != null && fname.Trim().Length > 0) {
                                 fname = "/" + fname;
-                                // Throws as well if a virtual root with this name was added
-                                // earlier. For example, a value "/Scripts" and a folder "scripts"
+                                // Keeps a virtual root with this name that was added earlier.
+                                // For example, a value "/Scripts" and a folder "scripts"
                                 // share the key "/scripts".
                                 wr.AddMapping(fname, fullname);
                                 FolderNode uc = new FolderNode(fullname1);
@@ -158,8 +157,9 @@ public class SiteTreeLoader {
  
         FolderNode ul = null;
         // Any failure, such as a machine without IIS or without the ADSI provider, switches to the
-        // registry. The partly built tree is dropped, but sites already added to Sites stay there.
+        // registry. The partly built tree is dropped, and Sites is emptied again.
         try {
+            Sites.Clear();
             // the root uc
             ul = new FolderNode(Environment.MachineName);
             ul.ImageIndex = 4;
@@ -207,6 +207,7 @@ public class SiteTreeLoader {
             de = null;
         }
         catch {
+            Sites.Clear();
             ul = GetRegistryFolders();
         }
         finally {
@@ -247,7 +248,8 @@ public class TypeLibEntry : FolderNode {
                 new CaseInsensitiveHashCodeProvider(),
                    new CaseInsensitiveComparer());
         }
-        roots.Add(p1, p2);
+        if (!roots.Contains(p1))
+            roots.Add(p1, p2);
     }
 
     public void AddEntry(string p1, string p2) {
@@ -257,8 +259,8 @@ public class TypeLibEntry : FolderNode {
                    new CaseInsensitiveComparer());
         }
 
-        // Add throws on a duplicate key, unlike the indexer used in LoadFromMetabase.
-        roots.Add(p1, p2);
+        // The indexer replaces a duplicate key, as in LoadFromMetabase.
+        roots[p1] = p2;
         // "/" is recorded in the map only. Any other path also gets a child node, so "/scripts"
         // shows as "scripts".
         if (p1.Equals("/")) return;
