@@ -1012,8 +1012,10 @@ public class IncludeParser {
                 
                 if (startOleScriptTagIdx != -1) {
                     if (!ffii) {
+                        position = startOleScriptTagIdx + SCRIPT_PARSE_TOK_OLEOBJECT_END.Length;
                         element += currentLine.Substring(0, startOleScriptTagIdx + SCRIPT_PARSE_TOK_OLEOBJECT_END.Length);
                     } else {
+                        position = currentLine.Length - element.Length + startOleScriptTagIdx + SCRIPT_PARSE_TOK_OLEOBJECT_END.Length;
                         element = element.Substring(0, startOleScriptTagIdx + SCRIPT_PARSE_TOK_OLEOBJECT_END.Length);
                     }
 
@@ -1040,6 +1042,10 @@ public class IncludeParser {
                     } else {
                         // object placeholder를 나중에 다시 생성해서 처리하도록 한다.
                         host.AddScriptObject(intactClassHeader, intactClassPath, hasClassStr);
+                    }
+
+                    if (position < currentLine.Length) {
+                        Parse(position);
                     }
                     
                 } else {
@@ -1195,11 +1201,8 @@ public class IncludeParser {
                 // if vbs script file was specified
                 if (slText != null) {
                     try {
-                        String absFile = null;
-                        // absolute file name
-                        if (slText.StartsWith("/") || slText.StartsWith("\\")) {
-                            absFile = directory + Path.DirectorySeparatorChar + slText;
-                        }
+                        // With or without a leading slash, src is read from this page's folder.
+                        String absFile = directory + Path.DirectorySeparatorChar + slText;
 
                         FileInfo fileInfo = new FileInfo(absFile);
                         
