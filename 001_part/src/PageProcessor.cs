@@ -50,6 +50,11 @@ public class PageProcessor
     /// not recurse back into a page already on the search path.
     /// </summary>
     private bool mSearching = false;
+    /// <summary>
+    /// Set while this page's includes are being walked by HasServerCode or AllIdentifiers, so an
+    /// include cycle does not walk back into this page.
+    /// </summary>
+    private bool mVisiting = false;
     public Hashtable Options = null;
     private PageProcessor mParentEngine = null;
     /// <summary>
@@ -320,14 +325,22 @@ public class PageProcessor
             {
                 return (true);
             }
-            if ((mIncludes != null) && (mIncludes.Count > 0))
+            if ((mIncludes != null) && (mIncludes.Count > 0) && (mVisiting == false))
             {
-                for (int i = 0; i < mIncludes.Count; i++)
+                mVisiting = true;
+                try
                 {
-                    if ((((SourceFile) mIncludes[i]).Target).HasServerCode == true)
+                    for (int i = 0; i < mIncludes.Count; i++)
                     {
-                        return (true);
+                        if ((((SourceFile) mIncludes[i]).Target).HasServerCode == true)
+                        {
+                            return (true);
+                        }
                     }
+                }
+                finally
+                {
+                    mVisiting = false;
                 }
             }
             return (false);
@@ -364,18 +377,26 @@ public class PageProcessor
     {
         get
         {
-            if ((mIncludes != null) && (mIncludes.Count > 0))
+            if ((mIncludes != null) && (mIncludes.Count > 0) && (mVisiting == false))
             {
-                for (int i = 0; i < mIncludes.Count; i++)
+                mVisiting = true;
+                try
                 {
-                    System.Collections.ArrayList s = ((SourceFile) mIncludes[i]).Target.AllIdentifiers;
-                    if (s != null)
+                    for (int i = 0; i < mIncludes.Count; i++)
                     {
-                        for (int j = 0; j < s.Count; j++)
+                        System.Collections.ArrayList s = ((SourceFile) mIncludes[i]).Target.AllIdentifiers;
+                        if (s != null)
                         {
-                            this.AddIdentifier(s[j].ToString());
+                            for (int j = 0; j < s.Count; j++)
+                            {
+                                this.AddIdentifier(s[j].ToString());
+                            }
                         }
                     }
+                }
+                finally
+                {
+                    mVisiting = false;
                 }
             }
 
@@ -1544,8 +1565,9 @@ public class PageProcessor
         {
             working = working.Substring(strRootDir.Length);
             // GetDirectoryName after removing the root prefix drops the last folder segment, e.g.
-            // "\a\b" becomes "\a" and then ".a".
-            working = System.IO.Path.GetDirectoryName(working);
+            // "\a\b" becomes "\a" and then "a".
+            working = (working.Length > 0) ? System.IO.Path.GetDirectoryName(working) : working;
+            working = (working == null) ? "" : working.TrimStart(System.IO.Path.DirectorySeparatorChar);
         }
         if (working.Length > 0)
         {
