@@ -835,8 +835,8 @@ public class Parser : TranslationContext
 								 break;					}
 				}
 		  }
-		  catch(System.Exception)
-		  { } 
+		  catch(System.Exception ex)
+		  { CodeContext.SetPrefix (ex.ToString ()); } 
 		 }
 	}
 
