@@ -81,17 +81,17 @@ public class ReflectionLookup
 			TypeReference resT=null;
 			if (binInfo.MemberType==System.Reflection.MemberTypes.Field)
 			{
-				resT=new TypeReference(TargetType.GetField(binInfo.Name).FieldType.FullName);
+				resT=new TypeReference(((System.Reflection.FieldInfo)binInfo).FieldType.FullName);
 				return resT;
 			}
 			if (binInfo.MemberType==System.Reflection.MemberTypes.Property)
 			{
-				resT=new TypeReference(TargetType.GetProperty(binInfo.Name).PropertyType.FullName);
+				resT=new TypeReference(((System.Reflection.PropertyInfo)binInfo).PropertyType.FullName);
 				return resT;
 			}
 			if (binInfo.MemberType==System.Reflection.MemberTypes.Method)
 			{
-				resT=new TypeReference(TargetType.GetMethod(binInfo.Name).ReturnType.FullName);
+				resT=new TypeReference(((System.Reflection.MethodInfo)binInfo).ReturnType.FullName);
 				return resT;
 			}
 		}
