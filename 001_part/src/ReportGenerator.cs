@@ -87,7 +87,9 @@ public class ReportGenerator
     sw.WriteLine(@"<td nowrap width=""20%"">Status</td>");
     sw.WriteLine(@"</tr>");
     // If loading or writing fails part way, the rows written so far are kept. The table, the tool
-    // info and the closing tags are still written, and the status line is still set.
+    // info and the closing tags are still written, the report is marked incomplete, and the status
+    // line shows the error.
+    Exception failure = null;
     try
     {
       BuildContext.LoadAllPages();
@@ -95,12 +97,18 @@ public class ReportGenerator
       WriteIssues();
       displayTotalInfo();
     }
-    catch
+    catch (Exception ex)
     {
+      failure = ex;
+      sw.WriteLine("<tr><td colspan=4><b>Report incomplete: " + ex.Message + "</b></td></tr>");
     }
     sw.WriteLine(@"</table>");
     displayToolInfo();
     CloseReport();
+    if (failure != null)
+    {
+      BuildContext.SetStatus("Report incomplete: " + failure.Message);
+    }
   }
 
   private static  void  displayToolInfo()
