@@ -145,6 +145,12 @@ public class Scanner : CodeLexer
 			{
 				if(flag)
 				{
+					if (blockIndex >= blocks.Count)
+					{
+						currentText = "";
+						SetText(currentText);
+						return;
+					}
 					LoadCurrentBlock();
 					return;
 				}
@@ -345,9 +351,13 @@ Read the next token from the input stream.
 			{
 				parser.RootValue.Kind = MemberFlags.Double;
 			}
-			else if(!(r > Double.MaxValue))
+			else if(!(r > Int32.MaxValue))
 			{
 				parser.RootValue.Kind = MemberFlags.Int32;
+			}
+			else
+			{
+				parser.RootValue.Kind = MemberFlags.Double;
 			}
 
 			parser.RootValue.IsComplete = true;
@@ -540,7 +550,7 @@ Read the next token from the input stream.
 			}
 			else if (ch == '<')
 			{
-				return Parser2.ParseConstant27;
+				return Parser2.ParseConstant24;
 			}
 			else
 			{
@@ -593,6 +603,8 @@ Read the next token from the input stream.
 				for(;t == '\n'; t = ReadNextToken())
 				{
 					lineStart += 1;
+					if (IsAtEnd())
+						lastToken = t;
 				}
             
 				return t;
