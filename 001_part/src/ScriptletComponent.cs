@@ -166,6 +166,17 @@ public class ScriptletComponent : PageProcessor
 										if (guid != null)
 										{
 											assembly = TypeLibLoader.LoadTypeLibrary(guid, version);
+											if (assembly != null)
+											{
+												this.RegisterAssembly(assembly);
+											}
+											else
+											{
+												this.ReportError(ResourceLookup.GetFormattedString("ErrFail_ParseMetadata", new object[]
+												{
+													guid
+												}));
+											}
 										}
 										else
 										{
@@ -416,13 +427,16 @@ public class ScriptletComponent : PageProcessor
 							{
 								accessor = symbols.FindInTree(symbols.RootScope.FirstChild, putName);
 								SymbolNode parameter = null;
-								if (accessor.Entries.Count >= 1)
+								if (accessor != null && accessor.Entries.Count >= 1)
 								{
 									parameter = (SymbolNode)accessor.Entries[0];
 								}
 								if (member != null)
 								{
-									parameter.ResultType = member.ResultType;
+									if (parameter != null)
+									{
+										parameter.ResultType = member.ResultType;
+									}
 								}
 								else
 								{
@@ -456,11 +470,14 @@ public class ScriptletComponent : PageProcessor
 							// The external name is declared, then overwritten with the internal
 							// symbol's name, kind, entries and type. The public method therefore
 							// resolves to the internal one.
-							member = symbols.Declare(memberName);
-							member.Name = target.Name;
-							member.Kind = target.Kind;
-							member.Entries = target.Entries;
-							member.ResultType = target.ResultType;
+							if (target != null)
+							{
+								member = symbols.Declare(memberName);
+								member.Name = target.Name;
+								member.Kind = target.Kind;
+								member.Entries = target.Entries;
+								member.ResultType = target.ResultType;
+							}
 						}
 					}
 				}
