@@ -183,7 +183,7 @@ public class SymbolNode
     /// </summary>
     public void AddType(TypeReference ic)
     {
-        if (CanResolve())
+        if (ic != null && CanResolve())
             if (!DirectTypes.Contains(ic)) DirectTypes.Add(ic);
     }
 
@@ -316,6 +316,7 @@ public class SymbolNode
         if (RankLocked && ArrayRankKnown && ArrayRank != 0)
         {
             if (ResultType.Kind != MemberFlags.Array) { ResultType = new TypeReference(MemberFlags.Array); }
+            isUpdating = false;
             return;
         }
 
