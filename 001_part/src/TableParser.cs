@@ -823,8 +823,9 @@ public class TableParser:TranslationContext
                     break;
             }
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            CodeContext.SetPrefix(e.ToString());
         }
     }
  }
