@@ -263,7 +263,7 @@ public class TypeReference
 			Kind=MemberFlags.Custom ; 
 
 			// search className in the .net library and store the ReflectionLookup within the TypeReference
-			Members=TypeLibraryLoader.LookupType(s);
+			TypeName=s ; Members=TypeLibraryLoader.LookupType(s);
 			// Wrapped types keep the name as written and skip the compile and COM checks below.
 			if (Members.IsWrapped) { Kind = MemberFlags.Reference ; TypeName=s ; return ; }
 
