@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reflection;
 using System.Windows.Forms;
 /// <summary>
@@ -41,7 +42,7 @@ public class ValueConverter {
     /// </summary>
     private static string NumberToBoolean(string value) {
         try {
-            double number = double.Parse(value);
+            double number = double.Parse(value, CultureInfo.InvariantCulture);
             return number == 0.0 ? "false" : "true";
         } catch {
             return "Convert.ToBoolean(" + value + ")";
@@ -49,8 +50,8 @@ public class ValueConverter {
     }
     private static string ToDoubleLiteral(string value) {
         try {
-            double number = double.Parse(value);
-            return number.ToString();
+            double number = double.Parse(value, CultureInfo.InvariantCulture);
+            return number.ToString(CultureInfo.InvariantCulture);
         } catch {
             return "Convert.ToDouble(\"" + value + "\")";
         }
@@ -62,7 +63,7 @@ public class ValueConverter {
     /// </summary>
     private static string ToInt32Literal(string value) {
         try {
-            double number = double.Parse(value);
+            double number = double.Parse(value, CultureInfo.InvariantCulture);
             int num = Convert.ToInt32(number);
             return num.ToString();
         } catch {
@@ -76,7 +77,7 @@ public class ValueConverter {
     /// </summary>
     private static string ToInt64Literal(string value) {
         try {
-            double number = double.Parse(value);
+            double number = double.Parse(value, CultureInfo.InvariantCulture);
             long num = Convert.ToInt32(number);
             return num.ToString();
         } catch {
@@ -89,7 +90,7 @@ public class ValueConverter {
     /// </summary>
     private static string ToIntLiteral(string value) {
         try {
-            double number = double.Parse(value);
+            double number = double.Parse(value, CultureInfo.InvariantCulture);
             int num = Convert.ToInt32(number);
             return num.ToString();
         } catch {
@@ -102,7 +103,7 @@ public class ValueConverter {
     /// </summary>
     private static string ToByteLiteral(string value) {
         try {
-            double number = double.Parse(value);
+            double number = double.Parse(value, CultureInfo.InvariantCulture);
             byte result = Convert.ToByte(number);
             return result.ToString();
         } catch {
@@ -115,7 +116,7 @@ public class ValueConverter {
     /// </summary>
     private static string ToInt16Literal(string value) {
         try {
-            double number = double.Parse(value);
+            double number = double.Parse(value, CultureInfo.InvariantCulture);
             short num = Convert.ToInt16(number);
             return num.ToString();
         } catch {
@@ -264,8 +265,8 @@ public class ValueConverter {
             case MemberFlags.Int16:
             case MemberFlags.Int32:
             case MemberFlags.Int64:
-            case MemberFlags.Single:
                 return "(float)" + EnsureFloatingLiteral(text);
+            case MemberFlags.Single:
             case MemberFlags.Double:
                 return "(float)" + text;
             case MemberFlags.String:
@@ -336,7 +337,8 @@ public class ValueConverter {
             case MemberFlags.Boolean:
                 return BooleanToNumber(text);
             case MemberFlags.String:
-                return ToDoubleLiteral(text) + "M";
+                string literal = ToDoubleLiteral(text);
+                return literal.StartsWith("Convert.") ? "Convert.ToDecimal(" + literal + ")" : literal + "M";
             default:
                 return "Convert.ToDecimal(" + text2 + ")";
             }
@@ -380,10 +382,10 @@ public class ValueConverter {
         if (defaultValue == null) {
             return null;
         }
-        if (defaultValue.Equals("System.Reflection.Missing")) {
-            defaultValue = null;
+        if (defaultValue is Missing) {
+            return null;
         }
-        // When the default was the Missing marker, defaultValue is null at this point.
+        // When the default was the Missing marker, null has already been returned above.
         // Enum.IsDefined throws on a null value.
         if (parameterType.IsEnum && Enum.IsDefined(parameterType, defaultValue)) {
             return parameterType.FullName + "." + Enum.GetName(parameterType, defaultValue);
@@ -411,12 +413,11 @@ public class ValueConverter {
             if (parameterInfo.ParameterType.IsEnum) {
                 text2 = GetEnumDefaultValue(parameterInfo);
             } else if (parameterInfo.IsOptional) {
-                // Convert.ToString of a null default gives an empty string, which is not matched
-                // by the Missing check below. So it only reaches the per-kind defaults when the
-                // Missing marker was the default.
-                text2 = Convert.ToString(parameterInfo.DefaultValue);
+                // A null default is kept as null, so it reaches the per-kind defaults just as the
+                // Missing marker does.
+                text2 = parameterInfo.DefaultValue == null ? null : Convert.ToString(parameterInfo.DefaultValue, CultureInfo.InvariantCulture);
                 MemberFlags kind = new TypeReference(parameterInfo.ParameterType.FullName).Kind;
-                if (text2.Equals("System.Reflection.Missing")) {
+                if ("System.Reflection.Missing".Equals(text2)) {
                     text2 = null;
                 }
                 switch (kind) {

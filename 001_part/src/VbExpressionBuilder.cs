@@ -25,7 +25,7 @@ public class VbExpressionBuilder {
     /// </summary>
     public void EmitValueLiteral(ExprState value) {
         try {
-            this.sink.Results.AddTypedValue(value.Text, double.Parse(value.Text), new TypeReference(value.Kind));
+            this.sink.Results.AddTypedValue(value.Text, double.Parse(value.Text, System.Globalization.CultureInfo.InvariantCulture), new TypeReference(value.Kind));
             return;
         } catch {
             this.sink.Results.AddTypedValue(value.Text, 0, new TypeReference(value.Kind));
