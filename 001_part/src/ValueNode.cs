@@ -75,14 +75,14 @@ public class ValueNode
         // every call.
         if (numericValue == 0)
         {
-            // Boolean tokens are never parsed and stay 0. The type reference must be set before
-            // this call, or it throws.
-            if (theTokenStructure.Kind != MemberFlags.Boolean)
+            // Boolean tokens are never parsed and stay 0. A node with no type info counts as
+            // Variant.
+            if (GetKind() != MemberFlags.Boolean)
             {
                 try
                 {
                     String strValue = GetUnquotedText();
-                    numericValue = System.Double.Parse(strValue);
+                    numericValue = System.Double.Parse(strValue, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch
                 {
