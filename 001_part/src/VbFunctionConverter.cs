@@ -808,7 +808,7 @@ public class VbFunctionConverter
 				case DomNodeKind.Option30:
 					resultType = TypeMappings.InterfaceMapping;
 					// The C# cast truncates toward zero, so -2.7 becomes -2.
-					code = "(int)" + argument.GetText();
+					code = "(int)(" + argument.GetText() + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Option31:
@@ -1291,7 +1291,7 @@ public class VbFunctionConverter
 						}
 						else
 						{
-							code = code + ", 0";
+							code = code + ", (" + reverseText + ").Length - 1";
 						}
 						
 						if (!(reverseBinary))
@@ -1344,9 +1344,9 @@ public class VbFunctionConverter
 					break;
 				case DomNodeKind.Option51:
 					resultType = TypeMappings.StringMapping;
-					// With one argument, the separator is emitted as the null literal, giving
-					// "String.Join(null, arr)".
-					string separator = "null";
+					// With one argument, the separator is emitted as a single space, giving
+					// "String.Join(\" \", arr)".
+					string separator = "\" \"";
 					string items = null;
 					if (argumentCount == 2)
 					{
