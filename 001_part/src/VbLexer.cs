@@ -136,6 +136,12 @@ public class VbLexer : CodeLexer
 				{
 					// In phase 0, the blocks that were spliced in are scanned straight away,
 					// starting from the first one now at this index.
+					if (this.blockIndex >= this.blocks.Count)
+					{
+						this.currentText = "";
+						this.SetText(this.currentText);
+						return;
+					}
 					this.ProcessToken();
 					return;
 				}
@@ -313,9 +319,13 @@ public class VbLexer : CodeLexer
 				this.context.RuntimeState.Kind = MemberFlags.Double;
 				this.context.RuntimeState.Text = number.ToString(CultureInfo.InvariantCulture);
 			}
-			else if (!(number > double.MaxValue))
+			else if (!(number > int.MaxValue))
 			{
 				this.context.RuntimeState.Kind = MemberFlags.Int32;
+			}
+			else
+			{
+				this.context.RuntimeState.Kind = MemberFlags.Double;
 			}
 			this.context.RuntimeState.IsComplete = true;
 			return Parser.SymbolCodeIC;
@@ -480,7 +490,7 @@ public class VbLexer : CodeLexer
 					}
 					if (ch == '<')
 					{
-						return Parser.SymbolCodeJB;
+						return Parser.SymbolCodeGB;
 					}
 					this.Unread();
 					// An '=' at the start of a statement gets its own token.
@@ -517,6 +527,8 @@ public class VbLexer : CodeLexer
 							for (; token == 10; token = this.ScanToken())
 							{
 								lineStart++;
+								if (this.IsAtEnd())
+									this.lastToken = token;
 							}
 							return token;
 						}
