@@ -258,10 +258,10 @@ namespace pellatia.mswc
 						}
 						listofurl.Add(url);
 						listofdesc.Add(description);
-						// Joins the URL to the current page's folder using "/"; a physical path
-						// that uses "\" has no "/", so only the URL itself is kept and matches
-						// rarely succeed.
-						namelist.Add(cur.Substring(0, cur.LastIndexOf("/") + 1) + url);
+						// Joins the URL to the current page's folder, using the separator that
+						// the physical path uses.
+						int sep = cur.LastIndexOfAny(new char[] { '/', '\\' });
+						namelist.Add(cur.Substring(0, sep + 1) + (sep >= 0 && cur[sep] == '\\' ? url.Replace('/', '\\') : url));
 					}
 				}
 				sr.Close();
