@@ -180,6 +180,11 @@ namespace pellatia.scripting
             {             
                 k = (string)keys[i];
 
+                if (k == null)
+                {
+                    continue;
+                }
+
                 // Exact match is tried first; the lower-cased comparison runs only when mode is
                 // non-zero.
                 if (k.Equals(key))
