@@ -191,7 +191,8 @@ namespace pellatia.scripting
 		{
 			if(force) 
 			{
-				// Forced delete calls FileInfo.Delete directly without clearing attributes first.
+				// Forced delete clears the read-only attribute before calling FileInfo.Delete.
+				fileinfo.Attributes &= ~System.IO.FileAttributes.ReadOnly;
 				fileinfo.Delete();
 				return;
 			}
