@@ -112,15 +112,15 @@ private static string[,] NamedNodeMapMembers = {	//<sortable >
                 {
                     text1 = target.GetText() + ".";
                     text1 = text1 + "SplitText(";
-                    // The split offset is coerced to Int64, and the result is typed XmlText.
-                    text1 = text1 + ConversionHelpers.CoerceToVbType(arguments, MemberFlags.Int64);
+                    // The split offset is coerced to Int32, and the result is typed XmlText.
+                    text1 = text1 + ConversionHelpers.CoerceToVbType(arguments, MemberFlags.Int32);
                     text1 = text1 + ")";
                 }
                 else
                 {
                     text1 = "((XmlText)" + target.GetText() + ").";
                     text1 = text1 + "SplitText(";
-                    text1 = text1 + ConversionHelpers.CoerceToVbType(arguments, MemberFlags.Int64);
+                    text1 = text1 + ConversionHelpers.CoerceToVbType(arguments, MemberFlags.Int32);
                     text1 = text1 + ")";
                 }
 
