@@ -72,6 +72,21 @@ public class CSharpConvertTests
 		Assert.Contains("if (sel == \"a\" || sel == \"b\")", page);
 	}
 
+	[Fact]
+	public void ScriptFunctionsKeepTheirMeaning()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "cs-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, "page.asp"), "<%\r\nFunction Check()\r\n  Dim s, big\r\n  s = \"abcabc\"\r\n"
+			+ "  big = 3000000000\r\n  Check = Join(Array(\"x\", \"y\")) & \"|\" & (InStrRev(s, \"b\", -1) = InStrRev(s, \"b\"))"
+			+ " & \"|\" & Fix(7 / 2) & \"|\" & (Chr(65) + Chr(66)) & \"|\" & big\r\nEnd Function\r\n%>\r\n");
+		string output = ConvertRun.Run(folder, csharp: true, codeBehind: true, aspNet20: true);
+		var result = ConvertRun.Compile("csc", output, "", Path.Combine(output, "page.aspx.cs"));
+		Assert.True(result.Item1 == 0, result.Item2);
+		Type page = System.Reflection.Assembly.Load(File.ReadAllBytes(Path.Combine(output, "page.dll"))).GetType("Sample.page_aspx_cs");
+		Assert.Equal("x y|True|3|AB|3000000000", page.GetMethod("Check").Invoke(Activator.CreateInstance(page), null));
+	}
+
 	/// <summary>Converts one script block, as page.asp of a new folder, to inline C#; gives page.aspx.</summary>
 	static string ConvertPage(string script)
 	{

@@ -107,7 +107,9 @@ public class ReportTests
 		Assert.Contains("syntax.asp 1 0 # Type Line No. Description 1 Error 3 Syntax error", report);
 		Assert.Contains("missing.asp 1 0 # Type Line No. Description 1 Error 2 Can't find the included file 'nothere.inc'.", report);
 		Assert.Contains("progid.asp 1 0 # Type Line No. Description 1 Error 3 Invalid ProgID 'No.Such.Thing'.", report);
-		Assert.Contains("Not converted: 4", report);
+		// A line continuation that ends the block is an error too, and the conversion still ends.
+		Assert.Contains("continued.asp 1 0 # Type Line No. Description 1 Error 4 Syntax error", report);
+		Assert.Contains("Not converted: 5", report);
 	}
 
 	[Fact]

@@ -116,6 +116,9 @@ public class ScriptingTests
 		Assert.Equal(new object[] { "One", "Two" }, dict.Keys());
 		dict.Remove("One");
 		Assert.Equal(1, dict.Count);
+		// A missing value as a key, such as an absent form field, leaves later lookups working.
+		dict.Add(null, "none");
+		Assert.False(dict.Exists("three"));
 		dict.RemoveAll();
 		Assert.Equal(0, dict.Count);
 	}

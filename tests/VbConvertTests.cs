@@ -47,11 +47,16 @@ public class VbConvertTests
 		Assert.Contains("counters = New pellatia.mswc.Counters()", objects);
 		Assert.Contains("Response.Write(CDate(\"2020-01-02\"))", objects);
 		Assert.Contains("Public folder As pellatia.scripting.Folder", Read(output, "objects.aspx.vb"));
+		// Markup after an OBJECT tag on its line stays, and a script's src is read from the page's folder.
+		Assert.Contains("<p>after the object</p>", objects);
+		Assert.Contains("Public Function Shout(text As String) As String", Read(output, "objects.aspx.vb"));
 		Assert.True(File.Exists(Path.Combine(output, "bin", "pellatia.scripting.dll")));
 		Assert.True(File.Exists(Path.Combine(output, "bin", "pellatia.mswc.dll")));
 
 		// Other files: links to .asp pages rewritten, the rest copied.
 		Assert.Contains("href=\"default.aspx\"", Read(output, "index.html"));
+		// Includes that include each other; every page link on a line is rewritten, in any case.
+		Assert.Contains("<a href=\"A.aspx\">A</a> <a href=\"B.aspx\">B</a>", Read(output, "links.aspx"));
 		Assert.Contains("page + \".aspx\"", Read(output, "menu.js"));
 		Assert.Equal(File.ReadAllBytes(Path.Combine(ConvertRun.Data, "site", "images", "logo.gif")), File.ReadAllBytes(Path.Combine(output, "images", "logo.gif")));
 		Assert.True(File.Exists(Path.Combine(output, "style.css")));

@@ -28,6 +28,7 @@ Next
 For i = 10 To 0 Step -2
   total = total + i Mod 3
 Next
+If i =< total Then Response.Write "low"
 Set d = Server.CreateObject("Scripting.Dictionary")
 With d
   .Add "k", word

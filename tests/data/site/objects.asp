@@ -18,4 +18,7 @@ Response.Write ad.GetAdvertisement("adrot.txt")
 Set counters = Server.CreateObject("MSWC.Counters")
 Response.Write "Hits: " & counters.Increment("hits")
 Response.Write CDate("2020-01-02")
+Response.Write Shout("done")
 %>
+<OBJECT RUNAT=Server ID=shared PROGID="Scripting.Dictionary"></OBJECT><p>after the object</p>
+<SCRIPT LANGUAGE=VBScript RUNAT=Server SRC="shout.vbs"></SCRIPT>

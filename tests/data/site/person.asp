@@ -16,6 +16,7 @@ Class Person
     Greeting = "Hello, " & m_name
   End Function
 End Class
+' a rule between the sections
 Sub Separator
   Response.Write "<hr>"
 End Sub
