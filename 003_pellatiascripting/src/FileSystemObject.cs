@@ -128,8 +128,7 @@ namespace pellatia.scripting
 
         public void DeleteFile(string filespec, bool force)
         {
-            // force is ignored; read-only files are treated as in the single-argument overload.
-            DeleteFile(filespec);
+            FSystem.DeleteFile(filespec, force);
         }
 
         public void DeleteFolder(string folderspec)
@@ -392,6 +391,21 @@ namespace pellatia.scripting
 
         public static void DeleteFile(string filespec, bool force)
         {
+            // A forced delete first clears the read-only attribute of each file it matches.
+            if (force)
+            {
+                string[] list = new string[] { filespec };
+                if (filespec.IndexOf("*") != -1)
+                {
+                    string path = System.IO.Path.GetDirectoryName(filespec);
+                    string pattern = System.IO.Path.GetFileName(filespec);
+                    list = Directory.GetFiles(path, pattern);
+                }
+                foreach (string file in list)
+                {
+                    if (File.Exists(file)) File.SetAttributes(file, File.GetAttributes(file) & ~FileAttributes.ReadOnly);
+                }
+            }
             DeleteFile(filespec);
         }
 
