@@ -16,13 +16,13 @@ using Xunit;
 public class WindowTests
 {
 	// stubs/iis-site writes the site key into the run's registry folder (see ConvertRun) before
-	// MainForm's static constructor reads it.
+	// MainForm's static constructor reads it. "/images" shares its name with a folder of the site.
 	static readonly string Site = WriteSiteKey();
 
 	static string WriteSiteKey()
 	{
 		string site = ConvertRun.Sample("site");
-		Process.Start(new ProcessStartInfo("sh", "\"" + Path.Combine(ConvertRun.Stubs, "iis-site") + "\" \"" + site + "\" \"/lib=" + Path.Combine(site, "inc") + "\"") { UseShellExecute = false }).WaitForExit();
+		Process.Start(new ProcessStartInfo("sh", "\"" + Path.Combine(ConvertRun.Stubs, "iis-site") + "\" \"" + site + "\" \"/images=" + Path.Combine(site, "inc") + "\" \"/lib=" + Path.Combine(site, "inc") + "\"") { UseShellExecute = false }).WaitForExit();
 		return site;
 	}
 
@@ -40,6 +40,7 @@ public class WindowTests
 			ListView list = (ListView)Field(m, "fileList");
 			TreeNode web = ((TreeView)Field(m, "iisTree")).Nodes[0].Nodes[0];
 			Assert.Equal("Default Web Site", web.Text);
+			Assert.Equal(Path.Combine(Site, "inc"), ((TypeLibEntry)web).ListItems["/images"]);
 			web.Nodes.Cast<TreeNode>().Single(n => n.Text == "lib").Expand();
 			Assert.Contains("footer.inc", Names(list));
 
