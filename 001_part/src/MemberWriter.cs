@@ -138,7 +138,7 @@ public class MemberWriter : IPositionedNode
 		}
 		code = code + indent + "  ";
 		SymbolNode parameter = null;
-		if (Owner.Ordinal == Parser.OpFlagSigned)
+		if (Owner.Ordinal == Parser.TokenGet)
 		{
 			code += "Get";
 			closing += "End Get";
@@ -289,15 +289,15 @@ public class MemberWriter : IPositionedNode
 		}
 		else
 		{
-			if (scope == Parser.OpFlagRef)
+			if (scope == Parser.TokenPublic)
 			{
 				return "Public ";
 			}
-			if (scope == (Parser.OpFlagRef | Parser.OpFlagWide))
+			if (scope == (Parser.TokenPublic | Parser.TokenDefault))
 			{
 				return "Public ";
 			}
-			if (scope == Parser.OpFlagQuote)
+			if (scope == Parser.TokenPrivate)
 			{
 				if (BuildContext.EmbedClasses)
 				{

@@ -108,7 +108,7 @@ public class MemberWriter2: IPositionedNode
 
 	/// <summary>
 	/// Emits a property accessor body: a get with a return, or a set block when the ordinal is
-	/// nonzero and not ParseConstant61.
+	/// nonzero and not Parser2.TokenGet.
 	/// </summary>
 	public string GetLabel()
 	{
@@ -125,7 +125,7 @@ public class MemberWriter2: IPositionedNode
 		
 		tmp = tmp + t;
 
-		if ( Owner.Ordinal == Parser2.ParseConstant61 )
+		if ( Owner.Ordinal == Parser2.TokenGet )
 		{
 			// Single reference: return the stored value, e.g. "return x;", with no local declared.
 			if ( Index )
@@ -317,15 +317,15 @@ public class MemberWriter2: IPositionedNode
 			else
 				return "" ;
 		}
-		else if ( modifier == Parser2.ParseConstant35 )
+		else if ( modifier == Parser2.TokenPublic )
 		{
 			return "public " ;
 		}
-		else if ( modifier == ( Parser2.ParseConstant35 | Parser2.ParseConstant65 ) )
+		else if ( modifier == ( Parser2.TokenPublic | Parser2.TokenDefault ) )
 		{
 			return "public " ;
 		}
-		else if ( modifier == Parser2.ParseConstant34 )
+		else if ( modifier == Parser2.TokenPrivate )
 		{
 			if ( BuildContext.EmbedClasses )
 				return "protected " ;

@@ -14,79 +14,79 @@ public class Parser : TranslationContext
 	public static int[] CheckTable;
 	public static int[] DefaultAction;
 
-	public static int StartState;
-	public static int FinalState;
-	public static int FirstReduce;
-	public static int LastReduce;
-	public static int AcceptState;
-	public static int ErrorState;
-	public static int OpFlagNone;
-	public static int TokenCount;
-	public static int NonTerminalCount;
-	public static int ReduceCount;
-	public static int ShiftCount;
-	public static int TerminalLimit;
-	public static int SymbolLimit;
-	public static int StateLimit;
-	public static int RuleLimit;
-	public static int ActionLimit;
-	public static int GotoLimit;
-	public static int SymbolCodeAB;
-	public static int SymbolCodeBB;
-	public static int SymbolCodeCB;
-	public static int SymbolCodeDB;
-	public static int SymbolCodeEB;
-	public static int SymbolCodeFB;
-	public static int SymbolCodeGB;
-	public static int SymbolCodeHB;
-	public static int SymbolCodeIB;
-	public static int SymbolCodeJB;
-	public static int SymbolCodeKB;
-	public static int SymbolCodeLB;
-	public static int SymbolCodeMB;
-	public static int SymbolCodeNB;
-	public static int SymbolCodeOB;
-	public static int OpFlagPointer;
-	public static int OpFlagQuote;
-	public static int OpFlagRef;
-	public static int SymbolCodeSB;
-	public static int SymbolCodeTB;
-	public static int SymbolCodeUB;
-	public static int SymbolCodeVB;
-	public static int SymbolCodeWB;
-	public static int OpFlagIndex;
-	public static int SymbolCodeYB;
-	public static int SymbolCodeAC;
-	public static int SymbolCodeBC;
-	public static int SymbolCodeCC;
-	public static int SymbolCodeDC;
-	public static int SymbolCodeEC;
-	public static int SymbolCodeFC;
-	public static int SymbolCodeGC;
-	public static int SymbolCodeHC;
-	public static int SymbolCodeIC;
-	public static int SymbolCodeJC;
-	public static int SymbolCodeKC;
-	public static int SymbolCodeLC;
-	public static int SymbolCodeMC;
-	public static int SymbolCodeNC;
-	public static int SymbolCodeOC;
-	public static int SymbolCodePC;
-	public static int SymbolCodeQC;
-	public static int SymbolCodeRC;
+	public static int TokenAnd;
+	public static int TokenByref;
+	public static int TokenByval;
+	public static int TokenCall;
+	public static int TokenCase;
+	public static int TokenConst;
+	public static int TokenDim;
+	public static int TokenDo;
+	public static int TokenEach;
+	public static int TokenElse;
+	public static int TokenElseif;
+	public static int TokenEq;
+	public static int TokenEqv;
+	public static int TokenExit;
+	public static int TokenFor;
+	public static int TokenFunction;
+	public static int TokenGe;
+	public static int TokenGoto;
+	public static int TokenMarker;
+	public static int TokenIf;
+	public static int TokenImp;
+	public static int TokenIn;
+	public static int TokenIs;
+	public static int TokenLe;
+	public static int TokenLoop;
+	public static int TokenMod;
+	public static int TokenNe;
+	public static int TokenNext;
+	public static int TokenNot;
+	public static int TokenOn;
+	public static int TokenOption;
+	public static int TokenOr;
+	public static int TokenPreserve;
+	public static int TokenPrivate;
+	public static int TokenPublic;
+	public static int TokenRandomize;
+	public static int TokenRedim;
+	public static int TokenRem;
+	public static int TokenResume;
+	public static int TokenSelect;
+	public static int TokenSet;
+	public static int TokenStep;
+	public static int TokenSub;
+	public static int TokenThen;
+	public static int TokenTo;
+	public static int TokenUntil;
+	public static int TokenWend;
+	public static int TokenWhile;
+	public static int TokenXor;
+	public static int TokenIdent;
+	public static int TokenNumber;
+	public static int TokenTrue;
+	public static int TokenFalse;
+	public static int TokenNothing;
+	public static int TokenNull;
+	public static int TokenEmpty;
+	public static int TokenString;
+	public static int TokenClass;
+	public static int TokenNew;
+	public static int TokenWith;
 
-	public static int OpFlagSigned;
-	public static int OpFlagTyped;
-	public static int SymbolCodeUC;
-	public static int SymbolCodeVC;
-	public static int OpFlagWide;
-	public static int SymbolCodeXC;
-	public static int SymbolCodeYC;
-	public static int SymbolCodeAD;
-	public static int SymbolCodeBD;
-	public static int SymbolCodeCD;
-	public static int ReduceToken;
-	public static int SymbolCodeED;
+	public static int TokenGet;
+	public static int TokenLet;
+	public static int TokenProperty;
+	public static int TokenWithdot;
+	public static int TokenDefault;
+	public static int TokenReserved;
+	public static int TokenDate;
+	public static int TokenEnd;
+	public static int TokenErase;
+	public static int TokenExplicit;
+	public static int ErrorToken;
+	public static int RuleCount;
 	public static int TableLength;
 	public static int StackSize;
 	public static int SymbolCodeHD;
@@ -217,11 +217,11 @@ public class Parser : TranslationContext
 			   {  errorCount++;
 			      errorRecovery = 3;
 
-			      // Pops states until one can shift the error token ReduceToken, using the same
+			      // Pops states until one can shift the error token ErrorToken, using the same
 			      // base/check lookup as a normal shift. If the stack empties, recovery fails.
 			      while (stackTop >= 0)		
-			      {  if ((action = ActionBase [stateStack [stackTop]] + ReduceToken) >= 0 && action < TableLength &&
-				   CheckTable [TargetTable [action]] == ReduceToken)
+			      {  if ((action = ActionBase [stateStack [stackTop]] + ErrorToken) >= 0 && action < TableLength &&
+				   CheckTable [TargetTable [action]] == ErrorToken)
 				 {  state = TargetTable [action];  shifted = true;  break;  }
 
 				 action = ActionBase [stateStack [stackTop]];
@@ -239,8 +239,8 @@ public class Parser : TranslationContext
 			     // Same unwinding as a fresh error, but without counting another error, because
 			     // the parser is still inside the recovery window.
 			     while (stackTop >= 0)		
-			     {  if ((action = ActionBase [stateStack [stackTop]] + ReduceToken) >= 0 && action < TableLength && 
-				  CheckTable [TargetTable [action]] == ReduceToken)
+			     {  if ((action = ActionBase [stateStack [stackTop]] + ErrorToken) >= 0 && action < TableLength && 
+				  CheckTable [TargetTable [action]] == ErrorToken)
 				{  state = TargetTable [action];  shifted = true;  break;  }
 
 				action = ActionBase [stateStack [stackTop]];
@@ -602,19 +602,19 @@ public class Parser : TranslationContext
 				 base.Arithmetic.EmitReDimPreserve (valueStack[reduceTop-3]);
 								 break;					}
 					case 148:
-						{ modifiers = OpFlagPointer;
+						{ modifiers = TokenPreserve;
 								 break;					}
 					case 149:
-						{ modifiers = OpFlagNone;
+						{ modifiers = TokenDim;
 								 break;					}
 					case 151:
-						{ modifiers = OpFlagRef;
+						{ modifiers = TokenPublic;
 								 break;					}
 					case 152:
-						{ modifiers = OpFlagRef | OpFlagWide;
+						{ modifiers = TokenPublic | TokenDefault;
 								 break;					}
 					case 153:
-						{ modifiers = OpFlagQuote;
+						{ modifiers = TokenPrivate;
 								 break;					}
 					case 154:
 						{ base.Arithmetic.EmitConst ((string) valueStack[reduceTop - 2].Text);
@@ -807,18 +807,18 @@ public class Parser : TranslationContext
 						{ declaring = false;
 								 break;					}
 					case 262:
-						{ base.Arithmetic.EmitPropertyAccess ((string) valueStack[reduceTop].Text, OpFlagSigned, modifiers);
+						{ base.Arithmetic.EmitPropertyAccess ((string) valueStack[reduceTop].Text, TokenGet, modifiers);
 						 modifiers = 0;
 								 break;					}
 					case 264:
-						{ base.Arithmetic.EmitPropertyAccess ((string) valueStack[reduceTop].Text, OpFlagTyped, modifiers);
+						{ base.Arithmetic.EmitPropertyAccess ((string) valueStack[reduceTop].Text, TokenLet, modifiers);
 						 modifiers = 0;
 								 break;					}
 					case 265:
 						{ declaring = false;
 								 break;					}
 					case 267:
-						{ base.Arithmetic.EmitPropertyAccess ((string) valueStack[reduceTop].Text, OpFlagIndex, modifiers);
+						{ base.Arithmetic.EmitPropertyAccess ((string) valueStack[reduceTop].Text, TokenSet, modifiers);
 						 modifiers = 0;
 								 break;					}
 					case 268:

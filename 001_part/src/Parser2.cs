@@ -14,82 +14,82 @@ public class Parser2: ParserBase
     public static int[] RuleLengthTable;
     public static int[] CheckTable;
     public static int[] DefaultActionTable;
-    public static int ParseConstant01;
-    public static int ParseConstant02;
-    public static int ParseConstant03;
-    public static int ParseConstant04;
-    public static int ParseConstant05;
-    public static int ParseConstant06;
-    public static int ParseConstant07;
-    public static int ParseConstant08;
-    public static int ParseConstant09;
-    public static int ParseConstant10;
-    public static int ParseConstant11;
-    public static int ParseConstant12;
-    public static int ParseConstant13;
-    public static int ParseConstant14;
-    public static int ParseConstant15;
-    public static int ParseConstant16;
-    public static int ParseConstant17;
-    public static int ParseConstant18;
-    public static int ParseConstant19;
-    public static int ParseConstant20;
-    public static int ParseConstant21;
-    public static int ParseConstant22;
-    public static int ParseConstant23;
-    public static int ParseConstant24;
-    public static int ParseConstant25;
-    public static int ParseConstant26;
-    public static int ParseConstant27;
-    public static int ParseConstant28;
-    public static int ParseConstant29;
-    public static int ParseConstant30;
-    public static int ParseConstant31;
-    public static int ParseConstant32;
-    public static int ParseConstant33;
-    public static int ParseConstant34;
-    public static int ParseConstant35;
-    public static int ParseConstant36;
-    public static int ParseConstant37;
-    public static int ParseConstant38;
-    public static int ParseConstant39;
-    public static int ParseConstant40;
-    public static int ParseConstant41;
-    public static int ParseConstant42;
-    public static int ParseConstant43;
-    public static int ParseConstant44;
-    public static int ParseConstant45;
-    public static int ParseConstant46;
-    public static int ParseConstant47;
-    public static int ParseConstant48;
-    public static int ParseConstant49;
-    public static int ParseConstant50;
-    public static int ParseConstant51;
-    public static int ParseConstant52;
-    public static int ParseConstant53;
-    public static int ParseConstant54;
-    public static int ParseConstant55;
-    public static int ParseConstant56;
-    public static int ParseConstant57;
-    public static int ParseConstant58;
-    public static int ParseConstant59;
-    public static int ParseConstant60;
-    public static int ParseConstant61;
-    public static int ParseConstant62;
-    public static int ParseConstant63;
-    public static int ParseConstant64;
-    public static int ParseConstant65;
-    public static int ParseConstant66;
-    public static int ParseConstant67;
-    public static int ParseConstant68;
-    public static int ParseConstant69;
-    public static int ParseConstant70;
-    public static int ParseConstant71;
-    public static int ParseConstant72;
-    public static int ParseConstant73;
-    public static int ParseConstant74;
+    public static int TokenAnd;
+    public static int TokenByref;
+    public static int TokenByval;
+    public static int TokenCall;
+    public static int TokenCase;
+    public static int TokenConst;
+    public static int TokenDim;
+    public static int TokenDo;
+    public static int TokenEach;
+    public static int TokenElse;
+    public static int TokenElseif;
+    public static int TokenEq;
+    public static int TokenEqv;
+    public static int TokenExit;
+    public static int TokenFor;
+    public static int TokenFunction;
+    public static int TokenGe;
+    public static int TokenGoto;
+    public static int TokenMarker;
+    public static int TokenIf;
+    public static int TokenImp;
+    public static int TokenIn;
+    public static int TokenIs;
+    public static int TokenLe;
+    public static int TokenLoop;
+    public static int TokenMod;
+    public static int TokenNe;
+    public static int TokenNext;
+    public static int TokenNot;
+    public static int TokenOn;
+    public static int TokenOption;
+    public static int TokenOr;
+    public static int TokenPreserve;
+    public static int TokenPrivate;
+    public static int TokenPublic;
+    public static int TokenRandomize;
+    public static int TokenRedim;
+    public static int TokenRem;
+    public static int TokenResume;
+    public static int TokenSelect;
+    public static int TokenSet;
+    public static int TokenStep;
+    public static int TokenSub;
+    public static int TokenThen;
+    public static int TokenTo;
+    public static int TokenUntil;
+    public static int TokenWend;
+    public static int TokenWhile;
+    public static int TokenXor;
+    public static int TokenIdent;
+    public static int TokenNumber;
+    public static int TokenTrue;
+    public static int TokenFalse;
+    public static int TokenNothing;
+    public static int TokenNull;
+    public static int TokenEmpty;
+    public static int TokenString;
+    public static int TokenClass;
+    public static int TokenNew;
+    public static int TokenWith;
+    public static int TokenGet;
+    public static int TokenLet;
+    public static int TokenProperty;
+    public static int TokenWithdot;
+    public static int TokenDefault;
+    public static int TokenReserved;
+    public static int TokenDate;
+    public static int TokenEnd;
+    public static int TokenErase;
+    public static int TokenExplicit;
+    public static int ErrorToken;
+    public static int RuleCount;
+    public static int TableLength;
+    public static int StackSize;
     public static int ParseConstant75;
-    public static int ParseConstant76;
+    public static int ShiftBoundary;
     public static int ParseConstant77;
     public static int ParseConstant78;
     public static int ParseConstant79;
@@ -132,17 +132,17 @@ public class Parser2: ParserBase
         int i, yym, yyxp, token;
         int yystate = 0, modifiers = 0;
         bool inProcedure = false;
-        // ParseConstant74 is both the depth limit of the state stack and the length of the value
+        // StackSize is both the depth limit of the state stack and the length of the value
         // stack, and the overflow check below depends on both being equal.
-        int[] yystatestack = new int[ParseConstant74];
-        ExprState[] yyvaluestack = new ExprState[ParseConstant74];
+        int[] yystatestack = new int[StackSize];
+        ExprState[] yyvaluestack = new ExprState[StackSize];
         for (; ; )
         {
             try
             {
-                // yyj is the index of the top state. Pushing one past ParseConstant74 - 1 would
+                // yyj is the index of the top state. Pushing one past StackSize - 1 would
                 // run off the array, so the parse stops with result 1 instead.
-                if (++yyj > ParseConstant74 - 1)
+                if (++yyj > StackSize - 1)
                 {
                     Report("pcyacc internal stack overflow", "", scanner);
                     return 1;
@@ -164,9 +164,9 @@ public class Parser2: ParserBase
                 while (readNext)
                 {
                     readNext = false;
-                    // When a row base exceeds ParseConstant76 the state has a shift or reduce row
+                    // When a row base exceeds ShiftBoundary the state has a shift or reduce row
                     // to look up. Otherwise it goes straight to the default action.
-                    if ((yyn = RowBaseTable[yystate]) > ParseConstant76)
+                    if ((yyn = RowBaseTable[yystate]) > ShiftBoundary)
                     {
                         // A lookahead of -1 means that no token is being held. A negative token
                         // from the scanner is turned into 0, and 0 stands for end of input.
@@ -179,7 +179,7 @@ public class Parser2: ParserBase
                         // Packed row lookup: the entry at base + token counts only if CheckTable
                         // confirms it belongs to this token. Note that yyn is overwritten with the
                         // target state inside the condition.
-                        if ((yyn += lookahead) >= 0 && yyn < ParseConstant73 &&
+                        if ((yyn += lookahead) >= 0 && yyn < TableLength &&
                             CheckTable[yyn = NextTable[yyn]] == lookahead)
                         {
                             // On a shift the token is used up, and the scanner's value for it
@@ -238,13 +238,13 @@ public class Parser2: ParserBase
                             case 0:
                                 errorCount++;
                                 errorFlag = 3;
-                                // Pops states until one can shift the error token ParseConstant71.
+                                // Pops states until one can shift the error token ErrorToken.
                                 // If the stack empties first, there is no recovery and the parse
                                 // returns 1.
                                 while (yyj >= 0)
                                 {
-                                    if ((yyn = RowBaseTable[yystatestack[yyj]] + ParseConstant71) >= 0 &&
-                                        yyn < ParseConstant73 && CheckTable[NextTable[yyn]] == ParseConstant71)
+                                    if ((yyn = RowBaseTable[yystatestack[yyj]] + ErrorToken) >= 0 &&
+                                        yyn < TableLength && CheckTable[NextTable[yyn]] == ErrorToken)
                                     {
                                         yystate = NextTable[yyn];
                                         shifted = true;
@@ -264,8 +264,8 @@ public class Parser2: ParserBase
                                 errorFlag = 3;
                                 while (yyj >= 0)
                                 {
-                                    if ((yyn = RowBaseTable[yystatestack[yyj]] + ParseConstant71) >= 0 &&
-                                        yyn < ParseConstant73 && CheckTable[NextTable[yyn]] == ParseConstant71)
+                                    if ((yyn = RowBaseTable[yystatestack[yyj]] + ErrorToken) >= 0 &&
+                                        yyn < TableLength && CheckTable[NextTable[yyn]] == ErrorToken)
                                     {
                                         yystate = NextTable[yyn];
                                         shifted = true;
@@ -316,7 +316,7 @@ public class Parser2: ParserBase
                 // Goto lookup for the reduced left-hand symbol. Goto rows are marked in CheckTable
                 // by the negative symbol number. On a mismatch the default goto stored at the
                 // symbol's base is used.
-                if ((i = GotoBaseTable[yyn] + yystatestack[yyj] + 1) >= ParseConstant73 ||
+                if ((i = GotoBaseTable[yyn] + yystatestack[yyj] + 1) >= TableLength ||
                     CheckTable[yystate = NextTable[i]] != -yyn)
                 {
                     yystate = NextTable[GotoBaseTable[yyn]];
@@ -654,21 +654,21 @@ public class Parser2: ParserBase
                     // declaration or procedure header uses them. Rules 20, 21, 218, 230 and the
                     // property rules clear it afterwards.
                     case 148:
-                        modifiers = ParseConstant33;
+                        modifiers = TokenPreserve;
                         break;
                     case 149:
-                        modifiers = ParseConstant07;
+                        modifiers = TokenDim;
                         break;
                     case 151:
-                        modifiers = ParseConstant35;
+                        modifiers = TokenPublic;
                         break;
-                    // The modifier flags are combined as bits, so ParseConstant35 and
-                    // ParseConstant65 must not share any set bit.
+                    // The modifier flags are combined as bits, so TokenPublic and
+                    // TokenDefault must not share any set bit.
                     case 152:
-                        modifiers = ParseConstant35 | ParseConstant65;
+                        modifiers = TokenPublic | TokenDefault;
                         break;
                     case 153:
-                        modifiers = ParseConstant34;
+                        modifiers = TokenPrivate;
                         break;
                     case 154:
                         Declarations.EmitConstant(yyvaluestack[zv - 2].Text);
@@ -865,22 +865,22 @@ public class Parser2: ParserBase
                     case 261:
                         inProcedure = false;
                         break;
-                    // Property access kinds are told apart by ParseConstant61, ParseConstant62 and
-                    // ParseConstant41. Each header then clears modifiers so they do not carry over
+                    // Property access kinds are told apart by TokenGet, TokenLet and
+                    // TokenSet. Each header then clears modifiers so they do not carry over
                     // to the next declaration.
                     case 262:
-                        Declarations.EmitPropertyAccess(yyvaluestack[zv].Text, ParseConstant61, modifiers);
+                        Declarations.EmitPropertyAccess(yyvaluestack[zv].Text, TokenGet, modifiers);
                         modifiers = 0;
                         break;
                     case 264:
-                        Declarations.EmitPropertyAccess(yyvaluestack[zv].Text, ParseConstant62, modifiers);
+                        Declarations.EmitPropertyAccess(yyvaluestack[zv].Text, TokenLet, modifiers);
                         modifiers = 0;
                         break;
                     case 265:
                         inProcedure = false;
                         break;
                     case 267:
-                        Declarations.EmitPropertyAccess(yyvaluestack[zv].Text, ParseConstant41, modifiers);
+                        Declarations.EmitPropertyAccess(yyvaluestack[zv].Text, TokenSet, modifiers);
                         modifiers = 0;
                         break;
                     case 268:

@@ -32,16 +32,16 @@ public class Scanner : CodeLexer
 		"zz_j_s_p_h_t_m_l_marker"};
 
     private int[] keywordTokens = {
-			Parser2.ParseConstant01, Parser2.ParseConstant02, Parser2.ParseConstant03, Parser2.ParseConstant04, Parser2.ParseConstant05, Parser2.ParseConstant58,	
-			Parser2.ParseConstant06, Parser2.ParseConstant07, Parser2.ParseConstant08, Parser2.ParseConstant09, Parser2.ParseConstant10, Parser2.ParseConstant11, 
-			Parser2.ParseConstant56, Parser2.ParseConstant68, Parser2.ParseConstant13, Parser2.ParseConstant69, Parser2.ParseConstant14, Parser2.ParseConstant70, 
-			Parser2.ParseConstant53, Parser2.ParseConstant15, Parser2.ParseConstant16, Parser2.ParseConstant61, Parser2.ParseConstant18, Parser2.ParseConstant20,
-			Parser2.ParseConstant21, Parser2.ParseConstant22, Parser2.ParseConstant23, Parser2.ParseConstant62, Parser2.ParseConstant25, Parser2.ParseConstant26, 
-			Parser2.ParseConstant59, Parser2.ParseConstant28, Parser2.ParseConstant29, Parser2.ParseConstant54, Parser2.ParseConstant55, Parser2.ParseConstant30, 
-			Parser2.ParseConstant31, Parser2.ParseConstant32, Parser2.ParseConstant33, Parser2.ParseConstant34, Parser2.ParseConstant63, Parser2.ParseConstant35,
-			Parser2.ParseConstant36, Parser2.ParseConstant37, Parser2.ParseConstant38, Parser2.ParseConstant39, Parser2.ParseConstant40, Parser2.ParseConstant41,
-			Parser2.ParseConstant42, Parser2.ParseConstant43, Parser2.ParseConstant44, Parser2.ParseConstant45, Parser2.ParseConstant52, 
-			Parser2.ParseConstant46, Parser2.ParseConstant47, Parser2.ParseConstant48, Parser2.ParseConstant60, Parser2.ParseConstant49, Parser2.ParseConstant19
+			Parser2.TokenAnd, Parser2.TokenByref, Parser2.TokenByval, Parser2.TokenCall, Parser2.TokenCase, Parser2.TokenClass,	
+			Parser2.TokenConst, Parser2.TokenDim, Parser2.TokenDo, Parser2.TokenEach, Parser2.TokenElse, Parser2.TokenElseif, 
+			Parser2.TokenEmpty, Parser2.TokenEnd, Parser2.TokenEqv, Parser2.TokenErase, Parser2.TokenExit, Parser2.TokenExplicit, 
+			Parser2.TokenFalse, Parser2.TokenFor, Parser2.TokenFunction, Parser2.TokenGet, Parser2.TokenGoto, Parser2.TokenIf,
+			Parser2.TokenImp, Parser2.TokenIn, Parser2.TokenIs, Parser2.TokenLet, Parser2.TokenLoop, Parser2.TokenMod, 
+			Parser2.TokenNew, Parser2.TokenNext, Parser2.TokenNot, Parser2.TokenNothing, Parser2.TokenNull, Parser2.TokenOn, 
+			Parser2.TokenOption, Parser2.TokenOr, Parser2.TokenPreserve, Parser2.TokenPrivate, Parser2.TokenProperty, Parser2.TokenPublic,
+			Parser2.TokenRandomize, Parser2.TokenRedim, Parser2.TokenRem, Parser2.TokenResume, Parser2.TokenSelect, Parser2.TokenSet,
+			Parser2.TokenStep, Parser2.TokenSub, Parser2.TokenThen, Parser2.TokenTo, Parser2.TokenTrue, 
+			Parser2.TokenUntil, Parser2.TokenWend, Parser2.TokenWhile, Parser2.TokenWith, Parser2.TokenXor, Parser2.TokenMarker
     };
 
 	// variables 
@@ -196,7 +196,7 @@ Read the next token from the input stream.
 		lineContinued = false;
 
 		lastToken = ReadNextToken();
-		if (lastToken == Parser2.ParseConstant38)
+		if (lastToken == Parser2.TokenRem)
 		{			
 			// For a comment token the rest of the line is its value, and that line is counted
 			// here.
@@ -266,7 +266,7 @@ Read the next token from the input stream.
 			{
 				string s1 = SliceFrom(start).Trim();
 				parser.RootValue.Text = s1;
-				return Parser2.ParseConstant67;
+				return Parser2.TokenDate;
 			}
 		}
 		
@@ -281,7 +281,7 @@ Read the next token from the input stream.
 				Unread();
 			}
 			parser.RootValue.Text = SliceFrom(start);
-			return Parser2.ParseConstant50;
+			return Parser2.TokenIdent;
 		}
 
 		if (IsLetter(ch))
@@ -297,22 +297,22 @@ Read the next token from the input stream.
 			}
 			// A word right after a member dot is always an identifier, even if it spells a
 			// keyword, as in ".End" or "x.Next".
-			if (lastToken == '.' || lastToken == Parser2.ParseConstant64)
+			if (lastToken == '.' || lastToken == Parser2.TokenWithdot)
 			{
-				return Parser2.ParseConstant50;
+				return Parser2.TokenIdent;
 			}
-            // ParseConstant35 is the token for "public". After it, "default" is a modifier only
-            // when Sub, Function or Property follows; otherwise it is a plain identifier.
-            if (lastToken == Parser2.ParseConstant35 && parser.RootValue.Text.ToLower().Equals("default"))
+            // After "public", "default" is a modifier only when Sub, Function or Property
+            // follows; otherwise it is a plain identifier.
+            if (lastToken == Parser2.TokenPublic && parser.RootValue.Text.ToLower().Equals("default"))
             {
                 string subType = PeekToken();
                 if (IsProcedureKeyword(subType))
                 {
-                    return Parser2.ParseConstant65;
+                    return Parser2.TokenDefault;
                 }
                 else
                 {
-                    return Parser2.ParseConstant50;
+                    return Parser2.TokenIdent;
                 }
             }
             
@@ -367,7 +367,7 @@ Read the next token from the input stream.
 				parser.RootValue.Text = parser.RootValue.Text + "0";
 			}
 			
-			return Parser2.ParseConstant51;
+			return Parser2.TokenNumber;
 		}
 
 		if (ch == '.')
@@ -383,16 +383,16 @@ Read the next token from the input stream.
 				parser.RootValue.Text = ReadNumericLiteral();
 				parser.RootValue.Kind = MemberFlags.Double;
 				parser.RootValue.IsComplete = true;
-				return Parser2.ParseConstant51;
+				return Parser2.TokenNumber;
 			}
 
 			Unread();
 			// The dot starts a leading-dot access when it opens a statement, follows a comment or
 			// has whitespace before it. PeekAt(position - 2) is the character before the dot.
-			if (lastToken == Parser2.ParseConstant38 || lastToken == '\n' || lastToken == ':' ||
+			if (lastToken == Parser2.TokenRem || lastToken == '\n' || lastToken == ':' ||
 				Char.IsWhiteSpace(PeekAt(position - 2)))
 			{
-				return Parser2.ParseConstant64;
+				return Parser2.TokenWithdot;
 			}
 
 			// After ')' or an identifier the dot is an ordinary member access; after any other
@@ -402,9 +402,9 @@ Read the next token from the input stream.
 				return '.';
 			}
 
-			if (lastToken != Parser2.ParseConstant50)   // case last token is not identifier
+			if (lastToken != Parser2.TokenIdent)   // case last token is not identifier
 			{
-				return Parser2.ParseConstant64;
+				return Parser2.TokenWithdot;
 			}
 
 			return '.';
@@ -435,7 +435,7 @@ Read the next token from the input stream.
 					parser.RootValue.Text = i.ToString();
 					parser.RootValue.Kind = MemberFlags.Int32;
 					parser.RootValue.IsComplete = true;
-					return Parser2.ParseConstant51;
+					return Parser2.TokenNumber;
 				}
 			}
 			else if (ch  == 'H' || ch  == 'h')
@@ -453,7 +453,7 @@ Read the next token from the input stream.
 					parser.RootValue.Text = "0x" + ReadHexNumber();
 					parser.RootValue.Kind = MemberFlags.Int32;
 					parser.RootValue.IsComplete = true;
-					return Parser2.ParseConstant51;
+					return Parser2.TokenNumber;
 				}
 			}
 			else
@@ -466,7 +466,7 @@ Read the next token from the input stream.
 		
 		if (ch == '\'')
 		{
-			return Parser2.ParseConstant38;
+			return Parser2.TokenRem;
 		}
 
 		
@@ -475,7 +475,7 @@ Read the next token from the input stream.
 			char char1 = ReadChar();
 			if (char1 == '/')
 			{
-				return Parser2.ParseConstant38;
+				return Parser2.TokenRem;
 			}
 			else
 			{
@@ -491,7 +491,7 @@ Read the next token from the input stream.
 			parser.RootValue.Text = ConvertStringLiteral(ReadSymbol());
 			parser.RootValue.Kind = MemberFlags.String;
 			parser.RootValue.IsComplete = true;
-			return Parser2.ParseConstant57;
+			return Parser2.TokenString;
 		}
 
 				
@@ -506,11 +506,11 @@ Read the next token from the input stream.
 			ch = ReadChar();	//look ahead
 			if (ch == '>')
 			{
-				return Parser2.ParseConstant27;
+				return Parser2.TokenNe;
 			}
 			else if (ch == '=')
 			{
-				return Parser2.ParseConstant24;
+				return Parser2.TokenLe;
 			}
 			else
 			{
@@ -526,11 +526,11 @@ Read the next token from the input stream.
 			ch = ReadChar();	//look ahead
 			if (ch == '=')
 			{
-				return Parser2.ParseConstant17;
+				return Parser2.TokenGe;
 			}
 			else if (ch == '<')
 			{
-				return Parser2.ParseConstant27;
+				return Parser2.TokenNe;
 			}
 			else
 			{
@@ -546,11 +546,11 @@ Read the next token from the input stream.
 			ch = ReadChar();	//look ahead
 			if (ch == '>')
 			{
-				return Parser2.ParseConstant17;
+				return Parser2.TokenGe;
 			}
 			else if (ch == '<')
 			{
-				return Parser2.ParseConstant24;
+				return Parser2.TokenLe;
 			}
 			else
 			{
@@ -558,7 +558,7 @@ Read the next token from the input stream.
 				// An '=' that opens a statement gets its own token, separate from the '=' used for
 				// assignment or comparison.
 				if( lastToken == '\n' || lastToken == 0 )
-					return Parser2.ParseConstant12;
+					return Parser2.TokenEq;
 				return char1;
 			}		
 		}
@@ -698,7 +698,7 @@ Read the next token from the input stream.
 		{
 			return keywordTokens[index];
 		}
-		return Parser2.ParseConstant50;
+		return Parser2.TokenIdent;
 	}
 
 	/*

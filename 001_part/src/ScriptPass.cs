@@ -7,14 +7,14 @@ using System.Collections;
 /// </summary>
 public class ScriptPass : ParserBase {
     public static int[] SpecialTable, TargetTable, ActionBase, GotoBase, RuleSymbols, RuleLengths, CheckTable, DefaultActions;
-    public static int SymbolCodeI, SymbolCodeJ, SymbolCodeK, SymbolCodeL, SymbolCodeBg, SymbolCodeN, SymbolCodeO, SymbolCodeP, SymbolCodeQ, SymbolCodeR,
-        SymbolCodeS, SymbolCodeT, SymbolCodeU, SymbolCodeV, SymbolCodeW, SymbolCodeX, SymbolCodeY, SymbolCodeAB, SymbolCodeBB, SymbolCodeCB,
-        SymbolCodeDB, SymbolCodeEB, SymbolCodeFB, ExpressionHelper, SymbolCodeHB, SymbolCodeIB, SymbolCodeJB, SymbolCodeKB, SymbolCodeLB, SymbolCodeMB,
-        SymbolCodeNB, SymbolCodeOB, SymbolCodePB, SymbolCodeQB, SymbolCodeRB, SymbolCodeSB, SymbolCodeTB, Messages, SymbolCodeVB, SymbolCodeWB,
-        SymbolCodeXB, SymbolCodeYB, SymbolCodeAC, SymbolCodeBC, SymbolCodeCC, SymbolCodeDC, SymbolCodeEC, SymbolCodeFC, SymbolCodeGC, SymbolCodeHC,
-        SymbolCodeIC, SymbolCodeJC, ResultKind, SymbolCodeLC, SymbolCodeMC, SymbolCodeNC, SymbolCodeOC, SymbolCodePC, SymbolCodeQC, SymbolCodeRC,
-        SymbolCodeSC, SymbolCodeTC, SymbolCodeUC, SymbolCodeVC, SymbolCodeWC, SymbolCodeXC, SymbolCodeYC, SymbolCodeAD, SymbolCodeBD, SymbolCodeCD,
-        ErrorToken, SymbolCodeED, TableSize, StackDepth, SymbolCodeHD, ShiftLimit, SymbolCodeJD, SymbolCodeKD, SymbolCodeLD, SymbolCodeMD,
+    public static int TokenAnd, TokenByref, TokenByval, TokenCall, TokenCase, TokenConst, TokenDim, TokenDo, TokenEach, TokenElse,
+        TokenElseif, TokenEq, TokenEqv, TokenExit, TokenFor, TokenFunction, TokenGe, TokenGoto, TokenMarker, TokenIf,
+        TokenImp, TokenIn, TokenIs, TokenLe, TokenLoop, TokenMod, TokenNe, TokenNext, TokenNot, TokenOn,
+        TokenOption, TokenOr, TokenPreserve, TokenPrivate, TokenPublic, TokenRandomize, TokenRedim, TokenRem, TokenResume, TokenSelect,
+        TokenSet, TokenStep, TokenSub, TokenThen, TokenTo, TokenUntil, TokenWend, TokenWhile, TokenXor, TokenIdent,
+        TokenNumber, TokenTrue, TokenFalse, TokenNothing, TokenNull, TokenEmpty, TokenString, TokenClass, TokenNew, TokenWith,
+        TokenGet, TokenLet, TokenProperty, TokenWithdot, TokenDefault, TokenReserved, TokenDate, TokenEnd, TokenErase, TokenExplicit,
+        ErrorToken, RuleCount, TableSize, StackDepth, SymbolCodeHD, ShiftLimit, SymbolCodeJD, SymbolCodeKD, SymbolCodeLD, SymbolCodeMD,
         SymbolCodeND, SymbolCodeOD;
     /// <summary>
     /// The value -1 means no lookahead token has been read yet, and 0 means end of input.
@@ -435,13 +435,13 @@ public class ScriptPass : ParserBase {
                     Declarations.EmitEndBlock();
                     break;
                 case 263:
-                    Declarations.EmitPropertyAccess(values[topValue].Text, Parser2.ParseConstant61);
+                    Declarations.EmitPropertyAccess(values[topValue].Text, Parser2.TokenGet);
                     break;
                 case 265:
-                    Declarations.EmitPropertyAccess(values[topValue].Text, Parser2.ParseConstant62);
+                    Declarations.EmitPropertyAccess(values[topValue].Text, Parser2.TokenLet);
                     break;
                 case 268:
-                    Declarations.EmitPropertyAccess(values[topValue].Text, Parser2.ParseConstant41);
+                    Declarations.EmitPropertyAccess(values[topValue].Text, Parser2.TokenSet);
                     break;
                 case 264:
                 case 267:

@@ -26,7 +26,7 @@ public class StatementConverter
 	/// <param name="inExpr"></param>
 	public void EmitVariable(ExprState inExpr)
 	{
-		if( (int)inExpr.Kind == Parser.SymbolCodeVC )
+		if( (int)inExpr.Kind == Parser.TokenWithdot )
 		{
 			// The with-object of the innermost With block is on top of the stack; the emitted text
 			// is just "." so the generated With statement supplies the object, while its type
@@ -732,7 +732,7 @@ public class StatementConverter
 	{
 		ExprState q = new ExprState();
 		q.Text = ".";
-		q.Kind = (MemberFlags) Parser.SymbolCodeVC;
+		q.Kind = (MemberFlags) Parser.TokenWithdot;
 		return q;
 	}
 
@@ -1425,7 +1425,7 @@ public class StatementConverter
 
 	public void EmitObjectExpression( ExprState inExpr )
 	{
-		if( (int)inExpr.Kind == Parser.SymbolCodeVC )
+		if( (int)inExpr.Kind == Parser.TokenWithdot )
 		{
 			// Same as in EmitVariable, but with empty text, because the generated member access
 			// will start with its own "." after the With object.

@@ -29,7 +29,7 @@ public class StatementEmitter
         // The "." placeholder made by CreateDotReference stands for the object of the innermost
         // With block. Its type is taken from the top of the With stack, and only "." is pushed,
         // because the member access that follows supplies the rest.
-        if ((int)Expression.Kind == Parser2.ParseConstant64)
+        if ((int)Expression.Kind == Parser2.TokenWithdot)
         {
             ValueNode WithElement = (ValueNode)EndWith.Peek();
             Converter.CurrentFrame.AddText(".", WithElement.GetTypeInfo());
@@ -109,7 +109,7 @@ public class StatementEmitter
     {
         // Inside a With block a leading dot resolves to the full text and type of the With object,
         // so .Name becomes obj.Name.
-        if ((int)Expression.Kind == Parser2.ParseConstant64)
+        if ((int)Expression.Kind == Parser2.TokenWithdot)
         {
             ValueNode WithElement = (ValueNode)EndWith.Peek();
             Converter.CurrentFrame.AddText(WithElement.GetText(), WithElement.GetTypeInfo());
@@ -244,7 +244,7 @@ public class StatementEmitter
     {
         ExprState Expression = new ExprState();
         Expression.Text = ".";
-        Expression.Kind = (MemberFlags)Parser2.ParseConstant64;
+        Expression.Kind = (MemberFlags)Parser2.TokenWithdot;
         return Expression;
     }
 

@@ -41,7 +41,7 @@ public class StatementWriter {
     /// </summary>
     public void EmitDeclaration(int scope, string name) {
         SymbolNode symbol = converter.Symbols.Lookup(name);
-        if (scope == Parser2.ParseConstant07 && symbol != null && converter.BodyWriter.TryAddToSection(symbol)) {
+        if (scope == Parser2.TokenDim && symbol != null && converter.BodyWriter.TryAddToSection(symbol)) {
             return;
         }
         string text = null;
@@ -61,13 +61,13 @@ public class StatementWriter {
     /// scopes get none.
     /// </summary>
     private string GetAccessModifier(int scope) {
-        if (scope == Parser2.ParseConstant07) {
+        if (scope == Parser2.TokenDim) {
             return "";
         }
-        if (scope == Parser2.ParseConstant35) {
+        if (scope == Parser2.TokenPublic) {
             return "public ";
         }
-        if (scope == Parser2.ParseConstant34) {
+        if (scope == Parser2.TokenPrivate) {
             return "private ";
         }
         return "";
@@ -239,9 +239,9 @@ public class StatementWriter {
         // is promoted to public, and a class whose current scope is closed records this symbol as
         // its owner.
         if (access != 0) {
-            if (access != Parser2.ParseConstant34) {
-                symbol.ScopeLevel = Parser2.ParseConstant35;
-                if (access != Parser2.ParseConstant35) {
+            if (access != Parser2.TokenPrivate) {
+                symbol.ScopeLevel = Parser2.TokenPublic;
+                if (access != Parser2.TokenPublic) {
                     SymbolNode current = converter.Symbols.CurrentScope;
                     if (current != null && current.Kind == SymbolTable.KindClosed) {
                         current.OwningScope = symbol;
@@ -330,15 +330,15 @@ public class StatementWriter {
         SymbolNode target = null;
         // The write-accessor kind picks WriteAccessor, the read kind picks ReadAccessor, and any
         // other kind picks SecondAccessor.
-        target = ((kind == Parser2.ParseConstant62) ? accessors.WriteAccessor : ((kind != Parser2.ParseConstant61) ? accessors.SecondAccessor : accessors.ReadAccessor));
+        target = ((kind == Parser2.TokenLet) ? accessors.WriteAccessor : ((kind != Parser2.TokenGet) ? accessors.SecondAccessor : accessors.ReadAccessor));
         if (target == null) {
             converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_Property", new object[] { name }));
             return;
         }
         if (access != 0) {
-            if (access != Parser2.ParseConstant34) {
-                symbol.ScopeLevel = Parser2.ParseConstant35;
-                if (access != Parser2.ParseConstant35) {
+            if (access != Parser2.TokenPrivate) {
+                symbol.ScopeLevel = Parser2.TokenPublic;
+                if (access != Parser2.TokenPublic) {
                     SymbolNode current = converter.Symbols.CurrentScope;
                     if (current != null && current.Kind == SymbolTable.KindClosed) {
                         current.OwningScope = symbol;
@@ -559,7 +559,7 @@ public class StatementWriter {
         }
         PropertyAccessors accessors = symbol.Context;
         SymbolNode target = null;
-        target = ((kind == Parser2.ParseConstant62) ? accessors.WriteAccessor : ((kind != Parser2.ParseConstant61) ? accessors.SecondAccessor : accessors.ReadAccessor));
+        target = ((kind == Parser2.TokenLet) ? accessors.WriteAccessor : ((kind != Parser2.TokenGet) ? accessors.SecondAccessor : accessors.ReadAccessor));
         if (target == null) {
             converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_PropertySet", new object[] { name }));
         }
@@ -580,14 +580,14 @@ public class StatementWriter {
         PropertyAccessors accessors = symbol.Context;
         SymbolNode target = null;
         SymbolNode valueParam = null;
-        if (kind == Parser2.ParseConstant62) {
+        if (kind == Parser2.TokenLet) {
             target = accessors.WriteAccessor;
             if (target.Entries.Count > 0) {
                 valueParam = (SymbolNode)target.Entries[target.Entries.Count - 1];
                 valueParam.Name = "value";
                 valueParam.ResultType = symbol.ResultType;
             }
-        } else if (kind == Parser2.ParseConstant61) {
+        } else if (kind == Parser2.TokenGet) {
             target = accessors.ReadAccessor;
         } else {
             target = accessors.SecondAccessor;
@@ -683,14 +683,14 @@ public class StatementWriter {
     public void DeclareHiddenVariable(string name) {
         SymbolNode symbol = converter.Symbols.Declare(name);
         symbol.Kind = SymbolTable.KindNone;
-        symbol.ScopeLevel = Parser2.ParseConstant07;
+        symbol.ScopeLevel = Parser2.TokenDim;
         symbol.IsMarked = true;
     }
 
     public void DeclareArrayField(string name) {
         SymbolNode symbol = converter.Symbols.Declare(name);
         symbol.Kind = SymbolTable.KindFrozen;
-        symbol.ScopeLevel = Parser2.ParseConstant07;
+        symbol.ScopeLevel = Parser2.TokenDim;
     }
 
     /// <summary>
@@ -759,10 +759,10 @@ public class StatementWriter {
             accessor.Context = accessors;
             // The read accessor returns a value, so it is pending like a function. The second
             // accessor and the write accessor are void.
-            if (num == Parser2.ParseConstant61) {
+            if (num == Parser2.TokenGet) {
                 accessor.Kind = SymbolTable.KindPending;
                 accessors.ReadAccessor = accessor;
-            } else if (num == Parser2.ParseConstant41) {
+            } else if (num == Parser2.TokenSet) {
                 accessors.SecondAccessor = accessor;
                 accessor.Kind = SymbolTable.KindVoid;
             } else {

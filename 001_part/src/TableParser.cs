@@ -19,149 +19,149 @@ public class TableParser:TranslationContext
 
     public static int[] DefaultReduce;
 
-    public static int SlotI;
+    public static int TokenAnd;
 
-    public static int SlotJ;
+    public static int TokenByref;
 
-    public static int SlotK;
+    public static int TokenByval;
 
-    public static int SlotL;
+    public static int TokenCall;
 
-    public static int SlotM;
+    public static int TokenCase;
 
-    public static int SlotN;
+    public static int TokenConst;
 
-    public static int SlotO;
+    public static int TokenDim;
 
-    public static int SlotP;
+    public static int TokenDo;
 
-    public static int SlotQ;
+    public static int TokenEach;
 
-    public static int SlotR;
+    public static int TokenElse;
 
-    public static int SlotS;
+    public static int TokenElseif;
 
-    public static int SlotT;
+    public static int TokenEq;
 
-    public static int SlotU;
+    public static int TokenEqv;
 
-    public static int SlotV;
+    public static int TokenExit;
 
-    public static int SlotW;
+    public static int TokenFor;
 
-    public static int SlotX;
+    public static int TokenFunction;
 
-    public static int SlotY;
+    public static int TokenGe;
 
-    public static int SlotAB;
+    public static int TokenGoto;
 
-    public static int SlotBB;
+    public static int TokenMarker;
 
-    public static int SlotCB;
+    public static int TokenIf;
 
-    public static int SlotDB;
+    public static int TokenImp;
 
-    public static int SlotEB;
+    public static int TokenIn;
 
-    public static int SlotFB;
+    public static int TokenIs;
 
-    public static int SlotGB;
+    public static int TokenLe;
 
-    public static int SlotHB;
+    public static int TokenLoop;
 
-    public static int SlotIB;
+    public static int TokenMod;
 
-    public static int SlotJB;
+    public static int TokenNe;
 
-    public static int SlotKB;
+    public static int TokenNext;
 
-    public static int SlotLB;
+    public static int TokenNot;
 
-    public static int SlotMB;
+    public static int TokenOn;
 
-    public static int SlotNB;
+    public static int TokenOption;
 
-    public static int SlotOB;
+    public static int TokenOr;
 
-    public static int SlotPB;
+    public static int TokenPreserve;
 
-    public static int SlotQB;
+    public static int TokenPrivate;
 
-    public static int SlotRB;
+    public static int TokenPublic;
 
-    public static int SlotSB;
+    public static int TokenRandomize;
 
-    public static int SlotTB;
+    public static int TokenRedim;
 
-    public static int Messages;
+    public static int TokenRem;
 
-    public static int SlotVB;
+    public static int TokenResume;
 
-    public static int SlotWB;
+    public static int TokenSelect;
 
-    public static int SlotXB;
+    public static int TokenSet;
 
-    public static int SlotYB;
+    public static int TokenStep;
 
-    public static int SlotAC;
+    public static int TokenSub;
 
-    public static int SlotBC;
+    public static int TokenThen;
 
-    public static int SlotCC;
+    public static int TokenTo;
 
-    public static int SlotDC;
+    public static int TokenUntil;
 
-    public static int SlotEC;
+    public static int TokenWend;
 
-    public static int SlotFC;
+    public static int TokenWhile;
 
-    public static int SlotGC;
+    public static int TokenXor;
 
-    public static int SlotHC;
+    public static int TokenIdent;
 
-    public static int SlotIC;
+    public static int TokenNumber;
 
-    public static int SlotJC;
+    public static int TokenTrue;
 
-    public static int SlotKC;
+    public static int TokenFalse;
 
-    public static int SlotLC;
+    public static int TokenNothing;
 
-    public static int SlotMC;
+    public static int TokenNull;
 
-    public static int SlotNC;
+    public static int TokenEmpty;
 
-    public static int SlotOC;
+    public static int TokenString;
 
-    public static int SlotPC;
+    public static int TokenClass;
 
-    public static int SlotQC;
+    public static int TokenNew;
 
-    public static int SlotRC;
+    public static int TokenWith;
 
-    public static int SlotSC;
+    public static int TokenGet;
 
-    public static int SlotTC;
+    public static int TokenLet;
 
-    public static int SlotUC;
+    public static int TokenProperty;
 
-    public static int SlotVC;
+    public static int TokenWithdot;
 
-    public static int SlotWC;
+    public static int TokenDefault;
 
-    public static int SlotXC;
+    public static int TokenReserved;
 
-    public static int SlotYC;
+    public static int TokenDate;
 
-    public static int SlotAD;
+    public static int TokenEnd;
 
-    public static int SlotBD;
+    public static int TokenErase;
 
-    public static int SlotCD;
+    public static int TokenExplicit;
 
     public static int ErrorToken;
 
-    public static int SlotED;
+    public static int RuleCount;
 
     public static int TableLength;
 
@@ -798,13 +798,13 @@ public class TableParser:TranslationContext
                     byReference = false;
                     break;
                 case 263:
-                    Arithmetic.EmitPropertyAccess(valueStack[top].Text, Parser.OpFlagSigned);
+                    Arithmetic.EmitPropertyAccess(valueStack[top].Text, Parser.TokenGet);
                     break;
                 case 264:
                     CodeContext.Symbols.PopScope();
                     break;
                 case 265:
-                    Arithmetic.EmitPropertyAccess(valueStack[top].Text, Parser.OpFlagTyped);
+                    Arithmetic.EmitPropertyAccess(valueStack[top].Text, Parser.TokenLet);
                     break;
                 case 266:
                     byReference = false;
@@ -813,7 +813,7 @@ public class TableParser:TranslationContext
                     CodeContext.Symbols.PopScope();
                     break;
                 case 268:
-                    Arithmetic.EmitPropertyAccess(valueStack[top].Text, Parser.OpFlagIndex);
+                    Arithmetic.EmitPropertyAccess(valueStack[top].Text, Parser.TokenSet);
                     break;
                 case 269:
                     byReference = false;

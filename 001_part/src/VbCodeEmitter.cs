@@ -28,7 +28,7 @@ public class VbCodeEmitter {
 
 	public void EmitDeclaration (int scope, string name) {
 		SymbolNode sym = converter.Symbols.Lookup (name);
-		if (scope == Parser.OpFlagNone && sym != null && converter.Writer.ForwardToProcedure (sym))
+		if (scope == Parser.TokenDim && sym != null && converter.Writer.ForwardToProcedure (sym))
 			return;
 
 		string str = GetScopeKeyword (scope);
@@ -40,11 +40,11 @@ public class VbCodeEmitter {
 	}
 
 	private string GetScopeKeyword (int scope) {
-		if (scope == Parser.OpFlagNone)
+		if (scope == Parser.TokenDim)
 			return "Dim";
-		if (scope == Parser.OpFlagRef)
+		if (scope == Parser.TokenPublic)
 			return "Public";
-		if (scope == Parser.OpFlagQuote)
+		if (scope == Parser.TokenPrivate)
 			return "Private";
 		return "Dim";
 	}
@@ -432,14 +432,14 @@ public class VbCodeEmitter {
 	public void DeclareVariable (string name) {
 		SymbolNode sym = converter.Symbols.Declare (name);
 		sym.Kind = SymbolTable.KindNone;
-		sym.ScopeLevel = Parser.OpFlagNone;
+		sym.ScopeLevel = Parser.TokenDim;
 		sym.IsMarked = true;
 	}
 
 	public void DeclareArray (string name) {
 		SymbolNode sym = converter.Symbols.Declare (name);
 		sym.Kind = SymbolTable.KindFrozen;
-		sym.ScopeLevel = Parser.OpFlagNone;
+		sym.ScopeLevel = Parser.TokenDim;
 	}
 
 	public void DeclareMe (string name) {
@@ -506,11 +506,11 @@ public class VbCodeEmitter {
 		accessor.Namespace = converter.Source.GetFilePath ();
 		accessor.Context = accessors;
 
-		if (kind == Parser.OpFlagSigned) {
+		if (kind == Parser.TokenGet) {
 			accessor.Kind = SymbolTable.KindPending;
 			accessors.ReadAccessor = accessor;
 		}
-		else if (kind == Parser.OpFlagIndex) {
+		else if (kind == Parser.TokenSet) {
 			accessors.SecondAccessor = accessor;
 			accessor.Kind = SymbolTable.KindVoid;
 		}
@@ -543,9 +543,9 @@ public class VbCodeEmitter {
 	}
 
 	private SymbolNode selectAccessor (PropertyAccessors accessors, int kind) {
-		if (kind == Parser.OpFlagTyped)
+		if (kind == Parser.TokenLet)
 			return accessors.WriteAccessor;
-		if (kind == Parser.OpFlagSigned)
+		if (kind == Parser.TokenGet)
 			return accessors.ReadAccessor;
 		return accessors.SecondAccessor;
 	}
@@ -554,13 +554,13 @@ public class VbCodeEmitter {
 		if (scope == 0)
 			return;
 
-		if (scope == Parser.OpFlagQuote) {
-			sym.ScopeLevel = Parser.OpFlagQuote;
+		if (scope == Parser.TokenPrivate) {
+			sym.ScopeLevel = Parser.TokenPrivate;
 			return;
 		}
 
-		sym.ScopeLevel = Parser.OpFlagRef;
-		if (scope != Parser.OpFlagRef) {
+		sym.ScopeLevel = Parser.TokenPublic;
+		if (scope != Parser.TokenPublic) {
 			SymbolNode owner = converter.Symbols.CurrentScope;
 			if (owner != null && owner.Kind == SymbolTable.KindClosed)
 				owner.OwningScope = sym;

@@ -36,7 +36,7 @@ public class VbLexer : CodeLexer
 	/// </summary>
 	private string[] keywords = new string[] { "and", "byref", "byval", "call", "case", "class", "const", "dim", "do", "each", "else", "elseif", "empty", "end", "eqv", "erase", "exit", "explicit", "false", "for", "function", "get", "goto", "if", "imp", "in", "is", "let", "loop", "mod", "new", "next", "not", "nothing", "null", "on", "option", "or", "preserve", "private", "property", "public", "randomize", "redim", "rem", "resume", "select", "set", "step", "sub", "then", "to", "true", "until", "wend", "while", "with", "xor", "zane_j_s_p_h_t_m_l_yuri" };
 
-	private int[] keywordTokens = new int[] { Parser.StartState, Parser.FinalState, Parser.FirstReduce, Parser.LastReduce, Parser.AcceptState, Parser.SymbolCodePC, Parser.ErrorState, Parser.OpFlagNone, Parser.TokenCount, Parser.NonTerminalCount, Parser.ReduceCount, Parser.ShiftCount, Parser.SymbolCodeNC, Parser.SymbolCodeAD, Parser.SymbolLimit, Parser.SymbolCodeBD, Parser.StateLimit, Parser.SymbolCodeCD, Parser.SymbolCodeKC, Parser.RuleLimit, Parser.ActionLimit, Parser.OpFlagSigned, Parser.SymbolCodeAB, Parser.SymbolCodeCB, Parser.SymbolCodeDB, Parser.SymbolCodeEB, Parser.SymbolCodeFB, Parser.OpFlagTyped, Parser.SymbolCodeHB, Parser.SymbolCodeIB, Parser.SymbolCodeQC, Parser.SymbolCodeKB, Parser.SymbolCodeLB, Parser.SymbolCodeLC, Parser.SymbolCodeMC, Parser.SymbolCodeMB, Parser.SymbolCodeNB, Parser.SymbolCodeOB, Parser.OpFlagPointer, Parser.OpFlagQuote, Parser.SymbolCodeUC, Parser.OpFlagRef, Parser.SymbolCodeSB, Parser.SymbolCodeTB, Parser.SymbolCodeUB, Parser.SymbolCodeVB, Parser.SymbolCodeWB, Parser.OpFlagIndex, Parser.SymbolCodeYB, Parser.SymbolCodeAC, Parser.SymbolCodeBC, Parser.SymbolCodeCC, Parser.SymbolCodeJC, Parser.SymbolCodeDC, Parser.SymbolCodeEC, Parser.SymbolCodeFC, Parser.SymbolCodeRC, Parser.SymbolCodeGC, Parser.SymbolCodeBB };
+	private int[] keywordTokens = new int[] { Parser.TokenAnd, Parser.TokenByref, Parser.TokenByval, Parser.TokenCall, Parser.TokenCase, Parser.TokenClass, Parser.TokenConst, Parser.TokenDim, Parser.TokenDo, Parser.TokenEach, Parser.TokenElse, Parser.TokenElseif, Parser.TokenEmpty, Parser.TokenEnd, Parser.TokenEqv, Parser.TokenErase, Parser.TokenExit, Parser.TokenExplicit, Parser.TokenFalse, Parser.TokenFor, Parser.TokenFunction, Parser.TokenGet, Parser.TokenGoto, Parser.TokenIf, Parser.TokenImp, Parser.TokenIn, Parser.TokenIs, Parser.TokenLet, Parser.TokenLoop, Parser.TokenMod, Parser.TokenNew, Parser.TokenNext, Parser.TokenNot, Parser.TokenNothing, Parser.TokenNull, Parser.TokenOn, Parser.TokenOption, Parser.TokenOr, Parser.TokenPreserve, Parser.TokenPrivate, Parser.TokenProperty, Parser.TokenPublic, Parser.TokenRandomize, Parser.TokenRedim, Parser.TokenRem, Parser.TokenResume, Parser.TokenSelect, Parser.TokenSet, Parser.TokenStep, Parser.TokenSub, Parser.TokenThen, Parser.TokenTo, Parser.TokenTrue, Parser.TokenUntil, Parser.TokenWend, Parser.TokenWhile, Parser.TokenWith, Parser.TokenXor, Parser.TokenMarker };
 
 	private TranslationContext context = null;
 
@@ -175,7 +175,7 @@ public class VbLexer : CodeLexer
 		this.context.RuntimeState.IsComplete = false;
 		this.continued = false;
 		this.lastToken = this.ScanToken();
-		if (this.lastToken == Parser.SymbolCodeUB)
+		if (this.lastToken == Parser.TokenRem)
 		{
 			// For a comment token, the rest of the line is taken as its text, and the line count
 			// goes up by one.
@@ -257,7 +257,7 @@ public class VbLexer : CodeLexer
 			{
 				string dateText = this.SliceFrom(start).Trim();
 				this.context.RuntimeState.Text = dateText;
-				return Parser.SymbolCodeYC;
+				return Parser.TokenDate;
 			}
 		}
 		if (ch == '[')
@@ -270,7 +270,7 @@ public class VbLexer : CodeLexer
 				this.Unread();
 			}
 			this.context.RuntimeState.Text = this.SliceFrom(start);
-			return Parser.SymbolCodeHC;
+			return Parser.TokenIdent;
 		}
 		if (this.IsLetter(ch))
 		{
@@ -284,20 +284,20 @@ public class VbLexer : CodeLexer
 			}
 			// A word right after a member access is always treated as a name, even if it looks
 			// like a keyword.
-			if (this.lastToken == 46 || this.lastToken == Parser.SymbolCodeVC)
+			if (this.lastToken == 46 || this.lastToken == Parser.TokenWithdot)
 			{
-				return Parser.SymbolCodeHC;
+				return Parser.TokenIdent;
 			}
 			// "default" is a keyword only when it comes before sub, function or property;
 			// otherwise it is an ordinary name.
-			if (this.lastToken == Parser.OpFlagRef && this.context.RuntimeState.Text.ToLower().Equals("default"))
+			if (this.lastToken == Parser.TokenPublic && this.context.RuntimeState.Text.ToLower().Equals("default"))
 			{
 				string nextWord = PeekToken();
 				if (this.IsProcedureKeyword(nextWord))
 				{
-					return Parser.OpFlagWide;
+					return Parser.TokenDefault;
 				}
-				return Parser.SymbolCodeHC;
+				return Parser.TokenIdent;
 			}
 			return this.LookupKeywordToken(this.context.RuntimeState.Text);
 		}
@@ -328,7 +328,7 @@ public class VbLexer : CodeLexer
 				this.context.RuntimeState.Kind = MemberFlags.Double;
 			}
 			this.context.RuntimeState.IsComplete = true;
-			return Parser.SymbolCodeIC;
+			return Parser.TokenNumber;
 		}
 		if (ch == '.')
 		{
@@ -340,22 +340,22 @@ public class VbLexer : CodeLexer
 				this.context.RuntimeState.Text = this.ReadNumericLiteral();
 				this.context.RuntimeState.Kind = MemberFlags.Double;
 				this.context.RuntimeState.IsComplete = true;
-				return Parser.SymbolCodeIC;
+				return Parser.TokenNumber;
 			}
 			this.Unread();
 			// A dot at the start of a statement or after whitespace begins a With member access
 			// (VC). After ')' or a name it is a member dot (46).
-			if (this.lastToken == Parser.SymbolCodeUB || this.lastToken == 10 || this.lastToken == 58 || char.IsWhiteSpace(this.PeekAt(position - 2)))
+			if (this.lastToken == Parser.TokenRem || this.lastToken == 10 || this.lastToken == 58 || char.IsWhiteSpace(this.PeekAt(position - 2)))
 			{
-				return Parser.SymbolCodeVC;
+				return Parser.TokenWithdot;
 			}
 			if (this.lastToken == 41)
 			{
 				return 46;
 			}
-			if (this.lastToken != Parser.SymbolCodeHC)
+			if (this.lastToken != Parser.TokenIdent)
 			{
-				return Parser.SymbolCodeVC;
+				return Parser.TokenWithdot;
 			}
 			return 46;
 		}
@@ -379,7 +379,7 @@ public class VbLexer : CodeLexer
 					this.context.RuntimeState.Text = "&O" + this.ReadNumber();
 					this.context.RuntimeState.Kind = MemberFlags.Int32;
 					this.context.RuntimeState.IsComplete = true;
-					return Parser.SymbolCodeIC;
+					return Parser.TokenNumber;
 				}
 			}
 			else if (ch == 'H' || ch == 'h')
@@ -397,7 +397,7 @@ public class VbLexer : CodeLexer
 					this.context.RuntimeState.Text = "&H" + this.ReadHexNumber();
 					this.context.RuntimeState.Kind = MemberFlags.Int32;
 					this.context.RuntimeState.IsComplete = true;
-					return Parser.SymbolCodeIC;
+					return Parser.TokenNumber;
 				}
 			}
 			else
@@ -410,14 +410,14 @@ public class VbLexer : CodeLexer
 		{
 			if (ch == '\'')
 			{
-				return Parser.SymbolCodeUB;
+				return Parser.TokenRem;
 			}
 			if (ch == '/')
 			{
 				char following = this.ReadChar();
 				if (following == '/')
 				{
-					return Parser.SymbolCodeUB;
+					return Parser.TokenRem;
 				}
 				this.Unread();
 				return 47;
@@ -442,7 +442,7 @@ public class VbLexer : CodeLexer
 						this.context.RuntimeState.Text = head + "\" & \"" + tail;
 					}
 				}
-				return Parser.SymbolCodeOC;
+				return Parser.TokenString;
 			}
 			if (ch == '?')
 			{
@@ -456,11 +456,11 @@ public class VbLexer : CodeLexer
 					ch = this.ReadChar();
 					if (ch == '>')
 					{
-						return Parser.SymbolCodeJB;
+						return Parser.TokenNe;
 					}
 					if (ch == '=')
 					{
-						return Parser.SymbolCodeGB;
+						return Parser.TokenLe;
 					}
 					this.Unread();
 					return first;
@@ -471,11 +471,11 @@ public class VbLexer : CodeLexer
 					ch = this.ReadChar();
 					if (ch == '=')
 					{
-						return Parser.GotoLimit;
+						return Parser.TokenGe;
 					}
 					if (ch == '<')
 					{
-						return Parser.SymbolCodeJB;
+						return Parser.TokenNe;
 					}
 					this.Unread();
 					return first;
@@ -486,17 +486,17 @@ public class VbLexer : CodeLexer
 					ch = this.ReadChar();
 					if (ch == '>')
 					{
-						return Parser.GotoLimit;
+						return Parser.TokenGe;
 					}
 					if (ch == '<')
 					{
-						return Parser.SymbolCodeGB;
+						return Parser.TokenLe;
 					}
 					this.Unread();
 					// An '=' at the start of a statement gets its own token.
 					if (this.lastToken == 10 || this.lastToken == 0)
 					{
-						return Parser.TerminalLimit;
+						return Parser.TokenEq;
 					}
 					return first;
 				}
@@ -548,7 +548,7 @@ public class VbLexer : CodeLexer
 		{
 			return this.keywordTokens[index];
 		}
-		return Parser.SymbolCodeHC;
+		return Parser.TokenIdent;
 	}
 
 	/// <summary>

@@ -11,14 +11,14 @@ public class DefinitionParser : TranslationContext
 /// </summary>
 public static int[] ExceptionTable; public static int[] ActionTable; public static int[] ActionBase ;public static int[] GotoBase ;public static int[] RuleLhs;
 public static int[] RuleLength; public static int[] CheckTable; public static int[] DefaultReduce;
-public static int TokenCodeI;public static int TokenCodeJ;public static int TokenCodeK;public static int TokenCodeL;public static int TokenCodeM;public static int TokenCodeN;public static int TokenCodeO;public static int TokenCodeP;public static int TokenCodeQ;public static int TokenCodeR;public static int TokenCodeS;
-public static int TokenCodeT;public static int TokenCodeU;public static int TokenCodeV;public static int TokenCodeW;public static int TokenCodeX;public static int TokenCodeY;public static int TokenCodeAB;public static int TokenCodeBB;public static int TokenCodeCB;public static int TokenCodeDB;
-public static int TokenCodeEB;public static int TokenCodeFB;public static int TokenCodeGB;public static int TokenCodeHB;public static int TokenCodeIB;public static int TokenCodeJB;public static int TokenCodeKB;public static int TokenCodeLB;public static int TokenCodeMB;public static int TokenCodeNB;
-public static int TokenCodeOB;public static int TokenCodePB;public static int TokenCodeQB;public static int TokenCodeRB;public static int TokenCodeSB;public static int TokenCodeTB;public static int TokenCodeUB;public static int TokenCodeVB;public static int TokenCodeWB;public static int TokenCodeXB;
-public static int TokenCodeYB;public static int TokenCodeAC;public static int TokenCodeBC;public static int TokenCodeCC;public static int TokenCodeDC;public static int TokenCodeEC;public static int TokenCodeFC;public static int TokenCodeGC;public static int TokenCodeHC;public static int TokenCodeIC;
-public static int TokenCodeJC;public static int TokenCodeKC;public static int TokenCodeLC;public static int TokenCodeMC;public static int TokenCodeNC;public static int TokenCodeOC;public static int TokenCodePC;public static int TokenCodeQC;public static int TokenCodeRC;public static int TokenCodeSC;
-public static int TokenCodeTC;public static int TokenCodeUC;public static int TokenCodeVC;public static int TokenCodeWC;public static int TokenCodeXC;public static int TokenCodeYC;public static int TokenCodeAD;public static int TokenCodeBD;public static int TokenCodeCD;public static int ErrorToken;
-public static int TokenCodeED;public static int TableLength;public static int MaxStackDepth;public static int TokenCodeHD;public static int ShiftLimit;public static int TokenCodeJD;public static int TokenCodeKD;public static int TokenCodeLD;public static int TokenCodeMD;public static int TokenCodeND;
+public static int TokenAnd;public static int TokenByref;public static int TokenByval;public static int TokenCall;public static int TokenCase;public static int TokenConst;public static int TokenDim;public static int TokenDo;public static int TokenEach;public static int TokenElse;public static int TokenElseif;
+public static int TokenEq;public static int TokenEqv;public static int TokenExit;public static int TokenFor;public static int TokenFunction;public static int TokenGe;public static int TokenGoto;public static int TokenMarker;public static int TokenIf;public static int TokenImp;
+public static int TokenIn;public static int TokenIs;public static int TokenLe;public static int TokenLoop;public static int TokenMod;public static int TokenNe;public static int TokenNext;public static int TokenNot;public static int TokenOn;public static int TokenOption;
+public static int TokenOr;public static int TokenPreserve;public static int TokenPrivate;public static int TokenPublic;public static int TokenRandomize;public static int TokenRedim;public static int TokenRem;public static int TokenResume;public static int TokenSelect;public static int TokenSet;
+public static int TokenStep;public static int TokenSub;public static int TokenThen;public static int TokenTo;public static int TokenUntil;public static int TokenWend;public static int TokenWhile;public static int TokenXor;public static int TokenIdent;public static int TokenNumber;
+public static int TokenTrue;public static int TokenFalse;public static int TokenNothing;public static int TokenNull;public static int TokenEmpty;public static int TokenString;public static int TokenClass;public static int TokenNew;public static int TokenWith;public static int TokenGet;
+public static int TokenLet;public static int TokenProperty;public static int TokenWithdot;public static int TokenDefault;public static int TokenReserved;public static int TokenDate;public static int TokenEnd;public static int TokenErase;public static int TokenExplicit;public static int ErrorToken;
+public static int RuleCount;public static int TableLength;public static int MaxStackDepth;public static int TokenCodeHD;public static int ShiftLimit;public static int TokenCodeJD;public static int TokenCodeKD;public static int TokenCodeLD;public static int TokenCodeMD;public static int TokenCodeND;
 public static int TokenCodeOD;private int lookahead=-1;private int errorFlag=0;private int errorCount=0;
 /// <summary>
 /// Parsing runs to completion inside the constructor. The result of Parse is discarded, and Reset
@@ -80,8 +80,8 @@ case 122:{ base.Arithmetic.EmitIdentifier(values[top-3].Text); break;}
 case 125:{ base.Arithmetic.EmitIdentifier(values[top-3].Text); break;}case 126:{ base.Arithmetic.EmitIdentifier(values[top-2].Text); break;}case 144:{ base.Arithmetic.EmitIdentifier(values[top-3].Text); break;}
 case 145:{ base.Arithmetic.EmitIdentifier(values[top-3].Text); break;}case 146:{ base.Arithmetic.EmitIdentifier(values[top-3].Text); break;}case 147:{ base.Arithmetic.EmitIdentifier(values[top-3].Text); break;}case 166:{ base.Arithmetic.EmitIdentifier(values[top].Text); break;}
 case 168:{ base.Arithmetic.EmitIdentifier(values[top-2].Text); break;}
-case 249:{ base.Arithmetic.ResolveVariable(values[top-1].Text); break;}case 263:{ base.Arithmetic.EmitPropertyWrite(values[top].Text,Parser.OpFlagSigned); break;}case 265:{ base.Arithmetic.EmitPropertyWrite(values[top].Text,Parser.OpFlagTyped); break;}
-case 268:{ base.Arithmetic.EmitPropertyWrite(values[top].Text,Parser.OpFlagIndex); break;}
+case 249:{ base.Arithmetic.ResolveVariable(values[top-1].Text); break;}case 263:{ base.Arithmetic.EmitPropertyWrite(values[top].Text,Parser.TokenGet); break;}case 265:{ base.Arithmetic.EmitPropertyWrite(values[top].Text,Parser.TokenLet); break;}
+case 268:{ base.Arithmetic.EmitPropertyWrite(values[top].Text,Parser.TokenSet); break;}
 case 230:{ base.Arithmetic.ResolveSubroutine(values[top].Text,false); break;}case 231:{ base.Arithmetic.ResolveSubroutine(values[top].Text,false); break;}case 232:{ base.Arithmetic.EmitIdentifier(values[top].Text); break;}
 case 250:{ base.Arithmetic.ResolveVariable(values[top-1].Text); break;}
 case 218:{ base.Arithmetic.ResolveSubroutine(values[top].Text,false); break;}case 219:{ base.Arithmetic.ResolveSubroutine(values[top].Text,false); break;}
@@ -103,14 +103,14 @@ case 270:{ CodeContext.Symbols.PopScope(); break;}
 /// </summary>
 public class ExpressionParser2 : TranslationContext{
 public static int[] ExceptionTable; public static int[] ActionTable; public static int[] ActionBase ; public static int[] GotoBase ;public static int[] RuleLhs;public static int[] RuleLength;
-public static int[] CheckTable; public static int[] DefaultReduce; public static int TokenCodeI; public static int TokenCodeJ;public static int TokenCodeK;public static int TokenCodeL;public static int TokenCodeM;public static int TokenCodeN;public static int TokenCodeO;public static int TokenCodeP;
-public static int TokenCodeQ;public static int TokenCodeR;public static int TokenCodeS; public static int TokenCodeT; public static int TokenCodeU;public static int TokenCodeV;public static int TokenCodeW;public static int TokenCodeX;public static int TokenCodeY;
-public static int TokenCodeAB;public static int TokenCodeBB;public static int TokenCodeCB;public static int TokenCodeDB; public static int TokenCodeEB; public static int TokenCodeFB; public static int TokenCodeGB; public static int TokenCodeHB; public static int TokenCodeIB;public static int TokenCodeJB;
-public static int TokenCodeKB;public static int TokenCodeLB;public static int TokenCodeMB;public static int TokenCodeNB; public static int TokenCodeOB; public static int TokenCodePB; public static int TokenCodeQB; public static int TokenCodeRB;public static int TokenCodeSB; public static int TokenCodeTB;
-public static int TokenCodeUB;public static int TokenCodeVB;public static int TokenCodeWB;public static int TokenCodeXB;public static int TokenCodeYB;public static int TokenCodeAC;public static int TokenCodeBC;public static int TokenCodeCC;
-public static int TokenCodeDC;public static int TokenCodeEC;public static int TokenCodeFC;public static int TokenCodeGC;public static int TokenCodeHC;public static int TokenCodeIC;public static int TokenCodeJC;public static int TokenCodeKC;public static int TokenCodeLC;public static int TokenCodeMC;
-public static int TokenCodeNC;public static int TokenCodeOC;public static int TokenCodePC;public static int TokenCodeQC;public static int TokenCodeRC;public static int TokenCodeSC;public static int TokenCodeTC;public static int TokenCodeUC;public static int TokenCodeVC;
-public static int TokenCodeWC;public static int TokenCodeXC;public static int TokenCodeYC;public static int TokenCodeAD;public static int TokenCodeBD;public static int TokenCodeCD;public static int ErrorToken;public static int TokenCodeED;public static int TableLength;
+public static int[] CheckTable; public static int[] DefaultReduce; public static int TokenAnd; public static int TokenByref;public static int TokenByval;public static int TokenCall;public static int TokenCase;public static int TokenConst;public static int TokenDim;public static int TokenDo;
+public static int TokenEach;public static int TokenElse;public static int TokenElseif; public static int TokenEq; public static int TokenEqv;public static int TokenExit;public static int TokenFor;public static int TokenFunction;public static int TokenGe;
+public static int TokenGoto;public static int TokenMarker;public static int TokenIf;public static int TokenImp; public static int TokenIn; public static int TokenIs; public static int TokenLe; public static int TokenLoop; public static int TokenMod;public static int TokenNe;
+public static int TokenNext;public static int TokenNot;public static int TokenOn;public static int TokenOption; public static int TokenOr; public static int TokenPreserve; public static int TokenPrivate; public static int TokenPublic;public static int TokenRandomize; public static int TokenRedim;
+public static int TokenRem;public static int TokenResume;public static int TokenSelect;public static int TokenSet;public static int TokenStep;public static int TokenSub;public static int TokenThen;public static int TokenTo;
+public static int TokenUntil;public static int TokenWend;public static int TokenWhile;public static int TokenXor;public static int TokenIdent;public static int TokenNumber;public static int TokenTrue;public static int TokenFalse;public static int TokenNothing;public static int TokenNull;
+public static int TokenEmpty;public static int TokenString;public static int TokenClass;public static int TokenNew;public static int TokenWith;public static int TokenGet;public static int TokenLet;public static int TokenProperty;public static int TokenWithdot;
+public static int TokenDefault;public static int TokenReserved;public static int TokenDate;public static int TokenEnd;public static int TokenErase;public static int TokenExplicit;public static int ErrorToken;public static int RuleCount;public static int TableLength;
 public static int MaxStackDepth;public static int TokenCodeHD;public static int ShiftLimit;public static int TokenCodeJD;public static int TokenCodeKD;public static int TokenCodeLD;public static int TokenCodeMD;public static int TokenCodeND;public static int TokenCodeOD;
 
 private int lookahead=-1;private int errorFlag=0;private int errorCount=0;public ExpressionParser2(System.Collections.ArrayList items,PageConverter converter){
@@ -194,8 +194,8 @@ case 224:{ CodeContext.Symbols.PopScope(); break;}
 case 270:{ CodeContext.Symbols.PopScope(); break;}
 case 257:{ flag=true; break;}case 258:{ flag=true; break;}
 case 260:{ flag=false; break;}case 261:{ flag=false; break;}case 262:{ flag=false; break;}
-case 265:{ base.Arithmetic.EmitPropertyRead(values[top].Text,Parser.OpFlagTyped); break;}case 268:{ base.Arithmetic.EmitPropertyRead(values[top].Text,Parser.OpFlagIndex); break;}
-case 263:{ base.Arithmetic.EmitPropertyRead(values[top].Text,Parser.OpFlagSigned); break;}
+case 265:{ base.Arithmetic.EmitPropertyRead(values[top].Text,Parser.TokenLet); break;}case 268:{ base.Arithmetic.EmitPropertyRead(values[top].Text,Parser.TokenSet); break;}
+case 263:{ base.Arithmetic.EmitPropertyRead(values[top].Text,Parser.TokenGet); break;}
 case 266:{ flag=false; break;}case 269:{ flag=false; break;}
 case 267:{ CodeContext.Symbols.PopScope(); break;}
 case 264:{ CodeContext.Symbols.PopScope(); break;}
