@@ -290,7 +290,7 @@ public class VbFunctionConverter
 	/// </summary>
 	private bool MapsToFramework(int index)
 	{
-		if (index == (int) DomNodeKind.Option6 || index == (int) DomNodeKind.Option7 || index == (int) DomNodeKind.Option8 || index == (int) DomNodeKind.Option9 || index == (int) DomNodeKind.Option10 || index == (int) DomNodeKind.Option14 || index == (int) DomNodeKind.Option15 || index == (int) DomNodeKind.Option17 || index == (int) DomNodeKind.Option19 || index == (int) DomNodeKind.Option18 || index == (int) DomNodeKind.Option1 || index == (int) DomNodeKind.Option48 || index == (int) DomNodeKind.Option50 || index == (int) DomNodeKind.Option35 || index == (int) DomNodeKind.Option81 || index == (int) DomNodeKind.Option88 || index == (int) DomNodeKind.Option11 || index == (int) DomNodeKind.Option13 || index == (int) DomNodeKind.Option53 || index == (int) DomNodeKind.Option56 || index == (int) DomNodeKind.Option84 || index == (int) DomNodeKind.Option98 || index == (int) DomNodeKind.Option54 || index == (int) DomNodeKind.Option60 || index == (int) DomNodeKind.Option61 || index == (int) DomNodeKind.Option62 || index == (int) DomNodeKind.Option71 || index == (int) DomNodeKind.Option75 || index == (int) DomNodeKind.Option95 || index == (int) DomNodeKind.Option2 || index == (int) DomNodeKind.Option3 || index == (int) DomNodeKind.Option4 || index == (int) DomNodeKind.Option41 || index == (int) DomNodeKind.Option42 || index == (int) DomNodeKind.Option43 || index == (int) DomNodeKind.Option51 || index == (int) DomNodeKind.Option30 || index == (int) DomNodeKind.Option68 || index == (int) DomNodeKind.Option38 || index == (int) DomNodeKind.Option20 || index == (int) DomNodeKind.Option24 || index == (int) DomNodeKind.Option26 || index == (int) DomNodeKind.Option39 || index == (int) DomNodeKind.Option63 || index == (int) DomNodeKind.Option64 || index == (int) DomNodeKind.Option67 || index == (int) DomNodeKind.Option80 || index == (int) DomNodeKind.Option91 || index == (int) DomNodeKind.Option92 || index == (int) DomNodeKind.Option93 || index == (int) DomNodeKind.Option102)
+		if (index == (int) DomNodeKind.CBool || index == (int) DomNodeKind.CByte || index == (int) DomNodeKind.CCur || index == (int) DomNodeKind.CDate || index == (int) DomNodeKind.CDbl || index == (int) DomNodeKind.CInt || index == (int) DomNodeKind.CLng || index == (int) DomNodeKind.CreateObject || index == (int) DomNodeKind.CStr || index == (int) DomNodeKind.CSng || index == (int) DomNodeKind.Array || index == (int) DomNodeKind.IsNull || index == (int) DomNodeKind.IsObject || index == (int) DomNodeKind.GetLocale || index == (int) DomNodeKind.SetLocale || index == (int) DomNodeKind.String || index == (int) DomNodeKind.Chr || index == (int) DomNodeKind.ChrW || index == (int) DomNodeKind.LCase || index == (int) DomNodeKind.Len || index == (int) DomNodeKind.Space || index == (int) DomNodeKind.UCase || index == (int) DomNodeKind.Left || index == (int) DomNodeKind.LTrim || index == (int) DomNodeKind.Mid || index == (int) DomNodeKind.MidB || index == (int) DomNodeKind.Right || index == (int) DomNodeKind.RTrim || index == (int) DomNodeKind.Trim || index == (int) DomNodeKind.Asc || index == (int) DomNodeKind.AscB || index == (int) DomNodeKind.AscW || index == (int) DomNodeKind.InStr || index == (int) DomNodeKind.InStrB || index == (int) DomNodeKind.InStrRev || index == (int) DomNodeKind.Join || index == (int) DomNodeKind.Fix || index == (int) DomNodeKind.Oct || index == (int) DomNodeKind.Hex || index == (int) DomNodeKind.Date || index == (int) DomNodeKind.DateSerial || index == (int) DomNodeKind.Day || index == (int) DomNodeKind.Hour || index == (int) DomNodeKind.Minute || index == (int) DomNodeKind.Month || index == (int) DomNodeKind.Now || index == (int) DomNodeKind.Second || index == (int) DomNodeKind.Time || index == (int) DomNodeKind.Timer || index == (int) DomNodeKind.TimeSerial || index == (int) DomNodeKind.Year)
 		{
 			return true;
 		}
@@ -332,7 +332,7 @@ public class VbFunctionConverter
 			bool resolveArguments = true;
 			// For these three kinds, the argument nodes are counted but not passed through
 			// ResolveMemberAccess.
-			if (index == (int) DomNodeKind.Option96 || index == (int) DomNodeKind.Option99 || index == (int) DomNodeKind.Option45)
+			if (index == (int) DomNodeKind.TypeName || index == (int) DomNodeKind.VarType || index == (int) DomNodeKind.IsArray)
 			{
 				resolveArguments = false;
 			}
@@ -373,7 +373,7 @@ public class VbFunctionConverter
 			// position of "Atn".
 			switch ((DomNodeKind)index)
 			{
-				case DomNodeKind.Option0:
+				case DomNodeKind.Abs:
 					overloads = mathType.FindMethods("Abs", argumentCount);
 					// The result type is taken from the chosen overload's return type, so it
 					// follows whichever overload BestOverloadIndex picks.
@@ -382,7 +382,7 @@ public class VbFunctionConverter
 					resultType = new TypeReference(method.ReturnType.FullName);
 					code = "Math." + method.Name;
 					break;
-				case DomNodeKind.Option1:
+				case DomNodeKind.Array:
 					// With arguments 1 and 2 this gives "new object[2] {1,2}", and a following
 					// index turns it into "new object[2] {1,2}[0]".
 					code = "new object["+argumentCount+"] {";
@@ -422,7 +422,7 @@ public class VbFunctionConverter
 					
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option2:
+				case DomNodeKind.Asc:
 					resultType = TypeMappings.EnumMapping;
 					// This takes character 0 of the string form, e.g. "(short)(s[0])". The emitted
 					// code therefore needs a non-empty string at run time. The next two cases
@@ -432,21 +432,21 @@ public class VbFunctionConverter
 					code = code + "[0])";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option3:
+				case DomNodeKind.AscB:
 					resultType = TypeMappings.ClassMapping;
 					code = "(byte)(";
 					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
 					code = code + "[0])";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option4:
+				case DomNodeKind.AscW:
 					resultType = TypeMappings.InterfaceMapping;
 					code = "(int)(";
 					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
 					code = code + "[0])";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option5:
+				case DomNodeKind.Atn:
 					// The script name Atn looks up Math "Atan", so the emitted name comes from the
 					// chosen method, not from FunctionNames.
 					overloads = mathType.FindMethods("Atan", argumentCount);
@@ -455,7 +455,7 @@ public class VbFunctionConverter
 					resultType = new TypeReference(method.ReturnType.FullName);
 					code = "Math." + method.Name;
 					break;
-				case DomNodeKind.Option6:
+				case DomNodeKind.CBool:
 					resultType = TypeMappings.StructMapping;
 					code = "Convert.ToBoolean";
 					// A DateTime argument is first turned into its OLE Automation number, because
@@ -468,7 +468,7 @@ public class VbFunctionConverter
 					}
 
 					break;
-				case DomNodeKind.Option7:
+				case DomNodeKind.CByte:
 					resultType = TypeMappings.ClassMapping;
 					code = "Convert.ToByte";
 					if (argument.GetKind() == MemberFlags.DateTime2)
@@ -477,7 +477,7 @@ public class VbFunctionConverter
 					}
 
 					break;
-				case DomNodeKind.Option8:
+				case DomNodeKind.CCur:
 					resultType = TypeMappings.LongMapping;
 					code = "Convert.ToDecimal";
 					if (argument.GetKind() == MemberFlags.DateTime2)
@@ -486,12 +486,12 @@ public class VbFunctionConverter
 					}
 
 					break;
-				case DomNodeKind.Option9:
+				case DomNodeKind.CDate:
 					resultType = TypeMappings.BooleanMapping;
 					page.Source.ClientCodeFlag = true;
 					code = ConversionHelpers.DateTimeConversionName();
 					break;
-				case DomNodeKind.Option10:
+				case DomNodeKind.CDbl:
 					resultType = TypeMappings.PointerMapping;
 					code = "Convert.ToDouble";
 					if (argument.GetKind() == MemberFlags.DateTime2)
@@ -500,13 +500,13 @@ public class VbFunctionConverter
 					}
 
 					break;
-				case DomNodeKind.Option11:
-				case DomNodeKind.Option12:
+				case DomNodeKind.Chr:
+				case DomNodeKind.ChrB:
 					code = "(char)(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32) + ")";
 					resultType = TypeMappings.DelegateMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option13:
+				case DomNodeKind.ChrW:
 					
 					// Keeping only the low 16 bits keeps the char cast in range: 65601 & 65535 =
 					// 65.
@@ -514,7 +514,7 @@ public class VbFunctionConverter
 					resultType = TypeMappings.DelegateMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option14:
+				case DomNodeKind.CInt:
 					resultType = TypeMappings.InterfaceMapping;
 					code = "Convert.ToInt32";
 					if (argument.GetKind() == MemberFlags.DateTime2)
@@ -523,7 +523,7 @@ public class VbFunctionConverter
 					}
 
 					break;
-				case DomNodeKind.Option15:
+				case DomNodeKind.CLng:
 					resultType = TypeMappings.ArrayMapping;
 					code = "Convert.ToInt64";
 					if (argument.GetKind() == MemberFlags.DateTime2)
@@ -532,7 +532,7 @@ public class VbFunctionConverter
 					}
 
 					break;
-				case DomNodeKind.Option16:
+				case DomNodeKind.Cos:
 					overloads = mathType.FindMethods("Cos", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
@@ -540,7 +540,7 @@ public class VbFunctionConverter
 					code = "Math." + method.Name;
 
 					break;
-				case DomNodeKind.Option17:
+				case DomNodeKind.CreateObject:
 					// When the argument IsFlagged, its unquoted text is used as the ProgID during
 					// conversion and becomes the static result type. Browser-capability ProgIDs
 					// map to Request.Browser instead. Any other argument stays a run-time
@@ -568,7 +568,7 @@ public class VbFunctionConverter
 					resultType = TypeMappings.CharMapping;
 					code = "Server.CreateObject";
 					break;
-				case DomNodeKind.Option18:
+				case DomNodeKind.CSng:
 					resultType = TypeMappings.ObjectMapping;
 					code = "Convert.ToSingle";
 					if (argument.GetKind() == MemberFlags.DateTime2)
@@ -577,16 +577,16 @@ public class VbFunctionConverter
 					}
 
 					break;
-				case DomNodeKind.Option19:
+				case DomNodeKind.CStr:
 					resultType = TypeMappings.StringMapping;
 					code = "Convert.ToString";
 					break;
-				case DomNodeKind.Option20:
+				case DomNodeKind.Date:
 					resultType = TypeMappings.BooleanMapping;
 					code = "DateTime.Today";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option21:
+				case DomNodeKind.DateAdd:
 					resultType = TypeMappings.BooleanMapping;
 					dateArguments = true;
 					overloads = dateAndTimeType.FindMethods("DateAdd", argumentCount);
@@ -594,7 +594,7 @@ public class VbFunctionConverter
 					method = (MethodInfo)overloads[overloadIndex];
 					code = "DateAndTime.DateAdd";
 					break;
-				case DomNodeKind.Option22:
+				case DomNodeKind.DateDiff:
 					resultType = TypeMappings.ArrayMapping;
 					code = "DateAndTime.DateDiff(";
 					// The argument count decides which trailing options are filled in. Three
@@ -647,7 +647,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option23:
+				case DomNodeKind.DatePart:
 					resultType = TypeMappings.InterfaceMapping;
 					code = "DateAndTime.DatePart(";
 					// This follows the same pattern as DateDiff, padding two or three arguments up
@@ -687,7 +687,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option24:
+				case DomNodeKind.DateSerial:
 					resultType = TypeMappings.BooleanMapping;
 					// Each part is coerced to Int32 and passed to new DateTime(year, month, day).
 					// That constructor throws ArgumentOutOfRangeException for parts such as month
@@ -709,7 +709,7 @@ public class VbFunctionConverter
 					
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option25:
+				case DomNodeKind.DateValue:
 					resultType = TypeMappings.BooleanMapping;
 					dateArguments = true;
 					overloads = dateAndTimeType.FindMethods("DateValue", argumentCount);
@@ -717,13 +717,13 @@ public class VbFunctionConverter
 					method = (MethodInfo)overloads[overloadIndex];
 					code = "DateAndTime.DateValue";
 					break;
-				case DomNodeKind.Option26:
+				case DomNodeKind.Day:
 					resultType = TypeMappings.InterfaceMapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Day";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option27:
+				case DomNodeKind.Eval:
 					resultType = TypeMappings.ByteMapping;
 					// This is kept as a bare call named Eval. When page.Mode is 4, an
 					// unsupported-function message is recorded; the ScriptEngine, SetLocale and
@@ -733,14 +733,14 @@ public class VbFunctionConverter
 					
 					code = "Eval";
 					break;
-				case DomNodeKind.Option28:
+				case DomNodeKind.Exp:
 					overloads = mathType.FindMethods("Exp", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
 					resultType = new TypeReference(method.ReturnType.FullName);
 					code = "Math." + method.Name;
 					break;
-				case DomNodeKind.Option29:
+				case DomNodeKind.Filter:
 					resultType = TypeReference.FromKind(MemberFlags.String);
 					code = "Strings.Filter(";
 					if (argumentCount == 4)
@@ -805,13 +805,13 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option30:
+				case DomNodeKind.Fix:
 					resultType = TypeMappings.InterfaceMapping;
 					// The C# cast truncates toward zero, so -2.7 becomes -2.
 					code = "(int)(" + argument.GetText() + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option31:
+				case DomNodeKind.FormatCurrency:
 					resultType = TypeMappings.StringMapping;
 					code = "Strings.FormatCurrency(";
 					// Missing trailing arguments are filled in: digits after the decimal becomes
@@ -880,7 +880,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option32:
+				case DomNodeKind.FormatDateTime:
 					resultType = TypeMappings.StringMapping;
 					code = "Strings.FormatDateTime(";
 					if (argumentCount == 2)
@@ -899,7 +899,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option33:
+				case DomNodeKind.FormatNumber:
 					resultType = TypeMappings.StringMapping;
 					code = "Strings.FormatNumber(";
 					// This uses the same padding as FormatCurrency. FormatNumber(x, 2) emits
@@ -967,7 +967,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option34:
+				case DomNodeKind.FormatPercent:
 					resultType = TypeMappings.StringMapping;
 					code = "Strings.FormatPercent(";
 					if (argumentCount == 5)
@@ -1032,14 +1032,14 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option35:
+				case DomNodeKind.GetLocale:
 					resultType = TypeMappings.InterfaceMapping;
 					// This reads the session's LCID, so the emitted code needs a current HTTP
 					// context with session state at run time.
 					code = "System.Web.HttpContext.Current.Session.LCID";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option36:
+				case DomNodeKind.GetObject:
 					overloads = interactionType.FindMethods("GetObject", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
@@ -1079,14 +1079,14 @@ public class VbFunctionConverter
 					
 					break;
 					
-				case DomNodeKind.Option37:
+				case DomNodeKind.GetRef:
 					resultType = TypeMappings.CharMapping;
 					if (page.Mode == 4)
 						page.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"GetRef"}));
 					
 					code = "Interaction.GetRef";
 					break;
-				case DomNodeKind.Option38:
+				case DomNodeKind.Hex:
 					// Boolean arguments are relabelled Int32 first so the coercion treats them as
 					// numbers. "X" gives uppercase hex, so 255 becomes "FF".
 					if (argument.GetTypeInfo().Kind == MemberFlags.Boolean)
@@ -1099,18 +1099,18 @@ public class VbFunctionConverter
 					code = code + ".ToString(\"X\")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option39:
+				case DomNodeKind.Hour:
 					resultType = TypeMappings.InterfaceMapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Hour";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option40:
+				case DomNodeKind.InputBox:
 					resultType = TypeMappings.StringMapping;
 					code = "Interaction.InputBox";
 					break;
-				case DomNodeKind.Option41:
-				case DomNodeKind.Option42:
+				case DomNodeKind.InStr:
+				case DomNodeKind.InStrB:
 					resultType = TypeMappings.InterfaceMapping;
 					string text = null;
 					string searchText = null;
@@ -1215,7 +1215,7 @@ public class VbFunctionConverter
 					
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option43:
+				case DomNodeKind.InStrRev:
 					resultType = TypeMappings.InterfaceMapping;
 					string reverseText = null;
 					string reverseSearch = null;
@@ -1308,41 +1308,41 @@ public class VbFunctionConverter
 					
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option44:
+				case DomNodeKind.Int:
 					overloads = conversionType.FindMethods("Int", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
 					resultType = new TypeReference(method.ReturnType.FullName);
 					code = "Conversion." + method.Name;
 					break;
-				case DomNodeKind.Option45:
+				case DomNodeKind.IsArray:
 					resultType = TypeMappings.StructMapping;
 					code = "Information.IsArray";
 					break;
-				case DomNodeKind.Option46:
+				case DomNodeKind.IsDate:
 					resultType = TypeMappings.StructMapping;
 					code = "Information.IsDate";
 					break;
-				case DomNodeKind.Option47:
+				case DomNodeKind.IsEmpty:
 					resultType = TypeMappings.StructMapping;
 					code = "Information.IsNothing";
 					break;
-				case DomNodeKind.Option48:
+				case DomNodeKind.IsNull:
 					resultType = TypeMappings.StructMapping;
 					code = "Convert.IsDBNull";
 					break;
-				case DomNodeKind.Option49:
+				case DomNodeKind.IsNumeric:
 					resultType = TypeMappings.StructMapping;
 					code = "Information.IsNumeric";
 					break;
-				case DomNodeKind.Option50:
+				case DomNodeKind.IsObject:
 					resultType = TypeMappings.StructMapping;
 					if (page.Mode == 4)
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"IsObject"}));
 					
 					code = "IsObject";
 					break;
-				case DomNodeKind.Option51:
+				case DomNodeKind.Join:
 					resultType = TypeMappings.StringMapping;
 					// With one argument, the separator is emitted as a single space, giving
 					// "String.Join(\" \", arr)".
@@ -1361,7 +1361,7 @@ public class VbFunctionConverter
 					code = "String.Join(" + separator + ", " + items + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option52:
+				case DomNodeKind.LBound:
 					resultType = TypeMappings.InterfaceMapping;
 					code = "Information.LBound(";
 					// A value not statically typed as an array is cast to Array so
@@ -1388,7 +1388,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option53:
+				case DomNodeKind.LCase:
 					// A Null-kind argument is passed on unchanged, keeping the script rule that
 					// these string functions return Null for Null. The same check starts each of
 					// the string cases below.
@@ -1413,8 +1413,8 @@ public class VbFunctionConverter
 					code = code + ".ToLower()";
 					page.CurrentFrame.AddText(code, TypeMappings.StringMapping);
 					return ;
-				case DomNodeKind.Option54:
-				case DomNodeKind.Option55:
+				case DomNodeKind.Left:
+				case DomNodeKind.LeftB:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -1442,8 +1442,8 @@ public class VbFunctionConverter
 					
 					page.CurrentFrame.AddText(code, TypeMappings.StringMapping);
 					return ;
-				case DomNodeKind.Option56:
-				case DomNodeKind.Option57:
+				case DomNodeKind.Len:
+				case DomNodeKind.LenB:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -1462,18 +1462,18 @@ public class VbFunctionConverter
 					code = code + ".Length";
 					page.CurrentFrame.AddText(code, TypeMappings.InterfaceMapping);
 					return ;
-				case DomNodeKind.Option58:
+				case DomNodeKind.LoadPicture:
 					resultType = TypeMappings.CharMapping;
 					code = "LoadPicture";
 					break;
-				case DomNodeKind.Option59:
+				case DomNodeKind.Log:
 					overloads = mathType.FindMethods("Log", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
 					resultType = new TypeReference(method.ReturnType.FullName);
 					code = "Math." + method.Name;
 					break;
-				case DomNodeKind.Option60:
+				case DomNodeKind.LTrim:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -1493,8 +1493,8 @@ public class VbFunctionConverter
 					resultType = TypeMappings.StringMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option61:
-				case DomNodeKind.Option62:
+				case DomNodeKind.Mid:
+				case DomNodeKind.MidB:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -1535,7 +1535,7 @@ public class VbFunctionConverter
 					
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option63:
+				case DomNodeKind.Minute:
 					resultType = TypeMappings.InterfaceMapping;
 					if (argument.GetKind() == MemberFlags.Null)
 					{
@@ -1547,7 +1547,7 @@ public class VbFunctionConverter
 					code = code + ".Minute";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option64:
+				case DomNodeKind.Month:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -1559,7 +1559,7 @@ public class VbFunctionConverter
 					code = code + ".Month";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option65:
+				case DomNodeKind.MonthName:
 					resultType = TypeMappings.StringMapping;
 					code = "DateAndTime.MonthName(";
 					if (argumentCount == 2)
@@ -1577,16 +1577,16 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option66:
+				case DomNodeKind.MsgBox:
 					resultType = TypeMappings.ByteMapping;
 					code = "Interaction.MsgBox";
 					break;
-				case DomNodeKind.Option67:
+				case DomNodeKind.Now:
 					resultType = TypeMappings.BooleanMapping;
 					code = "DateTime.Now";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option68:
+				case DomNodeKind.Oct:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -1597,7 +1597,7 @@ public class VbFunctionConverter
 					code = "Convert.ToString(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32) + ", 8)";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option69:
+				case DomNodeKind.Replace:
 					resultType = TypeMappings.StringMapping;
 					code = "Strings.Replace(";
 					if (argumentCount == 6)
@@ -1679,15 +1679,15 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option70:
+				case DomNodeKind.RGB:
 					resultType = TypeMappings.InterfaceMapping;
 					overloads = informationType.FindMethods("RGB", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
 					code = "Information.RGB";
 					break;
-				case DomNodeKind.Option71:
-				case DomNodeKind.Option72:
+				case DomNodeKind.Right:
+				case DomNodeKind.RightB:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -1717,7 +1717,7 @@ public class VbFunctionConverter
 					resultType = TypeMappings.StringMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option73:
+				case DomNodeKind.Rnd:
 					resultType = TypeMappings.ObjectMapping;
 					if (argumentCount > 0)
 					{
@@ -1728,14 +1728,14 @@ public class VbFunctionConverter
 					
 					code = "VBMath.Rnd";
 					break;
-				case DomNodeKind.Option74:
+				case DomNodeKind.Round:
 					overloads = mathType.FindMethods("Round", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
 					resultType = new TypeReference(method.ReturnType.FullName);
 					code = "Math." + method.Name;
 					break;
-				case DomNodeKind.Option75:
+				case DomNodeKind.RTrim:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -1755,48 +1755,48 @@ public class VbFunctionConverter
 					resultType = TypeMappings.StringMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option76:
+				case DomNodeKind.ScriptEngine:
 					resultType = TypeMappings.StringMapping;
 					if (page.Mode == 4)
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngine"}));
 					
 					code = "ScriptEngine";
 					break;
-				case DomNodeKind.Option77:
+				case DomNodeKind.ScriptEngineBuildVersion:
 					resultType = TypeMappings.InterfaceMapping;
 					if (page.Mode == 4)
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineBuildVersion"}));
 					
 					code = "ScriptEngineBuildVersion";
 					break;
-				case DomNodeKind.Option78:
+				case DomNodeKind.ScriptEngineMajorVersion:
 					resultType = TypeMappings.InterfaceMapping;
 					if (page.Mode == 4)
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineMajorVersion"}));
 					
 					code = "ScriptEngineMajorVersion";
 					break;
-				case DomNodeKind.Option79:
+				case DomNodeKind.ScriptEngineMinorVersion:
 					resultType = TypeMappings.InterfaceMapping;
 					if (page.Mode == 4)
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineMinorVersion"}));
 					
 					code = "ScriptEngineMinorVersion";
 					break;
-				case DomNodeKind.Option80:
+				case DomNodeKind.Second:
 					resultType = TypeMappings.InterfaceMapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Second";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option81:
+				case DomNodeKind.SetLocale:
 					if (page.Mode == 4)
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"SetLocale"}));
 					
 					code = "SetLocale";
 					resultType = TypeMappings.InterfaceMapping;
 					break;
-				case DomNodeKind.Option82:
+				case DomNodeKind.Sgn:
 					resultType = TypeMappings.InterfaceMapping;
 					code = "Math.Sign";
 					// Non-decimal arguments are relabelled Double so Math.Sign binds to one known
@@ -1806,12 +1806,12 @@ public class VbFunctionConverter
 						argument.SetKind(MemberFlags.Double);
 					
 					break;
-				case DomNodeKind.Option83:
+				case DomNodeKind.Sin:
 					resultType = TypeMappings.PointerMapping;
 					code = "Math.Sin";
 					argument.SetKind(MemberFlags.Double);
 					break;
-				case DomNodeKind.Option84:
+				case DomNodeKind.Space:
 					// Space(3) becomes "new String(' ',3)".
 					code = "new String(' ',";
 					resultType = TypeMappings.StringMapping;
@@ -1819,7 +1819,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option85:
+				case DomNodeKind.Split:
 					code = "Strings.Split(";
 					resultType = TypeReference.FromName("System.String");
 					// Missing options default to a limit of -1 and CompareMethod.Binary, and a
@@ -1902,14 +1902,14 @@ public class VbFunctionConverter
 					
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option86:
+				case DomNodeKind.Sqr:
 					overloads = mathType.FindMethods("Sqrt", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
 					resultType = new TypeReference(method.ReturnType.FullName);
 					code = "Math." + method.Name;
 					break;
-				case DomNodeKind.Option87:
+				case DomNodeKind.StrComp:
 					code = "String.Compare(";
 					resultType = TypeMappings.InterfaceMapping;
 					if (argumentCount == 3)
@@ -1935,7 +1935,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option88:
+				case DomNodeKind.String:
 					// Only the character argument is checked for the Null kind. String(3, "ab")
 					// becomes "new String(\"ab\"[0], 3)", which gives "aaa" at run time and needs
 					// a non-empty character string.
@@ -1955,32 +1955,32 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option89:
+				case DomNodeKind.StrReverse:
 					overloads = stringsType.FindMethods("StrReverse", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
 					resultType = TypeMappings.StringMapping;
 					code = "Strings.StrReverse";
 					break;
-				case DomNodeKind.Option90:
+				case DomNodeKind.Tan:
 					overloads = mathType.FindMethods("Tan", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
 					resultType = new TypeReference(method.ReturnType.FullName);
 					code = "Math." + method.Name;
 					break;
-				case DomNodeKind.Option91:
+				case DomNodeKind.Time:
 					code = "DateTime.Now.TimeOfDay";
 					resultType = TypeMappings.BooleanMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option92:
+				case DomNodeKind.Timer:
 					// Seconds since midnight as a double, including fractions.
 					code = "DateTime.Now.TimeOfDay.TotalSeconds";
 					resultType = TypeMappings.PointerMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option93:
+				case DomNodeKind.TimeSerial:
 					resultType = TypeMappings.BooleanMapping;
 					code = "new TimeSpan(";
 					while (argument != null)
@@ -1995,7 +1995,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option94:
+				case DomNodeKind.TimeValue:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -2008,7 +2008,7 @@ public class VbFunctionConverter
 					method = (MethodInfo)overloads[overloadIndex];
 					code = "DateAndTime.TimeValue";
 					break;
-				case DomNodeKind.Option95:
+				case DomNodeKind.Trim:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -2028,11 +2028,11 @@ public class VbFunctionConverter
 					resultType = TypeMappings.StringMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option96:
+				case DomNodeKind.TypeName:
 					resultType = TypeMappings.StringMapping;
 					code = "Information.TypeName";
 					break;
-				case DomNodeKind.Option97:
+				case DomNodeKind.UBound:
 					resultType = TypeMappings.InterfaceMapping;
 					code = "Information.UBound(";
 					if (argument.GetTypeInfo().IsArray)
@@ -2057,7 +2057,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option98:
+				case DomNodeKind.UCase:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -2077,13 +2077,13 @@ public class VbFunctionConverter
 					resultType = TypeMappings.StringMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option99:
+				case DomNodeKind.VarType:
 					resultType = TypeMappings.InterfaceMapping;
 					// Information.VarType returns a VariantType enum, and the cast yields its
 					// numeric code.
 					code = "(int)Information.VarType";
 					break;
-				case DomNodeKind.Option100:
+				case DomNodeKind.Weekday:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -2108,7 +2108,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option101:
+				case DomNodeKind.WeekdayName:
 					resultType = TypeMappings.StringMapping;
 					code = "DateAndTime.WeekdayName(";
 					// Missing arguments default to false for the abbreviation and Sunday for the
@@ -2139,7 +2139,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
-				case DomNodeKind.Option102:
+				case DomNodeKind.Year:
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);

@@ -82,9 +82,9 @@ public class VbFunctionTranslator
             // would change the expression they inspect.
             switch ((XmlNodeKind)index)
             {
-                case XmlNodeKind.Option45:
-                case XmlNodeKind.Option96:
-                case XmlNodeKind.Option99:
+                case XmlNodeKind.IsArray:
+                case XmlNodeKind.TypeName:
+                case XmlNodeKind.VarType:
                     z = false;
                     break;
             }
@@ -115,7 +115,7 @@ public class VbFunctionTranslator
             pageConverter.Writer.RegisterName(FunctionNames[index]);
             switch ((XmlNodeKind)index)
             {
-                case XmlNodeKind.Option0:
+                case XmlNodeKind.Abs:
                     list = MathLookup.FindMethods("Abs", n);
                     // BestOverloadIndex picks among the overloads with n parameters. Its result is
                     // cast without a check, so a lookup that finds no matching overload throws and
@@ -125,7 +125,7 @@ public class VbFunctionTranslator
                     y = new TypeReference(method.ReturnType.FullName);
                     r = "Math." + method.Name;
                     break;
-                case XmlNodeKind.Option1:
+                case XmlNodeKind.Array:
                     // Array(a, b) becomes an inline Object array literal, new Object(){a,b}. An
                     // empty call gives new Object(){}.
                     r = "new Object(){";
@@ -140,23 +140,23 @@ public class VbFunctionTranslator
                     y= new TypeReference(typeof(Object[]).FullName);
                     pageConverter.Results.AddText(r,y);
                     return;
-                case XmlNodeKind.Option2:
-                case XmlNodeKind.Option3:
+                case XmlNodeKind.Asc:
+                case XmlNodeKind.AscB:
                     y = new TypeReference(typeof(Int32).FullName);
                     r = "Asc";
                     break;
-                case XmlNodeKind.Option4:
+                case XmlNodeKind.AscW:
                     y = new TypeReference(typeof(Int32).FullName);
                     r = "AscW";
                     break;
-                case XmlNodeKind.Option5:
+                case XmlNodeKind.Atn:
                     list = MathLookup.FindMethods("Atan", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     y = new TypeReference(method.ReturnType.FullName);
                     r = "Math." + method.Name;
                     break;
-                case XmlNodeKind.Option6:
+                case XmlNodeKind.CBool:
                     y = new TypeReference(typeof(bool).FullName);
                     r = "CBool";
                     // Before a numeric or boolean conversion, a Date argument is turned into its
@@ -167,7 +167,7 @@ public class VbFunctionTranslator
                         x.Append(".ToOADate()", TypeMappings.PointerMapping);
                     }
                     break;
-                case XmlNodeKind.Option7:
+                case XmlNodeKind.CByte:
                     y = new TypeReference(typeof(byte).FullName);
                     r = "CByte";
                     if (x.GetKind() == MemberFlags.DateTime2)
@@ -175,7 +175,7 @@ public class VbFunctionTranslator
                         x.Append(".ToOADate()", TypeMappings.PointerMapping);
                     }
                     break;
-                case XmlNodeKind.Option8:
+                case XmlNodeKind.CCur:
                     y = new TypeReference(typeof(decimal).FullName);
                     r = "CDec";
                     if (x.GetKind() == MemberFlags.DateTime2)
@@ -183,13 +183,13 @@ public class VbFunctionTranslator
                         x.Append(".ToOADate()", TypeMappings.PointerMapping);
                     }
                     break;
-                case XmlNodeKind.Option9:
+                case XmlNodeKind.CDate:
                     y = new TypeReference(typeof(DateTime).FullName);
                     // Sets a page-level flag on the source; what it turns on is handled elsewhere.
                     this.pageConverter.Source.ClientCodeFlag = true;
                     r = "CDate";
                     break;
-                case XmlNodeKind.Option10:
+                case XmlNodeKind.CDbl:
                     y = new TypeReference(typeof(double).FullName);
                     r = "CDbl";
                     if (x.GetKind() == MemberFlags.DateTime2)
@@ -197,16 +197,16 @@ public class VbFunctionTranslator
                         x.Append(".ToOADate()", TypeMappings.PointerMapping);
                     }
                     break;
-                case XmlNodeKind.Option11:
-                case XmlNodeKind.Option12:
+                case XmlNodeKind.Chr:
+                case XmlNodeKind.ChrB:
                     y = new TypeReference(typeof(Char).FullName);
                     r = "Chr";
                     break;
-                case XmlNodeKind.Option13:
+                case XmlNodeKind.ChrW:
                     y = new TypeReference(typeof(Char).FullName);
                     r = "ChrW";
                     break;
-                case XmlNodeKind.Option14:
+                case XmlNodeKind.CInt:
                     y = new TypeReference(typeof(int).FullName);
                     r = "CInt";
                     if (x.GetKind() == MemberFlags.DateTime2)
@@ -214,7 +214,7 @@ public class VbFunctionTranslator
                         x.Append(".ToOADate()", TypeMappings.PointerMapping);
                     }
                     break;
-                case XmlNodeKind.Option15:
+                case XmlNodeKind.CLng:
                     y = new TypeReference(typeof(long).FullName);
                     r = "CLng";
                     if (x.GetKind() == MemberFlags.DateTime2)
@@ -222,14 +222,14 @@ public class VbFunctionTranslator
                         x.Append(".ToOADate()", TypeMappings.PointerMapping);
                     }
                     break;
-                case XmlNodeKind.Option16:
+                case XmlNodeKind.Cos:
                     list = MathLookup.FindMethods("Cos", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     y = new TypeReference(method.ReturnType.FullName);
                     r = "Math." + method.Name;
                     break;
-                case XmlNodeKind.Option17:
+                case XmlNodeKind.CreateObject:
                     // A flagged argument is used as a literal ProgID here. Its unquoted text names
                     // the type to create, so the call can be replaced with a typed creation
                     // expression.
@@ -264,7 +264,7 @@ public class VbFunctionTranslator
                         r = "CreateObject";
                     }
                     break;
-                case XmlNodeKind.Option18:
+                case XmlNodeKind.CSng:
                     y = new TypeReference(typeof(float).FullName);
                     r = "CSng";
                     if (x.GetKind() == MemberFlags.DateTime2)
@@ -272,15 +272,15 @@ public class VbFunctionTranslator
                         x.Append(".ToOADate()", TypeMappings.PointerMapping);
                     }
                     break;
-                case XmlNodeKind.Option19:
+                case XmlNodeKind.CStr:
                     y = new TypeReference(typeof(string).FullName);
                     r = "CStr";
                     break;
-                case XmlNodeKind.Option20:
+                case XmlNodeKind.Date:
                     y = new TypeReference(typeof(DateTime).FullName);
                     r = "Today";
                     break;
-                case XmlNodeKind.Option21:
+                case XmlNodeKind.DateAdd:
                     y = new TypeReference(typeof(DateTime).FullName);
                     // ctf marks the date functions. Their Object parameters are coerced to a fixed
                     // mapping in the argument writer.
@@ -290,7 +290,7 @@ public class VbFunctionTranslator
                     method = (MethodInfo)list[gc];
                     r = "DateAdd";
                     break;
-                case XmlNodeKind.Option22:
+                case XmlNodeKind.DateDiff:
                     y = new TypeReference(typeof(long).FullName);
                     ctf = true;
                     list = DateAndTimeLookup.FindMethods("DateDiff", n);
@@ -298,7 +298,7 @@ public class VbFunctionTranslator
                     method = (MethodInfo)list[gc];
                     r = "DateDiff";
                     break;
-                case XmlNodeKind.Option23:
+                case XmlNodeKind.DatePart:
                     y = new TypeReference(typeof(int).FullName);
                     ctf = true;
                     list = DateAndTimeLookup.FindMethods("DatePart", n);
@@ -306,7 +306,7 @@ public class VbFunctionTranslator
                     method = (MethodInfo)list[gc];
                     r = "DatePart";
                     break;
-                case XmlNodeKind.Option24:
+                case XmlNodeKind.DateSerial:
                     y = new TypeReference(typeof(DateTime).FullName);
                     ctf = true;
                     list = DateAndTimeLookup.FindMethods("DateSerial", n);
@@ -314,7 +314,7 @@ public class VbFunctionTranslator
                     method = (MethodInfo)list[gc];
                     r = "DateSerial";
                     break;
-                case XmlNodeKind.Option25:
+                case XmlNodeKind.DateValue:
                     y = new TypeReference(typeof(DateTime).FullName);
                     ctf = true;
                     list = DateAndTimeLookup.FindMethods("DateValue", n);
@@ -322,14 +322,14 @@ public class VbFunctionTranslator
                     method = (MethodInfo)list[gc];
                     r = "DateValue";
                     break;
-                case XmlNodeKind.Option26:
+                case XmlNodeKind.Day:
                     y = new TypeReference(typeof(int).FullName);
                     list = DateAndTimeLookup.FindMethods("Day", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "Day";
                     break;
-                case XmlNodeKind.Option27:
+                case XmlNodeKind.Eval:
                     y = new TypeReference(typeof(Object).FullName);
                     // The unsupported-function warning is only recorded during phase 4, so earlier
                     // passes over the same code do not add it again.
@@ -337,14 +337,14 @@ public class VbFunctionTranslator
                         pageConverter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "EVal" }));
                     r = "Eval";
                     break;
-                case XmlNodeKind.Option28:
+                case XmlNodeKind.Exp:
                     list = MathLookup.FindMethods("Exp", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     y = new TypeReference(method.ReturnType.FullName);
                     r = "Math." + method.Name;
                     break;
-                case XmlNodeKind.Option29:
+                case XmlNodeKind.Filter:
                     // Filter with all four arguments is written out in full. The final VBScript
                     // compare argument is a number, and VB.NET expects a CompareMethod value.
                     y = new TypeReference(MemberFlags.Array);
@@ -393,41 +393,41 @@ public class VbFunctionTranslator
                     else
                         r = "Filter";
                     break;
-                case XmlNodeKind.Option30:
+                case XmlNodeKind.Fix:
                     list = ConversionLookup.FindMethods("Fix", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     y = new TypeReference(method.ReturnType.FullName);
                     r = method.Name;
                     break;
-                case XmlNodeKind.Option31:
+                case XmlNodeKind.FormatCurrency:
                     y = new TypeReference(typeof(string).FullName);
                     r = "FormatCurrency";
                     // Sets the type info on the first argument only, ahead of coercion.
                     x.SetTypeInfo(TypeMappings.PointerMapping);
                     break;
-                case XmlNodeKind.Option32:
+                case XmlNodeKind.FormatDateTime:
                     y = new TypeReference(typeof(string).FullName);
                     x.SetTypeInfo(TypeMappings.BooleanMapping);
                     r = "FormatDateTime";
                     break;
-                case XmlNodeKind.Option33:
+                case XmlNodeKind.FormatNumber:
                     y = new TypeReference(typeof(string).FullName);
                     x.SetTypeInfo(TypeMappings.PointerMapping);
                     r = "FormatNumber";
                     break;
-                case XmlNodeKind.Option34:
+                case XmlNodeKind.FormatPercent:
                     y = new TypeReference(typeof(string).FullName);
                     x.SetTypeInfo(TypeMappings.PointerMapping);
                     r = "FormatPercent";
                     break;
-                case XmlNodeKind.Option35:
+                case XmlNodeKind.GetLocale:
                     // GetLocale becomes a read of the session's LCID and skips the argument list
                     // entirely.
                     r = "System.Web.HttpContext.Current.Session.LCID";
                     pageConverter.Results.AddText(r, TypeMappings.InterfaceMapping);
                     return;
-                case XmlNodeKind.Option36:
+                case XmlNodeKind.GetObject:
                     y = TypeMappings.CharMapping;
                     r = "GetObject";
                     // A "script:" moniker in a one- or two-argument GetObject is resolved to a
@@ -452,175 +452,175 @@ public class VbFunctionTranslator
                         }
                     }
                     break;
-                case XmlNodeKind.Option37:
+                case XmlNodeKind.GetRef:
                     y = new TypeReference(typeof(Delegate).FullName);
                     if (pageConverter.Phase == 4)
                         pageConverter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "GetRef" }));
                     r = "GetRef";
                     break;
-                case XmlNodeKind.Option38:
+                case XmlNodeKind.Hex:
                     y = new TypeReference(typeof(string).FullName);
                     x.SetTypeInfo(TypeMappings.PointerMapping);
                     r = "Hex";
                     break;
-                case XmlNodeKind.Option39:
+                case XmlNodeKind.Hour:
                     y = new TypeReference(typeof(int).FullName);
                     list = DateAndTimeLookup.FindMethods("Hour", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "Hour";
                     break;
-                case XmlNodeKind.Option40:
+                case XmlNodeKind.InputBox:
                     y = new TypeReference(typeof(string).FullName);
                     r = "InputBox";
                     break;
-                case XmlNodeKind.Option41:
-                case XmlNodeKind.Option42:
+                case XmlNodeKind.InStr:
+                case XmlNodeKind.InStrB:
                     y = new TypeReference(typeof(int).FullName);
                     list = StringsLookup.FindMethods("InStr", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "InStr";
                     break;
-                case XmlNodeKind.Option43:
+                case XmlNodeKind.InStrRev:
                     y = new TypeReference(typeof(int).FullName);
                     list = StringsLookup.FindMethods("InStrRev", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "InStrRev";
                     break;
-                case XmlNodeKind.Option44:
+                case XmlNodeKind.Int:
                     list = ConversionLookup.FindMethods("Int", n); 
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     y = new TypeReference(method.ReturnType.FullName);
                     r = method.Name;
                     break;
-                case XmlNodeKind.Option45:
+                case XmlNodeKind.IsArray:
                     y = new TypeReference(typeof(bool).FullName);
                     r = "IsArray";
                     break;
-                case XmlNodeKind.Option46:
+                case XmlNodeKind.IsDate:
                     y = new TypeReference(typeof(bool).FullName);
                     r = "IsDate";
                     break;
-                case XmlNodeKind.Option47:
+                case XmlNodeKind.IsEmpty:
                     y = new TypeReference(typeof(bool).FullName);
                     r = "IsNothing";
                     break;
-                case XmlNodeKind.Option48:
+                case XmlNodeKind.IsNull:
                     y = new TypeReference(typeof(bool).FullName);
                     r = "IsDBNull";
                     break;
-                case XmlNodeKind.Option49:
+                case XmlNodeKind.IsNumeric:
                     y = new TypeReference(typeof(bool).FullName);
                     r = "IsNumeric";
                     break;
-                case XmlNodeKind.Option50:
+                case XmlNodeKind.IsObject:
                     y = new TypeReference(typeof(bool).FullName);
                     if (pageConverter.Phase == 4)
                         pageConverter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "IsObject" }));
                     r = "IsObject";
                     break;
-                case XmlNodeKind.Option51:
+                case XmlNodeKind.Join:
                     y = new TypeReference(typeof(string).FullName);
                     list = StringsLookup.FindMethods("Join", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "Join";
                     break;
-                case XmlNodeKind.Option52:
+                case XmlNodeKind.LBound:
                     y = new TypeReference(typeof(int).FullName);
                     r = "LBound";
                     break;
-                case XmlNodeKind.Option53:
+                case XmlNodeKind.LCase:
                     y = new TypeReference(typeof(string).FullName);
                     r = "LCase";
                     break;
-                case XmlNodeKind.Option54:
-                case XmlNodeKind.Option55:
+                case XmlNodeKind.Left:
+                case XmlNodeKind.LeftB:
                     y = new TypeReference(typeof(string).FullName);
                     r = "Left";
                     break;
-                case XmlNodeKind.Option56:
-                case XmlNodeKind.Option57:
+                case XmlNodeKind.Len:
+                case XmlNodeKind.LenB:
                     y = new TypeReference(typeof(int).FullName);
                     r = "Len";
                     break;
-                case XmlNodeKind.Option58:
+                case XmlNodeKind.LoadPicture:
                     y = TypeMappings.CharMapping;
                     r = "LoadPicture";
                     break;
-                case XmlNodeKind.Option59:
+                case XmlNodeKind.Log:
                     list = MathLookup.FindMethods("Log", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     y = new TypeReference(method.ReturnType.FullName);
                     r = "Math." + method.Name;
                     break;
-                case XmlNodeKind.Option60:
+                case XmlNodeKind.LTrim:
                     y = new TypeReference(typeof(string).FullName);
                     r = "LTrim";
                     break;
-                case XmlNodeKind.Option61:
-                case XmlNodeKind.Option62:
+                case XmlNodeKind.Mid:
+                case XmlNodeKind.MidB:
                     y = new TypeReference(typeof(string).FullName);
                     r = "Mid";
                     break;
-                case XmlNodeKind.Option63:
+                case XmlNodeKind.Minute:
                     y = new TypeReference(typeof(int).FullName);
                     list = DateAndTimeLookup.FindMethods("Minute", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "Minute";
                     break;
-                case XmlNodeKind.Option64:
+                case XmlNodeKind.Month:
                     y = new TypeReference(typeof(int).FullName);
                     list = DateAndTimeLookup.FindMethods("Month", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "Month";
                     break;
-                case XmlNodeKind.Option65:
+                case XmlNodeKind.MonthName:
                     y = new TypeReference(typeof(string).FullName);
                     list = DateAndTimeLookup.FindMethods("MonthName", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "MonthName";
                     break;
-                case XmlNodeKind.Option66:
+                case XmlNodeKind.MsgBox:
                     y = new TypeReference(typeof(Object).FullName);
                     r = "MsgBox";
                     break;
-                case XmlNodeKind.Option67:
+                case XmlNodeKind.Now:
                     y = new TypeReference(typeof(DateTime).FullName);
                     r = "Now";
                     break;
-                case XmlNodeKind.Option68:
+                case XmlNodeKind.Oct:
                     y = new TypeReference(typeof(string).FullName);
                     x.SetTypeInfo(TypeMappings.PointerMapping);
                     r = "Oct";
                     break;
-                case XmlNodeKind.Option69:
+                case XmlNodeKind.Replace:
                     y = new TypeReference(typeof(string).FullName);
                     list = StringsLookup.FindMethods("Replace", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "Replace";
                     break;
-                case XmlNodeKind.Option70:
+                case XmlNodeKind.RGB:
                     y = new TypeReference(typeof(int).FullName);
                     list = InformationLookup.FindMethods("RGB", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "RGB";
                     break;
-                case XmlNodeKind.Option71:
-                case XmlNodeKind.Option72:
+                case XmlNodeKind.Right:
+                case XmlNodeKind.RightB:
                     y = new TypeReference(typeof(string).FullName);
                     r = "Right";
                     break;
-                case XmlNodeKind.Option73:
+                case XmlNodeKind.Rnd:
                     y = new TypeReference(typeof(Double).FullName);
                     // Rnd takes an optional seed, so the type info is only set when an argument
                     // exists.
@@ -628,89 +628,89 @@ public class VbFunctionTranslator
                         x.SetTypeInfo(TypeMappings.ObjectMapping);
                     r = "Rnd";
                     break;
-                case XmlNodeKind.Option74:
+                case XmlNodeKind.Round:
                     list = MathLookup.FindMethods("Round", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     y = new TypeReference(method.ReturnType.FullName);
                     r = "Math." + method.Name;
                     break;
-                case XmlNodeKind.Option75:
+                case XmlNodeKind.RTrim:
                     y = new TypeReference(typeof(string).FullName);
                     r = "RTrim";
                     break;
-                case XmlNodeKind.Option76:
+                case XmlNodeKind.ScriptEngine:
                     y = new TypeReference(typeof(string).FullName);
                     if (pageConverter.Phase == 4)
                         pageConverter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "ScriptEngine" }));
                     r = "ScriptEngine";
                     break;
-                case XmlNodeKind.Option77:
+                case XmlNodeKind.ScriptEngineBuildVersion:
                     y = new TypeReference(typeof(int).FullName);
                     if (pageConverter.Phase == 4)
                         pageConverter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "ScriptEngineBuildVersion" }));
                     r = "ScriptEngineBuildVersion";
                     break;
-                case XmlNodeKind.Option78:
+                case XmlNodeKind.ScriptEngineMajorVersion:
                     y = new TypeReference(typeof(int).FullName);
                     if (pageConverter.Phase == 4)
                         pageConverter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "ScriptEngineMajorVersion" }));
                     r = "ScriptEngineMajorVersion";
                     break;
-                case XmlNodeKind.Option79:
+                case XmlNodeKind.ScriptEngineMinorVersion:
                     y = new TypeReference(typeof(int).FullName);
                     if (pageConverter.Phase == 4)
                         pageConverter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "ScriptEngineMinorVersion" }));
                     r = "ScriptEngineMinorVersion";
                     break;
-                case XmlNodeKind.Option80:
+                case XmlNodeKind.Second:
                     y = new TypeReference(typeof(int).FullName);
                     list = DateAndTimeLookup.FindMethods("Second", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "Second";
                     break;
-                case XmlNodeKind.Option81:
+                case XmlNodeKind.SetLocale:
                     r = "SetLocale";
                     if (pageConverter.Phase == 4)
                          pageConverter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "SetLocale" }));
                     y = new TypeReference(typeof(int).FullName);
                     break;
-                case XmlNodeKind.Option82:
+                case XmlNodeKind.Sgn:
                     list = MathLookup.FindMethods("Sign", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     y = new TypeReference(method.ReturnType.FullName);
                     r = "Math." + method.Name;
                     break;
-                case XmlNodeKind.Option83:
+                case XmlNodeKind.Sin:
                     list = MathLookup.FindMethods("Sin", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     y = new TypeReference(method.ReturnType.FullName);
                     r = "Math." + method.Name;
                     break;
-                case XmlNodeKind.Option84:
+                case XmlNodeKind.Space:
                     y = new TypeReference(typeof(string).FullName);
                     x.SetTypeInfo(TypeMappings.InterfaceMapping);
                     r = "Space";
                     break;
-                case XmlNodeKind.Option85:
+                case XmlNodeKind.Split:
                     y = new TypeReference(typeof(string[]).FullName);
                     r = "Split";
                     break;
-                case XmlNodeKind.Option86:
+                case XmlNodeKind.Sqr:
                     list = MathLookup.FindMethods("Sqrt", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     y = new TypeReference(method.ReturnType.FullName);
                     r = "Math." + method.Name;
                     break;
-                case XmlNodeKind.Option87:
+                case XmlNodeKind.StrComp:
                     y = new TypeReference(typeof(int).FullName);
                     r = "StrComp";
                     break;
-                case XmlNodeKind.Option88:
+                case XmlNodeKind.String:
                     y = new TypeReference(typeof(string).FullName);
                     r = "new String(";
                     // String(n, c) becomes new String(c, n). The arguments are swapped because the
@@ -723,75 +723,75 @@ public class VbFunctionTranslator
                     r += ")";
                     pageConverter.Results.AddText(r, y);
                     return;
-                case XmlNodeKind.Option89:
+                case XmlNodeKind.StrReverse:
                     y = new TypeReference(typeof(string).FullName);
                     r = "StrReverse";
                     break;
-                case XmlNodeKind.Option90:
+                case XmlNodeKind.Tan:
                     list = MathLookup.FindMethods("Tan", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     y = new TypeReference(method.ReturnType.FullName);
                     r = "Math." + method.Name;
                     break;
-                case XmlNodeKind.Option91:
+                case XmlNodeKind.Time:
                     r = "TimeOfDay";
                     y = new TypeReference(typeof(DateTime).FullName);
                     break;
-                case XmlNodeKind.Option92:
+                case XmlNodeKind.Timer:
                     r = "Timer";
                     y= new TypeReference(typeof(float).FullName);
                     break;
-                case XmlNodeKind.Option93:
+                case XmlNodeKind.TimeSerial:
                     y = new TypeReference(typeof(DateTime).FullName);
                     list = DateAndTimeLookup.FindMethods("TimeSerial", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "TimeSerial";
                     break;
-                case XmlNodeKind.Option94:
+                case XmlNodeKind.TimeValue:
                     y = new TypeReference(typeof(DateTime).FullName);
                     list = DateAndTimeLookup.FindMethods("TimeValue", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "TimeValue";
                     break;
-                case XmlNodeKind.Option95:
+                case XmlNodeKind.Trim:
                     y = new TypeReference(typeof(string).FullName);
                     r = "Trim";	
                     break;
-                case XmlNodeKind.Option96:
+                case XmlNodeKind.TypeName:
                     y = new TypeReference(typeof(String).FullName);
                     r = "TypeName";
                     break;
-                case XmlNodeKind.Option97:
+                case XmlNodeKind.UBound:
                     y = new TypeReference(typeof(int).FullName);
                     r = "UBound";
                     break;
-                case XmlNodeKind.Option98:
+                case XmlNodeKind.UCase:
                     y = new TypeReference(typeof(string).FullName);
                     r = "UCase";
                     break;
-                case XmlNodeKind.Option99:
+                case XmlNodeKind.VarType:
                     y = new TypeReference(typeof(int).FullName);
                     r = "VarType";
                     break
                     ;
-                case XmlNodeKind.Option100:
+                case XmlNodeKind.Weekday:
                     y = new TypeReference(typeof(int).FullName);
                     list = DateAndTimeLookup.FindMethods("Weekday", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "WeekDay";
                     break;
-                case XmlNodeKind.Option101:
+                case XmlNodeKind.WeekdayName:
                     y = new TypeReference(typeof(string).FullName);
                     list = DateAndTimeLookup.FindMethods("WeekdayName", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
                     r = "WeekdayName";
                     break;
-                case XmlNodeKind.Option102:
+                case XmlNodeKind.Year:
                     y = new TypeReference(typeof(int).FullName);
                     list = DateAndTimeLookup.FindMethods("Year", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
