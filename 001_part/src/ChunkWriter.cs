@@ -23,7 +23,7 @@ public class ChunkWriter
 		level++;
 		ValueNode buf = m_converter.Results.PopNodes(1);
 		for (int i=0;i<level;i++)
-			m_converter.Results.AddText(" ", TypeMappings.FloatMapping);
+			m_converter.Results.AddText(" ", TypeMappings.OptionalMapping);
 		m_converter.Results.AddNode(buf);
 	}
 
@@ -32,7 +32,7 @@ public class ChunkWriter
 			return;
 		ValueNode buf = m_converter.Results.PopNodes(1);
 		for (int i=0;i<level;i++)
-			m_converter.Results.AddText(" ", TypeMappings.FloatMapping);
+			m_converter.Results.AddText(" ", TypeMappings.OptionalMapping);
 		m_converter.Results.AddNode(buf);
 	}
 
@@ -232,7 +232,7 @@ public class ChunkWriter
 		MemberFlags upper = firstKind > secondKind ? firstKind : secondKind;
 		if (upper == MemberFlags.Reference || upper == MemberFlags.Variant) {
 			if (lower <= MemberFlags.Int64) {
-				symbol.Update(TypeMappings.InterfaceMapping);
+				symbol.Update(TypeMappings.Int32Mapping);
 				return;
 			}
 			symbol.Update(TypeMappings.DefaultMapping);
@@ -240,14 +240,14 @@ public class ChunkWriter
 		}
 		if (upper <= MemberFlags.Double) {
 			if (lower <= MemberFlags.Int64) {
-				symbol.Update(TypeMappings.InterfaceMapping);
+				symbol.Update(TypeMappings.Int32Mapping);
 				return;
 			}
-			symbol.Update(TypeMappings.PointerMapping);
+			symbol.Update(TypeMappings.DoubleMapping);
 			return;
 		}
 		if (upper >= MemberFlags.String) {
-			symbol.Update(TypeMappings.PointerMapping);
+			symbol.Update(TypeMappings.DoubleMapping);
 			return;
 		}
 		symbol.Update(new TypeReference(upper));
@@ -289,12 +289,12 @@ public class ChunkWriter
 			return;
 		}
 		if (upper <= MemberFlags.Int64) {
-			symbol.Update(TypeMappings.InterfaceMapping);
+			symbol.Update(TypeMappings.Int32Mapping);
 			return;
 		}
 		if (upper >= MemberFlags.String) {
 			if (lower < MemberFlags.Double) {
-				symbol.Update(TypeMappings.PointerMapping);
+				symbol.Update(TypeMappings.DoubleMapping);
 				return;
 			}
 			// When the upper kind is at or above String and the lower kind lies strictly between
@@ -303,7 +303,7 @@ public class ChunkWriter
 				symbol.Update(new TypeReference(lower));
 				return;
 			}
-			symbol.Update(TypeMappings.PointerMapping);
+			symbol.Update(TypeMappings.DoubleMapping);
 			return;
 		}
 		symbol.Update(new TypeReference(upper));
@@ -357,7 +357,7 @@ public class ChunkWriter
 				return;
 			}
 		}
-		symbol.Update(TypeMappings.ByteMapping);
+		symbol.Update(TypeMappings.ReferenceMapping);
 	}
 
 	public void NoOp() {
@@ -1026,7 +1026,7 @@ public class ChunkWriter
 		if (symbol.IsArrayKnown() && symbol.Kind == SymbolTable.KindNone) {
 			// array element, e.g. myArray(2,3)
 			str = symbol.Name;
-			resultType = TypeMappings.ByteMapping;
+			resultType = TypeMappings.ReferenceMapping;
 			arg = (ValueNode)args.Pop();
 			str += "(";
 			while (arg != null) {

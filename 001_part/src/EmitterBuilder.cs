@@ -37,9 +37,9 @@ public class EmitterBuilder {
     public void EmitBoolean(string text) {
         if (text.ToLower().Equals("true")) {
             // A true literal carries -1 as its numeric value, not 1.
-            this.converter.CurrentFrame.AddTypedValue(text, (-1), TypeMappings.StructMapping);
+            this.converter.CurrentFrame.AddTypedValue(text, (-1), TypeMappings.BooleanMapping);
         } else {
-            this.converter.CurrentFrame.AddTypedValue(text, 0.0, TypeMappings.StructMapping);
+            this.converter.CurrentFrame.AddTypedValue(text, 0.0, TypeMappings.BooleanMapping);
         }
     }
     /// <summary>
@@ -49,16 +49,16 @@ public class EmitterBuilder {
     public void EmitDateTime(string text) {
         text = text.Replace("#", "\"");
         text = "Convert.ToDateTime(" + text + ")";
-        this.converter.CurrentFrame.AddText(text, TypeMappings.BooleanMapping);
+        this.converter.CurrentFrame.AddText(text, TypeMappings.DateTimeMapping);
     }
     public void EmitEmptyString() {
         this.converter.CurrentFrame.AddTypedValue("string.Empty", 0.0, TypeMappings.DefaultMapping);
     }
     public void EmitDbNull() {
-        this.converter.CurrentFrame.AddText("System.DBNull.Value", TypeMappings.DecimalMapping);
+        this.converter.CurrentFrame.AddText("System.DBNull.Value", TypeMappings.NullMapping);
     }
     public void EmitNull() {
-        this.converter.CurrentFrame.AddText("null", TypeMappings.IntegerMapping);
+        this.converter.CurrentFrame.AddText("null", TypeMappings.NothingMapping);
     }
     /// <summary>
     /// Pops one operand and emits its bitwise or logical negation, depending on the operand's kind.
@@ -76,9 +76,9 @@ public class EmitterBuilder {
             // Constant or defined operands are emitted without extra parentheses. Any other text
             // is wrapped, so the '!' applies to the whole expression.
             if (operand.IsFlagged != false || operand.GetDefinition() != null) {
-                this.converter.CurrentFrame.AddText("!" + operand.GetText(), TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText("!" + operand.GetText(), TypeMappings.BooleanMapping);
             } else {
-                this.converter.CurrentFrame.AddText("!(" + operand.GetText() + ")", TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText("!(" + operand.GetText() + ")", TypeMappings.BooleanMapping);
             }
         } else {
             // Kind 0, any kind above 5 and Reference all fall back to Int32 before the '~' is
@@ -99,7 +99,7 @@ public class EmitterBuilder {
         ConversionHelpers.ResolveMemberAccess(operand);
         MemberFlags kind = operand.GetKind();
         if (kind == MemberFlags.Null) {
-            this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+            this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
         } else {
             // The order of these two checks matters. Kind 0 and kinds 8 and above become Double
             // first, and then every kind below 5 becomes Int32, so the result kind always lands in
@@ -157,7 +157,7 @@ public class EmitterBuilder {
         case '+':
             // Null on either side gives a null result, typed with the Decimal mapping.
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+                this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
                 return;
             }
             if (highKind == MemberFlags.Custom || highKind == MemberFlags.Reference) {
@@ -255,7 +255,7 @@ public class EmitterBuilder {
             break;
         case '-':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+                this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
             } else {
                 // Subtraction widens kind 0, Reference, Custom and String to Double, and kinds
                 // below 5 to Int32. Dates go through the same OADate round trip as '+'.
@@ -296,7 +296,7 @@ public class EmitterBuilder {
             break;
         case '*':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+                this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
                 return;
             }
             // Multiplication turns kinds above 9, kind 0 and Reference into Double, and kinds
@@ -317,19 +317,19 @@ public class EmitterBuilder {
             break;
         case '%':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+                this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
             } else {
                 // Mod always works on Int32 operands, whatever their kinds.
                 highKind = MemberFlags.Int32;
                 code = ConversionHelpers.CoerceToVbType(operand, highKind);
                 code = code + " % ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
-                this.converter.CurrentFrame.AddText(code, TypeMappings.InterfaceMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.Int32Mapping);
             }
             break;
         case '/':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+                this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
                 return;
             }
             // True division stays Decimal only when the higher kind is Decimal. Every other pair
@@ -346,19 +346,19 @@ public class EmitterBuilder {
         // truncates toward zero. For example, 7 \ 2 emits the value 3.
         case '\\':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+                this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
                 return;
             }
             highKind = MemberFlags.Int32;
             code = ConversionHelpers.CoerceToVbType(operand, highKind);
             code = code + " / ";
             code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
-            this.converter.CurrentFrame.AddText(code, TypeMappings.InterfaceMapping);
+            this.converter.CurrentFrame.AddText(code, TypeMappings.Int32Mapping);
             break;
         case '>':
             // An ordering comparison with a null side is always false.
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.converter.CurrentFrame.AddText("false", TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText("false", TypeMappings.BooleanMapping);
                 return;
             }
             // A Reference compared with a known kind takes that kind, so both sides are coerced
@@ -381,18 +381,18 @@ public class EmitterBuilder {
                 code = code + ", ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
                 code = code + ") > 0";
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             else {
                 code = ConversionHelpers.CoerceToVbType(operand, highKind);
                 code = code + " > ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             break;
         case '<':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.converter.CurrentFrame.AddText("false", TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText("false", TypeMappings.BooleanMapping);
                 return;
             }
             if (highKind == MemberFlags.Reference && (int)lowKind != 0) {
@@ -411,13 +411,13 @@ public class EmitterBuilder {
                 code = code + ", ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
                 code = code + ") < 0";
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             else {
                 code = ConversionHelpers.CoerceToVbType(operand, highKind);
                 code = code + " < ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             break;
         case '=':
@@ -425,13 +425,13 @@ public class EmitterBuilder {
             // nulls give false.
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
                 if (leftKind == MemberFlags.Null && rightKind == MemberFlags.Null) {
-                    this.converter.CurrentFrame.AddText("false", TypeMappings.StructMapping);
+                    this.converter.CurrentFrame.AddText("false", TypeMappings.BooleanMapping);
                 }
                 else if (leftKind == MemberFlags.Null) {
-                    this.converter.CurrentFrame.AddText("Convert.IsDBNull(" + operand.GetNext().GetText() + ")", TypeMappings.StructMapping);
+                    this.converter.CurrentFrame.AddText("Convert.IsDBNull(" + operand.GetNext().GetText() + ")", TypeMappings.BooleanMapping);
                 }
                 else
-                    this.converter.CurrentFrame.AddText("Convert.IsDBNull(" + operand.GetText() + ")", TypeMappings.StructMapping);
+                    this.converter.CurrentFrame.AddText("Convert.IsDBNull(" + operand.GetText() + ")", TypeMappings.BooleanMapping);
             }
             else
             {
@@ -453,7 +453,7 @@ public class EmitterBuilder {
                 code = ConversionHelpers.CoerceToVbType(operand, highKind);
                 code = code + " == ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             break;
         case 'N':
@@ -461,13 +461,13 @@ public class EmitterBuilder {
             // nulls give false.
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
                 if (leftKind == MemberFlags.Null && rightKind == MemberFlags.Null) {
-                    this.converter.CurrentFrame.AddText("false", TypeMappings.StructMapping);
+                    this.converter.CurrentFrame.AddText("false", TypeMappings.BooleanMapping);
                 }
                 else if (leftKind == MemberFlags.Null) {
-                    this.converter.CurrentFrame.AddText(operand.GetNext().GetText() + " != null", TypeMappings.StructMapping);
+                    this.converter.CurrentFrame.AddText(operand.GetNext().GetText() + " != null", TypeMappings.BooleanMapping);
                 }
                 else
-                    this.converter.CurrentFrame.AddText(operand.GetText() + " != null ", TypeMappings.StructMapping);
+                    this.converter.CurrentFrame.AddText(operand.GetText() + " != null ", TypeMappings.BooleanMapping);
             }
             else
             {
@@ -489,7 +489,7 @@ public class EmitterBuilder {
                 code = ConversionHelpers.CoerceToVbType(operand, highKind);
                 code = code + " != ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             break;
         // 'A' is a logical && when the operands are Boolean and a bitwise & on Int32 otherwise. A
@@ -500,7 +500,7 @@ public class EmitterBuilder {
                 code = code + ConversionHelpers.CoerceToVbType(operand, highKind);
                 code = code + " && ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             else if (highKind == MemberFlags.Null && lowKind == MemberFlags.Boolean)
             {
@@ -521,13 +521,13 @@ public class EmitterBuilder {
                 {
                     code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), MemberFlags.Boolean);
                 }
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             else if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null)
             {
                 if (highKind == lowKind)
                 {
-                    this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+                    this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
                     break;
                 }
                 if (leftKind == MemberFlags.Null)
@@ -547,14 +547,14 @@ public class EmitterBuilder {
                 {
                     code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), MemberFlags.Int32);
                 }
-                this.converter.CurrentFrame.AddText(code, TypeMappings.InterfaceMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.Int32Mapping);
             }
             else if (lowKind == MemberFlags.Boolean)
             {
                 code = code + ConversionHelpers.CoerceToVbType(operand, MemberFlags.Boolean);
                 code = code + " && ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), MemberFlags.Boolean);
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             else
             {
@@ -571,14 +571,14 @@ public class EmitterBuilder {
             code = code + ".Equals(";
             code = code + operand.GetNext().GetText();
             code = code + ")";
-            this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+            this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             break;
         // 'L' is <= and 'G' is >=. Both give false with a null side and use String.Compare for
         // strings, but neither has the Reference narrowing used by '>', '<', '=' and 'N'.
         case 'L':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null)
             {
-                this.converter.CurrentFrame.AddText("false", TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText("false", TypeMappings.BooleanMapping);
                 return;
             }
             if (highKind == MemberFlags.Custom && leftKind != rightKind)
@@ -599,20 +599,20 @@ public class EmitterBuilder {
                 code = code + ", ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
                 code = code + ") <= 0";
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             else
             {
                 code = ConversionHelpers.CoerceToVbType(operand, highKind);
                 code = code + " <= ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             break;
         case 'G':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null)
             {
-                this.converter.CurrentFrame.AddText("false", TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText("false", TypeMappings.BooleanMapping);
                 return;
             }
             if (highKind == MemberFlags.Custom && leftKind != rightKind)
@@ -633,14 +633,14 @@ public class EmitterBuilder {
                 code = code + ", ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
                 code = code + ") >= 0";
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             else
             {
                 code = ConversionHelpers.CoerceToVbType(operand, highKind);
                 code = code + " >= ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             break;
         // 'O' mirrors 'A', with || for Boolean operands and a bitwise | for Int32.
@@ -650,7 +650,7 @@ public class EmitterBuilder {
                 code = code + ConversionHelpers.CoerceToVbType(operand, highKind);
                 code = code + " || ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             else if (highKind == MemberFlags.Null && lowKind == MemberFlags.Boolean)
             {
@@ -671,13 +671,13 @@ public class EmitterBuilder {
                 {
                     code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), MemberFlags.Boolean);
                 }
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             else if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null)
             {
                 if (highKind == lowKind)
                 {
-                    this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+                    this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
                     break;
                 }
                 if (leftKind == MemberFlags.Null)
@@ -697,14 +697,14 @@ public class EmitterBuilder {
                 {
                     code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), MemberFlags.Int32);
                 }
-                this.converter.CurrentFrame.AddText(code, TypeMappings.InterfaceMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.Int32Mapping);
             }
             else if (lowKind == MemberFlags.Boolean)
             {
                 code = code + ConversionHelpers.CoerceToVbType(operand, MemberFlags.Boolean);
                 code = code + " || ";
                 code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), MemberFlags.Boolean);
-                this.converter.CurrentFrame.AddText(code, TypeMappings.StructMapping);
+                this.converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
             }
             else
             {
@@ -719,7 +719,7 @@ public class EmitterBuilder {
         case 'X':
             if (lowKind == MemberFlags.Null || highKind == MemberFlags.Null)
             {
-                this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+                this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
                 return;
             }
             highKind = MemberFlags.Int32;
@@ -732,7 +732,7 @@ public class EmitterBuilder {
         case 'Q':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null)
             {
-                this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+                this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
                 return;
             }
             highKind = MemberFlags.Int32;
@@ -747,7 +747,7 @@ public class EmitterBuilder {
         case 'M':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null)
             {
-                this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+                this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
                 return;
             }
             highKind = MemberFlags.Int32;
@@ -760,7 +760,7 @@ public class EmitterBuilder {
         case '^':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null)
             {
-                this.converter.CurrentFrame.AddText("null", TypeMappings.DecimalMapping);
+                this.converter.CurrentFrame.AddText("null", TypeMappings.NullMapping);
                 return;
             }
             highKind = MemberFlags.Double;
@@ -769,7 +769,7 @@ public class EmitterBuilder {
             code = code + ", ";
             code = code + ConversionHelpers.CoerceToVbType(operand.GetNext(), highKind);
             code = code + ")";
-            this.converter.CurrentFrame.AddText(code, TypeMappings.PointerMapping);
+            this.converter.CurrentFrame.AddText(code, TypeMappings.DoubleMapping);
             break;
         }
     }

@@ -103,7 +103,7 @@ public class ExpressionBuilder
 		{
 			if (prev.GetDefinition() != null)
 			{
-				prev.GetDefinition().Update(TypeMappings.InterfaceMapping);
+				prev.GetDefinition().Update(TypeMappings.Int32Mapping);
 			}
 			next = prev.Next;
 			strCount = strCount + ConversionHelpers.CoerceToVbType(prev, MemberFlags.Int32) + " + 1";

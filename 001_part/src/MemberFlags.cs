@@ -39,7 +39,7 @@ public enum MemberFlags
 
     Reference = 14,
 
-    Option15 = 15,
+    Optional = 15,
 
     Array = 8192
 }

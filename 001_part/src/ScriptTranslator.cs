@@ -48,7 +48,7 @@ public class ScriptTranslator
         ValueNode Node = mBuilder.CurrentFrame.PopNodes(1);
         for(int i = 0; i < Level; i++)
         {
-            mBuilder.CurrentFrame.AddText(" ", TypeMappings.FloatMapping);
+            mBuilder.CurrentFrame.AddText(" ", TypeMappings.OptionalMapping);
         }
         mBuilder.CurrentFrame.AddNode(Node);
     }
@@ -66,7 +66,7 @@ public class ScriptTranslator
         ValueNode Node = mBuilder.CurrentFrame.PopNodes(1);
         for(int i = 0; i < Level; i++)
         {
-            mBuilder.CurrentFrame.AddText(" ", TypeMappings.FloatMapping);
+            mBuilder.CurrentFrame.AddText(" ", TypeMappings.OptionalMapping);
         }
         mBuilder.CurrentFrame.AddNode(Node);
     }
@@ -428,7 +428,7 @@ public class ScriptTranslator
         {
             if((int)tMin <= 6)
             {
-                v.Update(TypeMappings.InterfaceMapping);
+                v.Update(TypeMappings.Int32Mapping);
                 return;
             }
             v.Update(TypeMappings.DefaultMapping);
@@ -438,26 +438,26 @@ public class ScriptTranslator
         {
             if((int)tMax <= 6)
             {
-                v.Update(TypeMappings.InterfaceMapping);
+                v.Update(TypeMappings.Int32Mapping);
                 return;
             }
-            v.Update(TypeMappings.PointerMapping);
+            v.Update(TypeMappings.DoubleMapping);
             return;
         }
         if(tMax == MemberFlags.Custom || tMax == MemberFlags.String)
         {
             if((int)tMin <= 6)
             {
-                v.Update(TypeMappings.InterfaceMapping);
+                v.Update(TypeMappings.Int32Mapping);
                 return;
             }
-            v.Update(TypeMappings.PointerMapping);
+            v.Update(TypeMappings.DoubleMapping);
             return;
         }
         // Kinds above 11 that are not Custom or String fall back to the pointer mapping.
         if((int)tMax > 11)
         {
-            v.Update(TypeMappings.PointerMapping);
+            v.Update(TypeMappings.DoubleMapping);
             return;
         }
         v.Update(new TypeReference(tMax));
@@ -510,20 +510,20 @@ public class ScriptTranslator
         }
         if((int)tMax <= 6)
         {
-            v.Update(TypeMappings.InterfaceMapping);
+            v.Update(TypeMappings.Int32Mapping);
             return;
         }
         if(tMax == MemberFlags.String || tMax == MemberFlags.Custom)
         {
             if((int)tMin <= 6)
             {
-                v.Update(TypeMappings.InterfaceMapping);
+                v.Update(TypeMappings.Int32Mapping);
             }
             else if((int)tMin <= 8)
             {
-                v.Update(TypeMappings.PointerMapping);
+                v.Update(TypeMappings.DoubleMapping);
             }
-            v.Update(TypeMappings.PointerMapping);
+            v.Update(TypeMappings.DoubleMapping);
             return;
         }
         v.Update(new TypeReference(tMax));
@@ -597,7 +597,7 @@ public class ScriptTranslator
                 return;
             }
         }
-        v.Update(TypeMappings.ByteMapping);
+        v.Update(TypeMappings.ReferenceMapping);
     }
 
     public void NoOperation()
@@ -1322,7 +1322,7 @@ public class ScriptTranslator
         // limit of a different numeric kind still compiles in the comparison.
         if(v.ResultType.Kind == MemberFlags.Int32 || v.ResultType.Kind == MemberFlags.Double)
         {
-            tLimitType = TypeMappings.PointerMapping;
+            tLimitType = TypeMappings.DoubleMapping;
             t.Append(mBuilder.Indent).Append("for(").Append(tName).Append(" = ").Append(global::ConversionHelpers.CoerceToTypeRef(tRange, v.ResultType));
             t.Append("; ");
             if(tDirection != 100)
@@ -1392,7 +1392,7 @@ public class ScriptTranslator
             {
                 tSum.Append(global::ConversionHelpers.CoerceToVbType(tStep, MemberFlags.Double));
             }
-            t.Append(global::ConversionHelpers.CoerceToTypeRef(new ValueNode(tSum.ToString(), TypeMappings.PointerMapping), v.ResultType));
+            t.Append(global::ConversionHelpers.CoerceToTypeRef(new ValueNode(tSum.ToString(), TypeMappings.DoubleMapping), v.ResultType));
             t.Append(")").Append("\r\n");
         }
         t.Append(mBuilder.Indent + "{").Append("\r\n");

@@ -68,7 +68,7 @@ public class StatementConverter
 			if( var.IsArrayKnown() )
 			{
 				result += m_data.ResolveSymbol(var)+iArr;
-				m_data.Results.AddText( result, TypeMappings.ByteMapping );
+				m_data.Results.AddText( result, TypeMappings.ReferenceMapping );
 				return;
 			}
 			String strTypeName = var.ResultType.TypeName;
@@ -79,7 +79,7 @@ public class StatementConverter
 				// recordset yields a field, and other known COM classes yield their mapped element
 				// type.
 				if( ConversionHelpers.IsApplicationOrSessionState( strTypeName ) )
-					varType = TypeMappings.CharMapping;
+					varType = TypeMappings.CustomMapping;
 				if( ConversionHelpers.IsAdoRecordsetType( strTypeName ) )
 					varType = new TypeReference("Adodb.Field");
 				else if( ConversionHelpers.IsKnownComClass( strTypeName ) )
@@ -182,7 +182,7 @@ public class StatementConverter
 						if( ConversionHelpers.IsCookieCollectionType( pi.PropertyType.FullName ) )
 							propType = new TypeReference("System.Web.HttpCookie");
 						else if( ConversionHelpers.IsStaticObjectsCollection( pi.PropertyType.FullName ) )
-							propType = TypeMappings.CharMapping;
+							propType = TypeMappings.CustomMapping;
 						else
 						{
 							propType = new TypeReference("System.Object[]");
@@ -322,7 +322,7 @@ public class StatementConverter
 					// We need dynamic check if it's Array.
 					methodDefine = first.GetText();
 					methodDefine +=".Length";
-					m_data.Results.AddText( methodDefine, TypeMappings.InterfaceMapping );
+					m_data.Results.AddText( methodDefine, TypeMappings.Int32Mapping );
 					return;
 				}
 			}
@@ -374,7 +374,7 @@ public class StatementConverter
 				// We need dynamic check if it's Array.
 				methodDefine = first.GetText();
 				methodDefine +=".Length";
-				m_data.Results.AddText( methodDefine, TypeMappings.InterfaceMapping );
+				m_data.Results.AddText( methodDefine, TypeMappings.Int32Mapping );
 				return;
 			}
 			res = TypeMappings.DefaultMapping;
@@ -606,7 +606,7 @@ public class StatementConverter
 					// We need dynamic check if it's Array.
 					methodDefine = first.GetText();
 					methodDefine +=".Length";
-					m_data.Results.AddText( methodDefine, TypeMappings.InterfaceMapping );
+					m_data.Results.AddText( methodDefine, TypeMappings.Int32Mapping );
 					return;
 				}
 			}
@@ -711,7 +711,7 @@ public class StatementConverter
 				m_data.Results.AddText( "New "+ConversionHelpers.RegExpClassName()+"()", new TypeReference( ConversionHelpers.RegExpClassName() ) );
 				return;
 			}
-			m_data.Results.AddText( "New "+inExpr.Text+"()", TypeMappings.ByteMapping );
+			m_data.Results.AddText( "New "+inExpr.Text+"()", TypeMappings.ReferenceMapping );
 			return;
 		}
 		if( classDef.Converter != null )
@@ -831,7 +831,7 @@ public class StatementConverter
 					// We need dynamic check if it's Array.
 					methodDefine = first.GetText();
 					methodDefine +=".Length";
-					m_data.Results.AddText( methodDefine, TypeMappings.InterfaceMapping );
+					m_data.Results.AddText( methodDefine, TypeMappings.Int32Mapping );
 					return;
 				}
 				res = TypeMappings.DefaultMapping;
@@ -932,7 +932,7 @@ public class StatementConverter
 									res = new TypeReference( pi.PropertyType.FullName );
 							}
 							else if( ConversionHelpers.IsStaticObjectsCollection( pi.PropertyType.FullName ) )
-								res = TypeMappings.CharMapping;
+								res = TypeMappings.CustomMapping;
 							else if( i > 0 )
 								res = TypeMappings.StringMapping;
 							else
@@ -1133,7 +1133,7 @@ public class StatementConverter
 							// We need dynamic check if it's Array.
 							methodDefine = first.GetText();
 							methodDefine +=".Length";
-							m_data.Results.AddText( methodDefine, TypeMappings.InterfaceMapping );
+							m_data.Results.AddText( methodDefine, TypeMappings.Int32Mapping );
 							return;
 						}
 						res = TypeMappings.DefaultMapping;
@@ -1459,7 +1459,7 @@ public class StatementConverter
 			if( var.IsArrayKnown() )
 			{
 				result += m_data.ResolveSymbol(var)+iArr;
-				m_data.Results.AddText( result, TypeMappings.ByteMapping );
+				m_data.Results.AddText( result, TypeMappings.ReferenceMapping );
 				return;
 			}
 			result = m_data.ResolveSymbol(var)+iArr;
@@ -1468,7 +1468,7 @@ public class StatementConverter
 			if( strTypeName != null )
 			{
 				if( ConversionHelpers.IsApplicationOrSessionState( strTypeName ) )
-					varType = TypeMappings.CharMapping;
+					varType = TypeMappings.CustomMapping;
 				if( ConversionHelpers.IsAdoRecordsetType( strTypeName ) )
 					varType = new TypeReference("Adodb.Field");
 				else if( ConversionHelpers.IsKnownComClass( strTypeName ) )
@@ -2653,7 +2653,7 @@ public class StatementConverter
 		}
 		// The fallback result is typed with the byte mapping, as are unknown created objects and
 		// array elements.
-		m_data.Results.AddText( methodDefine, TypeMappings.ByteMapping );
+		m_data.Results.AddText( methodDefine, TypeMappings.ReferenceMapping );
 	}
 
 	/// <summary>

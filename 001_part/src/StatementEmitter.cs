@@ -71,7 +71,7 @@ public class StatementEmitter
             if (Var.IsArrayKnown())
             {
                 FuncCode = string.Concat(FuncCode, Converter.ResolveReference(Var), Parameters);
-                Converter.CurrentFrame.AddText(FuncCode, TypeMappings.ByteMapping);
+                Converter.CurrentFrame.AddText(FuncCode, TypeMappings.ReferenceMapping);
                 return;
             }
 
@@ -83,7 +83,7 @@ public class StatementEmitter
                 // mapping. A recordset index yields an ADO Field, and a known COM collection
                 // yields its item type.
                 if (ConversionHelpers.IsApplicationOrSessionState(sClType))
-                    retType = TypeMappings.CharMapping;
+                    retType = TypeMappings.CustomMapping;
                 if (ConversionHelpers.IsAdoRecordsetType(sClType))
                     retType = new TypeReference("Adodb.Field");
                 else if (ConversionHelpers.IsKnownComClass(sClType))
@@ -149,7 +149,7 @@ public class StatementEmitter
             if (Var.IsArrayKnown())
             {
                 FuncCode = string.Concat(FuncCode, Converter.ResolveReference(Var), Parameters);
-                Converter.CurrentFrame.AddText(FuncCode, TypeMappings.ByteMapping);
+                Converter.CurrentFrame.AddText(FuncCode, TypeMappings.ReferenceMapping);
                 return;
             }
 
@@ -159,7 +159,7 @@ public class StatementEmitter
             {
                 if (ConversionHelpers.IsApplicationOrSessionState(sClType))
                 {
-                    retType = TypeMappings.CharMapping;
+                    retType = TypeMappings.CustomMapping;
                     FuncCode = string.Concat(FuncCode, Converter.ResolveReference(Var), Parameters);
                 }
                 else if (ConversionHelpers.IsAdoRecordsetType(sClType))
@@ -372,7 +372,7 @@ public class StatementEmitter
                         if (ConversionHelpers.IsCookieCollectionType(Prop.PropertyType.FullName))
                             Type = new TypeReference("System.Web.HttpCookie");
                         else if (ConversionHelpers.IsStaticObjectsCollection(Prop.PropertyType.FullName))
-                            Type = TypeMappings.CharMapping;
+                            Type = TypeMappings.CustomMapping;
                         else
                         {
                             Type = new TypeReference("System.Object[]");
@@ -487,7 +487,7 @@ public class StatementEmitter
                 {
                     FuncCode = ObjExpression.GetText();
                     FuncCode += ".Length";
-                    Converter.CurrentFrame.AddText(FuncCode, TypeMappings.InterfaceMapping);
+                    Converter.CurrentFrame.AddText(FuncCode, TypeMappings.Int32Mapping);
                     return;
                 }
             }
@@ -536,7 +536,7 @@ public class StatementEmitter
             {
                 FuncCode = ObjExpression.GetText();
                 FuncCode += ".Length";
-                Converter.CurrentFrame.AddText(FuncCode, TypeMappings.InterfaceMapping);
+                Converter.CurrentFrame.AddText(FuncCode, TypeMappings.Int32Mapping);
                 return;
             }
             Type = TypeMappings.DefaultMapping;
@@ -744,7 +744,7 @@ public class StatementEmitter
                 {
                     FuncCode = ObjExpression.GetText();
                     FuncCode += ".Length";
-                    Converter.CurrentFrame.AddText(FuncCode, TypeMappings.InterfaceMapping);
+                    Converter.CurrentFrame.AddText(FuncCode, TypeMappings.Int32Mapping);
                     return;
                 }
             }
@@ -879,7 +879,7 @@ public class StatementEmitter
                 {
                     FuncCode = ObjExpression.GetText();
                     FuncCode += ".Length";
-                    Converter.CurrentFrame.AddText(FuncCode, TypeMappings.InterfaceMapping);
+                    Converter.CurrentFrame.AddText(FuncCode, TypeMappings.Int32Mapping);
                     return;
                 }
 
@@ -992,7 +992,7 @@ public class StatementEmitter
                                     Type = new TypeReference(Prop.PropertyType.FullName);
                             }
                             else if (ConversionHelpers.IsStaticObjectsCollection(Prop.PropertyType.FullName) || ConversionHelpers.IsApplicationOrSessionState(Prop.PropertyType.FullName))
-                                Type = TypeMappings.CharMapping;
+                                Type = TypeMappings.CustomMapping;
                             else if (StackSize > 0)
                                 Type = TypeMappings.StringMapping;
                             else
@@ -1186,7 +1186,7 @@ public class StatementEmitter
                         {
                             FuncCode = ObjExpression.GetText();
                             FuncCode += ".Length";
-                            Converter.CurrentFrame.AddText(FuncCode, TypeMappings.InterfaceMapping);
+                            Converter.CurrentFrame.AddText(FuncCode, TypeMappings.Int32Mapping);
                             return;
                         }
 
@@ -2690,7 +2690,7 @@ public class StatementEmitter
                 FuncCode += ")";
             }
         }
-        Converter.CurrentFrame.AddText(FuncCode, TypeMappings.ByteMapping);
+        Converter.CurrentFrame.AddText(FuncCode, TypeMappings.ReferenceMapping);
     }
 
     /// <summary>
@@ -3167,7 +3167,7 @@ public class StatementEmitter
     /// </summary>
     private string GetParameterCode(ValueNode Parameter, ParameterInfo Param)
     {
-        if (Parameter.GetKind() == MemberFlags.Option15)
+        if (Parameter.GetKind() == MemberFlags.Optional)
             return GetDefaultParameterValue(Param);
         return ValueConverter.ConvertEnumOrObject(Parameter, Param.ParameterType);
     }

@@ -73,8 +73,8 @@ public class TypeLibLoader
 						}
 						symbol = this.registry.Declare(type.Name);
 						// Cloned so that setting TypeName and Members changes only this symbol and
-						// not the shared CharMapping.
-						symbol.ResultType = TypeMappings.CharMapping.Clone();
+						// not the shared CustomMapping.
+						symbol.ResultType = TypeMappings.CustomMapping.Clone();
 						symbol.ResultType.TypeName = type.FullName;
 						symbol.ResultType.Members = TypeLibraryLoader.LookupType(type.FullName);
 						symbol.Kind = SymbolTable.KindNone;

@@ -71,7 +71,7 @@ public class TypeReference
 			case MemberFlags.Custom : TypeName="Object" ; break ;
 			case MemberFlags.Int16 : TypeName="Short" ; break ;
 			case MemberFlags.String : TypeName="String" ; break ;
-			case MemberFlags.Option15 : TypeName="optional" ; break ;
+			case MemberFlags.Optional : TypeName="optional" ; break ;
 			case MemberFlags.Array : TypeName="Array" ; IsArray=true ; break ;
 		}
 	}
@@ -96,7 +96,7 @@ public class TypeReference
 			case MemberFlags.Custom : TypeName="object" ; break ;
 			case MemberFlags.Int16 : TypeName="short" ; break ;
 			case MemberFlags.String : TypeName="string" ; break ;
-			case MemberFlags.Option15 : TypeName="optional" ; break ;
+			case MemberFlags.Optional : TypeName="optional" ; break ;
 			case MemberFlags.Array : TypeName="Array" ; IsArray=true ; break ;
 		}
 	}

@@ -243,7 +243,7 @@ public class VbCodeEmitter {
 			if (index != -1)
 				converter.Results.AddText (VbConstants.GetConstantText (index), VbConstants.GetConstantKind (index));
 			if (converter.Source.ContainsIdentifier (name)) {
-				converter.Results.AddText (converter.Source.ResolveIdentifier (name), TypeMappings.InterfaceMapping);
+				converter.Results.AddText (converter.Source.ResolveIdentifier (name), TypeMappings.Int32Mapping);
 				return;
 			}
 		}
@@ -579,7 +579,7 @@ public class VbCodeEmitter {
 			return true;
 		}
 		if (converter.Source.ContainsIdentifier (name)) {
-			converter.Results.AddText (converter.Source.ResolveIdentifier (name), TypeMappings.InterfaceMapping);
+			converter.Results.AddText (converter.Source.ResolveIdentifier (name), TypeMappings.Int32Mapping);
 			return true;
 		}
 		return false;

@@ -156,13 +156,13 @@ public class VbConstantTable
 		if ( index >= 2000 )
 		{
 			index -= 2000;
-			return TypeMappings.InterfaceMapping ;
+			return TypeMappings.Int32Mapping ;
 		}
 
 		if ( index >= 1000 )
 		{
 			index -= 1000;
-			return TypeMappings.InterfaceMapping ;
+			return TypeMappings.Int32Mapping ;
 		}
 
 		return TypeMappings.DefaultMapping ;

@@ -121,12 +121,12 @@ public class VbConstants
 		if (code >= 2000)
 		{
 			code -= 2000;
-			return TypeMappings.InterfaceMapping;
+			return TypeMappings.Int32Mapping;
 		}
 		if (code >= 1000)
 		{
 			code -= 1000;
-			return TypeMappings.InterfaceMapping;
+			return TypeMappings.Int32Mapping;
 		}
 		return TypeMappings.DefaultMapping;
 	}

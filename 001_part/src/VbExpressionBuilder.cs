@@ -40,22 +40,22 @@ public class VbExpressionBuilder {
     /// </summary>
     public void EmitBooleanLiteral(string text) {
         if (text.ToLower().Equals("true")) {
-            this.sink.Results.AddTypedValue(text, -1, TypeMappings.StructMapping);
+            this.sink.Results.AddTypedValue(text, -1, TypeMappings.BooleanMapping);
         } else {
-            this.sink.Results.AddTypedValue(text, 0, TypeMappings.StructMapping);
+            this.sink.Results.AddTypedValue(text, 0, TypeMappings.BooleanMapping);
         }
     }
     public void EmitIdentifier(string name) {
-        this.sink.Results.AddText(name, TypeMappings.BooleanMapping);
+        this.sink.Results.AddText(name, TypeMappings.DateTimeMapping);
     }
     public void EmitEmptyString() {
         this.sink.Results.AddTypedValue("String.Empty", 0.0, TypeMappings.DefaultMapping);
     }
     public void EmitDbNull() {
-        this.sink.Results.AddText("System.DBNull.Value", TypeMappings.DecimalMapping);
+        this.sink.Results.AddText("System.DBNull.Value", TypeMappings.NullMapping);
     }
     public void EmitNothing() {
-        this.sink.Results.AddText("Nothing", TypeMappings.IntegerMapping);
+        this.sink.Results.AddText("Nothing", TypeMappings.NothingMapping);
     }
     /// <summary>
     /// Pops one operand and resolves member access on it before reading its kind, because the kind
@@ -73,7 +73,7 @@ public class VbExpressionBuilder {
         } else {
             text = text + ConversionHelpers.CoerceToVbType(operand, MemberFlags.Double);
         }
-        this.sink.Results.AddText(text, ((kind != MemberFlags.Boolean)? TypeMappings.PointerMapping : TypeMappings.StructMapping));
+        this.sink.Results.AddText(text, ((kind != MemberFlags.Boolean)? TypeMappings.DoubleMapping : TypeMappings.BooleanMapping));
     }
     /// <summary>
     /// Unary minus always coerces its operand to Double, so "- x" never falls back to string or
@@ -84,7 +84,7 @@ public class VbExpressionBuilder {
         ConversionHelpers.ResolveMemberAccess(operand);
         string text;
         text = "- " + ConversionHelpers.CoerceToVbType(operand, MemberFlags.Double);
-        this.sink.Results.AddText(text, TypeMappings.PointerMapping);
+        this.sink.Results.AddText(text, TypeMappings.DoubleMapping);
     }
     /// <summary>
     /// PopNodes(2) returns the left operand, and GetNext() on it gives the right one. Both operands
@@ -120,11 +120,11 @@ public class VbExpressionBuilder {
             // sides are Null it becomes a literal false.
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
                 if (leftKind == MemberFlags.Null && rightKind == MemberFlags.Null) {
-                    this.sink.Results.AddText(@"false", TypeMappings.StructMapping);
+                    this.sink.Results.AddText(@"false", TypeMappings.BooleanMapping);
                 } else if (leftKind == MemberFlags.Null) {
-                    this.sink.Results.AddText("Not IsDBNull(" + left.GetNext().GetText() + ")", TypeMappings.StructMapping);
+                    this.sink.Results.AddText("Not IsDBNull(" + left.GetNext().GetText() + ")", TypeMappings.BooleanMapping);
                 } else {
-                    this.sink.Results.AddText("Not IsDBNull(" + left.GetText() + ")", TypeMappings.StructMapping);
+                    this.sink.Results.AddText("Not IsDBNull(" + left.GetText() + ")", TypeMappings.BooleanMapping);
                 }
             } else {
                 // If one side is Reference and the other is a concrete kind, the comparison uses
@@ -148,7 +148,7 @@ public class VbExpressionBuilder {
                 text = ConversionHelpers.CoerceToVbType(left, highKind);
                 text += " <> ";
                 text += ConversionHelpers.CoerceToVbType(left.GetNext(), highKind);
-                this.sink.Results.AddText(text, TypeMappings.StructMapping);
+                this.sink.Results.AddText(text, TypeMappings.BooleanMapping);
             }
             break;
         // The 'H', 'P', 'J', 'K' and ']' operators push nothing, even though both operands were
@@ -158,7 +158,7 @@ public class VbExpressionBuilder {
         case 'L':
             // A relational comparison involving Null always produces the literal false.
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText(@"false", TypeMappings.StructMapping);
+                this.sink.Results.AddText(@"false", TypeMappings.BooleanMapping);
             } else {
                 if (highKind == MemberFlags.Custom) {
                     if (leftKind != rightKind) {
@@ -172,12 +172,12 @@ public class VbExpressionBuilder {
                 text = ConversionHelpers.CoerceToVbType(left, highKind);
                 text += " <= ";
                 text += ConversionHelpers.CoerceToVbType(left.GetNext(), highKind);
-                this.sink.Results.AddText(text, TypeMappings.StructMapping);
+                this.sink.Results.AddText(text, TypeMappings.BooleanMapping);
             }
             break;
         case 'G':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText(@"false", TypeMappings.StructMapping);
+                this.sink.Results.AddText(@"false", TypeMappings.BooleanMapping);
             } else {
                 if (highKind == MemberFlags.Custom) {
                     if (leftKind != rightKind) {
@@ -191,7 +191,7 @@ public class VbExpressionBuilder {
                 text = ConversionHelpers.CoerceToVbType(left, highKind);
                 text += " >= ";
                 text += ConversionHelpers.CoerceToVbType(left.GetNext(), highKind);
-                this.sink.Results.AddText(text, TypeMappings.StructMapping);
+                this.sink.Results.AddText(text, TypeMappings.BooleanMapping);
             }
             break;
         case 'O':
@@ -201,7 +201,7 @@ public class VbExpressionBuilder {
                 text = ConversionHelpers.CoerceToVbType(left, highKind);
                 text += " Or ";
                 text += ConversionHelpers.CoerceToVbType(left.GetNext(), highKind);
-                this.sink.Results.AddText(text, TypeMappings.StructMapping);
+                this.sink.Results.AddText(text, TypeMappings.BooleanMapping);
             } else {
                 highKind = MemberFlags.Int32;
                 text = ConversionHelpers.CoerceToVbType(left, highKind);
@@ -212,7 +212,7 @@ public class VbExpressionBuilder {
             break;
         case 'X':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText("Nothing", TypeMappings.DecimalMapping);
+                this.sink.Results.AddText("Nothing", TypeMappings.NullMapping);
             } else {
                 // Xor keeps a kind at or below Int32. Wider, Variant and Reference kinds are
                 // reduced to Int32.
@@ -229,7 +229,7 @@ public class VbExpressionBuilder {
         // two sides agree.
         case 'Q':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText("Nothing", TypeMappings.DecimalMapping);
+                this.sink.Results.AddText("Nothing", TypeMappings.NullMapping);
             } else {
                 highKind = MemberFlags.Int32;
                 text = "Not (";
@@ -243,7 +243,7 @@ public class VbExpressionBuilder {
         // This operator is emitted as (Not a) Or b on Int32, which is the bitwise implication.
         case 'M':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText("Nothing", TypeMappings.DecimalMapping);
+                this.sink.Results.AddText("Nothing", TypeMappings.NullMapping);
             } else {
                 highKind = MemberFlags.Int32;
                 text = "(Not " + ConversionHelpers.CoerceToVbType(left, highKind) + ")";
@@ -256,7 +256,7 @@ public class VbExpressionBuilder {
             text = left.GetText();
             text += " Is ";
             text += left.GetNext().GetText();
-            this.sink.Results.AddText(text, TypeMappings.StructMapping);
+            this.sink.Results.AddText(text, TypeMappings.BooleanMapping);
             break;
         case 'P':
             break;
@@ -269,31 +269,31 @@ public class VbExpressionBuilder {
         case '\\':
             // Integer division ("\") coerces both sides to Int32.
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText("Nothing", TypeMappings.DecimalMapping);
+                this.sink.Results.AddText("Nothing", TypeMappings.NullMapping);
             } else {
                 highKind = MemberFlags.Int32;
                 text = ConversionHelpers.CoerceToVbType(left, highKind);
                 text += " \\ ";
                 text += ConversionHelpers.CoerceToVbType(left.GetNext(), highKind);
-                this.sink.Results.AddText(text, TypeMappings.InterfaceMapping);
+                this.sink.Results.AddText(text, TypeMappings.Int32Mapping);
             }
             break;
         case '^':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText("Nothing", TypeMappings.DecimalMapping);
+                this.sink.Results.AddText("Nothing", TypeMappings.NullMapping);
             } else {
                 highKind = MemberFlags.Double;
                 text = ConversionHelpers.CoerceToVbType(left, highKind);
                 text += " ^ ";
                 text += ConversionHelpers.CoerceToVbType(left.GetNext(), highKind);
-                this.sink.Results.AddText(text, TypeMappings.PointerMapping);
+                this.sink.Results.AddText(text, TypeMappings.DoubleMapping);
             }
             break;
         // For '+', a String paired with a non-string kind such as Integer switches to numeric
         // addition. A DateTime2 or Decimal paired with String still concatenates.
         case '+':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText("Nothing", TypeMappings.DecimalMapping);
+                this.sink.Results.AddText("Nothing", TypeMappings.NullMapping);
             } else {
                 if (highKind == MemberFlags.Custom) {
                     if (lowKind < MemberFlags.String && lowKind != MemberFlags.Variant) {
@@ -394,7 +394,7 @@ public class VbExpressionBuilder {
             break;
         case '-':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText("Nothing", TypeMappings.DecimalMapping);
+                this.sink.Results.AddText("Nothing", TypeMappings.NullMapping);
             } else {
                 // For '-', Variant, Reference and Custom kinds subtract as Double. Anything below
                 // Int32 is widened to Int32.
@@ -447,7 +447,7 @@ public class VbExpressionBuilder {
             break;
         case '*':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText("Nothing", TypeMappings.DecimalMapping);
+                this.sink.Results.AddText("Nothing", TypeMappings.NullMapping);
             } else {
                 // Multiplication is capped at Double and floored at Int32. For example, Byte *
                 // Decimal is emitted as Int32 and Double respectively.
@@ -468,7 +468,7 @@ public class VbExpressionBuilder {
             break;
         case '%':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText("Nothing", TypeMappings.DecimalMapping);
+                this.sink.Results.AddText("Nothing", TypeMappings.NullMapping);
             } else {
                 // Mod caps the kind at Double but, unlike '*', never widens a narrow kind.
                 if (highKind > MemberFlags.Double) {
@@ -480,12 +480,12 @@ public class VbExpressionBuilder {
                 text = ConversionHelpers.CoerceToVbType(left, highKind);
                 text += " Mod ";
                 text += ConversionHelpers.CoerceToVbType(left.GetNext(), highKind);
-                this.sink.Results.AddText(text, TypeMappings.InterfaceMapping);
+                this.sink.Results.AddText(text, TypeMappings.Int32Mapping);
             }
             break;
         case '/':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText("Nothing", TypeMappings.DecimalMapping);
+                this.sink.Results.AddText("Nothing", TypeMappings.NullMapping);
             } else {
                 highKind = MemberFlags.Double;
                 text = ConversionHelpers.CoerceToVbType(left, highKind);
@@ -496,7 +496,7 @@ public class VbExpressionBuilder {
             break;
         case '>':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText("false", TypeMappings.StructMapping);
+                this.sink.Results.AddText("false", TypeMappings.BooleanMapping);
             } else {
                 if (highKind == MemberFlags.Reference) {
                     if (lowKind != MemberFlags.Reference && lowKind != MemberFlags.Variant) {
@@ -515,12 +515,12 @@ public class VbExpressionBuilder {
                 text = ConversionHelpers.CoerceToVbType(left, highKind);
                 text += " > ";
                 text += ConversionHelpers.CoerceToVbType(left.GetNext(), highKind);
-                this.sink.Results.AddText(text, TypeMappings.StructMapping);
+                this.sink.Results.AddText(text, TypeMappings.BooleanMapping);
             }
             break;
         case '<':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
-                this.sink.Results.AddText("false", TypeMappings.StructMapping);
+                this.sink.Results.AddText("false", TypeMappings.BooleanMapping);
             } else {
                 if (highKind == MemberFlags.Reference) {
                     if (lowKind != MemberFlags.Reference && lowKind != MemberFlags.Variant) {
@@ -539,17 +539,17 @@ public class VbExpressionBuilder {
                 text = ConversionHelpers.CoerceToVbType(left, highKind);
                 text += " < ";
                 text += ConversionHelpers.CoerceToVbType(left.GetNext(), highKind);
-                this.sink.Results.AddText(text, TypeMappings.StructMapping);
+                this.sink.Results.AddText(text, TypeMappings.BooleanMapping);
             }
             break;
         case '=':
             if (highKind == MemberFlags.Null || lowKind == MemberFlags.Null) {
                 if (leftKind == MemberFlags.Null && rightKind == MemberFlags.Null) {
-                    this.sink.Results.AddText(@"false", TypeMappings.StructMapping);
+                    this.sink.Results.AddText(@"false", TypeMappings.BooleanMapping);
                 } else if (leftKind == MemberFlags.Null) {
-                    this.sink.Results.AddText("IsDBNull(" + left.GetNext().GetText() + ")", TypeMappings.StructMapping);
+                    this.sink.Results.AddText("IsDBNull(" + left.GetNext().GetText() + ")", TypeMappings.BooleanMapping);
                 } else {
-                    this.sink.Results.AddText("IsDBNull(" + left.GetText() + ")", TypeMappings.StructMapping);
+                    this.sink.Results.AddText("IsDBNull(" + left.GetText() + ")", TypeMappings.BooleanMapping);
                 }
             } else {
                 if (highKind == MemberFlags.Reference) {
@@ -569,7 +569,7 @@ public class VbExpressionBuilder {
                 text = ConversionHelpers.CoerceToVbType(left, highKind);
                 text += " = ";
                 text += ConversionHelpers.CoerceToVbType(left.GetNext(), highKind);
-                this.sink.Results.AddText(text, TypeMappings.StructMapping);
+                this.sink.Results.AddText(text, TypeMappings.BooleanMapping);
             }
             break;
         case 'A':
@@ -579,7 +579,7 @@ public class VbExpressionBuilder {
                 text = ConversionHelpers.CoerceToVbType(left, MemberFlags.Boolean);
                 text += " And ";
                 text += ConversionHelpers.CoerceToVbType(left.GetNext(), MemberFlags.Boolean);
-                this.sink.Results.AddText(text, TypeMappings.StructMapping);
+                this.sink.Results.AddText(text, TypeMappings.BooleanMapping);
             } else {
                 highKind = MemberFlags.Int32;
                 text = ConversionHelpers.CoerceToVbType(left, highKind);

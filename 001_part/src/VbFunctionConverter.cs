@@ -396,7 +396,7 @@ public class VbFunctionConverter
 					code = code + "}";
 					resultType = TypeReference.FromKind(MemberFlags.Custom);
 					// Once indexed, the result is an element rather than the array, so the type
-					// switches from the Custom kind to ByteMapping.
+					// switches from the Custom kind to ReferenceMapping.
 					if ((!((indexStack == null)) && indexStack.Count > 0))
 					{
 						
@@ -417,13 +417,13 @@ public class VbFunctionConverter
 							dimension = dimension + 1;
 						}
 						
-						resultType = TypeMappings.ByteMapping;
+						resultType = TypeMappings.ReferenceMapping;
 					}
 					
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Asc:
-					resultType = TypeMappings.EnumMapping;
+					resultType = TypeMappings.Int16Mapping;
 					// This takes character 0 of the string form, e.g. "(short)(s[0])". The emitted
 					// code therefore needs a non-empty string at run time. The next two cases
 					// differ only in the cast and result mapping.
@@ -433,14 +433,14 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.AscB:
-					resultType = TypeMappings.ClassMapping;
+					resultType = TypeMappings.ByteMapping;
 					code = "(byte)(";
 					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
 					code = code + "[0])";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.AscW:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					code = "(int)(";
 					code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
 					code = code + "[0])";
@@ -456,7 +456,7 @@ public class VbFunctionConverter
 					code = "Math." + method.Name;
 					break;
 				case DomNodeKind.CBool:
-					resultType = TypeMappings.StructMapping;
+					resultType = TypeMappings.BooleanMapping;
 					code = "Convert.ToBoolean";
 					// A DateTime argument is first turned into its OLE Automation number, because
 					// Convert's numeric and Boolean conversions reject DateTime. The whole days
@@ -464,46 +464,46 @@ public class VbFunctionConverter
 					// The other Convert-based cases repeat this step.
 					if (argument.GetKind() == MemberFlags.DateTime2)
 					{
-						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+						argument.Append(".ToOADate()", TypeMappings.DoubleMapping);
 					}
 
 					break;
 				case DomNodeKind.CByte:
-					resultType = TypeMappings.ClassMapping;
+					resultType = TypeMappings.ByteMapping;
 					code = "Convert.ToByte";
 					if (argument.GetKind() == MemberFlags.DateTime2)
 					{
-						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+						argument.Append(".ToOADate()", TypeMappings.DoubleMapping);
 					}
 
 					break;
 				case DomNodeKind.CCur:
-					resultType = TypeMappings.LongMapping;
+					resultType = TypeMappings.DecimalMapping;
 					code = "Convert.ToDecimal";
 					if (argument.GetKind() == MemberFlags.DateTime2)
 					{
-						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+						argument.Append(".ToOADate()", TypeMappings.DoubleMapping);
 					}
 
 					break;
 				case DomNodeKind.CDate:
-					resultType = TypeMappings.BooleanMapping;
+					resultType = TypeMappings.DateTimeMapping;
 					page.Source.ClientCodeFlag = true;
 					code = ConversionHelpers.DateTimeConversionName();
 					break;
 				case DomNodeKind.CDbl:
-					resultType = TypeMappings.PointerMapping;
+					resultType = TypeMappings.DoubleMapping;
 					code = "Convert.ToDouble";
 					if (argument.GetKind() == MemberFlags.DateTime2)
 					{
-						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+						argument.Append(".ToOADate()", TypeMappings.DoubleMapping);
 					}
 
 					break;
 				case DomNodeKind.Chr:
 				case DomNodeKind.ChrB:
 					code = "(char)(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32) + ")";
-					resultType = TypeMappings.DelegateMapping;
+					resultType = TypeMappings.CharMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.ChrW:
@@ -511,24 +511,24 @@ public class VbFunctionConverter
 					// Keeping only the low 16 bits keeps the char cast in range: 65601 & 65535 =
 					// 65.
 					code = "(char)(" + ConversionHelpers.CoerceToVbType(argument, MemberFlags.Int32) + " & 65535)";
-					resultType = TypeMappings.DelegateMapping;
+					resultType = TypeMappings.CharMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.CInt:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					code = "Convert.ToInt32";
 					if (argument.GetKind() == MemberFlags.DateTime2)
 					{
-						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+						argument.Append(".ToOADate()", TypeMappings.DoubleMapping);
 					}
 
 					break;
 				case DomNodeKind.CLng:
-					resultType = TypeMappings.ArrayMapping;
+					resultType = TypeMappings.Int64Mapping;
 					code = "Convert.ToInt64";
 					if (argument.GetKind() == MemberFlags.DateTime2)
 					{
-						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+						argument.Append(".ToOADate()", TypeMappings.DoubleMapping);
 					}
 
 					break;
@@ -544,7 +544,7 @@ public class VbFunctionConverter
 					// When the argument IsFlagged, its unquoted text is used as the ProgID during
 					// conversion and becomes the static result type. Browser-capability ProgIDs
 					// map to Request.Browser instead. Any other argument stays a run-time
-					// Server.CreateObject call with CharMapping as the result.
+					// Server.CreateObject call with CustomMapping as the result.
 					if (argument.IsFlagged)
 					{
 						
@@ -565,15 +565,15 @@ public class VbFunctionConverter
 					}
 					
 					page.Source.ServerCodeFlag = true;
-					resultType = TypeMappings.CharMapping;
+					resultType = TypeMappings.CustomMapping;
 					code = "Server.CreateObject";
 					break;
 				case DomNodeKind.CSng:
-					resultType = TypeMappings.ObjectMapping;
+					resultType = TypeMappings.SingleMapping;
 					code = "Convert.ToSingle";
 					if (argument.GetKind() == MemberFlags.DateTime2)
 					{
-						argument.Append(".ToOADate()", TypeMappings.PointerMapping);
+						argument.Append(".ToOADate()", TypeMappings.DoubleMapping);
 					}
 
 					break;
@@ -582,12 +582,12 @@ public class VbFunctionConverter
 					code = "Convert.ToString";
 					break;
 				case DomNodeKind.Date:
-					resultType = TypeMappings.BooleanMapping;
+					resultType = TypeMappings.DateTimeMapping;
 					code = "DateTime.Today";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.DateAdd:
-					resultType = TypeMappings.BooleanMapping;
+					resultType = TypeMappings.DateTimeMapping;
 					dateArguments = true;
 					overloads = dateAndTimeType.FindMethods("DateAdd", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
@@ -595,7 +595,7 @@ public class VbFunctionConverter
 					code = "DateAndTime.DateAdd";
 					break;
 				case DomNodeKind.DateDiff:
-					resultType = TypeMappings.ArrayMapping;
+					resultType = TypeMappings.Int64Mapping;
 					code = "DateAndTime.DateDiff(";
 					// The argument count decides which trailing options are filled in. Three
 					// arguments get FirstDayOfWeek.Sunday and week rule 1; four get week rule 1.
@@ -648,7 +648,7 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.DatePart:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					code = "DateAndTime.DatePart(";
 					// This follows the same pattern as DateDiff, padding two or three arguments up
 					// to four.
@@ -688,7 +688,7 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.DateSerial:
-					resultType = TypeMappings.BooleanMapping;
+					resultType = TypeMappings.DateTimeMapping;
 					// Each part is coerced to Int32 and passed to new DateTime(year, month, day).
 					// That constructor throws ArgumentOutOfRangeException for parts such as month
 					// 13 or day 0, which the script function rolls over. When page.Mode is 4, a
@@ -710,7 +710,7 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.DateValue:
-					resultType = TypeMappings.BooleanMapping;
+					resultType = TypeMappings.DateTimeMapping;
 					dateArguments = true;
 					overloads = dateAndTimeType.FindMethods("DateValue", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
@@ -718,13 +718,13 @@ public class VbFunctionConverter
 					code = "DateAndTime.DateValue";
 					break;
 				case DomNodeKind.Day:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Day";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Eval:
-					resultType = TypeMappings.ByteMapping;
+					resultType = TypeMappings.ReferenceMapping;
 					// This is kept as a bare call named Eval. When page.Mode is 4, an
 					// unsupported-function message is recorded; the ScriptEngine, SetLocale and
 					// IsObject cases follow the same pattern.
@@ -806,7 +806,7 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Fix:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					// The C# cast truncates toward zero, so -2.7 becomes -2.
 					code = "(int)(" + argument.GetText() + ")";
 					page.CurrentFrame.AddText(code, resultType);
@@ -1033,7 +1033,7 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.GetLocale:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					// This reads the session's LCID, so the emitted code needs a current HTTP
 					// context with session state at run time.
 					code = "System.Web.HttpContext.Current.Session.LCID";
@@ -1043,7 +1043,7 @@ public class VbFunctionConverter
 					overloads = interactionType.FindMethods("GetObject", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
-					resultType = TypeMappings.CharMapping;
+					resultType = TypeMappings.CustomMapping;
 					code = "Interaction.GetObject";
 					if (argumentCount == 2)
 					{
@@ -1080,7 +1080,7 @@ public class VbFunctionConverter
 					break;
 					
 				case DomNodeKind.GetRef:
-					resultType = TypeMappings.CharMapping;
+					resultType = TypeMappings.CustomMapping;
 					if (page.Mode == 4)
 						page.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"GetRef"}));
 					
@@ -1100,7 +1100,7 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Hour:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Hour";
 					page.CurrentFrame.AddText(code, resultType);
@@ -1111,7 +1111,7 @@ public class VbFunctionConverter
 					break;
 				case DomNodeKind.InStr:
 				case DomNodeKind.InStrB:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					string text = null;
 					string searchText = null;
 					string startText = null;
@@ -1216,7 +1216,7 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.InStrRev:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					string reverseText = null;
 					string reverseSearch = null;
 					string reverseStart = null;
@@ -1316,27 +1316,27 @@ public class VbFunctionConverter
 					code = "Conversion." + method.Name;
 					break;
 				case DomNodeKind.IsArray:
-					resultType = TypeMappings.StructMapping;
+					resultType = TypeMappings.BooleanMapping;
 					code = "Information.IsArray";
 					break;
 				case DomNodeKind.IsDate:
-					resultType = TypeMappings.StructMapping;
+					resultType = TypeMappings.BooleanMapping;
 					code = "Information.IsDate";
 					break;
 				case DomNodeKind.IsEmpty:
-					resultType = TypeMappings.StructMapping;
+					resultType = TypeMappings.BooleanMapping;
 					code = "Information.IsNothing";
 					break;
 				case DomNodeKind.IsNull:
-					resultType = TypeMappings.StructMapping;
+					resultType = TypeMappings.BooleanMapping;
 					code = "Convert.IsDBNull";
 					break;
 				case DomNodeKind.IsNumeric:
-					resultType = TypeMappings.StructMapping;
+					resultType = TypeMappings.BooleanMapping;
 					code = "Information.IsNumeric";
 					break;
 				case DomNodeKind.IsObject:
-					resultType = TypeMappings.StructMapping;
+					resultType = TypeMappings.BooleanMapping;
 					if (page.Mode == 4)
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"IsObject"}));
 					
@@ -1362,7 +1362,7 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.LBound:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					code = "Information.LBound(";
 					// A value not statically typed as an array is cast to Array so
 					// Information.LBound accepts it. The dimension defaults to 1.
@@ -1460,10 +1460,10 @@ public class VbFunctionConverter
 					}
 
 					code = code + ".Length";
-					page.CurrentFrame.AddText(code, TypeMappings.InterfaceMapping);
+					page.CurrentFrame.AddText(code, TypeMappings.Int32Mapping);
 					return ;
 				case DomNodeKind.LoadPicture:
-					resultType = TypeMappings.CharMapping;
+					resultType = TypeMappings.CustomMapping;
 					code = "LoadPicture";
 					break;
 				case DomNodeKind.Log:
@@ -1536,7 +1536,7 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Minute:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					if (argument.GetKind() == MemberFlags.Null)
 					{
 						page.CurrentFrame.AddNode(argument);
@@ -1554,7 +1554,7 @@ public class VbFunctionConverter
 						return ;
 					}
 					
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Month";
 					page.CurrentFrame.AddText(code, resultType);
@@ -1578,11 +1578,11 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.MsgBox:
-					resultType = TypeMappings.ByteMapping;
+					resultType = TypeMappings.ReferenceMapping;
 					code = "Interaction.MsgBox";
 					break;
 				case DomNodeKind.Now:
-					resultType = TypeMappings.BooleanMapping;
+					resultType = TypeMappings.DateTimeMapping;
 					code = "DateTime.Now";
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
@@ -1680,7 +1680,7 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.RGB:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					overloads = informationType.FindMethods("RGB", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
@@ -1718,12 +1718,12 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Rnd:
-					resultType = TypeMappings.ObjectMapping;
+					resultType = TypeMappings.SingleMapping;
 					if (argumentCount > 0)
 					{
 						// The argument is relabelled with the mapping CSng results use, to match
 						// VBMath.Rnd's Single parameter.
-						argument.SetTypeInfo(TypeMappings.ObjectMapping);
+						argument.SetTypeInfo(TypeMappings.SingleMapping);
 					}
 					
 					code = "VBMath.Rnd";
@@ -1763,28 +1763,28 @@ public class VbFunctionConverter
 					code = "ScriptEngine";
 					break;
 				case DomNodeKind.ScriptEngineBuildVersion:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					if (page.Mode == 4)
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineBuildVersion"}));
 					
 					code = "ScriptEngineBuildVersion";
 					break;
 				case DomNodeKind.ScriptEngineMajorVersion:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					if (page.Mode == 4)
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineMajorVersion"}));
 					
 					code = "ScriptEngineMajorVersion";
 					break;
 				case DomNodeKind.ScriptEngineMinorVersion:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					if (page.Mode == 4)
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineMinorVersion"}));
 					
 					code = "ScriptEngineMinorVersion";
 					break;
 				case DomNodeKind.Second:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Second";
 					page.CurrentFrame.AddText(code, resultType);
@@ -1794,10 +1794,10 @@ public class VbFunctionConverter
 						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"SetLocale"}));
 					
 					code = "SetLocale";
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					break;
 				case DomNodeKind.Sgn:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					code = "Math.Sign";
 					// Non-decimal arguments are relabelled Double so Math.Sign binds to one known
 					// overload, while decimal keeps its own. The int result uses the same mapping
@@ -1807,7 +1807,7 @@ public class VbFunctionConverter
 					
 					break;
 				case DomNodeKind.Sin:
-					resultType = TypeMappings.PointerMapping;
+					resultType = TypeMappings.DoubleMapping;
 					code = "Math.Sin";
 					argument.SetKind(MemberFlags.Double);
 					break;
@@ -1911,7 +1911,7 @@ public class VbFunctionConverter
 					break;
 				case DomNodeKind.StrComp:
 					code = "String.Compare(";
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					if (argumentCount == 3)
 					{
 						code += ConversionHelpers.CoerceToVbType(argument, MemberFlags.String);
@@ -1971,17 +1971,17 @@ public class VbFunctionConverter
 					break;
 				case DomNodeKind.Time:
 					code = "DateTime.Now.TimeOfDay";
-					resultType = TypeMappings.BooleanMapping;
+					resultType = TypeMappings.DateTimeMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.Timer:
 					// Seconds since midnight as a double, including fractions.
 					code = "DateTime.Now.TimeOfDay.TotalSeconds";
-					resultType = TypeMappings.PointerMapping;
+					resultType = TypeMappings.DoubleMapping;
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.TimeSerial:
-					resultType = TypeMappings.BooleanMapping;
+					resultType = TypeMappings.DateTimeMapping;
 					code = "new TimeSpan(";
 					while (argument != null)
 					{
@@ -2002,7 +2002,7 @@ public class VbFunctionConverter
 						return ;
 					}
 					
-					resultType = TypeMappings.BooleanMapping;
+					resultType = TypeMappings.DateTimeMapping;
 					overloads = dateAndTimeType.FindMethods("TimeValue", argumentCount);
 					overloadIndex = ConversionHelpers.BestOverloadIndex(argument, overloads);
 					method = (MethodInfo)overloads[overloadIndex];
@@ -2033,7 +2033,7 @@ public class VbFunctionConverter
 					code = "Information.TypeName";
 					break;
 				case DomNodeKind.UBound:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					code = "Information.UBound(";
 					if (argument.GetTypeInfo().IsArray)
 					{
@@ -2078,7 +2078,7 @@ public class VbFunctionConverter
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
 				case DomNodeKind.VarType:
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					// Information.VarType returns a VariantType enum, and the cast yields its
 					// numeric code.
 					code = "(int)Information.VarType";
@@ -2090,7 +2090,7 @@ public class VbFunctionConverter
 						return ;
 					}
 					
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					code = "DateAndTime.Weekday(";
 					// The first day of the week defaults to Sunday.
 					if (argumentCount == 2)
@@ -2146,7 +2146,7 @@ public class VbFunctionConverter
 						return ;
 					}
 					
-					resultType = TypeMappings.InterfaceMapping;
+					resultType = TypeMappings.Int32Mapping;
 					code = ConversionHelpers.CoerceToVbType(argument, MemberFlags.DateTime2);
 					code = code + ".Year";
 					page.CurrentFrame.AddText(code, resultType);
@@ -2174,7 +2174,7 @@ public class VbFunctionConverter
 						// the mapping CDate and Now results use rather than as plain objects.
 						if (dateArguments && parameterType.TypeName.Equals("System.Object"))
 						{
-							parameterType = TypeMappings.BooleanMapping;
+							parameterType = TypeMappings.DateTimeMapping;
 						}
 						definition = argument.GetDefinition();
 						if (!((definition == null)))
@@ -2207,7 +2207,7 @@ public class VbFunctionConverter
 			
 			code = code + ")";
 			// Remaining stack entries are indexers on the call result, appended in pop order:
-			// F(x)(1) emits "F(x)[1]". The result then takes ByteMapping, the same mapping Eval
+			// F(x)(1) emits "F(x)[1]". The result then takes ReferenceMapping, the same mapping Eval
 			// and MsgBox results use.
 			if ((!((indexStack == null)) && indexStack.Count > 0))
 			{
@@ -2228,7 +2228,7 @@ public class VbFunctionConverter
 					indexNumber = indexNumber + 1;
 				}
 				
-				resultType = TypeMappings.ByteMapping;
+				resultType = TypeMappings.ReferenceMapping;
 			}
 			
 			page.CurrentFrame.AddText(code, resultType);

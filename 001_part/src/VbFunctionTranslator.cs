@@ -164,7 +164,7 @@ public class VbFunctionTranslator
                     // number.
                     if (x.GetKind() == MemberFlags.DateTime2)
                     { //handle dates
-                        x.Append(".ToOADate()", TypeMappings.PointerMapping);
+                        x.Append(".ToOADate()", TypeMappings.DoubleMapping);
                     }
                     break;
                 case XmlNodeKind.CByte:
@@ -172,7 +172,7 @@ public class VbFunctionTranslator
                     r = "CByte";
                     if (x.GetKind() == MemberFlags.DateTime2)
                     { //handle dates
-                        x.Append(".ToOADate()", TypeMappings.PointerMapping);
+                        x.Append(".ToOADate()", TypeMappings.DoubleMapping);
                     }
                     break;
                 case XmlNodeKind.CCur:
@@ -180,7 +180,7 @@ public class VbFunctionTranslator
                     r = "CDec";
                     if (x.GetKind() == MemberFlags.DateTime2)
                     { //handle dates
-                        x.Append(".ToOADate()", TypeMappings.PointerMapping);
+                        x.Append(".ToOADate()", TypeMappings.DoubleMapping);
                     }
                     break;
                 case XmlNodeKind.CDate:
@@ -194,7 +194,7 @@ public class VbFunctionTranslator
                     r = "CDbl";
                     if (x.GetKind() == MemberFlags.DateTime2)
                     { //handle dates
-                        x.Append(".ToOADate()", TypeMappings.PointerMapping);
+                        x.Append(".ToOADate()", TypeMappings.DoubleMapping);
                     }
                     break;
                 case XmlNodeKind.Chr:
@@ -211,7 +211,7 @@ public class VbFunctionTranslator
                     r = "CInt";
                     if (x.GetKind() == MemberFlags.DateTime2)
                     { //handle dates
-                        x.Append(".ToOADate()", TypeMappings.PointerMapping);
+                        x.Append(".ToOADate()", TypeMappings.DoubleMapping);
                     }
                     break;
                 case XmlNodeKind.CLng:
@@ -219,7 +219,7 @@ public class VbFunctionTranslator
                     r = "CLng";
                     if (x.GetKind() == MemberFlags.DateTime2)
                     { //handle dates
-                        x.Append(".ToOADate()", TypeMappings.PointerMapping);
+                        x.Append(".ToOADate()", TypeMappings.DoubleMapping);
                     }
                     break;
                 case XmlNodeKind.Cos:
@@ -269,7 +269,7 @@ public class VbFunctionTranslator
                     r = "CSng";
                     if (x.GetKind() == MemberFlags.DateTime2)
                     { //handle dates
-                        x.Append(".ToOADate()", TypeMappings.PointerMapping);
+                        x.Append(".ToOADate()", TypeMappings.DoubleMapping);
                     }
                     break;
                 case XmlNodeKind.CStr:
@@ -404,31 +404,31 @@ public class VbFunctionTranslator
                     y = new TypeReference(typeof(string).FullName);
                     r = "FormatCurrency";
                     // Sets the type info on the first argument only, ahead of coercion.
-                    x.SetTypeInfo(TypeMappings.PointerMapping);
+                    x.SetTypeInfo(TypeMappings.DoubleMapping);
                     break;
                 case XmlNodeKind.FormatDateTime:
                     y = new TypeReference(typeof(string).FullName);
-                    x.SetTypeInfo(TypeMappings.BooleanMapping);
+                    x.SetTypeInfo(TypeMappings.DateTimeMapping);
                     r = "FormatDateTime";
                     break;
                 case XmlNodeKind.FormatNumber:
                     y = new TypeReference(typeof(string).FullName);
-                    x.SetTypeInfo(TypeMappings.PointerMapping);
+                    x.SetTypeInfo(TypeMappings.DoubleMapping);
                     r = "FormatNumber";
                     break;
                 case XmlNodeKind.FormatPercent:
                     y = new TypeReference(typeof(string).FullName);
-                    x.SetTypeInfo(TypeMappings.PointerMapping);
+                    x.SetTypeInfo(TypeMappings.DoubleMapping);
                     r = "FormatPercent";
                     break;
                 case XmlNodeKind.GetLocale:
                     // GetLocale becomes a read of the session's LCID and skips the argument list
                     // entirely.
                     r = "System.Web.HttpContext.Current.Session.LCID";
-                    pageConverter.Results.AddText(r, TypeMappings.InterfaceMapping);
+                    pageConverter.Results.AddText(r, TypeMappings.Int32Mapping);
                     return;
                 case XmlNodeKind.GetObject:
-                    y = TypeMappings.CharMapping;
+                    y = TypeMappings.CustomMapping;
                     r = "GetObject";
                     // A "script:" moniker in a one- or two-argument GetObject is resolved to a
                     // script component. If that component matches a known global object, a typed
@@ -460,7 +460,7 @@ public class VbFunctionTranslator
                     break;
                 case XmlNodeKind.Hex:
                     y = new TypeReference(typeof(string).FullName);
-                    x.SetTypeInfo(TypeMappings.PointerMapping);
+                    x.SetTypeInfo(TypeMappings.DoubleMapping);
                     r = "Hex";
                     break;
                 case XmlNodeKind.Hour:
@@ -548,7 +548,7 @@ public class VbFunctionTranslator
                     r = "Len";
                     break;
                 case XmlNodeKind.LoadPicture:
-                    y = TypeMappings.CharMapping;
+                    y = TypeMappings.CustomMapping;
                     r = "LoadPicture";
                     break;
                 case XmlNodeKind.Log:
@@ -598,7 +598,7 @@ public class VbFunctionTranslator
                     break;
                 case XmlNodeKind.Oct:
                     y = new TypeReference(typeof(string).FullName);
-                    x.SetTypeInfo(TypeMappings.PointerMapping);
+                    x.SetTypeInfo(TypeMappings.DoubleMapping);
                     r = "Oct";
                     break;
                 case XmlNodeKind.Replace:
@@ -625,7 +625,7 @@ public class VbFunctionTranslator
                     // Rnd takes an optional seed, so the type info is only set when an argument
                     // exists.
                     if (n > 0)
-                        x.SetTypeInfo(TypeMappings.ObjectMapping);
+                        x.SetTypeInfo(TypeMappings.SingleMapping);
                     r = "Rnd";
                     break;
                 case XmlNodeKind.Round:
@@ -692,7 +692,7 @@ public class VbFunctionTranslator
                     break;
                 case XmlNodeKind.Space:
                     y = new TypeReference(typeof(string).FullName);
-                    x.SetTypeInfo(TypeMappings.InterfaceMapping);
+                    x.SetTypeInfo(TypeMappings.Int32Mapping);
                     r = "Space";
                     break;
                 case XmlNodeKind.Split:
@@ -817,7 +817,7 @@ public class VbFunctionTranslator
                         // Object parameters of the date functions are given a fixed mapping
                         // instead of staying Object.
                         if (ctf && it.TypeName.Equals("System.Object")) //lose object for date stuff
-                            it = TypeMappings.BooleanMapping;
+                            it = TypeMappings.DateTimeMapping;
                         it2 = x.GetDefinition();
                         if (it2 != null)
                             it2.Update(it);

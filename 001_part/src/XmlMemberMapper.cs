@@ -103,7 +103,7 @@ private static string[,] NamedNodeMapMembers = {	//<sortable >
                     text1 = text1 + "Specified";
                 }
 
-                converter.CurrentFrame.AddText(text1, TypeMappings.StructMapping);
+                converter.CurrentFrame.AddText(text1, TypeMappings.BooleanMapping);
                 return;
             }
             if (memberName.ToLower().Equals("splittext"))

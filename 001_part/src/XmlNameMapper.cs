@@ -95,7 +95,7 @@ public class XmlNameMapper
                     code = "((XmlAttribute)" + target.GetText() + ").";
                     code = code + "Specified";
                 }
-                converter.Results.AddText(code, TypeMappings.StructMapping);
+                converter.Results.AddText(code, TypeMappings.BooleanMapping);
                 return;
             }
             else if (memberName.ToLower().Equals("splittext"))
