@@ -73,8 +73,7 @@ public class ScriptletComponent : PageProcessor
 							this.implementsType = xmlNode.Attributes["type"].Value;
 							if (!this.implementsType.ToLower().Equals("asp"))
 							{
-								string key = "ErrUnsupport_WSC";
-								this.ReportError(ResourceLookup.GetFormattedString(key, new object[]
+								this.ReportError(ResourceLookup.GetFormattedString("ErrUnsupport_WSC", new object[]
 								{
 									this.implementsType,
 									this.FilePath
@@ -89,8 +88,7 @@ public class ScriptletComponent : PageProcessor
 								this.scriptLanguage = xmlNode.Attributes["language"].Value;
 								if (!this.scriptLanguage.ToLower().Equals("vbscript"))
 								{
-									string key2 = "ErrUnsupport_Language";
-									this.ReportError(ResourceLookup.GetFormattedString(key2, new object[]
+									this.ReportError(ResourceLookup.GetFormattedString("ErrUnsupport_Language", new object[]
 									{
 										this.scriptLanguage
 									}));
@@ -211,16 +209,14 @@ public class ScriptletComponent : PageProcessor
 												{
 													if (guid != null)
 													{
-														string key3 = "ErrFail_ParseMetadata";
-														this.ReportError(ResourceLookup.GetFormattedString(key3, new object[]
+														this.ReportError(ResourceLookup.GetFormattedString("ErrFail_ParseMetadata", new object[]
 														{
 															guid
 														}));
 													}
 													else
 													{
-														string key4 = "ErrFail_ParseMetadata";
-														this.ReportError(ResourceLookup.GetFormattedString(key4, new object[]
+														this.ReportError(ResourceLookup.GetFormattedString("ErrFail_ParseMetadata", new object[]
 														{
 															objectName
 														}));
@@ -231,16 +227,14 @@ public class ScriptletComponent : PageProcessor
 											{
 												if (guid != null)
 												{
-													string key5 = "ErrFail_ParseMetadata";
-													this.ReportError(ResourceLookup.GetFormattedString(key5, new object[]
+													this.ReportError(ResourceLookup.GetFormattedString("ErrFail_ParseMetadata", new object[]
 													{
 														guid
 													}));
 												}
 												else
 												{
-													string key6 = "ErrFail_ParseMetadata";
-													this.ReportError(ResourceLookup.GetFormattedString(key6, new object[]
+													this.ReportError(ResourceLookup.GetFormattedString("ErrFail_ParseMetadata", new object[]
 													{
 														objectName
 													}));
@@ -252,16 +246,14 @@ public class ScriptletComponent : PageProcessor
 									{
 										if (guid != null)
 										{
-											string key7 = "ErrFail_ParseMetadata";
-											this.ReportError(ResourceLookup.GetFormattedString(key7, new object[]
+											this.ReportError(ResourceLookup.GetFormattedString("ErrFail_ParseMetadata", new object[]
 											{
 												guid
 											}));
 										}
 										else
 										{
-											string key8 = "ErrFail_ParseMetadata";
-											this.ReportError(ResourceLookup.GetFormattedString(key8, new object[]
+											this.ReportError(ResourceLookup.GetFormattedString("ErrFail_ParseMetadata", new object[]
 											{
 												objectName
 											}));
@@ -296,8 +288,7 @@ public class ScriptletComponent : PageProcessor
 		}
 		catch (Exception ex3)
 		{
-			string key9 = "ErrFail_Parsing";
-			this.ReportError(ResourceLookup.GetFormattedString(key9, new object[]
+			this.ReportError(ResourceLookup.GetFormattedString("ErrFail_Parsing", new object[]
 			{
 				this.GetFilePath(),
 				ex3.Message
