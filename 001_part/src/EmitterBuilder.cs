@@ -83,7 +83,7 @@ public class EmitterBuilder {
         } else {
             // Kind 0, any kind above 5 and Reference all fall back to Int32 before the '~' is
             // applied.
-            if ((int)kind > 5 || (int)kind == 0 || kind == MemberFlags.Reference) {
+            if (kind > MemberFlags.Int32 || kind == MemberFlags.Variant || kind == MemberFlags.Reference) {
                 targetKind = MemberFlags.Int32;
             }
             string code = "~";
@@ -104,10 +104,10 @@ public class EmitterBuilder {
             // The order of these two checks matters. Kind 0 and kinds 8 and above become Double
             // first, and then every kind below 5 becomes Int32, so the result kind always lands in
             // the range 5 to 7.
-            if ((int)kind >= 8 || (int)kind == 0) {
+            if (kind >= MemberFlags.Double || kind == MemberFlags.Variant) {
                 kind = MemberFlags.Double;
             }
-            if ((int)kind < 5) {
+            if (kind < MemberFlags.Int32) {
                 kind = MemberFlags.Int32;
             }
             // A flagged operand is folded here. Its numeric value is negated and its text is
@@ -148,10 +148,10 @@ public class EmitterBuilder {
         }
         // lowKind and highKind order the two kinds by their numeric value. The rules below rely on
         // that numeric order.
-        MemberFlags lowKind = ((int)leftKind > (int)rightKind) ? rightKind : leftKind;
+        MemberFlags lowKind = (leftKind > rightKind) ? rightKind : leftKind;
         operand.GetTypeInfo();
         operand.GetNext().GetTypeInfo();
-        MemberFlags highKind = ((int)leftKind > (int)rightKind) ? leftKind : rightKind;
+        MemberFlags highKind = (leftKind > rightKind) ? leftKind : rightKind;
         MemberFlags minKind;
         switch (op) {
         case '+':
@@ -164,7 +164,7 @@ public class EmitterBuilder {
                 // When a Custom or Reference operand is paired with kind 1 to 10, the addition
                 // becomes numeric. When it is paired with kind 0 or 11 and above, it becomes
                 // string concatenation.
-                if ((int)lowKind < 11 && (int)lowKind != 0) {
+                if (lowKind < MemberFlags.String && lowKind != MemberFlags.Variant) {
                     highKind = MemberFlags.Double;
                 }
                 else {
@@ -172,10 +172,10 @@ public class EmitterBuilder {
                 }
             }
             if (highKind == MemberFlags.String) {
-                minKind = ((int)leftKind > (int)rightKind) ? rightKind : leftKind;
+                minKind = (leftKind > rightKind) ? rightKind : leftKind;
                 // A String paired with any kind other than String, 0, Reference or Char adds
                 // numerically. DateTime2 and Decimal partners then force it back to String.
-                if (minKind != MemberFlags.String && (int)minKind != 0 && minKind != MemberFlags.Reference && minKind != MemberFlags.Char) {
+                if (minKind != MemberFlags.String && minKind != MemberFlags.Variant && minKind != MemberFlags.Reference && minKind != MemberFlags.Char) {
                     highKind = MemberFlags.Double;
                 }
                 if (minKind == MemberFlags.DateTime2 || minKind == MemberFlags.Decimal) {
@@ -224,7 +224,7 @@ public class EmitterBuilder {
             else {
                 // Kinds below 5 widen to Int32, so small integer kinds are never added in their
                 // narrow type.
-                if ((int)highKind < 5) {
+                if (highKind < MemberFlags.Int32) {
                     highKind = MemberFlags.Int32;
                 }
                 code = code + ConversionHelpers.CoerceToVbType(operand, highKind);
@@ -259,10 +259,10 @@ public class EmitterBuilder {
             } else {
                 // Subtraction widens kind 0, Reference, Custom and String to Double, and kinds
                 // below 5 to Int32. Dates go through the same OADate round trip as '+'.
-                if ((int)highKind == 0 || highKind == MemberFlags.Reference) {
+                if (highKind == MemberFlags.Variant || highKind == MemberFlags.Reference) {
                     highKind = MemberFlags.Double;
                 }
-                if ((int)highKind < 5) {
+                if (highKind < MemberFlags.Int32) {
                     highKind = MemberFlags.Int32;
                 }
                 if (highKind == MemberFlags.Custom || highKind == MemberFlags.String) {
@@ -301,13 +301,13 @@ public class EmitterBuilder {
             }
             // Multiplication turns kinds above 9, kind 0 and Reference into Double, and kinds
             // below 5 into Int32.
-            if ((int)highKind > 9) {
+            if (highKind > MemberFlags.Decimal) {
                 highKind = MemberFlags.Double;
             }
-            if ((int)highKind == 0 || highKind == MemberFlags.Reference) {
+            if (highKind == MemberFlags.Variant || highKind == MemberFlags.Reference) {
                 highKind = MemberFlags.Double;
             }
-            if ((int)highKind < 5) {
+            if (highKind < MemberFlags.Int32) {
                 highKind = MemberFlags.Int32;
             }
             code = ConversionHelpers.CoerceToVbType(operand, highKind);
@@ -363,11 +363,11 @@ public class EmitterBuilder {
             }
             // A Reference compared with a known kind takes that kind, so both sides are coerced
             // alike.
-            if (highKind == MemberFlags.Reference && (int)lowKind != 0) {
+            if (highKind == MemberFlags.Reference && lowKind != MemberFlags.Variant) {
                 highKind = lowKind;
             }
             if (highKind == MemberFlags.Custom && leftKind != rightKind) {
-                if ((int)lowKind < 11 && (int)lowKind != 0) {
+                if (lowKind < MemberFlags.String && lowKind != MemberFlags.Variant) {
                     highKind = MemberFlags.Double;
                 } else {
                     highKind = MemberFlags.String;
@@ -395,11 +395,11 @@ public class EmitterBuilder {
                 this.converter.CurrentFrame.AddText("false", TypeMappings.BooleanMapping);
                 return;
             }
-            if (highKind == MemberFlags.Reference && (int)lowKind != 0) {
+            if (highKind == MemberFlags.Reference && lowKind != MemberFlags.Variant) {
                 highKind = lowKind;
             }
             if (highKind == MemberFlags.Custom && leftKind != rightKind) {
-                if ((int)lowKind < 11 && (int)lowKind != 0) {
+                if (lowKind < MemberFlags.String && lowKind != MemberFlags.Variant) {
                     highKind = MemberFlags.Double;
                 } else {
                     highKind = MemberFlags.String;
@@ -435,13 +435,13 @@ public class EmitterBuilder {
             }
             else
             {
-                if (highKind == MemberFlags.Reference && (int)lowKind != 0)
+                if (highKind == MemberFlags.Reference && lowKind != MemberFlags.Variant)
                 {
                     highKind = lowKind;
                 }
                 if (highKind == MemberFlags.Custom && leftKind != rightKind)
                 {
-                    if ((int)lowKind < 11 && (int)lowKind != 0)
+                    if (lowKind < MemberFlags.String && lowKind != MemberFlags.Variant)
                     {
                         highKind = MemberFlags.Double;
                     }
@@ -471,13 +471,13 @@ public class EmitterBuilder {
             }
             else
             {
-                if (highKind == MemberFlags.Reference && (int)lowKind != 0)
+                if (highKind == MemberFlags.Reference && lowKind != MemberFlags.Variant)
                 {
                     highKind = lowKind;
                 }
                 if (highKind == MemberFlags.Custom && leftKind != rightKind)
                 {
-                    if ((int)lowKind < 11 && (int)lowKind != 0)
+                    if (lowKind < MemberFlags.String && lowKind != MemberFlags.Variant)
                     {
                         highKind = MemberFlags.Double;
                     }
@@ -583,7 +583,7 @@ public class EmitterBuilder {
             }
             if (highKind == MemberFlags.Custom && leftKind != rightKind)
             {
-                if ((int)lowKind < 11 && (int)lowKind != 0)
+                if (lowKind < MemberFlags.String && lowKind != MemberFlags.Variant)
                 {
                     highKind = MemberFlags.Double;
                 }
@@ -617,7 +617,7 @@ public class EmitterBuilder {
             }
             if (highKind == MemberFlags.Custom && leftKind != rightKind)
             {
-                if ((int)lowKind < 11 && (int)lowKind != 0)
+                if (lowKind < MemberFlags.String && lowKind != MemberFlags.Variant)
                 {
                     highKind = MemberFlags.Double;
                 }

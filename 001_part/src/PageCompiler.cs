@@ -332,7 +332,7 @@ public class PageCompiler : IBindingTarget
             // replaces the earlier entry, which is taken out before the new one is appended at the
             // end. At most one earlier entry is removed.
             if (item.Owner == o) {
-                this.procedures.Remove((object)item);
+                this.procedures.Remove(item);
                 break;
             }
         }

@@ -778,7 +778,7 @@ public class PageConverter2 : IScriptWriter
 
 			if (strTag.Equals("property"))
 			{
-				varName = ((XmlNode)node.Attributes["name"]).Value;
+				varName = node.Attributes["name"].Value;
 				idName = Symbols.FindInTree(Symbols.RootScope.FirstChild, varName);
                 varName_Ext=AspxCodeBuilder.GetCSharpType(idName.ResultType);
                 // A property with no child elements is written only if it has an internalName, and
@@ -787,7 +787,7 @@ public class PageConverter2 : IScriptWriter
                 {
                     if (node.Attributes["internalName"] != null)
                     {
-                        varName = ((XmlNode)node.Attributes["internalName"]).Value;
+                        varName = node.Attributes["internalName"].Value;
                         innerName = Symbols.FindInTree(Symbols.RootScope.FirstChild, varName);
                         sb.Append(IndentUnit);
                         sb.Append("public ").Append(varName_Ext).Append(" ").Append(idName.Name);
@@ -819,7 +819,7 @@ public class PageConverter2 : IScriptWriter
                         {
                             if (childNode.Attributes["internalName"] != null)
                             {
-                                getM = ((XmlNode)childNode.Attributes["internalName"]).Value;
+                                getM = childNode.Attributes["internalName"].Value;
                             }
                             else
                             {
@@ -830,7 +830,7 @@ public class PageConverter2 : IScriptWriter
                         {
                             if (childNode.Attributes["internalName"] != null)
                             {
-                                setM = ((XmlNode)childNode.Attributes["internalName"]).Value;
+                                setM = childNode.Attributes["internalName"].Value;
                             }
                             else
                             {

@@ -168,8 +168,8 @@ public class Parser : TranslationContext
 			    // The packed-table index is base + token. The range test keeps it inside
 			    // TargetTable, and CheckTable confirms that the slot really belongs to this token
 			    // and not to a neighbouring state's row.
-			    if ((action = (int) (lookahead + action)) >= 0 && action < (int) (TableLength))
-			      if (CheckTable [action = TargetTable [action]] == (int) (lookahead))
+			    if ((action = lookahead + action) >= 0 && action < TableLength)
+			      if (CheckTable [action = TargetTable [action]] == lookahead)
 				{   lookahead = (-1);
 
 					  // A shifted token starts with a copy of the lexer-side RuntimeState as its
@@ -302,7 +302,7 @@ public class Parser : TranslationContext
 		    {		
 					// Rule numbers not listed here have no semantic action.
 					case 17:
-						{ base.References.WriteComment ((string) valueStack [reduceTop].Text);
+						{ base.References.WriteComment (valueStack [reduceTop].Text);
 								 break;				}
 					case 20:
 						{ modifiers = 0;
@@ -403,7 +403,7 @@ public class Parser : TranslationContext
 						{ base.Statements.EmitValueLiteral (valueStack[reduceTop]);
 								 break;					}
 					case 76:
-						{ base.Statements.EmitStringLiteral ((string) valueStack[reduceTop].Text);
+						{ base.Statements.EmitStringLiteral (valueStack[reduceTop].Text);
 								 break;					}
 					case 77:
 						{ base.Statements.EmitBooleanLiteral ("true");
@@ -412,7 +412,7 @@ public class Parser : TranslationContext
 						{ base.Statements.EmitBooleanLiteral ("false");
 								 break;					}
 					case 79:
-						{ base.Statements.EmitIdentifier ((string) valueStack[reduceTop].Text);
+						{ base.Statements.EmitIdentifier (valueStack[reduceTop].Text);
 								 break;					}
 					case 80:
 						{ base.Statements.EmitEmptyString ();
@@ -448,13 +448,13 @@ public class Parser : TranslationContext
 								base.Operators.EmitFunctionCall (valueStack[reduceTop-1]);
 					 break;					}
 					case 90:
-						{ base.Arithmetic.EmitIdentifierReference ((string) valueStack[reduceTop].Text, declaring);
+						{ base.Arithmetic.EmitIdentifierReference (valueStack[reduceTop].Text, declaring);
 								 break;					}
 					case 91:
-						{ base.Arithmetic.EmitIdentifierReference ((string) valueStack[reduceTop - 2].Text, declaring);
+						{ base.Arithmetic.EmitIdentifierReference (valueStack[reduceTop - 2].Text, declaring);
 								 break;					}
 					case 92:
-						{ base.References.WriteImplicitCall ((string) valueStack[reduceTop - 1].Text);
+						{ base.References.WriteImplicitCall (valueStack[reduceTop - 1].Text);
 								 break;					}
 					case 95:
 						{ base.References.WriteCallStatement (valueStack[reduceTop - 2], false);
@@ -524,10 +524,10 @@ public class Parser : TranslationContext
 						 valueStack[reduceTop-2].IsResolved = true;
 								break;					}
 					case 117:
-						{ base.Operators.EmitLetStatement ((string) valueStack[reduceTop - 2].Text, true);
+						{ base.Operators.EmitLetStatement (valueStack[reduceTop - 2].Text, true);
 								 break;					}
 					case 118:
-						{ base.Operators.EmitSetStatement ((string) valueStack[reduceTop - 3].Text, true);
+						{ base.Operators.EmitSetStatement (valueStack[reduceTop - 3].Text, true);
 								 break;					}
 					case 119:
 						{ base.References.WriteLetStatement (valueStack[reduceTop - 2], true);
@@ -539,10 +539,10 @@ public class Parser : TranslationContext
 						{ base.References.WriteSetMember (valueStack[reduceTop - 3], true);
 								 break;					}
 					case 122:
-						{ base.Operators.EmitLetStatement ((string) valueStack[reduceTop - 2].Text, false);
+						{ base.Operators.EmitLetStatement (valueStack[reduceTop - 2].Text, false);
 								 break;					}
 					case 123:
-						{ base.Operators.EmitSetStatement ((string) valueStack[reduceTop - 3].Text, false);
+						{ base.Operators.EmitSetStatement (valueStack[reduceTop - 3].Text, false);
 								 break;					}
 					case 124:
 						{ base.References.WriteSetMember (valueStack[reduceTop - 3], false);
@@ -566,7 +566,7 @@ public class Parser : TranslationContext
 						{ base.Operators.WriteEndWith ();
 								 break;					}
 					case 137:
-						{ base.Arithmetic.EmitDeclaration (modifiers, (string) valueStack[reduceTop].Text);
+						{ base.Arithmetic.EmitDeclaration (modifiers, valueStack[reduceTop].Text);
 								 break;					}
 					case 138:
 						{ base.Arithmetic.EmitDeclareProcedure (modifiers, valueStack[reduceTop-2]);
@@ -576,7 +576,7 @@ public class Parser : TranslationContext
 				 base.Arithmetic.EmitDeclareProcedure (modifiers, valueStack[reduceTop-3]) ;
 				break;					}
 					case 140:
-						{ base.Arithmetic.EmitDeclaration (modifiers, (string) valueStack[reduceTop].Text);
+						{ base.Arithmetic.EmitDeclaration (modifiers, valueStack[reduceTop].Text);
 								 break;					}
 					case 141:
 						{ base.Arithmetic.EmitDeclareProcedure (modifiers, valueStack[reduceTop-2]);
@@ -617,10 +617,10 @@ public class Parser : TranslationContext
 						{ modifiers = TokenPrivate;
 								 break;					}
 					case 154:
-						{ base.Arithmetic.EmitConst ((string) valueStack[reduceTop - 2].Text);
+						{ base.Arithmetic.EmitConst (valueStack[reduceTop - 2].Text);
 								 break;					}
 					case 155:
-						{ base.Arithmetic.EmitConst ((string) valueStack[reduceTop - 2].Text);
+						{ base.Arithmetic.EmitConst (valueStack[reduceTop - 2].Text);
 								 break;					}
 					case 160:
 						{ base.References.WriteExitFor ();
@@ -637,13 +637,13 @@ public class Parser : TranslationContext
 								 break;					}
 					case 165:
 						{ base.ExecutionScope = valueStack[reduceTop];
-								 base.Arithmetic.EmitIdentifierReference ((string) valueStack[reduceTop].Text, false);
+								 base.Arithmetic.EmitIdentifierReference (valueStack[reduceTop].Text, false);
 								 break;					}
 					case 166:
 						{ base.References.WriteNextStatement ();
 								 break;					}
 					case 167:
-						{ base.Arithmetic.EmitIdentifierReference ((string) valueStack[reduceTop-2].Text, false);
+						{ base.Arithmetic.EmitIdentifierReference (valueStack[reduceTop-2].Text, false);
 				 base.References.WriteForEachStatement (valueStack[reduceTop-2]);
 								 break;					}
 					case 168:
@@ -753,7 +753,7 @@ public class Parser : TranslationContext
 				 modifiers = 0;
 								 break;					}
 					case 231:
-						{ base.References.WriteErase ((string) valueStack[reduceTop].Text);
+						{ base.References.WriteErase (valueStack[reduceTop].Text);
 								 break;					}
 					case 238:
 						{ base.References.WriteSelectCase ();
@@ -777,10 +777,10 @@ public class Parser : TranslationContext
 						{ base.References.WriteOnErrorGoto0 ();
 								 break;					}
 					case 248:
-						{ base.Arithmetic.BeginSubDeclaration ((string) valueStack[reduceTop - 1].Text);
+						{ base.Arithmetic.BeginSubDeclaration (valueStack[reduceTop - 1].Text);
 								 break;					}
 					case 249:
-						{ base.Arithmetic.BeginSubDeclaration ((string) valueStack[reduceTop - 1].Text);
+						{ base.Arithmetic.BeginSubDeclaration (valueStack[reduceTop - 1].Text);
 								 break;					}
 					case 250:
 						{ base.Arithmetic.EmitEndScope ();
@@ -807,18 +807,18 @@ public class Parser : TranslationContext
 						{ declaring = false;
 								 break;					}
 					case 262:
-						{ base.Arithmetic.EmitPropertyAccess ((string) valueStack[reduceTop].Text, TokenGet, modifiers);
+						{ base.Arithmetic.EmitPropertyAccess (valueStack[reduceTop].Text, TokenGet, modifiers);
 						 modifiers = 0;
 								 break;					}
 					case 264:
-						{ base.Arithmetic.EmitPropertyAccess ((string) valueStack[reduceTop].Text, TokenLet, modifiers);
+						{ base.Arithmetic.EmitPropertyAccess (valueStack[reduceTop].Text, TokenLet, modifiers);
 						 modifiers = 0;
 								 break;					}
 					case 265:
 						{ declaring = false;
 								 break;					}
 					case 267:
-						{ base.Arithmetic.EmitPropertyAccess ((string) valueStack[reduceTop].Text, TokenSet, modifiers);
+						{ base.Arithmetic.EmitPropertyAccess (valueStack[reduceTop].Text, TokenSet, modifiers);
 						 modifiers = 0;
 								 break;					}
 					case 268:

@@ -389,7 +389,7 @@ public class PageConverter : IScriptWriter {
             //Define Property
             if (nodeName.Equals("property")) {
 
-                strTmp = ((XmlNode)chdNode.Attributes["name"]).Value;
+                strTmp = chdNode.Attributes["name"].Value;
 
                 // The public name is looked up under the first child of the root scope, where
                 // ScriptletComponent.ApplyMembers declared it.
@@ -402,7 +402,7 @@ public class PageConverter : IScriptWriter {
                 if (!chdNode.HasChildNodes)
                 {
                     if (chdNode.Attributes["internalName"] != null) {
-                        strTmp = ((XmlNode)chdNode.Attributes["internalName"]).Value;
+                        strTmp = chdNode.Attributes["internalName"].Value;
                         @internal = Symbols.FindInTree(Symbols.RootScope.FirstChild, strTmp);
 
                         sb.Append(IndentUnit);
@@ -433,13 +433,13 @@ public class PageConverter : IScriptWriter {
                         childNodeName = chdChdNode.Name.ToLower();
                         if(childNodeName.Equals("get")){
                             if(chdChdNode.Attributes["internalName"] !=null){
-                                inGet = ((XmlNode)chdChdNode.Attributes["internalName"]).Value;
+                                inGet = chdChdNode.Attributes["internalName"].Value;
                             }else{
                                 inGet = "get_" + strTmp;
                             }
                         }else if(childNodeName.Equals("put")){
                             if(chdChdNode.Attributes["internalName"] !=null){
-                                inPut = ((XmlNode)chdChdNode.Attributes["internalName"]).Value;
+                                inPut = chdChdNode.Attributes["internalName"].Value;
                             }else{
                                 inPut = "put_" + strTmp;
                             }

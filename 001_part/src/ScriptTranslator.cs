@@ -424,9 +424,9 @@ public class ScriptTranslator
         // order changes every branch below.
         MemberFlags tMin = tLeftKind > tRightKind ? tRightKind : tLeftKind;
         MemberFlags tMax = tLeftKind > tRightKind ? tLeftKind : tRightKind;
-        if(tMax == MemberFlags.Reference || (int)tMax == 0)
+        if(tMax == MemberFlags.Reference || tMax == MemberFlags.Variant)
         {
-            if((int)tMin <= 6)
+            if(tMin <= MemberFlags.Int64)
             {
                 v.Update(TypeMappings.Int32Mapping);
                 return;
@@ -434,9 +434,9 @@ public class ScriptTranslator
             v.Update(TypeMappings.DefaultMapping);
             return;
         }
-        if((int)tMax <= 8)
+        if(tMax <= MemberFlags.Double)
         {
-            if((int)tMax <= 6)
+            if(tMax <= MemberFlags.Int64)
             {
                 v.Update(TypeMappings.Int32Mapping);
                 return;
@@ -446,7 +446,7 @@ public class ScriptTranslator
         }
         if(tMax == MemberFlags.Custom || tMax == MemberFlags.String)
         {
-            if((int)tMin <= 6)
+            if(tMin <= MemberFlags.Int64)
             {
                 v.Update(TypeMappings.Int32Mapping);
                 return;
@@ -455,7 +455,7 @@ public class ScriptTranslator
             return;
         }
         // Kinds above 11 that are not Custom or String fall back to the pointer mapping.
-        if((int)tMax > 11)
+        if(tMax > MemberFlags.String)
         {
             v.Update(TypeMappings.DoubleMapping);
             return;
@@ -503,23 +503,23 @@ public class ScriptTranslator
         // After this line tMin is either the third operand's kind or equal to tMax. It is not the
         // minimum over all three operands.
         tMin = tMax > tThirdKind ? tThirdKind : tMax;
-        if(tMax == MemberFlags.Reference || (int)tMax == 0)
+        if(tMax == MemberFlags.Reference || tMax == MemberFlags.Variant)
         {
             v.Update(TypeMappings.DefaultMapping);
             return;
         }
-        if((int)tMax <= 6)
+        if(tMax <= MemberFlags.Int64)
         {
             v.Update(TypeMappings.Int32Mapping);
             return;
         }
         if(tMax == MemberFlags.String || tMax == MemberFlags.Custom)
         {
-            if((int)tMin <= 6)
+            if(tMin <= MemberFlags.Int64)
             {
                 v.Update(TypeMappings.Int32Mapping);
             }
-            else if((int)tMin <= 8)
+            else if(tMin <= MemberFlags.Double)
             {
                 v.Update(TypeMappings.DoubleMapping);
             }
@@ -1275,9 +1275,9 @@ public class ScriptTranslator
         tMax = tMax > tStepKind ? tMax : tStepKind;
         tMin = tMax > tStepKind ? tStepKind : tMax;
         MemberFlags tKind = tMax;
-        if(tMax == MemberFlags.Reference || (int)tMax == 0)
+        if(tMax == MemberFlags.Reference || tMax == MemberFlags.Variant)
         {
-            if((int)tMin < 11)
+            if(tMin < MemberFlags.String)
             {
                 tKind = tMin;
             }
@@ -1286,17 +1286,17 @@ public class ScriptTranslator
                 tKind = MemberFlags.Double;
             }
         }
-        else if((int)tMax <= 6)
+        else if(tMax <= MemberFlags.Int64)
         {
             tKind = MemberFlags.Int32;
         }
-        else if((int)tMax >= 11)
+        else if(tMax >= MemberFlags.String)
         {
-            if((int)tMin < 8)
+            if(tMin < MemberFlags.Double)
             {
                 tKind = MemberFlags.Double;
             }
-            else if((int)tMin < 11 && (int)tMin > 8)
+            else if(tMin < MemberFlags.String && tMin > MemberFlags.Double)
             {
                 tKind = tMin;
             }

@@ -71,7 +71,7 @@ public class VbConstantResolver
 					{
 						foreach ( XmlNode node in nodes )
 						{
-							constants[ ( (XmlNode)node.Attributes["v"] ).Value ] = ( (XmlNode)node.Attributes["c"] ).Value;
+							constants[ node.Attributes["v"].Value ] = node.Attributes["c"].Value;
 						}
 					}
 				}

@@ -122,24 +122,24 @@ public class VbConstantTable
 			index -= 1000;
 			// These names are replaced by literal values or a different name instead of a
 			// Constants field lookup.
-			if ( ( (String)constantNames[index] ).Equals( "vbDataobject" ) )
+			if ( constantNames[index].Equals( "vbDataobject" ) )
 			{
 				return "13";
 			}
-			else if ( ( (String)constantNames[index] ).Equals( "vbError" ) )
+			else if ( constantNames[index].Equals( "vbError" ) )
 			{
 				return "10";
 			}
-			else if ( ( (String)constantNames[index] ).Equals( "vbDefaultbutton4" ) )
+			else if ( constantNames[index].Equals( "vbDefaultbutton4" ) )
 			{
 				return "768";
 			}
-			else if ( ( (String)constantNames[index] ).Equals( "vbUsesystem" ) )
+			else if ( constantNames[index].Equals( "vbUsesystem" ) )
 			{
 				return "vbUsesystemdayofweek";
 			}
 
-			return (String) constantNames[ index ];
+			return constantNames[ index ];
 		}
 
 		return null;

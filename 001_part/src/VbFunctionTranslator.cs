@@ -93,7 +93,7 @@ public class VbFunctionTranslator
             {
                 // The popped stack holds the argument list on top, and any index lists applied to
                 // the call's result below it.
-                prs = (Stack)(pageConverter.Results.DetachNodes());
+                prs = pageConverter.Results.DetachNodes();
                 x = (ValueNode)prs.Pop();
                 ps = x;
                 // Counts the arguments. The count n picks the overloads that reflection lookups
