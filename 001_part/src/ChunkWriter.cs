@@ -775,7 +775,7 @@ public class ChunkWriter
 		m_converter.Writer.WriteBody(str);
 	}
 
-	public void ExpressionHelpers() {
+	public void WriteExitDo() {
 		string str = m_converter.Indent + "Exit Do\r\n";
 		m_converter.Writer.WriteBody(str);
 	}
@@ -978,7 +978,7 @@ public class ChunkWriter
 		m_converter.Writer.WriteBody(m_converter.Indent + "End Select\r\n");
 	}
 
-	public void ErrorMessages() {
+	public void WriteOnErrorResumeNext() {
 		string str = m_converter.Indent + "On Error Resume Next\r\n";
 		m_converter.Writer.WriteBody(str);
 	}

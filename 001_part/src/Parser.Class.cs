@@ -569,21 +569,21 @@ public class Parser : TranslationContext
 						{ base.Arithmetic.EmitDeclaration (modifiers, valueStack[reduceTop].Text);
 								 break;					}
 					case 138:
-						{ base.Arithmetic.EmitDeclareProcedure (modifiers, valueStack[reduceTop-2]);
+						{ base.Arithmetic.EmitArrayDeclaration (modifiers, valueStack[reduceTop-2]);
 								 break;					}
 					case 139:
 						{ valueStack[reduceTop - 3].IsResolved = true;
-				 base.Arithmetic.EmitDeclareProcedure (modifiers, valueStack[reduceTop-3]) ;
+				 base.Arithmetic.EmitArrayDeclaration (modifiers, valueStack[reduceTop-3]) ;
 				break;					}
 					case 140:
 						{ base.Arithmetic.EmitDeclaration (modifiers, valueStack[reduceTop].Text);
 								 break;					}
 					case 141:
-						{ base.Arithmetic.EmitDeclareProcedure (modifiers, valueStack[reduceTop-2]);
+						{ base.Arithmetic.EmitArrayDeclaration (modifiers, valueStack[reduceTop-2]);
 								 break;					}
 					case 142:
 						{ valueStack[reduceTop - 3].IsResolved = true;
-				 base.Arithmetic.EmitDeclareProcedure (modifiers, valueStack[reduceTop-3]);
+				 base.Arithmetic.EmitArrayDeclaration (modifiers, valueStack[reduceTop-3]);
 				 break;					}
 					case 143:
 						{ valueStack[reduceTop - 3].IsResolved = true;
@@ -662,7 +662,7 @@ public class Parser : TranslationContext
 						{ base.References.WriteEndIf ();
 								 break;					}
 					case 189:
-						{ base.References.ExpressionHelpers ();
+						{ base.References.WriteExitDo ();
 								 break;					}
 					case 194:
 						{ base.References.WriteLoopEnd ();
@@ -771,7 +771,7 @@ public class Parser : TranslationContext
 						{ base.References.WriteEndSelect ();
 								 break;					}
 					case 244:
-						{ base.References.ErrorMessages ();
+						{ base.References.WriteOnErrorResumeNext ();
 								 break;					}
 					case 245:
 						{ base.References.WriteOnErrorGoto0 ();

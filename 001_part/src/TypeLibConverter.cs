@@ -7,17 +7,17 @@ using System.Runtime.InteropServices;
 using ComTypes = System.Runtime.InteropServices.ComTypes;
 
 /// <summary>
-/// What to import and where: A is the type library file, D the output folder (ending with a
-/// separator). After TypeLibConverter.A, O lists the assemblies written, the library's own first
-/// and then those of the libraries it references; it is empty when the import failed.
+/// What to import and where: the type library file and the output folder (ending with a
+/// separator). After TypeLibConverter.Import, Outputs lists the assemblies written, the library's
+/// own first and then those of the libraries it references; it is empty when the import failed.
 /// </summary>
 public class TypeLibImportSettings
 {
-	public string A = null;
+	public string LibraryFile = null;
 
-	public string D = null;
+	public string OutputFolder = null;
 
-	public string[] O = new string[0];
+	public string[] Outputs = new string[0];
 }
 
 /// <summary>
@@ -38,24 +38,24 @@ public class TypeLibConverter
 	private static extern void LoadTypeLibEx(string fileName, RegKind regKind, [MarshalAs(UnmanagedType.Interface)] out object typeLib);
 
 	/// <summary>
-	/// Returns 0 when the library and the libraries it references were written to D, and 1 on any
-	/// failure, which is logged.
+	/// Returns 0 when the library and the libraries it references were written to OutputFolder,
+	/// and 1 on any failure, which is logged.
 	/// </summary>
-	public static int A(TypeLibImportSettings settings)
+	public static int Import(TypeLibImportSettings settings)
 	{
-		settings.O = new string[0];
+		settings.Outputs = new string[0];
 		try
 		{
 			object typeLib;
-			LoadTypeLibEx(settings.A, RegKind.None, out typeLib);
-			ImportSink sink = new ImportSink(settings.D);
+			LoadTypeLibEx(settings.LibraryFile, RegKind.None, out typeLib);
+			ImportSink sink = new ImportSink(settings.OutputFolder);
 			sink.Convert(typeLib);
-			settings.O = (string[])sink.Outputs.ToArray(typeof(string));
+			settings.Outputs = (string[])sink.Outputs.ToArray(typeof(string));
 			return 0;
 		}
 		catch (Exception ex)
 		{
-			BuildContext.WriteLog("Type library import of " + settings.A + " failed: " + ex.Message);
+			BuildContext.WriteLog("Type library import of " + settings.LibraryFile + " failed: " + ex.Message);
 			return 1;
 		}
 	}

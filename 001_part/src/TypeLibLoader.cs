@@ -191,16 +191,16 @@ public class TypeLibLoader
 			else
 			{
 				TypeLibImportSettings settings = new TypeLibImportSettings();
-				settings.A = library;
-				settings.D = ConversionHelpers.ComPath + "typelib\\";
+				settings.LibraryFile = library;
+				settings.OutputFolder = ConversionHelpers.ComPath + "typelib\\";
 				// This changes the process working directory, and the change is never undone.
-				Environment.CurrentDirectory = settings.D;
-				int num = TypeLibConverter.A(settings);
+				Environment.CurrentDirectory = settings.OutputFolder;
+				int num = TypeLibConverter.Import(settings);
 				if (num != 0)
 				{
 					BuildContext.WriteLog("Fail to load type library " + library);
 				}
-				string[] outputs = settings.O;
+				string[] outputs = settings.Outputs;
 				for (int i = 0; i < outputs.Length; i++)
 				{
 					Assembly assembly = null;

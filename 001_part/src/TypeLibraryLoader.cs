@@ -452,11 +452,11 @@ public class TypeLibraryLoader
 					{
 						bool isMXXML = ConversionHelpers.IsXmlDomProgId(progId);
 						TypeLibImportSettings tlibEXP = new TypeLibImportSettings();
-						tlibEXP.A = scrobj;
-						tlibEXP.D = ConversionHelpers.ComPath + "typelib\\";
+						tlibEXP.LibraryFile = scrobj;
+						tlibEXP.OutputFolder = ConversionHelpers.ComPath + "typelib\\";
 						// Changes the process working directory to the type library output folder.
-						Environment.CurrentDirectory = tlibEXP.D;
-						int edr = TypeLibConverter.A(tlibEXP);
+						Environment.CurrentDirectory = tlibEXP.OutputFolder;
+						int edr = TypeLibConverter.Import(tlibEXP);
 						if (edr != 0)
 						{
 							string formatString = "ErrFail_LoadTypeLib";
@@ -466,7 +466,7 @@ public class TypeLibraryLoader
 							return;
 						}
 						string mxxmlname = null;
-						foreach (string oFile in tlibEXP.O)
+						foreach (string oFile in tlibEXP.Outputs)
 						{
 							Assembly fileAs = null;
 							BuildContext.AddReference(oFile);

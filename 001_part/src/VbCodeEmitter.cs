@@ -49,7 +49,7 @@ public class VbCodeEmitter {
 		return "Dim";
 	}
 
-	public void EmitDeclareProcedure (int scope, ExprState expr) {
+	public void EmitArrayDeclaration (int scope, ExprState expr) {
 		string str = GetScopeKeyword (scope) + " ";
 		SymbolNode sym = converter.Symbols.Lookup (expr.Text);
 		str += sym.Name;
@@ -326,7 +326,7 @@ public class VbCodeEmitter {
 			sym.Propagate ();
 	}
 
-	public void MarkAsArray (ExprState expr) {
+	public void SetConstantType (ExprState expr) {
 		SymbolNode sym = lookupOrDeclare (expr.Text);
 		sym.Kind = SymbolTable.KindFrozen;
 		ValueNode value = converter.Results.PopNodes (1);

@@ -179,8 +179,8 @@ case 127:{ base.Operators.EmitMemberReference(values[top]); break;}case 128:{ ba
 case 132:{ base.Operators.BeginWithBlock(); break;}case 133:{ base.Operators.EndWithScope(); break;}case 139:{ base.Arithmetic.MarkAsLocked(values[top-2],true); break;}
 case 140:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],true); break;}case 141:{ base.Arithmetic.EmitComment(values[top].Text); break;}case 142:{ base.Arithmetic.MarkAsLocked(values[top-2],true); break;}
 case 143:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],true); break;}case 144:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],false); break;}case 145:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],false); break;}
-case 146:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],false); break;}case 147:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],false); break;}case 155:{ base.Arithmetic.MarkAsArray(values[top-2]); break;}
-case 156:{ base.Arithmetic.MarkAsArray(values[top-2]); break;}case 162:{ base.References.PushCombinedTypeOfTwo(values[top-1].Text); break;}case 163:{ base.References.PushCombinedTypeOfThree(values[top-3].Text); break;}
+case 146:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],false); break;}case 147:{ values[top-3].IsResolved=true; base.Arithmetic.MarkAsLocked(values[top-3],false); break;}case 155:{ base.Arithmetic.SetConstantType(values[top-2]); break;}
+case 156:{ base.Arithmetic.SetConstantType(values[top-2]); break;}case 162:{ base.References.PushCombinedTypeOfTwo(values[top-1].Text); break;}case 163:{ base.References.PushCombinedTypeOfThree(values[top-3].Text); break;}
 case 165:{ base.ExecutionScope=values[top-3]; break;}
 case 166:{ base.ExecutionScope=values[top]; base.Arithmetic.EmitSymbolUse(values[top].Text); break;}case 168:{ base.References.ResolveReturnType(values[top-2].Text); break;}
 case 218:{ base.Arithmetic.EnterSubroutine(values[top],false); flag=true; break;}case 219:{ base.Arithmetic.EnterSubroutine(values[top],false); flag=true; break;}
