@@ -988,16 +988,16 @@ public class IncludeParser {
                 String element = currentLine.Substring(startOleScriptTagIdx + 1).ToLower();
 
                 startOleScriptTagIdx = element.IndexOf(SCRIPT_PARSE_TOK_OLEOBJECT_END);
-                // ffii is true only while the current line is the opening line. That line's tail
-                // already sits in element, so it must not be appended a second time.
-                bool ffii = true; // first field init
+                // While on the opening line, its tail already sits in element, so it must not be
+                // appended a second time.
+                bool onOpeningLine = true;
 
                 while (startOleScriptTagIdx == -1) {
-                    if (!ffii) {
+                    if (!onOpeningLine) {
                         element += currentLine;
                     }
 
-                    ffii = false;
+                    onOpeningLine = false;
                     lineIndex++;
                     // boundary condition
                     if (lineIndex >= lineCount) {
@@ -1011,7 +1011,7 @@ public class IncludeParser {
                 }// end while
                 
                 if (startOleScriptTagIdx != -1) {
-                    if (!ffii) {
+                    if (!onOpeningLine) {
                         position = startOleScriptTagIdx + SCRIPT_PARSE_TOK_OLEOBJECT_END.Length;
                         element += currentLine.Substring(0, startOleScriptTagIdx + SCRIPT_PARSE_TOK_OLEOBJECT_END.Length);
                     } else {
@@ -1019,13 +1019,13 @@ public class IncludeParser {
                         element = element.Substring(0, startOleScriptTagIdx + SCRIPT_PARSE_TOK_OLEOBJECT_END.Length);
                     }
 
-                    String bbb = ConversionHelpers.MapComClassName(hasClassStr);
-                    // bbb is upper-cased and compared with hasClassStr, which is already upper
+                    String mappedClass = ConversionHelpers.MapComClassName(hasClassStr);
+                    // mappedClass is upper-cased and compared with hasClassStr, which is already upper
                     // case from the lexer. The tag is rewritten only when the mapping changes more
                     // than letter case.
-                    if(!bbb.ToUpper().Equals(hasClassStr) ){
+                    if(!mappedClass.ToUpper().Equals(hasClassStr) ){
                         String modifyObject = objectTagStr.Substring(0, runAtTriggerPosition) ;
-                        modifyObject = modifyObject + "class=\"" + bbb + "\"";
+                        modifyObject = modifyObject + "class=\"" + mappedClass + "\"";
                         modifyObject = modifyObject + objectTagStr.Substring(startPointOfReplacedString);
                         objectTagStr = modifyObject;
                     }
