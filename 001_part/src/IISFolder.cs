@@ -10,8 +10,8 @@ public class SiteTreeLoader {
     public SiteTreeLoader() {  	}
 
     /// <summary>
-    /// Static and shared by every load. Each load empties it before adding sites, and GetSiteName reads it by
-    /// position.
+    /// Static and shared by every load. Each load empties it before adding sites, and GetSiteName
+    /// reads it by position.
     /// </summary>
     private static ArrayList a_roots = new ArrayList();
     public static ArrayList Sites
