@@ -128,7 +128,7 @@ public class Parser2: ParserBase
         int yyn = 0;
         int yyj = -1;
         int yysp = -1;
-        int zv = 0;
+        int top = 0;
         int i, yym, yyxp, token;
         int yystate = 0, modifiers = 0;
         bool inProcedure = false;
@@ -295,11 +295,11 @@ public class Parser2: ParserBase
                 {
                     continue;
                 }
-                // Both stacks pop the rule length. zv keeps the old top, so the actions read the
-                // right-hand-side values as yyvaluestack[zv - k], where k = length - 1 - position.
-                // For example, in a rule of length 3, zv - 2 is its first symbol.
+                // Both stacks pop the rule length. top keeps the old value-stack top, so the actions
+                // read the right-hand-side values as yyvaluestack[top - k], where k = length - 1 -
+                // position. For example, in a rule of length 3, top - 2 is its first symbol.
                 yyj -= RuleLengthTable[yyn];
-                zv = yysp;
+                top = yysp;
                 yysp -= RuleLengthTable[yyn];
                 // The rule's default result is a clone of its first right-hand-side value, like $$
                 // = $1. Actions below may replace it.
@@ -337,7 +337,7 @@ public class Parser2: ParserBase
                 switch (yyn)
                 {
                     case 17:
-                        Statements.WriteComment(yyvaluestack[zv].Text);
+                        Statements.WriteComment(yyvaluestack[top].Text);
                         break;
                     case 20:
                         modifiers = 0;
@@ -354,12 +354,12 @@ public class Parser2: ParserBase
                     // The argument list counter stores a count as Rank, and the frame is given
                     // count + 1.
                     case 41:
-                        Statements.WriteSpacedOperands(yyvaluestack[zv - 1].Rank);
-                        Host.CurrentFrame.PushScope(yyvaluestack[zv - 1].Rank + 1);
+                        Statements.WriteSpacedOperands(yyvaluestack[top - 1].Rank);
+                        Host.CurrentFrame.PushScope(yyvaluestack[top - 1].Rank + 1);
                         break;
                     case 42:
-                        Statements.WriteSpacedOperandsIfAny(yyvaluestack[zv - 1].Rank);
-                        Host.CurrentFrame.PushScope(Host.CurrentFrame.PopScope() + yyvaluestack[zv - 1].Rank);
+                        Statements.WriteSpacedOperandsIfAny(yyvaluestack[top - 1].Rank);
+                        Host.CurrentFrame.PushScope(Host.CurrentFrame.PopScope() + yyvaluestack[top - 1].Rank);
                         break;
                     // Builds a count of list items: Rank starts at 0 and each extra item adds 1.
                     // For example, three items give Rank 2, which the rules above turn into frame
@@ -368,7 +368,7 @@ public class Parser2: ParserBase
                         CurrentValue.Rank = 0;
                         break;
                     case 44:
-                        CurrentValue.Rank = yyvaluestack[zv - 1].Rank + 1;
+                        CurrentValue.Rank = yyvaluestack[top - 1].Rank + 1;
                         break;
                     case 48:
                         Emitter.EmitBinaryOperator('+');
@@ -443,10 +443,10 @@ public class Parser2: ParserBase
                         Emitter.EmitParenthesized();
                         break;
                     case 75:
-                        Emitter.EmitNumeric(yyvaluestack[zv]);
+                        Emitter.EmitNumeric(yyvaluestack[top]);
                         break;
                     case 76:
-                        Emitter.EmitString(yyvaluestack[zv].Text);
+                        Emitter.EmitString(yyvaluestack[top].Text);
                         break;
                     case 77:
                         Emitter.EmitBoolean("true");
@@ -455,7 +455,7 @@ public class Parser2: ParserBase
                         Emitter.EmitBoolean("false");
                         break;
                     case 79:
-                        Emitter.EmitDateTime(yyvaluestack[zv].Text);
+                        Emitter.EmitDateTime(yyvaluestack[top].Text);
                         break;
                     case 80:
                         Emitter.EmitEmptyString();
@@ -481,132 +481,132 @@ public class Parser2: ParserBase
                         Host.CurrentFrame.PushScope(0);
                         break;
                     case 87:
-                        Designators.EmitMemberInvocation(yyvaluestack[zv]);
+                        Designators.EmitMemberInvocation(yyvaluestack[top]);
                         break;
                     case 88:
-                        Designators.EmitMemberInvocation(yyvaluestack[zv - 2]);
+                        Designators.EmitMemberInvocation(yyvaluestack[top - 2]);
                         break;
                     // Setting IsResolved before the call marks this designator as having an
                     // argument list for the emitter. Later rules follow the same pattern.
                     case 89:
-                        yyvaluestack[zv - 1].IsResolved = true;
-                        Designators.EmitMemberInvocation(yyvaluestack[zv - 1]);
+                        yyvaluestack[top - 1].IsResolved = true;
+                        Designators.EmitMemberInvocation(yyvaluestack[top - 1]);
                         break;
                     case 90:
-                        Declarations.EmitVariableReference(yyvaluestack[zv].Text, inProcedure);
+                        Declarations.EmitVariableReference(yyvaluestack[top].Text, inProcedure);
                         break;
                     case 91:
-                        Declarations.EmitVariableReference(yyvaluestack[zv - 2].Text, inProcedure);
+                        Declarations.EmitVariableReference(yyvaluestack[top - 2].Text, inProcedure);
                         break;
                     case 92:
-                        Statements.TranslateIdentifierReference(yyvaluestack[zv - 1].Text);
+                        Statements.TranslateIdentifierReference(yyvaluestack[top - 1].Text);
                         break;
                     case 95:
-                        Statements.TranslateCallStatement(yyvaluestack[zv - 2], false);
+                        Statements.TranslateCallStatement(yyvaluestack[top - 2], false);
                         break;
                     case 96:
-                        Statements.TranslateCallStatement(yyvaluestack[zv - 2], false);
+                        Statements.TranslateCallStatement(yyvaluestack[top - 2], false);
                         break;
                     case 97:
-                        Designators.EmitCallStatement(yyvaluestack[zv - 2]);
+                        Designators.EmitCallStatement(yyvaluestack[top - 2]);
                         break;
                     case 98:
-                        Designators.EmitCallStatement(yyvaluestack[zv - 2]);
+                        Designators.EmitCallStatement(yyvaluestack[top - 2]);
                         break;
                     case 99:
-                        Statements.TranslateSubCall(yyvaluestack[zv]);
+                        Statements.TranslateSubCall(yyvaluestack[top]);
                         break;
                     case 100:
-                        Statements.TranslateSubCall(yyvaluestack[zv - 2]);
+                        Statements.TranslateSubCall(yyvaluestack[top - 2]);
                         break;
                     case 101:
-                        Statements.TranslateFunctionCall(yyvaluestack[zv - 1]);
+                        Statements.TranslateFunctionCall(yyvaluestack[top - 1]);
                         break;
                     case 102:
-                        Designators.EmitMethodStatement(yyvaluestack[zv]);
+                        Designators.EmitMethodStatement(yyvaluestack[top]);
                         break;
                     case 103:
-                        Designators.EmitMethodStatement(yyvaluestack[zv - 2]);
+                        Designators.EmitMethodStatement(yyvaluestack[top - 2]);
                         break;
                     case 104:
-                        Designators.EmitCallStatementWithArgs(yyvaluestack[zv - 1]);
+                        Designators.EmitCallStatementWithArgs(yyvaluestack[top - 1]);
                         break;
                     case 105:
-                        Designators.EmitMethodStatement(yyvaluestack[zv]);
+                        Designators.EmitMethodStatement(yyvaluestack[top]);
                         break;
                     case 106:
-                        Designators.EmitMethodStatement(yyvaluestack[zv - 2]);
+                        Designators.EmitMethodStatement(yyvaluestack[top - 2]);
                         break;
                     case 107:
-                        Designators.EmitCallStatement(yyvaluestack[zv - 1]);
+                        Designators.EmitCallStatement(yyvaluestack[top - 1]);
                         break;
                     case 108:
-                        Statements.TranslateSubCall(yyvaluestack[zv]);
+                        Statements.TranslateSubCall(yyvaluestack[top]);
                         break;
                     case 109:
-                        Statements.TranslateSubCall(yyvaluestack[zv - 2]);
+                        Statements.TranslateSubCall(yyvaluestack[top - 2]);
                         break;
                     case 110:
-                        Statements.TranslateCallStatement(yyvaluestack[zv - 1], true);
+                        Statements.TranslateCallStatement(yyvaluestack[top - 1], true);
                         break;
                     case 111:
-                        Designators.EmitObjectReference(yyvaluestack[zv]);
+                        Designators.EmitObjectReference(yyvaluestack[top]);
                         break;
                     case 112:
-                        Designators.EmitMemberAccessExpression(yyvaluestack[zv]);
+                        Designators.EmitMemberAccessExpression(yyvaluestack[top]);
                         break;
                     // These rules give a chosen right-hand-side slot as their value in place of
                     // the default first one, so later actions can read the designator.
                     case 113:
-                        CurrentValue = yyvaluestack[zv - 1];
+                        CurrentValue = yyvaluestack[top - 1];
                         break;
                     case 114:
                         CurrentValue = Designators.CreateDotReference();
                         break;
                     case 115:
-                        CurrentValue = yyvaluestack[zv - 3];
+                        CurrentValue = yyvaluestack[top - 3];
                         break;
                     // The value is flagged after it has become CurrentValue. The flag still
                     // reaches CurrentValue only because both names refer to the same object.
                     case 116:
-                        CurrentValue = yyvaluestack[zv - 2];
-                        yyvaluestack[zv - 2].IsResolved = true;
+                        CurrentValue = yyvaluestack[top - 2];
+                        yyvaluestack[top - 2].IsResolved = true;
                         break;
                     case 117:
-                        Designators.EmitLetAssignment(yyvaluestack[zv - 2].Text, true);
+                        Designators.EmitLetAssignment(yyvaluestack[top - 2].Text, true);
                         break;
                     case 118:
-                        Designators.EmitSetAssignment(yyvaluestack[zv - 3].Text, true);
+                        Designators.EmitSetAssignment(yyvaluestack[top - 3].Text, true);
                         break;
                     case 119:
-                        Statements.TranslateLetStatement(yyvaluestack[zv - 2], true);
+                        Statements.TranslateLetStatement(yyvaluestack[top - 2], true);
                         break;
                     case 120:
                         Statements.TranslateOutputExpression();
                         break;
                     case 121:
-                        Statements.TranslatePropertyLet(yyvaluestack[zv - 3], true);
+                        Statements.TranslatePropertyLet(yyvaluestack[top - 3], true);
                         break;
                     case 122:
-                        Designators.EmitLetAssignment(yyvaluestack[zv - 2].Text, false);
+                        Designators.EmitLetAssignment(yyvaluestack[top - 2].Text, false);
                         break;
                     case 123:
-                        Designators.EmitSetAssignment(yyvaluestack[zv - 3].Text, false);
+                        Designators.EmitSetAssignment(yyvaluestack[top - 3].Text, false);
                         break;
                     case 124:
-                        Statements.TranslatePropertyLet(yyvaluestack[zv - 3], false);
+                        Statements.TranslatePropertyLet(yyvaluestack[top - 3], false);
                         break;
                     case 125:
-                        Statements.TranslateLetStatement(yyvaluestack[zv - 2], false);
+                        Statements.TranslateLetStatement(yyvaluestack[top - 2], false);
                         break;
                     case 126:
-                        Designators.EmitMemberAccessExpression(yyvaluestack[zv]);
+                        Designators.EmitMemberAccessExpression(yyvaluestack[top]);
                         break;
                     case 127:
-                        Designators.EmitNewExpression(yyvaluestack[zv]);
+                        Designators.EmitNewExpression(yyvaluestack[top]);
                         break;
                     case 128:
-                        Designators.EmitNewExpression(yyvaluestack[zv - 1]);
+                        Designators.EmitNewExpression(yyvaluestack[top - 1]);
                         break;
                     case 131:
                         Designators.PushFrame();
@@ -615,40 +615,40 @@ public class Parser2: ParserBase
                         Designators.PopFrameOrReportError();
                         break;
                     case 137:
-                        Declarations.EmitDeclaration(modifiers, yyvaluestack[zv].Text);
+                        Declarations.EmitDeclaration(modifiers, yyvaluestack[top].Text);
                         break;
                     case 138:
-                        Declarations.EmitFieldDeclaration(modifiers, yyvaluestack[zv - 2]);
+                        Declarations.EmitFieldDeclaration(modifiers, yyvaluestack[top - 2]);
                         break;
                     case 139:
-                        yyvaluestack[zv - 3].IsResolved = true;
-                        Declarations.EmitFieldDeclaration(modifiers, yyvaluestack[zv - 3]);
+                        yyvaluestack[top - 3].IsResolved = true;
+                        Declarations.EmitFieldDeclaration(modifiers, yyvaluestack[top - 3]);
                         break;
                     case 140:
-                        Declarations.EmitDeclaration(modifiers, yyvaluestack[zv].Text);
+                        Declarations.EmitDeclaration(modifiers, yyvaluestack[top].Text);
                         break;
                     case 141:
-                        Declarations.EmitFieldDeclaration(modifiers, yyvaluestack[zv - 2]);
+                        Declarations.EmitFieldDeclaration(modifiers, yyvaluestack[top - 2]);
                         break;
                     case 142:
-                        yyvaluestack[zv - 3].IsResolved = true;
-                        Declarations.EmitFieldDeclaration(modifiers, yyvaluestack[zv - 3]);
+                        yyvaluestack[top - 3].IsResolved = true;
+                        Declarations.EmitFieldDeclaration(modifiers, yyvaluestack[top - 3]);
                         break;
                     case 143:
-                        yyvaluestack[zv - 3].IsResolved = true;
-                        Declarations.EmitArrayAllocation(yyvaluestack[zv - 3]);
+                        yyvaluestack[top - 3].IsResolved = true;
+                        Declarations.EmitArrayAllocation(yyvaluestack[top - 3]);
                         break;
                     case 144:
-                        yyvaluestack[zv - 3].IsResolved = true;
-                        Declarations.EmitArrayAllocation(yyvaluestack[zv - 3]);
+                        yyvaluestack[top - 3].IsResolved = true;
+                        Declarations.EmitArrayAllocation(yyvaluestack[top - 3]);
                         break;
                     case 145:
-                        yyvaluestack[zv - 3].IsResolved = true;
-                        Declarations.EmitRedimPreserve(yyvaluestack[zv - 3]);
+                        yyvaluestack[top - 3].IsResolved = true;
+                        Declarations.EmitRedimPreserve(yyvaluestack[top - 3]);
                         break;
                     case 146:
-                        yyvaluestack[zv - 3].IsResolved = true;
-                        Declarations.EmitRedimPreserve(yyvaluestack[zv - 3]);
+                        yyvaluestack[top - 3].IsResolved = true;
+                        Declarations.EmitRedimPreserve(yyvaluestack[top - 3]);
                         break;
                     // modifiers keeps the declaration access flags from these rules until a
                     // declaration or procedure header uses them. Rules 20, 21, 218, 230 and the
@@ -671,36 +671,36 @@ public class Parser2: ParserBase
                         modifiers = TokenPrivate;
                         break;
                     case 154:
-                        Declarations.EmitConstant(yyvaluestack[zv - 2].Text);
+                        Declarations.EmitConstant(yyvaluestack[top - 2].Text);
                         break;
                     case 155:
-                        Declarations.EmitConstant(yyvaluestack[zv - 2].Text);
+                        Declarations.EmitConstant(yyvaluestack[top - 2].Text);
                         break;
                     case 160:
                         Statements.WriteBreak();
                         break;
                     case 161:
-                        Statements.TranslateSimpleForLoop(yyvaluestack[zv - 1]);
+                        Statements.TranslateSimpleForLoop(yyvaluestack[top - 1]);
                         break;
                     case 162:
-                        yyvaluestack[zv - 3].IsResolved = true;
-                        Statements.TranslateSimpleForLoop(yyvaluestack[zv - 3]);
+                        yyvaluestack[top - 3].IsResolved = true;
+                        Statements.TranslateSimpleForLoop(yyvaluestack[top - 3]);
                         break;
                     case 164:
-                        CurrentValue = yyvaluestack[zv - 3];
+                        CurrentValue = yyvaluestack[top - 3];
                         break;
                     // The loop variable is turned into a reference before the For header is
                     // translated, and it becomes the value of this rule.
                     case 165:
-                        CurrentValue = yyvaluestack[zv];
-                        Declarations.EmitVariableReference(yyvaluestack[zv].Text, false);
+                        CurrentValue = yyvaluestack[top];
+                        Declarations.EmitVariableReference(yyvaluestack[top].Text, false);
                         break;
                     case 166:
                         Statements.EndForLoop();
                         break;
                     case 167:
-                        Declarations.EmitVariableReference(yyvaluestack[zv - 2].Text, false);
-                        Statements.TranslateForEach(yyvaluestack[zv - 2]);
+                        Declarations.EmitVariableReference(yyvaluestack[top - 2].Text, false);
+                        Statements.TranslateForEach(yyvaluestack[top - 2]);
                         break;
                     case 168:
                         Statements.ConversionHelpers();
@@ -778,11 +778,11 @@ public class Parser2: ParserBase
                     // The procedure header is written first, and inProcedure is set only after
                     // that, so the header's own name is not treated as a procedure-local name.
                     case 217:
-                        Declarations.EmitSubroutineCall(yyvaluestack[zv], true, 0);
+                        Declarations.EmitSubroutineCall(yyvaluestack[top], true, 0);
                         inProcedure = true;
                         break;
                     case 218:
-                        Declarations.EmitSubroutineCall(yyvaluestack[zv], true, modifiers);
+                        Declarations.EmitSubroutineCall(yyvaluestack[top], true, modifiers);
                         inProcedure = true;
                         modifiers = 0;
                         break;
@@ -803,16 +803,16 @@ public class Parser2: ParserBase
                         Host.CurrentFrame.PopScope();
                         break;
                     case 229:
-                        Declarations.EmitSubroutineCall(yyvaluestack[zv], false, 0);
+                        Declarations.EmitSubroutineCall(yyvaluestack[top], false, 0);
                         inProcedure = true;
                         break;
                     case 230:
-                        Declarations.EmitSubroutineCall(yyvaluestack[zv], false, modifiers);
+                        Declarations.EmitSubroutineCall(yyvaluestack[top], false, modifiers);
                         inProcedure = true;
                         modifiers = 0;
                         break;
                     case 231:
-                        Statements.ProjectOptions(yyvaluestack[zv].Text);
+                        Statements.ProjectOptions(yyvaluestack[top].Text);
                         break;
                     case 238:
                         Statements.MessageCatalog();
@@ -836,10 +836,10 @@ public class Parser2: ParserBase
                         Statements.WriteOnErrorGoto0();
                         break;
                     case 248:
-                        Declarations.EmitBeginBlock(yyvaluestack[zv - 1].Text);
+                        Declarations.EmitBeginBlock(yyvaluestack[top - 1].Text);
                         break;
                     case 249:
-                        Declarations.EmitBeginBlock(yyvaluestack[zv - 1].Text);
+                        Declarations.EmitBeginBlock(yyvaluestack[top - 1].Text);
                         break;
                     case 250:
                         Declarations.EmitEndBlock();
@@ -869,18 +869,18 @@ public class Parser2: ParserBase
                     // TokenSet. Each header then clears modifiers so they do not carry over
                     // to the next declaration.
                     case 262:
-                        Declarations.EmitPropertyAccess(yyvaluestack[zv].Text, TokenGet, modifiers);
+                        Declarations.EmitPropertyAccess(yyvaluestack[top].Text, TokenGet, modifiers);
                         modifiers = 0;
                         break;
                     case 264:
-                        Declarations.EmitPropertyAccess(yyvaluestack[zv].Text, TokenLet, modifiers);
+                        Declarations.EmitPropertyAccess(yyvaluestack[top].Text, TokenLet, modifiers);
                         modifiers = 0;
                         break;
                     case 265:
                         inProcedure = false;
                         break;
                     case 267:
-                        Declarations.EmitPropertyAccess(yyvaluestack[zv].Text, TokenSet, modifiers);
+                        Declarations.EmitPropertyAccess(yyvaluestack[top].Text, TokenSet, modifiers);
                         modifiers = 0;
                         break;
                     case 268:
