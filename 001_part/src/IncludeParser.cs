@@ -829,25 +829,25 @@ public class IncludeParser {
                             fc.Include = localFileContents;
                             Blocks.Add(fc);
                         } else {
-                            IncludeParser lca = null;
+                            IncludeParser nestedParser = null;
                             if (fileOrVirtual.Equals("file") || fileOrVirtual.Equals("virtual")) {
                                 if (fileOrVirtual.Equals("file")) {
-                                    lca = new IncludeParser(host, directory, includeFileName, false);
+                                    nestedParser = new IncludeParser(host, directory, includeFileName, false);
                                 } else {
-                                    lca = new IncludeParser(host, directory, includeFileName, true);
+                                    nestedParser = new IncludeParser(host, directory, includeFileName, true);
                                 }
-                                lca.ParseAll();
+                                nestedParser.ParseAll();
 
-                                ArrayList lcc = lca.Blocks;
-                                if (lcc != null){
-                                    for (int i = 0; i < lcc.Count; i++){
-                                        Blocks.Add(lcc[i]);
+                                ArrayList nestedBlocks = nestedParser.Blocks;
+                                if (nestedBlocks != null){
+                                    for (int i = 0; i < nestedBlocks.Count; i++){
+                                        Blocks.Add(nestedBlocks[i]);
                                     }
                                 }
                                 // The nested parser's line array and block list are dropped after
                                 // the splice, since its blocks now live in this parser's list.
-                                lca.lines = null;
-                                lca.Blocks = null;
+                                nestedParser.lines = null;
+                                nestedParser.Blocks = null;
                             }
                         }
 

@@ -615,7 +615,7 @@ public class PageProcessor
         mWorking = working;
         FileInfo file = new FileInfo(fileName);
         bool bret = file.Exists;
-        System.Collections.ArrayList A0 = new System.Collections.ArrayList();
+        System.Collections.ArrayList codeLines = new System.Collections.ArrayList();
         StreamReader s = new StreamReader(file.OpenRead(), System.Text.Encoding.Default);
         string line = null;
         while (true)
@@ -627,9 +627,9 @@ public class PageProcessor
             }
             // The newline is added back to each line because ReadLine strips it and the parser
             // works on whole lines.
-            A0.Add(line + "\n");
+            codeLines.Add(line + "\n");
         }
-        LineCount = A0.Count;
+        LineCount = codeLines.Count;
         try
         {
             s.Close();
@@ -637,12 +637,12 @@ public class PageProcessor
         catch
         {
         }
-        Source.Position = A0.Count;
-        IncludeParser TokenGenerator = new IncludeParser(A0, fileName, this);
-        TokenGenerator.ParseAll();
-        System.Collections.ArrayList toks = TokenGenerator.Blocks;
-        TokenGenerator.Reset();
-        TokenGenerator = null;
+        Source.Position = codeLines.Count;
+        IncludeParser includeParser = new IncludeParser(codeLines, fileName, this);
+        includeParser.ParseAll();
+        System.Collections.ArrayList toks = includeParser.Blocks;
+        includeParser.Reset();
+        includeParser = null;
         // An early return here, or from any later stop, skips PopPage, so this page stays on the
         // context stack.
         if (this.IsFailed == true)
@@ -882,7 +882,7 @@ public class PageProcessor
         mWorking = working;
         FileInfo file = new FileInfo(filename);
         bool bret = file.Exists;
-        System.Collections.ArrayList A0 = new System.Collections.ArrayList();
+        System.Collections.ArrayList codeLines = new System.Collections.ArrayList();
         StreamReader s = new StreamReader(file.OpenRead(), System.Text.Encoding.Default);
 
         string line = null;
@@ -893,7 +893,7 @@ public class PageProcessor
             {
                 break;
             }
-            A0.Add(line + "\n");
+            codeLines.Add(line + "\n");
         }
 
         try
@@ -904,16 +904,16 @@ public class PageProcessor
         {
         }
 
-        LineCount = A0.Count;
-        Source.Position = A0.Count;
-        IncludeParser TokenGenerator = new IncludeParser(A0, filename, this);
-        TokenGenerator.ParseAll();
+        LineCount = codeLines.Count;
+        Source.Position = codeLines.Count;
+        IncludeParser includeParser = new IncludeParser(codeLines, filename, this);
+        includeParser.ParseAll();
         if (this.IsFailed == true)
         {
             BuildContext.WriteTrace("Not upgraded " + FilePath);
             return;
         }
-        System.Collections.ArrayList toks = TokenGenerator.Blocks;
+        System.Collections.ArrayList toks = includeParser.Blocks;
         try
         {
             int ntoks = toks.Count;
@@ -1003,7 +1003,7 @@ public class PageProcessor
             ReportError(ResourceLookup.GetFormattedString(strNotFound, param));
             return;
         }
-        System.Collections.ArrayList A0 = new System.Collections.ArrayList();
+        System.Collections.ArrayList codeLines = new System.Collections.ArrayList();
         StreamReader s = new StreamReader(file.OpenRead(), System.Text.Encoding.Default);
         string line = null;
         while (true)
@@ -1013,7 +1013,7 @@ public class PageProcessor
             {
                 break;
             }
-            A0.Add(line + "\n");
+            codeLines.Add(line + "\n");
         }
         try
         {
@@ -1023,16 +1023,16 @@ public class PageProcessor
         {
         }
 
-        LineCount = A0.Count;
-        Source.Position = A0.Count;
-        IncludeParser TokenGenerator = new IncludeParser(A0, filename, this);
-        TokenGenerator.ParseAll();
+        LineCount = codeLines.Count;
+        Source.Position = codeLines.Count;
+        IncludeParser includeParser = new IncludeParser(codeLines, filename, this);
+        includeParser.ParseAll();
         if (this.IsFailed == true)
         {
             BuildContext.WriteTrace("Not upgraded " + FilePath);
             return;
         }
-        System.Collections.ArrayList toks = TokenGenerator.Blocks;
+        System.Collections.ArrayList toks = includeParser.Blocks;
         try
         {
             int ntoks = toks.Count;

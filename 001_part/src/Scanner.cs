@@ -64,41 +64,41 @@ public class Scanner : CodeLexer
 
 	public void LoadCurrentBlock()
  {
-		SourceBlock firefilm = (SourceBlock )(blocks[blockIndex]);
-		converter.BodyWriter.SetBlock(firefilm);
+		SourceBlock block = (SourceBlock )(blocks[blockIndex]);
+		converter.BodyWriter.SetBlock(block);
 
-		fileName = firefilm.FileName;
+		fileName = block.FileName;
 		// Start with the block's line number and column 0 for each line.
-        savedPosition = firefilm.LineNumber;
+        savedPosition = block.LineNumber;
 		lineStart = 0;
-		if (firefilm.Kind == 0) 
+		if (block.Kind == 0) 
 		{
-			SourceFile film = DocumentRegistry.Find(firefilm.Path);
+			SourceFile file = DocumentRegistry.Find(block.Path);
 
 			bool flag = false;
-			if (film != null)
+			if (file != null)
 			{
 				// Each included file runs the pass for the current mode only once, and Order
 				// records the highest mode already run.
-				if (film.Order < converter.Mode) 
+				if (file.Order < converter.Mode) 
 				{
-					converter.Source.RemoveChild(film);
+					converter.Source.RemoveChild(file);
 					// ExpiredException ends the conversion. Any other failure is recorded through
 					// SetNamespace, and the file still counts as done for this mode.
 					try
 					{
-						film.Order = converter.Mode;
+						file.Order = converter.Mode;
 						switch(converter.Mode)
 						{
-							case 0:film.EnsureTarget().RunPendingNodes();
+							case 0:file.EnsureTarget().RunPendingNodes();
 								break;
-							case 1:film.EnsureTarget().RunSecondaryNodes();
+							case 1:file.EnsureTarget().RunSecondaryNodes();
 								break;
-							case 2:film.EnsureTarget().RunEngineNodes();
+							case 2:file.EnsureTarget().RunEngineNodes();
 								break;
-							case 3:film.EnsureTarget().RunFinalNodes();
+							case 3:file.EnsureTarget().RunFinalNodes();
 								break;
-							case 4:film.EnsureTarget().FinishUpgrade();
+							case 4:file.EnsureTarget().FinishUpgrade();
 								break;
 						}
 					}
@@ -110,7 +110,7 @@ public class Scanner : CodeLexer
 					{
 						converter.SetNamespace("cs:vblexer.cs: 92: " + e.Message + " : " + e.StackTrace);
 					}
-					converter.Source.InsertChild(film);
+					converter.Source.InsertChild(file);
 				}
 				 
 				 SymbolNode dc = converter.Symbols.CurrentScope;
@@ -121,7 +121,7 @@ public class Scanner : CodeLexer
 					// with blocks X, Y becomes [A, X, Y, B].
 					int d = blockIndex;
 					blocks.RemoveAt(d);
-					System.Collections.ArrayList arrayList1 = film.Target.GetCommonNodes();
+					System.Collections.ArrayList arrayList1 = file.Target.GetCommonNodes();
 					if (arrayList1 != null)
 					{
 						for (int j = arrayList1.Count; j > 0; j--)
@@ -129,12 +129,12 @@ public class Scanner : CodeLexer
 							blocks.Insert(d, arrayList1[j - 1]);
 						}
 					}
-					film.Lock();
+					file.Lock();
 					flag = true;
 				}
 				else
 				{
-					film.Unlock();
+					file.Unlock();
 				}
 
 			}
@@ -159,14 +159,14 @@ public class Scanner : CodeLexer
 			// its content.
 			currentText = "ZZ_J_S_P_H_T_M_L_MARKER\n";
 		}
-		else if (firefilm.Kind == 3) 
+		else if (block.Kind == 3) 
 		{
 			currentText = "ZZ_J_S_P_H_T_M_L_MARKER\n";
 		}
 		else
 		{
 			// The appended newline makes sure the block's last line ends in a line break.
-			currentText = firefilm.Content + "\n";
+			currentText = block.Content + "\n";
 		}
 
 	    SetText(currentText);
@@ -636,7 +636,7 @@ Read the next token from the input stream.
 		// Strips the outer quotes and escapes for the output: a backslash is doubled and a doubled
 		// quote becomes \". For example, "a""b\c" gives "a\"b\\c".
 		string Cx = literal.Substring(1, literal.Length-2);
-		System.Text.StringBuilder film = new System.Text.StringBuilder();
+		System.Text.StringBuilder escaped = new System.Text.StringBuilder();
 		char ch=' ';
 		int length = Cx.Length;
 		for(int i = 0; i < length; i ++)
@@ -644,7 +644,7 @@ Read the next token from the input stream.
 			ch = Cx[i];
 			if(ch =='\\') 
 			{
-				film.Append("\\");film.Append("\\");
+				escaped.Append("\\");escaped.Append("\\");
 			} 
 			else 
 			{
@@ -654,17 +654,17 @@ Read the next token from the input stream.
 					ch = Cx[i];
 					if(ch =='\"') 
 					{
-						film.Append('\\');film.Append('"');
+						escaped.Append('\\');escaped.Append('"');
 						continue;
 					} 
 					else 
 					{
-						film.Append('\\');
-						film.Append('"');
+						escaped.Append('\\');
+						escaped.Append('"');
 						i--;
 					}
 				}
-				film.Append(ch);
+				escaped.Append(ch);
 			}
 		}
 
@@ -672,7 +672,7 @@ Read the next token from the input stream.
 		// script tag: "x</script>" becomes "x</"+"script>".
 		if (BuildContext.SplitScriptEndTag)
 		{
-			string s = film.ToString();
+			string s = escaped.ToString();
 			int index = s.ToLower().IndexOf("<" + "/script>");
 			if (index == -1)//not found
 			{
@@ -687,7 +687,7 @@ Read the next token from the input stream.
 			}
 
 		}
-		return "\"" + film.ToString() + "\"";
+		return "\"" + escaped.ToString() + "\"";
 	}
 
 

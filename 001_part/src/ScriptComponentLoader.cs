@@ -160,12 +160,12 @@ public class ScriptComponentLoader
 
 					if (ll != null && ll.Count > 0)
 					{
-						ScriptletComponent wze = null;
+						ScriptletComponent component = null;
 						foreach (XmlNode node in ll)
 						{
-							wze = new ScriptletComponent(node, FilePath);
-							components.Add(wze);
-							wze = null;
+							component = new ScriptletComponent(node, FilePath);
+							components.Add(component);
+							component = null;
 						} // for each collected component node
 					} // if non-empty component list
 				} // if root has children
@@ -181,9 +181,9 @@ public class ScriptComponentLoader
 			// Every component is constructed before any is parsed.
 			if (components.Count > 0)
 			{
-				foreach (ScriptletComponent wze in components)
+				foreach (ScriptletComponent component in components)
 				{
-					wze.ParseScriptlet();
+					component.ParseScriptlet();
 				}
 			}
 

@@ -716,8 +716,8 @@ public class VbFunctionTranslator
                     // String(n, c) becomes new String(c, n). The arguments are swapped because the
                     // .NET constructor takes the character first. Both arguments are required
                     // here; with fewer, GetNext returns nothing and the call throws.
-                    ValueNode gwz = x.GetNext();
-                    r += gwz.GetText();
+                    ValueNode character = x.GetNext();
+                    r += character.GetText();
                     r += ", ";
                     r += x.GetText();
                     r += ")";
