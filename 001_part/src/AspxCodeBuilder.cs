@@ -309,7 +309,7 @@ public class AspxCodeBuilder : IBindingTarget {
 	}
 	public void RegisterMember(SymbolNode symbol) {
 		if (this.Accept(symbol)) {
-			this.converter.SetNamespace(ResourceLookup.GetFormattedString("ErrNonShared_Member", new object[] { symbol.Name }));
+			this.converter.ReportWarning(ResourceLookup.GetFormattedString("ErrNonShared_Member", new object[] { symbol.Name }));
 		}
 		// Only symbols of KindNone at scope level 0 that are not resolved, not propagating and not
 		// yet marked become fields. All others are dropped here, before any delegation to a nested

@@ -589,7 +589,7 @@ public class BuildContext
         {
             try
             {
-                theCurrentClassLogic.GetEngine().SetPrefix(strMessage);
+                theCurrentClassLogic.GetEngine().ReportError(strMessage);
                 blnReported = true;
             }
             catch
@@ -610,7 +610,7 @@ public class BuildContext
         {
             // Unlike ReportError, a failure in the page engine here is not caught and reaches the
             // caller.
-            theCurrentClassLogic.GetEngine().SetNamespace(strInstr);
+            theCurrentClassLogic.GetEngine().ReportWarning(strInstr);
             return;
         }
         Messages.Add(new ErrorInfo(strInstr, "", 0, false));

@@ -408,7 +408,7 @@ public class ChunkWriter
 					return;
 				}
 				this.WriteUndefinedCall(expr);
-				m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
+				m_converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
 				return;
 			}
 			Stack args = m_converter.Results.DetachNodes();
@@ -461,7 +461,7 @@ public class ChunkWriter
 				return;
 			}
 			this.WriteUndefinedSubCall(expr);
-			m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
+			m_converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
 			return;
 		}
 		m_converter.Writer.WriteBody(m_converter.Indent + m_converter.ResolveSymbol(symbol) + "()\r\n");
@@ -475,11 +475,11 @@ public class ChunkWriter
 				// Execute and ExecuteGlobal are reported as unsupported statements rather than as
 				// undefined names.
 				if (expr.Text.ToLower().Equals("execute"))
-					m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Statement", new object[] { expr.Text }));
+					m_converter.ReportError(ResourceLookup.GetFormattedString("ErrUnsupport_Statement", new object[] { expr.Text }));
 				else if (expr.Text.ToLower().Equals("executeglobal"))
-					m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Statement", new object[] { expr.Text }));
+					m_converter.ReportError(ResourceLookup.GetFormattedString("ErrUnsupport_Statement", new object[] { expr.Text }));
 				else
-					m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
+					m_converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
 				return;
 			}
 			// Every pending value is popped, and each argument is coerced to its parameter's type.
@@ -512,7 +512,7 @@ public class ChunkWriter
 			if (symbol == null) {
 				ValueNode value = m_converter.Results.PopNodes(1);
 				m_converter.Writer.WriteBody(m_converter.Indent + expr.Text + " = " + value.GetText() + "\r\n");
-				m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
+				m_converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
 				return;
 			}
 			m_converter.Writer.RegisterField(symbol);
@@ -531,7 +531,7 @@ public class ChunkWriter
 			source.Clear();
 			str = null;
 		} catch (Exception e) {
-			m_converter.SetPrefix(e.ToString());
+			m_converter.ReportError(e.ToString());
 			m_converter.Writer.WriteBody(str);
 			m_converter.Writer.WriteBody("' Not Upgraded ");
 		}
@@ -564,7 +564,7 @@ public class ChunkWriter
 		SymbolNode symbol = m_converter.Symbols.Lookup(expr.Text);
 		if (symbol == null) {
 			symbol = m_converter.Symbols.Declare(expr.Text);
-			m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
+			m_converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
 		}
 		m_converter.Writer.RegisterField(symbol);
 		ValueNode value = m_converter.Results.PopNodes(1);
@@ -656,7 +656,7 @@ public class ChunkWriter
 		SymbolNode counter = m_converter.Symbols.Lookup(expr.Text);
 		if (counter == null) {
 			counter = m_converter.Symbols.Declare(expr.Text);
-			m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
+			m_converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { expr.Text }));
 		}
 		TypeDescriptor block = new TypeDescriptor();
 		block.Id = ForBlock;
@@ -689,7 +689,7 @@ public class ChunkWriter
 		// indentation keeps decreasing.
 		TypeDescriptor block = (TypeDescriptor)m_converter.ScopeStack.Pop();
 		if (block.Id != ForBlock)
-			m_converter.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+			m_converter.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
 		m_converter.End();
 		m_converter.Writer.WriteBody(m_converter.Indent + "Next\r\n");
 	}
@@ -703,7 +703,7 @@ public class ChunkWriter
 		SymbolNode item = m_converter.Symbols.Lookup(name);
 		if (item == null) {
 			item = m_converter.Symbols.Declare(name);
-			m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
+			m_converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
 		}
 		string str = m_converter.Indent;
 		ValueNode source = m_converter.Results.PopNodes(1);
@@ -718,12 +718,12 @@ public class ChunkWriter
 
 	public void WriteEndIf() {
 		if (m_converter.ScopeStack.Count == 0) {
-			m_converter.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+			m_converter.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
 			return;
 		}
 		TypeDescriptor block = (TypeDescriptor)m_converter.ScopeStack.Pop();
 		if (block.Id != IfBlock) {
-			m_converter.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+			m_converter.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
 			return;
 		}
 		m_converter.End();
@@ -750,7 +750,7 @@ public class ChunkWriter
 		// They are written one indent unit shallower so they line up with the If.
 		TypeDescriptor block = (TypeDescriptor)m_converter.ScopeStack.Peek();
 		if (block.Id != IfBlock) {
-			m_converter.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+			m_converter.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
 			return;
 		}
 		string str = null;
@@ -766,7 +766,7 @@ public class ChunkWriter
 	public void WriteElse() {
 		TypeDescriptor block = (TypeDescriptor)m_converter.ScopeStack.Peek();
 		if (block.Id != IfBlock) {
-			m_converter.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+			m_converter.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
 			return;
 		}
 		string str = null;
@@ -785,7 +785,7 @@ public class ChunkWriter
 		// A plain Loop closes either form of Do. Loop While and Loop Until only accept a Do opened
 		// without a condition.
 		if (block.Id != DoBlock && block.Id != DoConditionBlock) {
-			m_converter.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+			m_converter.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
 			return;
 		}
 		m_converter.End();
@@ -796,7 +796,7 @@ public class ChunkWriter
 	public void WriteLoopWhile() {
 		TypeDescriptor block = (TypeDescriptor)m_converter.ScopeStack.Pop();
 		if (block.Id != DoBlock) {
-			m_converter.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+			m_converter.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
 			return;
 		}
 		m_converter.End();
@@ -813,7 +813,7 @@ public class ChunkWriter
 	public void WriteLoopUntil() {
 		TypeDescriptor block = (TypeDescriptor)m_converter.ScopeStack.Pop();
 		if (block.Id != DoBlock) {
-			m_converter.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+			m_converter.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
 			return;
 		}
 		m_converter.End();
@@ -927,7 +927,7 @@ public class ChunkWriter
 		if (endCase)
 			m_converter.End();
 		if (top.Id != SelectBlock) {
-			m_converter.SetPrefix(ResourceLookup.GetString("ErrSyntaxError"));
+			m_converter.ReportError(ResourceLookup.GetString("ErrSyntaxError"));
 			return;
 		}
 		int count = m_converter.Results.PopScope();
@@ -974,7 +974,7 @@ public class ChunkWriter
 			block = (TypeDescriptor)m_converter.ScopeStack.Pop();
 		}
 		if (block.Id != SelectBlock)
-			m_converter.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+			m_converter.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
 		m_converter.Writer.WriteBody(m_converter.Indent + "End Select\r\n");
 	}
 
@@ -1014,7 +1014,7 @@ public class ChunkWriter
 			// report undefined symbol
 			string s = name + m_converter.Results.WrapInParens();
 			m_converter.Results.AddText(s);
-			m_converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
+			m_converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
 			return;
 		}
 		Stack args = m_converter.Results.DetachNodes();
@@ -1165,7 +1165,7 @@ public class ChunkWriter
 			return;
 		TypeDescriptor block = (TypeDescriptor)m_converter.ScopeStack.Pop();
 		if (block.Id != 0)
-			m_converter.SetPrefix(ResourceLookup.GetString("ErrExpected_End"));
+			m_converter.ReportError(ResourceLookup.GetString("ErrExpected_End"));
 	}
 
 	public void WriteExitProperty() {

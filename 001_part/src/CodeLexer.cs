@@ -580,7 +580,7 @@ public class CodeLexer
 	}
 
 
-	public String ReadNull()
+	public String GetFileName()
 	{
 		return null ;
 	}
@@ -626,7 +626,7 @@ public class CodeLexer
 	}
 
 
-	public int ReadZero()
+	public int GetLineNumber()
 	{
 		return 0 ;
 	}

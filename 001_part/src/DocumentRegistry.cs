@@ -173,7 +173,7 @@ public class DocumentRegistry
 			// finished.
 			if (file.IsLocked)  
 			{                            
-				page.GetEngine().SetNamespace(ResourceLookup.GetString("ErrEmbedinFile"));
+				page.GetEngine().ReportWarning(ResourceLookup.GetString("ErrEmbedinFile"));
 			}
 			else if (!page.IsUpgraded && !page.IsAborted)
 			{

@@ -117,7 +117,7 @@ public class ExpressionParser : TranslationContext {
     }
     /// <summary>
     /// Returns 0 on accept or when the code context reports open, and 1 on overflow or an
-    /// unrecoverable error. Any exception inside a step is recorded through SetPrefix, and the loop
+    /// unrecoverable error. Any exception inside a step is recorded through ReportError, and the loop
     /// goes on.
     /// </summary>
     private int Parse(VbLexer lexer) {
@@ -216,7 +216,7 @@ public class ExpressionParser : TranslationContext {
                     if (this.errorFlag == 0) {
                         action = ActionBase[state];
                         if (action > ShiftLimit && action < TableLength) {
-                            this.CodeContext.MarkComplete();
+                            this.CodeContext.MarkFailed();
                         }
                         ++this.errorCount;
                     }
@@ -259,7 +259,7 @@ public class ExpressionParser : TranslationContext {
                 if (next >= TableLength || CheckOwner[state = ShiftTargets[next]] != -goal) {
                     state = ShiftTargets[GotoBase[goal]];
                 }
-                if (this.CodeContext.IsOpen()) {
+                if (this.CodeContext.HasFailed()) {
                     return 0;
                 }
                 switch (rule) {
@@ -383,7 +383,7 @@ public class ExpressionParser : TranslationContext {
                 }
             }
             catch (Exception ex) {
-                this.CodeContext.SetPrefix(ex.ToString());
+                this.CodeContext.ReportError(ex.ToString());
             }
         }
     }

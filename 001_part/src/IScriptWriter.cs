@@ -54,16 +54,16 @@ public interface IScriptWriter
     void End();
 
     /// <summary>
-    /// Adds the s C attrib.
+    /// Reports an error at the current source location.
     /// </summary>
-    /// <param name="sAttribName">Name of the s attrib.</param>
-    void SetPrefix(string sAttribName);
+    /// <param name="message">The message.</param>
+    void ReportError(string message);
 
     /// <summary>
-    /// Prepends to attrib.
+    /// Reports a warning at the current source location.
     /// </summary>
-    /// <param name="sText">The s text.</param>
-    void SetNamespace(string sText);
+    /// <param name="message">The message.</param>
+    void ReportWarning(string message);
 
     /// <summary>
     /// Prepends the stmt.
@@ -76,9 +76,9 @@ public interface IScriptWriter
     void Close2();
 
     /// <summary>
-    /// Initializes this instance.
+    /// Tells whether a syntax error has been recorded.
     /// </summary>
-    bool IsOpen();
+    bool HasFailed();
 
     /// <summary>
     /// Gets the decls C.
@@ -93,10 +93,10 @@ public interface IScriptWriter
     void ReadBuffer(StringBuilder sb);
 
     /// <summary>
-    /// Gets the name of the temp var.
+    /// Gets the generated class name.
     /// </summary>
     /// <returns></returns>
-    string GetText();
+    string GetClassName();
 
     /// <summary>
     /// Resets this instance.

@@ -286,7 +286,7 @@ public class PageCompiler : IBindingTarget
         // Accept runs before the filters below, so the non-shared member message is set even for
         // symbols that those filters then reject.
         if (this.Accept(symbol)) {
-            this.converter.SetNamespace(ResourceLookup.GetFormattedString("ErrNonShared_Member", new object[] { symbol.LookupKey }));
+            this.converter.ReportWarning(ResourceLookup.GetFormattedString("ErrNonShared_Member", new object[] { symbol.LookupKey }));
         }
         if (symbol.Kind != SymbolTable.KindNone) return;
         if (symbol.ScopeLevel != 0) return;

@@ -64,7 +64,7 @@ public class PageConverter2 : IScriptWriter
 
 	public MemberDescriptor FindEntryAtCurrentLine()
 	{
-		int line = Location.ReadZero();
+		int line = Location.GetLineNumber();
 		foreach (MemberDescriptor entry in Entries)
 		{
 			if (entry.Position == line)
@@ -185,33 +185,33 @@ public class PageConverter2 : IScriptWriter
 		failed = true;
 		if (Location != null)
 		{
-			Source.MarkSyntaxError(Location.ReadNull(), Location.ReadZero());
+			Source.MarkSyntaxError(Location.GetFileName(), Location.GetLineNumber());
 			return;
 		}
 		Source.MarkSyntaxError();
 	}
 
-	public void SetPrefix(string message)
+	public void ReportError(string message)
 	{
 		if (Location != null)
 		{
-			Source.ReportError(message, Location.ReadNull(), Location.ReadZero());
+			Source.ReportError(message, Location.GetFileName(), Location.GetLineNumber());
 			return;
 		}
 		Source.ReportError(message);
 	}
 
-	public void SetNamespace(string message)
+	public void ReportWarning(string message)
 	{
 		if (Location != null)
 		{
-			Source.ReportWarning(message, Location.ReadNull(), Location.ReadZero());
+			Source.ReportWarning(message, Location.GetFileName(), Location.GetLineNumber());
 			return;
 		}
 		Source.ReportWarning(message);
 	}
 
-	public bool IsOpen()
+	public bool HasFailed()
 	{
 		// Returns true once MarkFailed has run for this converter.
 		return failed;
@@ -236,7 +236,7 @@ public class PageConverter2 : IScriptWriter
 	/// The class name is the page file name plus ".cs" with every dot replaced by an underscore, so
 	/// "default.aspx" gives "default_aspx_cs".
 	/// </summary>
-	public string GetText()
+	public string GetClassName()
 	{
 		string codeFilePath = Source.GetRootFolder() + ".cs";
 		string codeFileName = Path.GetFileName(codeFilePath);
@@ -547,7 +547,7 @@ public class PageConverter2 : IScriptWriter
 			// produced for this page.
 			if(totalLines>300 || totalLines < 0)
 			{
-				this.SetNamespace(ResourceLookup.GetString("Err_LineLimitation"));
+				this.ReportWarning(ResourceLookup.GetString("Err_LineLimitation"));
                 this.CreatePageToWarn(totalLines);
 				return ;
 			}
@@ -693,7 +693,7 @@ public class PageConverter2 : IScriptWriter
 			catch(Exception ex)
 			{
 				BuildContext.WriteLog(ex.ToString());
-				this.SetPrefix("Create ASP.NET file failure: "+ex.Message);
+				this.ReportError("Create ASP.NET file failure: "+ex.Message);
 			}
 
 		}
@@ -991,7 +991,7 @@ public class PageConverter2 : IScriptWriter
 		catch(Exception ex)
 		{
 			BuildContext.WriteLog(ex.ToString());
-			this.SetPrefix("Create ASP.NET file failure: "+ex.Message);
+			this.ReportError("Create ASP.NET file failure: "+ex.Message);
 		}
 	}
 

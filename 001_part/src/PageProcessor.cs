@@ -269,7 +269,7 @@ public class PageProcessor
     {
         if (Engine != null)
         {
-            return (Engine.GetText());
+            return (Engine.GetClassName());
         }
         return ("UNKNOW");
     }
@@ -733,7 +733,7 @@ public class PageProcessor
                 {
                     mConverter1.ScanPage(mClassStatements);
                 }
-                if ((mConverter1 != null) && (mConverter1.IsOpen() == true))
+                if ((mConverter1 != null) && (mConverter1.HasFailed() == true))
                 {
                     return;
                 }
@@ -768,7 +768,7 @@ public class PageProcessor
                 {
                     mConverter1.InsertItems(mClassStatements);
                 }
-                if ((mConverter1 != null) && (mConverter1.IsOpen() == true))
+                if ((mConverter1 != null) && (mConverter1.HasFailed() == true))
                 {
                     return;
                 }
@@ -783,7 +783,7 @@ public class PageProcessor
                 Engine.InsertItems(mFunctionStatements);
             }
 
-            if (Engine != null && Engine.IsOpen() == true)
+            if (Engine != null && Engine.HasFailed() == true)
             {
                 BuildContext.WriteTrace("Not upgraded  " + FilePath + " !!!");
                 return;
@@ -792,7 +792,7 @@ public class PageProcessor
             if ((mClassStatements != null) && (mClassStatements.Count > 0) && (mConverter1 != null))
             {
                 mConverter1.RemoveItems(mClassStatements);
-                if (mConverter1.IsOpen() == true)
+                if (mConverter1.HasFailed() == true)
                 {
                     BuildContext.WriteTrace("Not upgraded  " + FilePath + " !!!");
                     return;
@@ -809,7 +809,7 @@ public class PageProcessor
                 Engine.RemoveItems(mFunctionStatements);
             }
 
-            if (Engine != null && Engine.IsOpen() == true)
+            if (Engine != null && Engine.HasFailed() == true)
             {
                 BuildContext.WriteTrace("Not upgraded  " + FilePath + " !!!");
                 return;
@@ -828,7 +828,7 @@ public class PageProcessor
                 Engine.EmitMarkup(mFunctionStatements);
             }
 
-            if (Engine != null && Engine.IsOpen() == true)
+            if (Engine != null && Engine.HasFailed() == true)
             {
                 BuildContext.WriteTrace("Not upgraded  " + FilePath + " !!!");
                 return;
@@ -1129,7 +1129,7 @@ public class PageProcessor
                 }
                 mConverter1.ScanPage(mClassStatements);
                 // Returning here or below skips PopPage.
-                if ((mConverter1 != null) && (mConverter1.IsOpen() == true))
+                if ((mConverter1 != null) && (mConverter1.HasFailed() == true))
                 {
                     return;
                 }
@@ -1217,7 +1217,7 @@ public class PageProcessor
             if ((mClassStatements != null) && (mClassStatements.Count > 0) && (mConverter1 != null))
             {
                 mConverter1.RemoveItems(mClassStatements);
-                if (mConverter1.IsOpen() == true)
+                if (mConverter1.HasFailed() == true)
                 {
                     return;
                 }
@@ -1321,7 +1321,7 @@ public class PageProcessor
             {
                 Engine.Flush();
             }
-            if (Engine != null && Engine.IsOpen() == true)
+            if (Engine != null && Engine.HasFailed() == true)
             {
                 BuildContext.WriteTrace("Not upgraded  " + FilePath + " !!!");
             }

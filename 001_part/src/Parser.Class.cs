@@ -296,7 +296,7 @@ public class Parser : TranslationContext
 		    { state = TargetTable [DefaultTable [action]];  }
 
 		    // An open code context stops the parse as accepted before any rule action runs.
-		    if (CodeContext.IsOpen ()) { return 0; }
+		    if (CodeContext.HasFailed ()) { return 0; }
 
 		    switch (rule)
 		    {		
@@ -836,7 +836,7 @@ public class Parser : TranslationContext
 				}
 		  }
 		  catch(System.Exception ex)
-		  { CodeContext.SetPrefix (ex.ToString ()); } 
+		  { CodeContext.ReportError (ex.ToString ()); } 
 		 }
 	}
 

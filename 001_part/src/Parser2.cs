@@ -120,7 +120,7 @@ public class Parser2: ParserBase
     }
     /// <summary>
     /// Returns 0 on accept and 1 on stack overflow or on an error it cannot recover from. Every
-    /// rule action runs inside the try block, and an exception is passed to Host.SetPrefix before
+    /// rule action runs inside the try block, and an exception is passed to Host.ReportError before
     /// the loop goes on.
     /// </summary>
     int Parse(Scanner scanner)
@@ -322,9 +322,9 @@ public class Parser2: ParserBase
                     yystate = NextTable[GotoBaseTable[yyn]];
                 }
 
-                // Stops with 0 before running the action whenever Host.IsOpen() returns true, so
+                // Stops with 0 before running the action whenever Host.HasFailed() returns true, so
                 // the reduction's output is never written.
-                if (Host.IsOpen())
+                if (Host.HasFailed())
                 {
                     return 0;
                 }
@@ -899,7 +899,7 @@ public class Parser2: ParserBase
             }
             catch (Exception ev)
             {
-                Host.SetPrefix(ev.ToString());
+                Host.ReportError(ev.ToString());
             }
         }
     }

@@ -209,7 +209,7 @@ public class ParserTables : ParserBase {
                         // The syntax error message is only set when the state has token-based
                         // actions.
                         if (action > ShiftLimit && action < TableSize) {
-                            Host.SetPrefix(ResourceLookup.GetString("ErrSyntaxError"));
+                            Host.ReportError(ResourceLookup.GetString("ErrSyntaxError"));
                         }
                         errorCount++;
                         errorRecovery = 3;
@@ -273,7 +273,7 @@ public class ParserTables : ParserBase {
                 if (gotoIndex >= TableSize || CheckTable[state = TargetTable[gotoIndex]] != -action) {
                     state = TargetTable[GotoBase[action]];
                 }
-                if (Host.IsOpen()) return 0;
+                if (Host.HasFailed()) return 0;
                 switch(rule)
                 {
 				  case 40:
@@ -423,7 +423,7 @@ public class ParserTables : ParserBase {
 				}
 			 }
 			} catch(Exception ex) {
-			    Host.SetPrefix(ex.ToString());
+			    Host.ReportError(ex.ToString());
 			}
 		}
     }

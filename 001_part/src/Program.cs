@@ -20,7 +20,7 @@ public class PageConverter : IScriptWriter {
     public string IndentUnit = "    ";
     public int Phase = 0;
     string savedIndent = null;
-    bool complete=false;
+    bool failed=false;
     /// <summary>
     /// In class mode the class symbol is declared, marked as closed and pushed as the first scope,
     /// so later lookups resolve inside the class.
@@ -135,28 +135,28 @@ public class PageConverter : IScriptWriter {
     public void RestoreIndent() {
         Indent = savedIndent;
     }
-    public void MarkComplete() {
-        complete = true;
+    public void MarkFailed() {
+        failed = true;
 
         if (ErrorLocation != null)
-            Source.MarkSyntaxError(ErrorLocation.ReadNull(), ErrorLocation.ReadZero());
+            Source.MarkSyntaxError(ErrorLocation.GetFileName(), ErrorLocation.GetLineNumber());
         else
             Source.MarkSyntaxError();
     }
-    public void SetPrefix(String st) {
+    public void ReportError(String st) {
         if (ErrorLocation != null)
-            Source.ReportError(st, ErrorLocation.ReadNull(), ErrorLocation.ReadZero());
+            Source.ReportError(st, ErrorLocation.GetFileName(), ErrorLocation.GetLineNumber());
         else
             Source.ReportError(st);
     }
-    public void SetNamespace(string st) {
+    public void ReportWarning(string st) {
         if (ErrorLocation != null)
-            Source.ReportWarning(st, ErrorLocation.ReadNull(), ErrorLocation.ReadZero());
+            Source.ReportWarning(st, ErrorLocation.GetFileName(), ErrorLocation.GetLineNumber());
         else
             Source.ReportWarning(st);
     }
-    public bool IsOpen() {
-        return complete;
+    public bool HasFailed() {
+        return failed;
     }
     public SymbolTable GetSymbols() {
         return Symbols;
@@ -167,7 +167,7 @@ public class PageConverter : IScriptWriter {
     public bool IsSuppressed() {
         return false;
     }
-    public string GetText() {
+    public string GetClassName() {
         string fileName = Source.GetRootFolder() + ".vb";
 
         string nameOfFile = Path.GetFileName(fileName);
@@ -608,7 +608,7 @@ public class PageConverter : IScriptWriter {
         } catch (Exception e) {
             // Failures are logged in full and reported as an error, and nothing is rethrown.
             BuildContext.WriteLog(e.ToString());
-            SetPrefix("Create ASP.NET file failure: " + e.Message);
+            ReportError("Create ASP.NET file failure: " + e.Message);
         }
     }
 
@@ -654,7 +654,7 @@ public class PageConverter : IScriptWriter {
         // converted output and stops. For example, a page of 301 lines, with its included files
         // counted, gets only the notice.
         if (count >300 || count < 0) {
-            SetNamespace(ResourceLookup.GetString("Err_LineLimitation"));
+            ReportWarning(ResourceLookup.GetString("Err_LineLimitation"));
             WriteTrialLimitPage(count);
             return ;
         }
@@ -772,7 +772,7 @@ public class PageConverter : IScriptWriter {
            
         } catch (Exception e) {
             BuildContext.WriteLog(e.ToString());
-            SetPrefix("Create ASP.NET file failure" + e.Message);
+            ReportError("Create ASP.NET file failure" + e.Message);
         }
     }
     public void Close2() {

@@ -84,7 +84,7 @@ public class Scanner : CodeLexer
 				{
 					converter.Source.RemoveChild(file);
 					// ExpiredException ends the conversion. Any other failure is recorded through
-					// SetNamespace, and the file still counts as done for this mode.
+					// ReportWarning, and the file still counts as done for this mode.
 					try
 					{
 						file.Order = converter.Mode;
@@ -108,7 +108,7 @@ public class Scanner : CodeLexer
 					}
 					catch(System.Exception e)
 					{
-						converter.SetNamespace("cs:vblexer.cs: 92: " + e.Message + " : " + e.StackTrace);
+						converter.ReportWarning("cs:vblexer.cs: 92: " + e.Message + " : " + e.StackTrace);
 					}
 					converter.Source.InsertChild(file);
 				}
@@ -497,7 +497,7 @@ Read the next token from the input stream.
 				
 		if (ch == '?')
 		{
-			converter.SetPrefix(ResourceLookup.GetString("ErrInvalid_Char"));
+			converter.ReportError(ResourceLookup.GetString("ErrInvalid_Char"));
 		}
 		
 		else if (ch == '<')
@@ -706,7 +706,7 @@ Calculates the current line position plus 1.
 
 @return the current position.
 */
-	public int ReadZero()
+	public int GetLineNumber()
 	{
 		// Just after a newline, lineStart already points at the new line, so 1 is not added. With
 		// the block at line 10 and lineStart 2, this gives 12 after a newline and 13 mid-line.
@@ -764,7 +764,7 @@ Calculates the current line position plus 1.
 		LoadCurrentBlock();
 	}
 
-	public string ReadNull()
+	public string GetFileName()
  {
 		return converter.Source.GetFilePath();
 	}

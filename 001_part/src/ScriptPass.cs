@@ -126,7 +126,7 @@ public class ScriptPass : ParserBase {
                     // The syntax error message is only set when the state has token-based actions.
                     action = ActionBase[state];
                     if (action > ShiftLimit && action < TableSize) {
-                        Host.SetPrefix(ResourceLookup.GetString("ErrSyntaxError"));
+                        Host.ReportError(ResourceLookup.GetString("ErrSyntaxError"));
                     }
                     errorCount++;
                 }
@@ -164,7 +164,7 @@ public class ScriptPass : ParserBase {
             if (gotoIndex >= TableSize || CheckTable[state = TargetTable[gotoIndex]] != -action) {
                 state = TargetTable[GotoBase[action]];
             }
-            if (Host.IsOpen()) return 0;
+            if (Host.HasFailed()) return 0;
             switch (rule) {
                 case 41:
                     Host.CurrentFrame.PushScope(0);
@@ -450,7 +450,7 @@ public class ScriptPass : ParserBase {
                     break;
             }
         } catch (Exception ex) {
-            Host.SetPrefix(ex.ToString());
+            Host.ReportError(ex.ToString());
         }
         }
     }

@@ -6,7 +6,7 @@ using System.Text;
 /// <summary>
 /// Translates parsed script statements into C# source text, appending each line to the builder's
 /// body writer. Block statements push a marker onto the builder's scope stack and the matching end
-/// statement pops it; a mismatch is reported through SetPrefix rather than thrown.
+/// statement pops it; a mismatch is reported through ReportError rather than thrown.
 /// </summary>
 public class ScriptTranslator
 {
@@ -678,7 +678,7 @@ public class ScriptTranslator
                     return;
                 }
                 WriteUnresolvedCall(Call);
-                mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Call.Text }));
+                mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Call.Text }));
                 return;
             }
             Stack tArguments = mBuilder.CurrentFrame.DetachNodes();
@@ -775,7 +775,7 @@ public class ScriptTranslator
                 return;
             }
             WriteUnresolvedSub(Call);
-            mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Call.Text }));
+            mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Call.Text }));
             return;
         }
         mBuilder.BodyWriter.WriteOutput(mBuilder.Indent + mBuilder.ResolveReference(v) + "();\r\n");
@@ -796,15 +796,15 @@ public class ScriptTranslator
                 WriteUnresolvedFunction(Call);
                 if(Call.Text.ToLower().Equals("execute"))
                 {
-                    mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Statement", new object[] { Call.Text }));
+                    mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUnsupport_Statement", new object[] { Call.Text }));
                 }
                 else if(Call.Text.ToLower().Equals("executeglobal"))
                 {
-                    mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Statement", new object[] { Call.Text }));
+                    mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUnsupport_Statement", new object[] { Call.Text }));
                 }
                 else
                 {
-                    mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Call.Text }));
+                    mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Call.Text }));
                 }
                 return;
             }
@@ -886,7 +886,7 @@ public class ScriptTranslator
             {
                 ValueNode tNode = mBuilder.CurrentFrame.PopNodes(1);
                 mBuilder.BodyWriter.WriteOutput(mBuilder.Indent + Expression.Text + " = " + tNode.GetText() + ";\r\n");
-                mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Expression.Text }));
+                mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Expression.Text }));
                 return;
             }
             mBuilder.BodyWriter.RegisterMember(v);
@@ -922,7 +922,7 @@ public class ScriptTranslator
         }
         catch(Exception e)
         {
-            mBuilder.SetPrefix(e.Message);
+            mBuilder.ReportError(e.Message);
             mBuilder.BodyWriter.WriteOutput(caller);
             mBuilder.BodyWriter.WriteOutput("' Not Upgraded ");
         }
@@ -996,7 +996,7 @@ public class ScriptTranslator
         SymbolNode v = mBuilder.Symbols.Lookup(Expression.Text);
         if(v == null)
         {
-            mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Expression.Text }));
+            mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Expression.Text }));
             ValueNode tNode = mBuilder.CurrentFrame.PopNodes(1);
             string tIndexes = mBuilder.CurrentFrame.WrapInParens();
             string tText = mBuilder.Indent + Expression.Text + tIndexes + " = " + tNode.GetText() + ";\r\n";
@@ -1132,7 +1132,7 @@ public class ScriptTranslator
         if(v == null)
         {
             v = mBuilder.Symbols.Declare(Loop.Text);
-            mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Loop.Text }));
+            mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Loop.Text }));
         }
         TypeDescriptor tCreator = new TypeDescriptor();
         tCreator.Id = ForMark;
@@ -1218,7 +1218,7 @@ public class ScriptTranslator
         if(v == null)
         {
             v = mBuilder.Symbols.Declare(Loop.Text);
-            mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Loop.Text }));
+            mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Loop.Text }));
         }
         TypeDescriptor tCreator = new TypeDescriptor();
         tCreator.Id = ForMark;
@@ -1409,7 +1409,7 @@ public class ScriptTranslator
         TypeDescriptor v = (TypeDescriptor)mBuilder.ScopeStack.Pop();
         if(v.Id != ForMark)
         {
-            mBuilder.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+            mBuilder.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
         }
         mBuilder.End();
         mBuilder.BodyWriter.WriteOutput(mBuilder.Indent + "}\r\n");
@@ -1431,7 +1431,7 @@ public class ScriptTranslator
         if(v == null)
         {
             v = mBuilder.Symbols.Declare(tName);
-            mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { tName }));
+            mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { tName }));
         }
         String caller = mBuilder.Indent;
         // Incremented before the name is built, so the first For Each in this translator uses
@@ -1461,7 +1461,7 @@ public class ScriptTranslator
         String caller = null;
         if(mBuilder.ScopeStack.Count == 0)
         {
-            mBuilder.SetPrefix("Expected statement ");
+            mBuilder.ReportError("Expected statement ");
             mBuilder.End();
             caller = mBuilder.Indent + "}\r\n";
             mBuilder.BodyWriter.WriteOutput(caller);
@@ -1471,7 +1471,7 @@ public class ScriptTranslator
 
         if(v.Id != IfMark)
         {
-            mBuilder.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+            mBuilder.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
         }
 
         mBuilder.End();
@@ -1521,7 +1521,7 @@ public class ScriptTranslator
         {
             v = new TypeDescriptor();
             v.Id = IfMark;
-            mBuilder.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+            mBuilder.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
         }
 
         String caller = null;
@@ -1553,7 +1553,7 @@ public class ScriptTranslator
         TypeDescriptor v = (TypeDescriptor)mBuilder.ScopeStack.Peek();
         if(v.Id != IfMark)
         {
-            mBuilder.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+            mBuilder.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
         }
 
         String caller = null;
@@ -1581,7 +1581,7 @@ public class ScriptTranslator
         TypeDescriptor v = (TypeDescriptor)mBuilder.ScopeStack.Pop();
         if(v.Id != DoMark && v.Id != LoopMark)
         {
-            mBuilder.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+            mBuilder.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
             return;
         }
 
@@ -1600,7 +1600,7 @@ public class ScriptTranslator
         TypeDescriptor v = (TypeDescriptor)mBuilder.ScopeStack.Pop();
         if(v.Id != DoMark)
         {
-            mBuilder.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+            mBuilder.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
             return;
         }
 
@@ -1624,7 +1624,7 @@ public class ScriptTranslator
         TypeDescriptor v = (TypeDescriptor)mBuilder.ScopeStack.Pop();
         if(v.Id != DoMark)
         {
-            mBuilder.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+            mBuilder.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
             return;
         }
 
@@ -1873,7 +1873,7 @@ public class ScriptTranslator
         {
             tCreator = new TypeDescriptor();
             tCreator.Id = SelectMark;
-            mBuilder.SetPrefix(ResourceLookup.GetString("ErrSyntaxError"));
+            mBuilder.ReportError(ResourceLookup.GetString("ErrSyntaxError"));
         }
 
         int tCount = mBuilder.CurrentFrame.PopScope();
@@ -1951,7 +1951,7 @@ public class ScriptTranslator
 
         if(v.Id != SelectMark)
         {
-            mBuilder.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+            mBuilder.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
         }
         mBuilder.End();
 
@@ -2005,7 +2005,7 @@ public class ScriptTranslator
         {
             tCreator = new TypeDescriptor();
             tCreator.Id = SelectMark;
-            mBuilder.SetPrefix(ResourceLookup.GetString("ErrSyntaxError"));
+            mBuilder.ReportError(ResourceLookup.GetString("ErrSyntaxError"));
         }
 
         int tCount = mBuilder.CurrentFrame.PopScope();
@@ -2081,7 +2081,7 @@ public class ScriptTranslator
 
         if(tCreator.Id != SelectMark)
         {
-            mBuilder.SetPrefix(ResourceLookup.GetString("ErrExpected_Statement"));
+            mBuilder.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
         }
 
         String caller = mBuilder.Indent + "};\r\n";
@@ -2090,20 +2090,20 @@ public class ScriptTranslator
 
     /// <summary>
     /// On Error statements are not translated. A comment line is written and a warning is recorded
-    /// through SetNamespace.
+    /// through ReportWarning.
     /// </summary>
     public void WriteOnErrorResumeNext()
     {
         String caller = mBuilder.Indent + "// On Error Resume Next (UNSUPPORT) \r\n";
         mBuilder.BodyWriter.WriteOutput(caller);
-        mBuilder.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Statement", new object[] { "On Error Resume Next" }));
+        mBuilder.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Statement", new object[] { "On Error Resume Next" }));
     }
 
     public void WriteOnErrorGoto0()
     {
         String caller = mBuilder.Indent + "// On Error Goto 0 (UNSUPPORT)\r\n";
         mBuilder.BodyWriter.WriteOutput(caller);
-        mBuilder.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Statement", new object[] { "On Error Goto ..." }));
+        mBuilder.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Statement", new object[] { "On Error Goto ..." }));
     }
 
     /// <summary>
@@ -2148,7 +2148,7 @@ public class ScriptTranslator
             }
             String tName = Name + mBuilder.CurrentFrame.WrapInParens();
             mBuilder.CurrentFrame.AddText(tName);
-            mBuilder.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Name }));
+            mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Name }));
             return;
         }
 
@@ -2409,7 +2409,7 @@ public class ScriptTranslator
         TypeDescriptor v = (TypeDescriptor)mBuilder.ScopeStack.Pop();
         if(v.Id != 0)
         {
-            mBuilder.SetPrefix(ResourceLookup.GetString("ErrExpected_End"));
+            mBuilder.ReportError(ResourceLookup.GetString("ErrExpected_End"));
         }
     }
 
@@ -2492,7 +2492,7 @@ public class ScriptTranslator
         v.Record = tNode;
         mBuilder.ScopeStack.Push(v);
         MemberDescriptor tEntry = new MemberDescriptor();
-        tEntry.Position = mBuilder.Location.ReadZero();
+        tEntry.Position = mBuilder.Location.GetLineNumber();
         v.Member = tEntry;
         mBuilder.Entries.Add(tEntry);
         MemberFlags tCode = tNode.GetKind();

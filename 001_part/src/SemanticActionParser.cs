@@ -156,7 +156,7 @@ public class SemanticActionParser : ParserBase {
             if (gotoIndex >= TableSize || CheckTable[state = TargetTable[gotoIndex]] != -action) {
                 state = TargetTable[GotoBase[action]];
             }
-            if (Host.IsOpen()) return 0;
+            if (Host.HasFailed()) return 0;
             switch (rule) {
                 case 18:
                     Host.CurrentFrame.Reset();
@@ -430,7 +430,7 @@ public class SemanticActionParser : ParserBase {
                     break;
             }
         } catch (Exception ex) {
-            Host.SetPrefix(ex.ToString());
+            Host.ReportError(ex.ToString());
         }
         }
     }

@@ -156,7 +156,7 @@ public class ShiftReduceParser : ParserBase {
             if (gotoIndex >= TableSize || CheckTable[state = TargetTable[gotoIndex]] != -action) {
                 state = TargetTable[GotoBase[action]];
             }
-            if (Host.IsOpen()) return 0;
+            if (Host.HasFailed()) return 0;
             switch (rule) {
                 case 91:
                 case 112:
@@ -218,7 +218,7 @@ public class ShiftReduceParser : ParserBase {
                     break;
             }
         } catch (Exception ex) {
-            Host.SetPrefix(ex.ToString());
+            Host.ReportError(ex.ToString());
         }
         }
     }

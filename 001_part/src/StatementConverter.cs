@@ -45,7 +45,7 @@ public class StatementConverter
 			var = m_data.Symbols.Declare( inExpr.Text );
 			var.ResultType = TypeMappings.DefaultMapping;
 			var.SetSealed( true );
-			m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUndefined_Variable", new object[] { inExpr.Text } ) );
+			m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUndefined_Variable", new object[] { inExpr.Text } ) );
 			m_data.Results.AddText( inExpr.Text, TypeMappings.DefaultMapping );
 			return;
 		}
@@ -778,7 +778,7 @@ public class StatementConverter
 		// An End With with no open block only sets a diagnostic.
 		if( m_withStack == null )
 		{
-			m_data.SetPrefix( ResourceLookup.GetString("ErrInvalid_EndWith") );
+			m_data.ReportError( ResourceLookup.GetString("ErrInvalid_EndWith") );
 			return;
 		}
 		m_withStack.Pop();
@@ -1150,7 +1150,7 @@ public class StatementConverter
 							}
 							methodDefine +=")";
 						}
-						m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
+						m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 					}
 				}
 			}
@@ -1182,7 +1182,7 @@ public class StatementConverter
 		}
 		catch(Exception ee)
 		{
-			m_data.SetPrefix( ee.ToString() );
+			m_data.ReportError( ee.ToString() );
 		}
 	}
 
@@ -1272,7 +1272,7 @@ public class StatementConverter
 					m_data.Writer.WriteBody( m_data.Indent+methodDefine+"\r\n" );
 					return;
 				}
-				m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
+				m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 				this.PushMemberFallback( first, inExpr.Text, outStack );
 				m_data.Writer.WriteBody( m_data.Indent );
 				m_data.Writer.WriteBody( m_data.Results.PopNodes(1).GetText() );
@@ -1322,7 +1322,7 @@ public class StatementConverter
 		}
 		catch(Exception ee)
 		{
-			m_data.SetPrefix( ee.ToString() );
+			m_data.ReportError( ee.ToString() );
 		}
 	}
 
@@ -1410,14 +1410,14 @@ public class StatementConverter
 				else
 				{
 					methodDefine += inExpr.Text;
-					m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
+					m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 				}
 			}
 		}
 		else
 		{
 			methodDefine += inExpr.Text;
-			m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectType", new object[] { first.GetText() } ) );
+			m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectType", new object[] { first.GetText() } ) );
 		}
 		methodDefine += "\r\n";
 		m_data.Writer.WriteBody( m_data.Indent+methodDefine );
@@ -1439,7 +1439,7 @@ public class StatementConverter
 		{
 			var = m_data.Symbols.Declare( inExpr.Text );
 			var.ResultType = TypeMappings.DefaultMapping;
-			m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrObject_Required", new object[] { inExpr.Text } ) );
+			m_data.ReportError( ResourceLookup.GetFormattedString( "ErrObject_Required", new object[] { inExpr.Text } ) );
 		}
 		m_data.Writer.RegisterField( var );
 
@@ -1523,7 +1523,7 @@ public class StatementConverter
 		// the member is written as given.
 		if( baseType == null && definition == null )
 		{
-			m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectType", new object[] { first.GetText() } ) );
+			m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectType", new object[] { first.GetText() } ) );
 			propType = TypeMappings.DefaultMapping;
 			methodDefine += inExpr.Text;
 			if( inExpr.IsResolved )
@@ -1727,7 +1727,7 @@ public class StatementConverter
 						}
 						methodDefine +=")";
 					}
-					m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
+					m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 				}
 			}
 		}
@@ -1917,7 +1917,7 @@ public class StatementConverter
 						}
 						methodDefine +=")";
 					}
-					m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
+					m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 				}
 			}
 		}
@@ -1995,7 +1995,7 @@ public class StatementConverter
 						if( mi == null )
 						{
 							methodDefine += pi.Name+" = "+firstOpnd.GetNext().GetText();
-							m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrInvalid_Assignment", new object[] { pi.Name } ) );
+							m_data.ReportError( ResourceLookup.GetFormattedString( "ErrInvalid_Assignment", new object[] { pi.Name } ) );
 						}
 						else
 						{
@@ -2014,7 +2014,7 @@ public class StatementConverter
 					// rather than rewritten.
 					if( ConversionHelpers.IsArrayOrObjectType( firstType.TypeName ) || XmlNameMapper.IsXmlSystemType( firstType.TypeName ) )
 					{
-						m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
+						m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
 					}
 					else if( name.ToLower().Equals("open") )
 					{
@@ -2037,7 +2037,7 @@ public class StatementConverter
 			}
 			else
 			{
-				m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectType", new object[] { firstOpnd.GetText() } ) );
+				m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectType", new object[] { firstOpnd.GetText() } ) );
 				methodDefine += name;
 				methodDefine += " = "+firstOpnd.GetNext().GetText();
 			}
@@ -2046,7 +2046,7 @@ public class StatementConverter
 		}
 		catch(Exception ee)
 		{
-			m_data.SetPrefix( ee.ToString() );
+			m_data.ReportError( ee.ToString() );
 		}
 	}
 
@@ -2288,7 +2288,7 @@ public class StatementConverter
 				// diagnostic.
 				if( ConversionHelpers.IsArrayOrObjectType( firstType.TypeName ) || XmlNameMapper.IsXmlSystemType( firstType.TypeName ) )
 				{
-					m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
+					m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
 					this.WriteAssignmentFallback( first, name, args, value );
 					return;
 				}
@@ -2321,7 +2321,7 @@ public class StatementConverter
 				else
 				{
 					this.WriteAssignmentFallback( first, name, args, value );
-					m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
+					m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
 					return;
 				}
 			}
@@ -2330,7 +2330,7 @@ public class StatementConverter
 		}
 		catch
 		{
-			m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
+			m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
 		}
 	}
 
@@ -2349,7 +2349,7 @@ public class StatementConverter
 
 		if( firstType.IsVariant() )
 		{
-			m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectType", new object[] { first.GetText() } ) );
+			m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectType", new object[] { first.GetText() } ) );
 			// The single argument list is wrapped in a new stack so the fallback can append it.
 			System.Collections.Stack foo = new System.Collections.Stack();
 			foo.Push( nArgs );
@@ -2426,7 +2426,7 @@ public class StatementConverter
 		}
 		else
 		{
-			m_data.SetNamespace( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
+			m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 			System.Collections.Stack foo = new System.Collections.Stack();
 			foo.Push( nArgs );
 			this.PushMemberFallback( first, inExpr.Text, foo );
@@ -2447,13 +2447,13 @@ public class StatementConverter
 		SymbolNode member = m_data.Symbols.FindInTree( scope.FirstChild, inExpr.Text );
 		if( member == null )
 		{
-			m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
+			m_data.ReportError( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 			return;
 		}
 		// Plain or frozen members are not procedures, so there are no parameters to bind.
 		if( member.Kind == SymbolTable.KindNone || member.Kind == SymbolTable.KindFrozen )
 		{
-			m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { member.LookupKey } ) );
+			m_data.ReportError( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { member.LookupKey } ) );
 			return;
 		}
 		if( member.Kind == SymbolTable.KindPending || member.Kind == SymbolTable.KindVoid || member.Kind == SymbolTable.KindDeferred )
@@ -2526,12 +2526,12 @@ public class StatementConverter
 			}
 			methodDefine += ")";
 			m_data.Writer.WriteBody( methodDefine+"\r\n" );
-			m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
+			m_data.ReportError( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 			return;
 		}
 		if( member.Kind == SymbolTable.KindNone || member.Kind == SymbolTable.KindFrozen )
 		{
-			m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { member.LookupKey } ) );
+			m_data.ReportError( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { member.LookupKey } ) );
 		}
 		else if( member.Kind == SymbolTable.KindPending || member.Kind == SymbolTable.KindVoid || member.Kind == SymbolTable.KindDeferred )
 		{
@@ -2587,7 +2587,7 @@ public class StatementConverter
 				methodDefine += name;
 				methodDefine += " = "+value.GetText();
 				m_data.Writer.WriteBody( methodDefine+"\r\n" );
-				m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
+				m_data.ReportError( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
 				return;
 			}
 			if( member.Kind == SymbolTable.KindNone )
@@ -2694,7 +2694,7 @@ public class StatementConverter
 		SymbolNode member = m_data.Symbols.FindInTree( scope.FirstChild, name );
 		if( member == null )
 		{
-			m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
+			m_data.ReportError( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { name } ) );
 			return;
 		}
 		if( member.Kind == SymbolTable.KindNone )
@@ -2797,7 +2797,7 @@ public class StatementConverter
 			}
 			// Unknown members are pushed without type information and reported.
 			m_data.Results.AddText( methodDefine );
-			m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
+			m_data.ReportError( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 			return;
 		}
 		if( member.Kind == SymbolTable.KindNone || member.Kind == SymbolTable.KindFrozen )
@@ -2821,7 +2821,7 @@ public class StatementConverter
 			}
 			else if( nArgs != 0 )
 			{
-				m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrInvalid_Call", new object[] { inExpr.Text } ) );
+				m_data.ReportError( ResourceLookup.GetFormattedString( "ErrInvalid_Call", new object[] { inExpr.Text } ) );
 			}
 		}
 		else if( member.Kind == SymbolTable.KindDeferred )
@@ -2831,7 +2831,7 @@ public class StatementConverter
 			// and is written without arguments.
 			if( member.Context.ReadAccessor == null )
 			{
-				m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrInvalid_PropertyCall", new object[] { member.LookupKey } ) );
+				m_data.ReportError( ResourceLookup.GetFormattedString( "ErrInvalid_PropertyCall", new object[] { member.LookupKey } ) );
 			}
 		}
 		else if( member.Kind == SymbolTable.KindPending || member.Kind == SymbolTable.KindVoid )
@@ -2878,7 +2878,7 @@ public class StatementConverter
 		SymbolNode member = m_data.Symbols.FindInTree( scope.FirstChild, inExpr.Text );
 		if( member == null )
 		{
-			m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
+			m_data.ReportError( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
 			return;
 		}
 		string methodDefine = null;
@@ -2902,7 +2902,7 @@ public class StatementConverter
 			}
 			else if( nArgs != 0 )
 			{
-				m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrInvalid_Call", new object[] { inExpr.Text } ) );
+				m_data.ReportError( ResourceLookup.GetFormattedString( "ErrInvalid_Call", new object[] { inExpr.Text } ) );
 			}
 		}
 		else if( member.Kind == SymbolTable.KindPending || member.Kind == SymbolTable.KindVoid || member.Kind == SymbolTable.KindDeferred )
@@ -2911,7 +2911,7 @@ public class StatementConverter
 			// with its arguments bound.
 			if( member.Kind == SymbolTable.KindDeferred && member.Context.ReadAccessor == null )
 			{
-				m_data.SetPrefix( ResourceLookup.GetFormattedString( "ErrInvalid_PropertyCall", new object[] { member.LookupKey } ) );
+				m_data.ReportError( ResourceLookup.GetFormattedString( "ErrInvalid_PropertyCall", new object[] { member.LookupKey } ) );
 			}
 			methodDefine += member.Name;
 			methodDefine += "(";

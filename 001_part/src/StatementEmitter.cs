@@ -45,7 +45,7 @@ public class StatementEmitter
             Var = Converter.Symbols.Declare(Expression.Text);
             Var.ResultType = TypeMappings.DefaultMapping;
             Var.SetSealed(true);
-            Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Expression.Text }));
+            Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Expression.Text }));
             Converter.CurrentFrame.AddText(Expression.Text, TypeMappings.DefaultMapping);
             return;
         }
@@ -121,7 +121,7 @@ public class StatementEmitter
         {
             Var = Converter.Symbols.Declare(Expression.Text);
             Var.ResultType = TypeMappings.DefaultMapping;
-            Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrObject_Required", new object[] { Expression.Text }));
+            Converter.ReportError(ResourceLookup.GetFormattedString("ErrObject_Required", new object[] { Expression.Text }));
         }
         Converter.BodyWriter.RegisterMember(Var);
 
@@ -286,7 +286,7 @@ public class StatementEmitter
     {
         if (EndWith == null)
         {
-            Converter.SetPrefix(ResourceLookup.GetString("ErrInvalid_EndWith"));
+            Converter.ReportError(ResourceLookup.GetString("ErrInvalid_EndWith"));
             return;
         }
         EndWith.Pop();
@@ -1206,7 +1206,7 @@ public class StatementEmitter
                         }
                         // The member was not found anywhere. It is emitted as written and a
                         // warning is recorded.
-                        Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
+                        Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
                     }
                 }
             }
@@ -1324,7 +1324,7 @@ public class StatementEmitter
                     return;
                 }
 
-                Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
+                Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
                 PushLateBoundCall(ObjExpression, Expression.Text, Params);
                 Converter.BodyWriter.WriteOutput(Converter.Indent);
                 Converter.BodyWriter.WriteOutput(Converter.CurrentFrame.PopNodes(1).GetText());
@@ -1474,7 +1474,7 @@ public class StatementEmitter
                 else
                 {
                     FuncCode += Expression.Text;
-                    Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
+                    Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
                 }
             }
         }
@@ -1483,7 +1483,7 @@ public class StatementEmitter
             FuncCode += Expression.Text;
             // Without a reflected type or a script symbol nothing can be checked, so the text is
             // written as is and a warning is recorded.
-            Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectType", new object[] { ObjExpression.GetText() }));
+            Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectType", new object[] { ObjExpression.GetText() }));
         }
 
         FuncCode += ";\r\n";
@@ -1525,7 +1525,7 @@ public class StatementEmitter
         if (Lookup == null && ObjSymbol == null)
         {
             // This warning text is inline, not taken from the resource table like the others.
-            Converter.SetNamespace("Don't know the object type: '" + ObjExpression.GetText() + "'");
+            Converter.ReportWarning("Don't know the object type: '" + ObjExpression.GetText() + "'");
             Type = TypeMappings.DefaultMapping;
             FuncCode += Expression.Text;
             if (Expression.IsResolved)
@@ -1712,7 +1712,7 @@ public class StatementEmitter
                         }
                         FuncCode += ")";
                     }
-                    Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
+                    Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
                 }
             }
         }
@@ -1862,7 +1862,7 @@ public class StatementEmitter
                         }
                         FuncCode += ")";
                     }
-                    Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
+                    Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
                 }
             }
         }
@@ -1909,7 +1909,7 @@ public class StatementEmitter
 
         if (ObjType.IsVariant())
         {
-            Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectType", new object[] { ObjExpression.GetText() }));
+            Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectType", new object[] { ObjExpression.GetText() }));
             // The late-bound writer expects a stack of argument lists, so the single list is
             // wrapped in one.
             Stack LateParams = new Stack();
@@ -1987,7 +1987,7 @@ public class StatementEmitter
         }
         else
         {
-            Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
+            Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
             Stack LateParams = new Stack();
             LateParams.Push(Parameters);
             PushLateBoundCall(ObjExpression, Expression.Text, LateParams);
@@ -2074,7 +2074,7 @@ public class StatementEmitter
                         // assignment, with an error recorded so the line can be checked.
                         if (Meth == null)
                         {
-                            Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrInvalid_Assignment", new object[] { Prop.Name }));
+                            Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrInvalid_Assignment", new object[] { Prop.Name }));
                             FuncCode = FuncCode + Prop.Name + " = ";
                             FuncCode += LastElement.GetNext().GetText();
                         }
@@ -2091,7 +2091,7 @@ public class StatementEmitter
                 {
                     if (ConversionHelpers.IsArrayOrObjectType(Type.TypeName) || XmlMemberMapper.IsXmlNamespace(Type.TypeName))
                     {
-                        Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
+                        Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
                     }
                     else
                     {
@@ -2110,7 +2110,7 @@ public class StatementEmitter
                             EmitCallStatementWithArgs(FakeExpression);
                             return;
                         }
-                        Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
+                        Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
                     }
                     FuncCode += ExpressionName;
                     FuncCode = FuncCode + " = " + LastElement.GetNext().GetText();
@@ -2118,7 +2118,7 @@ public class StatementEmitter
             }
             else
             {
-                Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectType", new object[] { LastElement.GetText() }));
+                Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectType", new object[] { LastElement.GetText() }));
                 FuncCode += ExpressionName;
                 FuncCode = FuncCode + " = " + LastElement.GetNext().GetText();
             }
@@ -2128,7 +2128,7 @@ public class StatementEmitter
         }
         catch (Exception e)
         {
-            Converter.SetPrefix(e.Message);
+            Converter.ReportError(e.Message);
         }
     }
 
@@ -2395,7 +2395,7 @@ public class StatementEmitter
             {
                 if (ConversionHelpers.IsArrayOrObjectType(Type.TypeName) || XmlMemberMapper.IsXmlNamespace(Type.TypeName))
                 {
-                    Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
+                    Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
                     EmitLateBoundAssignment(LastElement, ExpressionName, Params, Value);
                     return;
                 }
@@ -2429,7 +2429,7 @@ public class StatementEmitter
                 else
                 {
                     EmitLateBoundAssignment(LastElement, ExpressionName, Params, Value);
-                    Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
+                    Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
                     return;
                 }
             }
@@ -2439,8 +2439,8 @@ public class StatementEmitter
         }
         catch (Exception e)
         {
-            Converter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
-            Converter.SetPrefix(e.Message);
+            Converter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
+            Converter.ReportError(e.Message);
         }
     }
 
@@ -2458,14 +2458,14 @@ public class StatementEmitter
         SymbolNode Member = Converter.Symbols.FindInTree(Scope.FirstChild, Expression.Text);
         if (Member == null)
         {
-            Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
+            Converter.ReportError(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
             return;
         }
         // Plain variables and frozen members cannot be called with arguments, so the call is
         // reported.
         if (Member.Kind == SymbolTable.KindNone || Member.Kind == SymbolTable.KindFrozen)
         {
-            Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Member.LookupKey }));
+            Converter.ReportError(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Member.LookupKey }));
             return;
         }
         if (Member.Kind == SymbolTable.KindPending || Member.Kind == SymbolTable.KindVoid)
@@ -2544,13 +2544,13 @@ public class StatementEmitter
             }
             FuncCode += ")";
             Converter.BodyWriter.WriteOutput(FuncCode + ";\r\n");
-            Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
+            Converter.ReportError(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
             return;
         }
 
         if (Member.Kind == SymbolTable.KindNone || Member.Kind == SymbolTable.KindFrozen)
         {
-            Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Member.LookupKey }));
+            Converter.ReportError(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Member.LookupKey }));
         }
         else if (Member.Kind == SymbolTable.KindPending || Member.Kind == SymbolTable.KindVoid || Member.Kind == SymbolTable.KindDeferred)
         {
@@ -2613,7 +2613,7 @@ public class StatementEmitter
                 FuncCode += ExpressionName;
                 FuncCode = FuncCode + " = " + Value.GetText();
                 Converter.BodyWriter.WriteOutput(FuncCode + ";\r\n");
-                Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
+                Converter.ReportError(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { ExpressionName }));
                 return;
             }
 
@@ -2731,7 +2731,7 @@ public class StatementEmitter
         SymbolNode Member = Converter.Symbols.FindInTree(Scope.FirstChild, MemberName);
         if (Member == null)
         {
-            Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { MemberName }));
+            Converter.ReportError(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { MemberName }));
             return;
         }
 
@@ -2839,7 +2839,7 @@ public class StatementEmitter
                     FuncCode += ")";
                 }
                 Converter.CurrentFrame.AddText(FuncCode);
-                Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
+                Converter.ReportError(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
                 return;
             }
 
@@ -2863,7 +2863,7 @@ public class StatementEmitter
                 {
                     // A non-array member given arguments cannot be called, so an error is recorded
                     // and the bare name is pushed.
-                    Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_Call", new object[] { Expression.Text }));
+                    Converter.ReportError(ResourceLookup.GetFormattedString("ErrInvalid_Call", new object[] { Expression.Text }));
                 }
             }
             else if (Member.Kind == SymbolTable.KindPending || Member.Kind == SymbolTable.KindVoid || Member.Kind == SymbolTable.KindDeferred)
@@ -2871,7 +2871,7 @@ public class StatementEmitter
                 // Reading a property that has only a setter is reported, but the call is still
                 // emitted.
                 if (Member.IsDeferred && Member.Context.ReadAccessor == null)
-                    Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_PropertyCall", new object[] { Member.LookupKey }));
+                    Converter.ReportError(ResourceLookup.GetFormattedString("ErrInvalid_PropertyCall", new object[] { Member.LookupKey }));
 
                 FuncCode += Member.Name;
                 // A property (deferred member) is read as a C# property, without a call.
@@ -2930,7 +2930,7 @@ public class StatementEmitter
         SymbolNode Member = Converter.Symbols.FindInTree(Scope.FirstChild, Expression.Text);
         if (Member == null)
         {
-            Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
+            Converter.ReportError(ResourceLookup.GetFormattedString("ErrUnknow_ObjectMember", new object[] { Expression.Text }));
             return;
         }
 
@@ -2955,7 +2955,7 @@ public class StatementEmitter
             }
             else if (StackSize != 0)
             {
-                Converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_Call", new object[] { Expression.Text }));
+                Converter.ReportError(ResourceLookup.GetFormattedString("ErrInvalid_Call", new object[] { Expression.Text }));
             }
         }
         else if (Member.Kind == SymbolTable.KindPending || Member.Kind == SymbolTable.KindVoid || Member.Kind == SymbolTable.KindDeferred)

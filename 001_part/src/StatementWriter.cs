@@ -226,7 +226,7 @@ public class StatementWriter {
     public void EmitSubroutineCall(ExprState expr, bool isFunction, int access) {
         SymbolNode symbol = converter.Symbols.Lookup(expr.Text);
         if (symbol == null) {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Subroutine", new object[] { expr.Text }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Subroutine", new object[] { expr.Text }));
             return;
         }
         int num = 0;
@@ -281,7 +281,7 @@ public class StatementWriter {
         SymbolNode symbol = converter.Symbols.Lookup(name);
         converter.Symbols.PushScope(symbol);
         if (symbol.Kind != SymbolTable.KindClosed) {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrRedefined_Name", new object[] { name }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrRedefined_Name", new object[] { name }));
         }
         builder.Assign(symbol.Name);
         if (symbol.Converter != null) {
@@ -323,7 +323,7 @@ public class StatementWriter {
     public void EmitPropertyAccess(string name, int kind, int access) {
         SymbolNode symbol = converter.Symbols.Lookup(name);
         if (symbol == null || !symbol.IsDeferred) {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_Property", new object[] { name }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrInvalid_Property", new object[] { name }));
             return;
         }
         PropertyAccessors accessors = symbol.Context;
@@ -332,7 +332,7 @@ public class StatementWriter {
         // other kind picks SecondAccessor.
         target = ((kind == Parser2.TokenLet) ? accessors.WriteAccessor : ((kind != Parser2.TokenGet) ? accessors.SecondAccessor : accessors.ReadAccessor));
         if (target == null) {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_Property", new object[] { name }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrInvalid_Property", new object[] { name }));
             return;
         }
         if (access != 0) {
@@ -438,7 +438,7 @@ public class StatementWriter {
             }
         } catch (Exception ex) {
             BuildContext.WriteLog(ex.ToString());
-            converter.SetNamespace(name + "  error ");
+            converter.ReportWarning(name + "  error ");
         }
     }
 
@@ -535,7 +535,7 @@ public class StatementWriter {
     public void EmitGoSubCall(ExprState expr, bool isFunction) {
         SymbolNode symbol = converter.Symbols.Lookup(expr.Text);
         if (symbol == null) {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Subroutine", new object[] { expr.Text }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Subroutine", new object[] { expr.Text }));
         } else {
             converter.Symbols.PushScope(symbol);
         }
@@ -545,7 +545,7 @@ public class StatementWriter {
         converter.Source.ClientCodeFlag = true;
         SymbolNode symbol = converter.Symbols.Lookup(name);
         if (symbol == null) {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
         } else {
             converter.Symbols.PushScope(symbol);
         }
@@ -554,14 +554,14 @@ public class StatementWriter {
     public void EmitPropertyLet(string name, int kind) {
         SymbolNode symbol = converter.Symbols.Lookup(name);
         if (symbol == null || !symbol.IsDeferred) {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_Property", new object[] { name }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrInvalid_Property", new object[] { name }));
             return;
         }
         PropertyAccessors accessors = symbol.Context;
         SymbolNode target = null;
         target = ((kind == Parser2.TokenLet) ? accessors.WriteAccessor : ((kind != Parser2.TokenGet) ? accessors.SecondAccessor : accessors.ReadAccessor));
         if (target == null) {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_PropertySet", new object[] { name }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrInvalid_PropertySet", new object[] { name }));
         }
         converter.Symbols.PushScope(target);
     }
@@ -574,7 +574,7 @@ public class StatementWriter {
     public void EmitPropertySetter(string name, int kind) {
         SymbolNode symbol = converter.Symbols.Lookup(name);
         if (symbol == null || !symbol.IsDeferred) {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_Property", new object[] { name }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrInvalid_Property", new object[] { name }));
             return;
         }
         PropertyAccessors accessors = symbol.Context;
@@ -598,7 +598,7 @@ public class StatementWriter {
             }
         }
         if (target == null) {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_PropertySet", new object[] { name }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrInvalid_PropertySet", new object[] { name }));
         }
         converter.Symbols.PushScope(target);
     }
@@ -606,7 +606,7 @@ public class StatementWriter {
     public void EmitVariableRef(string name) {
         SymbolNode symbol = converter.Symbols.Lookup(name);
         if (symbol == null) {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
         }
         converter.Symbols.PushScope(symbol);
     }
@@ -614,7 +614,7 @@ public class StatementWriter {
     public void EmitSubroutineRef(string name, bool isFunction) {
         SymbolNode symbol = converter.Symbols.Lookup(name);
         if (symbol == null) {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Subroutine", new object[] { name }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Subroutine", new object[] { name }));
         } else {
             converter.Symbols.PushScope(symbol);
         }
@@ -640,7 +640,7 @@ public class StatementWriter {
                     return;
                 }
                 if (converter.Source.IsEnabled) {
-                    converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
+                    converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
                 }
                 symbol = converter.Symbols.Declare(name);
                 symbol.ScopeLevel = 0;
@@ -659,7 +659,7 @@ public class StatementWriter {
                     return;
                 }
                 if (converter.Source.IsEnabled) {
-                    converter.SetPrefix(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
+                    converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
                 }
                 // Inside a top-level procedure, the undeclared name is declared one scope up. The
                 // procedure scope is popped and then pushed back, so the name becomes a page
@@ -748,7 +748,7 @@ public class StatementWriter {
                 accessors = new PropertyAccessors(symbol);
                 symbol.Kind = SymbolTable.KindDeferred;
             } else if (symbol.Kind != SymbolTable.KindDeferred) {
-                converter.SetPrefix(ResourceLookup.GetFormattedString("ErrRedefined_Property", new object[] { name }));
+                converter.ReportError(ResourceLookup.GetFormattedString("ErrRedefined_Property", new object[] { name }));
             } else {
                 accessors = symbol.Context;
             }
@@ -774,7 +774,7 @@ public class StatementWriter {
             accessor.Entries = new ArrayList();
             accessor.FirstChild = null;
         } else {
-            converter.SetPrefix(ResourceLookup.GetFormattedString("ErrInvalid_Property", new object[] { name }));
+            converter.ReportError(ResourceLookup.GetFormattedString("ErrInvalid_Property", new object[] { name }));
         }
     }
 }

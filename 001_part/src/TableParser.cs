@@ -363,7 +363,7 @@ public class TableParser:TranslationContext
                 switch (this.errorRecovery)
                 {
                     case 0:
-                        CodeContext.SetPrefix(ResourceLookup.GetString("ErrSyntaxError"));
+                        CodeContext.ReportError(ResourceLookup.GetString("ErrSyntaxError"));
                         this.errorCount++;
                         recovering = true;
                         break;
@@ -443,7 +443,7 @@ public class TableParser:TranslationContext
                 state = NextStateTable[GotoBase[action]];
             }
             // Once CodeContext is open, no rule action runs and the parse ends with 0.
-            if (CodeContext.IsOpen())
+            if (CodeContext.HasFailed())
             {
                 return 0;
             }
@@ -825,7 +825,7 @@ public class TableParser:TranslationContext
         }
         catch (Exception e)
         {
-            CodeContext.SetPrefix(e.ToString());
+            CodeContext.ReportError(e.ToString());
         }
     }
  }

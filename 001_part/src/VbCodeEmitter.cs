@@ -269,7 +269,7 @@ public class VbCodeEmitter {
 			converter.Results.AddObjectReference (sym, converter.ResolveSymbol (sym));
 		}
 		catch {
-			converter.SetNamespace (name + "  error ");
+			converter.ReportWarning (name + "  error ");
 		}
 	}
 
@@ -600,6 +600,6 @@ public class VbCodeEmitter {
 	}
 
 	private void reportError (string key, string name) {
-		converter.SetPrefix (ResourceLookup.GetFormattedString (key, new object[] { name }));
+		converter.ReportError (ResourceLookup.GetFormattedString (key, new object[] { name }));
 	}
 }

@@ -319,7 +319,7 @@ public class VbFunctionConverter
 	/// position and picks the switch case through a cast to DomNodeKind. Cases that build the whole
 	/// expression return early. The others set code to a callee name and break to the shared
 	/// argument and indexer code at the end. Any exception is caught and its text handed to
-	/// page.SetNamespace, so nothing propagates to the caller.
+	/// page.ReportWarning, so nothing propagates to the caller.
 	/// </summary>
 	public void ConvertFunctionCall(int index, bool hasArguments)
 	{
@@ -705,7 +705,7 @@ public class VbFunctionConverter
 					}
 					code = code + ")";
 					if (page.Mode == 4)
-						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"DateTime"}));
+						page.ReportWarning(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"DateTime"}));
 					
 					page.CurrentFrame.AddText(code, resultType);
 					return ;
@@ -729,7 +729,7 @@ public class VbFunctionConverter
 					// unsupported-function message is recorded; the ScriptEngine, SetLocale and
 					// IsObject cases follow the same pattern.
 					if (page.Mode == 4)
-						page.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"Eval"}));
+						page.ReportError(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"Eval"}));
 					
 					code = "Eval";
 					break;
@@ -1082,7 +1082,7 @@ public class VbFunctionConverter
 				case DomNodeKind.GetRef:
 					resultType = TypeMappings.CustomMapping;
 					if (page.Mode == 4)
-						page.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"GetRef"}));
+						page.ReportError(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"GetRef"}));
 					
 					code = "Interaction.GetRef";
 					break;
@@ -1210,7 +1210,7 @@ public class VbFunctionConverter
 					// this is recorded as a potential issue.
 					if (page.Mode == 4)
 					{
-						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"IndexOf"}));
+						page.ReportWarning(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"IndexOf"}));
 					}
 					
 					page.CurrentFrame.AddText(code, resultType);
@@ -1303,7 +1303,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					if (page.Mode == 4)
 					{
-						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"LastIndexOf"}));
+						page.ReportWarning(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"LastIndexOf"}));
 					}
 					
 					page.CurrentFrame.AddText(code, resultType);
@@ -1338,7 +1338,7 @@ public class VbFunctionConverter
 				case DomNodeKind.IsObject:
 					resultType = TypeMappings.BooleanMapping;
 					if (page.Mode == 4)
-						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"IsObject"}));
+						page.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"IsObject"}));
 					
 					code = "IsObject";
 					break;
@@ -1437,7 +1437,7 @@ public class VbFunctionConverter
 					code = code + ConversionHelpers.CoerceToVbType(argument.GetNext(), MemberFlags.Int32) + ")";
 					if (page.Mode == 4)
 					{
-						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"Substring"}));
+						page.ReportWarning(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"Substring"}));
 					}
 					
 					page.CurrentFrame.AddText(code, TypeMappings.StringMapping);
@@ -1530,7 +1530,7 @@ public class VbFunctionConverter
 					resultType = TypeMappings.StringMapping;
 					if (page.Mode == 4)
 					{
-						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"Substring"}));
+						page.ReportWarning(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"Substring"}));
 					}
 					
 					page.CurrentFrame.AddText(code, resultType);
@@ -1711,7 +1711,7 @@ public class VbFunctionConverter
 					code = code + ")";
 					if (page.Mode == 4)
 					{
-						page.SetNamespace(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"Substring"}));
+						page.ReportWarning(ResourceLookup.GetFormattedString("ErrPotential_Issue", new object[]{"Substring"}));
 					}
 					
 					resultType = TypeMappings.StringMapping;
@@ -1758,28 +1758,28 @@ public class VbFunctionConverter
 				case DomNodeKind.ScriptEngine:
 					resultType = TypeMappings.StringMapping;
 					if (page.Mode == 4)
-						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngine"}));
+						page.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngine"}));
 					
 					code = "ScriptEngine";
 					break;
 				case DomNodeKind.ScriptEngineBuildVersion:
 					resultType = TypeMappings.Int32Mapping;
 					if (page.Mode == 4)
-						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineBuildVersion"}));
+						page.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineBuildVersion"}));
 					
 					code = "ScriptEngineBuildVersion";
 					break;
 				case DomNodeKind.ScriptEngineMajorVersion:
 					resultType = TypeMappings.Int32Mapping;
 					if (page.Mode == 4)
-						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineMajorVersion"}));
+						page.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineMajorVersion"}));
 					
 					code = "ScriptEngineMajorVersion";
 					break;
 				case DomNodeKind.ScriptEngineMinorVersion:
 					resultType = TypeMappings.Int32Mapping;
 					if (page.Mode == 4)
-						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineMinorVersion"}));
+						page.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"ScriptEngineMinorVersion"}));
 					
 					code = "ScriptEngineMinorVersion";
 					break;
@@ -1791,7 +1791,7 @@ public class VbFunctionConverter
 					return ;
 				case DomNodeKind.SetLocale:
 					if (page.Mode == 4)
-						page.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"SetLocale"}));
+						page.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[]{"SetLocale"}));
 					
 					code = "SetLocale";
 					resultType = TypeMappings.Int32Mapping;
@@ -2237,7 +2237,7 @@ public class VbFunctionConverter
 		{
 			// Exceptions from any case, including a null argument or an unhandled count, end here
 			// as text.
-			page.SetNamespace(ex.ToString());
+			page.ReportWarning(ex.ToString());
 		}
 	}
 }

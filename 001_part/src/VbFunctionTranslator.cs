@@ -334,7 +334,7 @@ public class VbFunctionTranslator
                     // The unsupported-function warning is only recorded during phase 4, so earlier
                     // passes over the same code do not add it again.
                     if (pageConverter.Phase == 4)
-                        pageConverter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "EVal" }));
+                        pageConverter.ReportError(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "EVal" }));
                     r = "Eval";
                     break;
                 case XmlNodeKind.Exp:
@@ -455,7 +455,7 @@ public class VbFunctionTranslator
                 case XmlNodeKind.GetRef:
                     y = new TypeReference(typeof(Delegate).FullName);
                     if (pageConverter.Phase == 4)
-                        pageConverter.SetPrefix(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "GetRef" }));
+                        pageConverter.ReportError(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "GetRef" }));
                     r = "GetRef";
                     break;
                 case XmlNodeKind.Hex:
@@ -519,7 +519,7 @@ public class VbFunctionTranslator
                 case XmlNodeKind.IsObject:
                     y = new TypeReference(typeof(bool).FullName);
                     if (pageConverter.Phase == 4)
-                        pageConverter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "IsObject" }));
+                        pageConverter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "IsObject" }));
                     r = "IsObject";
                     break;
                 case XmlNodeKind.Join:
@@ -642,25 +642,25 @@ public class VbFunctionTranslator
                 case XmlNodeKind.ScriptEngine:
                     y = new TypeReference(typeof(string).FullName);
                     if (pageConverter.Phase == 4)
-                        pageConverter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "ScriptEngine" }));
+                        pageConverter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "ScriptEngine" }));
                     r = "ScriptEngine";
                     break;
                 case XmlNodeKind.ScriptEngineBuildVersion:
                     y = new TypeReference(typeof(int).FullName);
                     if (pageConverter.Phase == 4)
-                        pageConverter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "ScriptEngineBuildVersion" }));
+                        pageConverter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "ScriptEngineBuildVersion" }));
                     r = "ScriptEngineBuildVersion";
                     break;
                 case XmlNodeKind.ScriptEngineMajorVersion:
                     y = new TypeReference(typeof(int).FullName);
                     if (pageConverter.Phase == 4)
-                        pageConverter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "ScriptEngineMajorVersion" }));
+                        pageConverter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "ScriptEngineMajorVersion" }));
                     r = "ScriptEngineMajorVersion";
                     break;
                 case XmlNodeKind.ScriptEngineMinorVersion:
                     y = new TypeReference(typeof(int).FullName);
                     if (pageConverter.Phase == 4)
-                        pageConverter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "ScriptEngineMinorVersion" }));
+                        pageConverter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "ScriptEngineMinorVersion" }));
                     r = "ScriptEngineMinorVersion";
                     break;
                 case XmlNodeKind.Second:
@@ -673,7 +673,7 @@ public class VbFunctionTranslator
                 case XmlNodeKind.SetLocale:
                     r = "SetLocale";
                     if (pageConverter.Phase == 4)
-                         pageConverter.SetNamespace(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "SetLocale" }));
+                         pageConverter.ReportWarning(ResourceLookup.GetFormattedString("ErrUnsupport_Function", new object[] { "SetLocale" }));
                     y = new TypeReference(typeof(int).FullName);
                     break;
                 case XmlNodeKind.Sgn:

@@ -446,7 +446,7 @@ public class VbLexer : CodeLexer
 			}
 			if (ch == '?')
 			{
-				this.page.SetPrefix(ResourceLookup.GetString("ErrInvalid_Char"));
+				this.page.ReportError(ResourceLookup.GetString("ErrInvalid_Char"));
 			}
 			else
 			{
@@ -555,7 +555,7 @@ public class VbLexer : CodeLexer
 	/// When the last token was a newline, the line has already been counted, so the extra 1 is not
 	/// added.
 	/// </summary>
-	public int ReadZero()
+	public int GetLineNumber()
 	{
 		if (this.lastToken == 10)
 		{
@@ -609,7 +609,7 @@ public class VbLexer : CodeLexer
 		this.ProcessToken();
 	}
 
-	public string ReadNull()
+	public string GetFileName()
 	{
 		if (this.fileName == null)
 		{

@@ -34,7 +34,7 @@ Parse(lexer);Reset();}
 private int Parse(VbLexer lexer){int tableIndex=0;int stateTop=-1;int valueTop=-1;int top=0;int gotoIndex,rule,action;int state=0;int[] states=new int[MaxStackDepth];ExprState[] values=new ExprState[MaxStackDepth];
  // Each pass pushes the current state and a copy of ExecutionScope, so later changes to
  // ExecutionScope do not alter values already on the stack. An exception anywhere in the pass is
- // handed to CodeContext.SetPrefix, and the loop goes on with the next pass.
+ // handed to CodeContext.ReportError, and the loop goes on with the next pass.
  for (;;){try{if((stateTop=stateTop+1)>MaxStackDepth-1){ReportError("pcyacc internal stack overflow","",lexer); return 1;} states[stateTop]=state; valueTop++; if(ExecutionScope==null){values[valueTop]=ExecutionScope;} else{values[valueTop]=(ExprState)ExecutionScope.Clone();}
  bool shifted=false;
  // A state can shift only when its ActionBase entry exceeds ShiftLimit. The lookahead is read only
@@ -69,7 +69,7 @@ stateTop-=RuleLength[action];top=valueTop;valueTop-=RuleLength[action];
 // as the default.
 if(values[valueTop+1]==null){ExecutionScope=values[valueTop+1];}else{ExecutionScope=(ExprState)values[valueTop+1].Clone();}rule=action; action=RuleLhs[action];gotoIndex=GotoBase[action]+states[stateTop]+1;if(gotoIndex>=TableLength||CheckTable[state=ActionTable[gotoIndex]]!=-action){state=ActionTable[GotoBase[action]];}
 // Once CodeContext is open, parsing stops as accepted before the rule's action runs.
-if(CodeContext.IsOpen()){return 0;}
+if(CodeContext.HasFailed()){return 0;}
  // Case numbers are rule numbers in the generated tables and must change with them. Offsets from
  // top count back from the last right-hand symbol.
  switch(rule){ default:break;case 91:{ base.Arithmetic.EmitIdentifier(values[top].Text); break;}
@@ -93,7 +93,7 @@ case 267:{ CodeContext.Symbols.PopScope(); break;}
 case 212:{ CodeContext.Symbols.PopScope(); break;}
 case 224:{ CodeContext.Symbols.PopScope(); break;}
 case 270:{ CodeContext.Symbols.PopScope(); break;}
- }}catch(System.Exception ex){CodeContext.SetPrefix(ex.ToString());}}}public void ReportError(string message,string detail,VbLexer lexer)
+ }}catch(System.Exception ex){CodeContext.ReportError(ex.ToString());}}}public void ReportError(string message,string detail,VbLexer lexer)
 {Console.WriteLine(message+detail);}
 }// class DefinitionParser
 
@@ -121,7 +121,7 @@ Parse(lexer); Reset();}private int Parse(VbLexer lexer){
 // pass its current value to EmitSafeReference, so the order in which rules reduce decides what it sees.
 int tableIndex=0;int stateTop=-1;int valueTop=-1;int top=0;int gotoIndex,rule,action;int state=0;bool flag=false;
 int[] states=new int[MaxStackDepth];ExprState[] values=new ExprState[MaxStackDepth];for (;;){try{
-// Each pass pushes a copy of ExecutionScope. Exceptions are handed to CodeContext.SetPrefix, and
+// Each pass pushes a copy of ExecutionScope. Exceptions are handed to CodeContext.ReportError, and
 // parsing continues.
 if((stateTop=stateTop+1)>MaxStackDepth-1){ReportError("pcyacc internal stack overflow","",lexer);return 1;}states[stateTop]=state;valueTop++;if(ExecutionScope==null){values[valueTop]=ExecutionScope;}else{values[valueTop]=(ExprState)ExecutionScope.Clone();}
 bool shifted=false;
@@ -146,7 +146,7 @@ stateTop-=RuleLength[action];top=valueTop;valueTop-=RuleLength[action];
 // The default result copies the first right-hand value. A goto entry whose CheckTable does not
 // equal -lhs falls back to the default goto.
 if(values[valueTop+1]==null){ExecutionScope=values[valueTop+1];}else{ExecutionScope=(ExprState)values[valueTop+1].Clone();}rule=action; action=RuleLhs[action]; gotoIndex=GotoBase[action]+states[stateTop]+1;if(gotoIndex>=TableLength||CheckTable[state=ActionTable[gotoIndex]]!=-action){state=ActionTable[GotoBase[action]];}
-if(CodeContext.IsOpen()){return 0;}
+if(CodeContext.HasFailed()){return 0;}
  switch(rule){default:break;case 18:{CodeContext.Results.Reset();break;}
 // Rule 42 pushes rank+1 as the new scope count. Rule 43 adds the popped count to the rank: a
 // popped 2 with rank 1 pushes 3.
@@ -199,7 +199,7 @@ case 263:{ base.Arithmetic.EmitPropertyRead(values[top].Text,Parser.TokenGet); b
 case 266:{ flag=false; break;}case 269:{ flag=false; break;}
 case 267:{ CodeContext.Symbols.PopScope(); break;}
 case 264:{ CodeContext.Symbols.PopScope(); break;}
-case 215:{flag=false; break;}case 216:{flag=false; break;}case 217:{flag=false; break;}}}catch(System.Exception ex){CodeContext.SetPrefix(ex.ToString());}}
+case 215:{flag=false; break;}case 216:{flag=false; break;}case 217:{flag=false; break;}}}catch(System.Exception ex){CodeContext.ReportError(ex.ToString());}}
 }public void ReportError(string message,string detail,VbLexer lexer){Console.WriteLine(message+detail);}
 
 } // class ExpressionParser2
