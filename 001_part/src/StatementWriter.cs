@@ -625,7 +625,7 @@ public class StatementWriter {
             return;
         }
         // At top level with no open scope, an unknown name is declared on the spot. The error is
-        // reported only when the source flag A is set.
+        // reported only when the source's IsEnabled is set.
         if (converter.Symbols.CurrentScope == null && converter.Symbols.GetDepth() == 0) {
             SymbolNode symbol = converter.Symbols.Lookup(name);
             if (symbol == null) {

@@ -98,7 +98,7 @@ public class VbLexer : CodeLexer
 					catch (ExpiredException expired)
 					{
 						// This exception is thrown again so it reaches the caller; any other
-						// failure is only logged, and UB still runs afterwards.
+						// failure is only logged, and InsertChild still runs afterwards.
 						throw expired;
 					}
 					catch (Exception ex)
@@ -344,7 +344,7 @@ public class VbLexer : CodeLexer
 			}
 			this.Unread();
 			// A dot at the start of a statement or after whitespace begins a With member access
-			// (VC). After ')' or a name it is a member dot (46).
+			// (TokenWithdot). After ')' or a name it is a member dot (46).
 			if (this.lastToken == Parser.TokenRem || this.lastToken == 10 || this.lastToken == 58 || char.IsWhiteSpace(this.PeekAt(position - 2)))
 			{
 				return Parser.TokenWithdot;

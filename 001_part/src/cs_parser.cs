@@ -184,7 +184,7 @@ case 156:{ base.Arithmetic.SetConstantType(values[top-2]); break;}case 162:{ bas
 case 165:{ base.ExecutionScope=values[top-3]; break;}
 case 166:{ base.ExecutionScope=values[top]; base.Arithmetic.EmitSymbolUse(values[top].Text); break;}case 168:{ base.References.ResolveReturnType(values[top-2].Text); break;}
 case 218:{ base.Arithmetic.EnterSubroutine(values[top],false); flag=true; break;}case 219:{ base.Arithmetic.EnterSubroutine(values[top],false); flag=true; break;}
-// These rules clear flag so that a later Q call gets false.
+// These rules clear flag so that a later EmitSafeReference call gets false.
 case 227:{flag=false; break;}case 228:{flag=false; break;}case 229:{flag=false; break;}
 case 230:{ base.Arithmetic.EnterSubroutine(values[top],false); flag=true; break;}case 231:{ base.Arithmetic.EnterSubroutine(values[top],false); flag=true; break;}case 232:{ base.Arithmetic.EmitSafeReference(values[top].Text,false); break;}
 case 249:{ base.Arithmetic.EnterVariableScope(values[top-1].Text); break;}case 250:{ base.Arithmetic.EnterVariableScope(values[top-1].Text); break;}
