@@ -292,9 +292,9 @@ public class BuildContext
 
         if ((theExtraClassLogics != null))
         {
-            foreach (PageProcessor lazim in theExtraClassLogics)
+            foreach (PageProcessor extraPage in theExtraClassLogics)
             {
-                LoadPage(lazim);
+                LoadPage(extraPage);
             }
         }
 

@@ -77,16 +77,16 @@ public class FileConverter
 
         StreamWriter sw = new StreamWriter(ms, gb);
         String data = null;
-        String tempTerminalParameter = null;
+        String convertedLine = null;
         bool blnHasException = false;
         sw.AutoFlush = true;
         while ((data = sr.ReadLine()) != null)
         {
-            tempTerminalParameter = ReplaceAspExtensions(data);
+            convertedLine = ReplaceAspExtensions(data);
 
             try
             {
-                sw.WriteLine(tempTerminalParameter);
+                sw.WriteLine(convertedLine);
             }
             catch
             {

@@ -282,9 +282,9 @@ public class IncludeParser {
 		SourceBlock compiler = null;
         // Keys and values are upper-cased, so the type must read "TYPELIB" and the uuid or file
         // value is passed upper-cased.
-        CodeLexer Ip = new CodeLexer(reservedTemp.ToUpper() + "\n");
+        CodeLexer lexer = new CodeLexer(reservedTemp.ToUpper() + "\n");
 
-		String var = Ip.ReadSymbol();
+		String var = lexer.ReadSymbol();
 		String fileName = null;
         bool isUuid = false;
 
@@ -295,24 +295,24 @@ public class IncludeParser {
             if (var.Equals("UUID"))
             {
                 isUuid = true;
-                Ip.ReadSymbol();
-                fileName = Ip.ReadSymbol();
+                lexer.ReadSymbol();
+                fileName = lexer.ReadSymbol();
             } else if (var.Equals("VERSION"))
             {// VERSION 버전
-                Ip.ReadSymbol();
-                versionStr = Ip.ReadSymbol();
+                lexer.ReadSymbol();
+                versionStr = lexer.ReadSymbol();
             } else if (var.Equals("FILE")) {
-                Ip.ReadSymbol();
-                fileName = Ip.ReadSymbol();
+                lexer.ReadSymbol();
+                fileName = lexer.ReadSymbol();
             } else if (var.Equals("TYPE")) {
-                Ip.ReadSymbol();
-                typeStr = Ip.ReadSymbol(); // header or typelib
+                lexer.ReadSymbol();
+                typeStr = lexer.ReadSymbol(); // header or typelib
             } else if (var.Equals("NAME")) {
-                Ip.ReadSymbol();
-                Ip.ReadSymbol();
+                lexer.ReadSymbol();
+                lexer.ReadSymbol();
             }
             
-			var = Ip.ReadSymbol();
+			var = lexer.ReadSymbol();
 		}
 
         // A metadata comment with no type, or one with a type other than TYPELIB, is kept as

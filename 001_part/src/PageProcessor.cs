@@ -74,7 +74,7 @@ public class PageProcessor
     private string mInnerCsName = null;
     private bool mHasError = false;
     private bool mFailed = false;
-    private static bool s_ColumnWidthVisible = false;
+    private static bool s_debugMode = false;
 
     public PageProcessor()
     {
@@ -1621,7 +1621,7 @@ public class PageProcessor
 
     public static bool DebugMode
     {
-        set { s_ColumnWidthVisible = value; }
-        get { return (s_ColumnWidthVisible); }
+        set { s_debugMode = value; }
+        get { return (s_debugMode); }
     }
 }

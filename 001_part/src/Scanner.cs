@@ -75,7 +75,7 @@ public class Scanner : CodeLexer
 		{
 			SourceFile file = DocumentRegistry.Find(block.Path);
 
-			bool flag = false;
+			bool expanded = false;
 			if (file != null)
 			{
 				// Each included file runs the pass for the current mode only once, and Order
@@ -121,16 +121,16 @@ public class Scanner : CodeLexer
 					// with blocks X, Y becomes [A, X, Y, B].
 					int d = blockIndex;
 					blocks.RemoveAt(d);
-					System.Collections.ArrayList arrayList1 = file.Target.GetCommonNodes();
-					if (arrayList1 != null)
+					System.Collections.ArrayList included = file.Target.GetCommonNodes();
+					if (included != null)
 					{
-						for (int j = arrayList1.Count; j > 0; j--)
+						for (int j = included.Count; j > 0; j--)
 						{
-							blocks.Insert(d, arrayList1[j - 1]);
+							blocks.Insert(d, included[j - 1]);
 						}
 					}
 					file.Lock();
-					flag = true;
+					expanded = true;
 				}
 				else
 				{
@@ -143,7 +143,7 @@ public class Scanner : CodeLexer
 			// the first of them.
 			if(converter.Mode == 0)
 			{
-				if(flag)
+				if(expanded)
 				{
 					if (blockIndex >= blocks.Count)
 					{
@@ -635,13 +635,13 @@ Read the next token from the input stream.
 	{
 		// Strips the outer quotes and escapes for the output: a backslash is doubled and a doubled
 		// quote becomes \". For example, "a""b\c" gives "a\"b\\c".
-		string Cx = literal.Substring(1, literal.Length-2);
+		string inner = literal.Substring(1, literal.Length-2);
 		System.Text.StringBuilder escaped = new System.Text.StringBuilder();
 		char ch=' ';
-		int length = Cx.Length;
+		int length = inner.Length;
 		for(int i = 0; i < length; i ++)
 		{
-			ch = Cx[i];
+			ch = inner[i];
 			if(ch =='\\') 
 			{
 				escaped.Append("\\");escaped.Append("\\");
@@ -651,7 +651,7 @@ Read the next token from the input stream.
 				if(ch=='\"') 
 				{
 					i++;
-					ch = Cx[i];
+					ch = inner[i];
 					if(ch =='\"') 
 					{
 						escaped.Append('\\');escaped.Append('"');

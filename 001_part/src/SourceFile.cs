@@ -28,7 +28,7 @@ public class SourceFile
         {
             strASPHome = System.IO.Path.GetDirectoryName(owner.GetRootFolder());
         }
-        iLineMappingStrategy = -1;
+        order = -1;
         AddReference(owner);
         BuildContext.RemovePage(name);
     }
@@ -225,7 +225,7 @@ public class SourceFile
             Target = new PageProcessor();
             // Created only once. Order is reset so the new page gets ordered again.
             Target.LoadIncludedFile(Name, strASPXFile);
-            iLineMappingStrategy = -1;
+            order = -1;
         }
         return Target;
     }
@@ -301,11 +301,11 @@ public class SourceFile
 
     public int Order
     {
-        get { return iLineMappingStrategy; }
-        set { iLineMappingStrategy = value; }
+        get { return order; }
+        set { order = value; }
     }
 
-    private int iLineMappingStrategy = -1;
+    private int order = -1;
     private bool blnDedicateTS = false;
     private String strEndFileName = null;
     private String strASPXFile = null;

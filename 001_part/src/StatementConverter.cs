@@ -2351,9 +2351,9 @@ public class StatementConverter
 		{
 			m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectType", new object[] { first.GetText() } ) );
 			// The single argument list is wrapped in a new stack so the fallback can append it.
-			System.Collections.Stack foo = new System.Collections.Stack();
-			foo.Push( nArgs );
-			this.PushMemberFallback( first, inExpr.Text, foo );
+			System.Collections.Stack argLists = new System.Collections.Stack();
+			argLists.Push( nArgs );
+			this.PushMemberFallback( first, inExpr.Text, argLists );
 			m_data.Writer.WriteBody( m_data.Indent );
 			m_data.Writer.WriteBody( m_data.Results.PopNodes(1).GetText() );
 			m_data.Writer.WriteBody( "\r\n" );
@@ -2427,9 +2427,9 @@ public class StatementConverter
 		else
 		{
 			m_data.ReportWarning( ResourceLookup.GetFormattedString( "ErrUnknow_ObjectMember", new object[] { inExpr.Text } ) );
-			System.Collections.Stack foo = new System.Collections.Stack();
-			foo.Push( nArgs );
-			this.PushMemberFallback( first, inExpr.Text, foo );
+			System.Collections.Stack argLists = new System.Collections.Stack();
+			argLists.Push( nArgs );
+			this.PushMemberFallback( first, inExpr.Text, argLists );
 			m_data.Writer.WriteBody( m_data.Indent );
 			m_data.Writer.WriteBody( m_data.Results.PopNodes(1).GetText() );
 			m_data.Writer.WriteBody( "\r\n" );

@@ -59,18 +59,18 @@ public class SymbolNode
 
     public bool IsExported = false;
 
-    public SymbolNode(string sa)
+    public SymbolNode(string name)
     {
         // Names that clash with keywords get a "__" prefix in Name. LookupKey keeps the raw name,
         // so lookups still match the source text.
-        if (ConversionHelpers.IsKeywordName(sa)) { Name = "__" + sa; } else { Name = sa; }
+        if (ConversionHelpers.IsKeywordName(name)) { Name = "__" + name; } else { Name = name; }
 
         IsDefined = false;
 
         Phase = 0;
 
         Level = 0;
-        LookupKey = sa;
+        LookupKey = name;
         IsResolved = false;
         isUpdating = false;
         ResultType = TypeMappings.DefaultMapping;
@@ -181,10 +181,10 @@ public class SymbolNode
     /// Extra types are only recorded while the symbol can still resolve members, that is while it
     /// is sealed or of Custom kind.
     /// </summary>
-    public void AddType(TypeReference ic)
+    public void AddType(TypeReference type)
     {
-        if (ic != null && CanResolve())
-            if (!DirectTypes.Contains(ic)) DirectTypes.Add(ic);
+        if (type != null && CanResolve())
+            if (!DirectTypes.Contains(type)) DirectTypes.Add(type);
     }
 
     /// <summary>
@@ -233,10 +233,10 @@ public class SymbolNode
         return ResultType.TypeName;
     }
 
-    public void Update(TypeReference ic)
+    public void Update(TypeReference type)
     {
-        if (BuildContext.UseCSharp) { UpdateStrict(ic); return; }
-        UpdateLoose(ic);
+        if (BuildContext.UseCSharp) { UpdateStrict(type); return; }
+        UpdateLoose(type);
     }
 
 
@@ -244,30 +244,30 @@ public class SymbolNode
     /// Frozen and closed symbols ignore new type evidence. In other cases the merged type is pushed
     /// to the dependents, and isUpdating stops cycles.
     /// </summary>
-    public void UpdateStrict(TypeReference ic)
+    public void UpdateStrict(TypeReference type)
     {
         if (Kind == SymbolTable.KindFrozen || Kind == SymbolTable.KindClosed) return;
 
         isUpdating = true;
 
-        if (isSealed) AddType(ic);
+        if (isSealed) AddType(type);
         if (ResultType == null)
         {
-            if (ic == null) ResultType = TypeMappings.DefaultMapping; else ResultType = ic;
+            if (type == null) ResultType = TypeMappings.DefaultMapping; else ResultType = type;
 
             isUpdating = false;
             return;
         }
 
-        if (ic != null)
+        if (type != null)
         {
             // try merging typesnull
-            ResultType = ConversionHelpers.PromoteType(ResultType, ic);
+            ResultType = ConversionHelpers.PromoteType(ResultType, type);
             // test an array ---------------------------------------------
             if (ResultType.IsArray && !ArrayRankKnown)
             {
                 ArrayRankKnown = true;
-                ArrayRank = ic.Rank;
+                ArrayRank = type.Rank;
             }
             // if not --> print the type as an object ---------------------
             else if (ArrayRankKnown && !ResultType.IsArray)
@@ -298,16 +298,16 @@ public class SymbolNode
     /// In VB mode a symbol whose rank is locked and non-zero stays a plain Array. It returns early,
     /// so its dependents are not updated.
     /// </summary>
-    public void UpdateLoose(TypeReference ic)
+    public void UpdateLoose(TypeReference type)
     {
         if (Kind == SymbolTable.KindFrozen || Kind == SymbolTable.KindClosed) return;
 
         isUpdating = true;
 
-        if (isSealed) AddType(ic);
+        if (isSealed) AddType(type);
         if (ResultType == null)
         {
-            if (ic == null) ResultType = TypeMappings.DefaultMapping; else ResultType = ic;
+            if (type == null) ResultType = TypeMappings.DefaultMapping; else ResultType = type;
             isUpdating = false;
             return;
         }
@@ -321,10 +321,10 @@ public class SymbolNode
         }
 
 
-        if (ic != null)
+        if (type != null)
         {
             // try merging typesnull
-            ResultType = ConversionHelpers.PromoteType(ResultType, ic);
+            ResultType = ConversionHelpers.PromoteType(ResultType, type);
         }
         // apply to all my lists
         if (Dependents != null)

@@ -118,13 +118,13 @@ public class TypeLibLoader
 			if (rk != null)
 			{
 				string[] subKeyNames = rk.GetSubKeyNames();
-				string result_1 = null;
+				string version = null;
 				if (subKeyNames.Length > 0)
 				{
-					result_1 = subKeyNames[0];
+					version = subKeyNames[0];
 				}
 				rk.Close();
-				return result_1;
+				return version;
 			}
 		}
 		catch
@@ -149,7 +149,7 @@ public class TypeLibLoader
 			return null;
 		}
 		text = text + "\\" + version + "\\0\\win32\\";
-		string text2 = null;
+		string libraryPath = null;
 		try
 		{
 			RegistryKey rk = Registry.ClassesRoot.OpenSubKey(text, false);
@@ -157,7 +157,7 @@ public class TypeLibLoader
 			{
 				try
 				{
-					text2 = rk.GetValue(string.Empty).ToString();
+					libraryPath = rk.GetValue(string.Empty).ToString();
 				}
 				catch
 				{
@@ -168,9 +168,9 @@ public class TypeLibLoader
 		catch
 		{
 		}
-		if (text2 != null)
+		if (libraryPath != null)
 		{
-			return TypeLibLoader.LoadTypeLibrary(text2);
+			return TypeLibLoader.LoadTypeLibrary(libraryPath);
 		}
 		return null;
 	}

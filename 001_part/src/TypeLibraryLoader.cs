@@ -68,48 +68,48 @@ public class TypeLibraryLoader
 				Directory.CreateDirectory(ConversionHelpers.ComPath + "typelib\\");
 			}
 			coreAssembly = Assembly.Load("mscorlib.dll");
-			string docPath = Path.GetDirectoryName(coreAssembly.Location);
-			ArrayList ao = new ArrayList();
-			string av = null;
-			if (Directory.Exists(docPath))
+			string runtimeDir = Path.GetDirectoryName(coreAssembly.Location);
+			ArrayList assemblyPaths = new ArrayList();
+			string fileName = null;
+			if (Directory.Exists(runtimeDir))
 			{
 				// Only the listed framework assemblies from the runtime directory are loaded,
 				// matched by lower-cased file name.
-				string[] files = Directory.GetFiles(docPath, "*.dll");
-				foreach (string akey in files)
+				string[] files = Directory.GetFiles(runtimeDir, "*.dll");
+				foreach (string path in files)
 				{
-					av = Path.GetFileName(akey).ToLower();
-					if (frameworkAssemblies.Contains(av))
+					fileName = Path.GetFileName(path).ToLower();
+					if (frameworkAssemblies.Contains(fileName))
 					{
-						ao.Add(akey);
+						assemblyPaths.Add(path);
 					}
 				}
 			}
 			string[] filesApp = Directory.GetFiles(ConversionHelpers.BinPath, "*.dll");
 			if (filesApp != null)
 			{
-				foreach (string akey in filesApp)
+				foreach (string path in filesApp)
 				{
-					ao.Add(akey);
+					assemblyPaths.Add(path);
 				}
 			}
 			filesApp = Directory.GetFiles(ConversionHelpers.ComPath, "*.dll");
 			if (filesApp != null)
 			{
-				foreach (string akey in filesApp)
+				foreach (string path in filesApp)
 				{
-					ao.Add(akey);
+					assemblyPaths.Add(path);
 				}
 			}
 			Assembly asTemp = null;
 			Module[] mds = null;
-			for (int i = 0; i < ao.Count; i++)
+			for (int i = 0; i < assemblyPaths.Count; i++)
 			{
 				try
 				{
 					// Assemblies that fail to load are skipped so one bad file does not stop the
 					// rest.
-					asTemp = Assembly.LoadFrom((string)ao[i]);
+					asTemp = Assembly.LoadFrom((string)assemblyPaths[i]);
 					mds = asTemp.GetModules();
 					for (int j = 0; j < mds.Length; j++)
 					{
@@ -195,7 +195,7 @@ public class TypeLibraryLoader
 	private static ReflectionLookup FindOrCreateNode(string typeName)
 	{
 		typeName = typeName.Trim();
-		int markPos = 0;
+		int comparison = 0;
 		ReflectionLookup node = RootTypeNode;
 		if (node == null)
 		{
@@ -206,21 +206,21 @@ public class TypeLibraryLoader
 		ReflectionLookup parentNode = null;
 		while (node != null)
 		{
-			markPos = typeName.CompareTo(node.TypeName);
+			comparison = typeName.CompareTo(node.TypeName);
 			parentNode = node;
-			if (markPos > 0)
+			if (comparison > 0)
 			{
 				node = node.Alternate;
 				continue;
 			}
-			if (markPos < 0)
+			if (comparison < 0)
 			{
 				node = node.Fallback;
 				continue;
 			}
 			return node;
 		}
-		if (markPos > 0)
+		if (comparison > 0)
 		{
 			parentNode.Alternate = new ReflectionLookup(typeName);
 			return parentNode.Alternate;
@@ -328,12 +328,12 @@ public class TypeLibraryLoader
 				{
 					if (ConversionHelpers.IsComObjectType(t2))
 					{
-						bool ac = false;
+						bool isScriptlet = false;
 						// A scriptlet is not imported as a library, so the node is marked for
 						// compilation instead; otherwise the lookup reruns with the newly added
 						// modules.
-						ImportComLibrary(t2.GUID, node.TypeName, ref ac);
-						if (!ac)
+						ImportComLibrary(t2.GUID, node.TypeName, ref isScriptlet);
+						if (!isScriptlet)
 						{
 							node.IsSearchable = false;
 							// IsSearchable is cleared first, so this second pass cannot import
@@ -451,13 +451,13 @@ public class TypeLibraryLoader
 					else
 					{
 						bool isMXXML = ConversionHelpers.IsXmlDomProgId(progId);
-						TypeLibImportSettings tlibEXP = new TypeLibImportSettings();
-						tlibEXP.LibraryFile = scrobj;
-						tlibEXP.OutputFolder = ConversionHelpers.ComPath + "typelib\\";
+						TypeLibImportSettings settings = new TypeLibImportSettings();
+						settings.LibraryFile = scrobj;
+						settings.OutputFolder = ConversionHelpers.ComPath + "typelib\\";
 						// Changes the process working directory to the type library output folder.
-						Environment.CurrentDirectory = tlibEXP.OutputFolder;
-						int edr = TypeLibConverter.Import(tlibEXP);
-						if (edr != 0)
+						Environment.CurrentDirectory = settings.OutputFolder;
+						int result = TypeLibConverter.Import(settings);
+						if (result != 0)
 						{
 							string formatString = "ErrFail_LoadTypeLib";
 							object[] args = new object[1];
@@ -466,7 +466,7 @@ public class TypeLibraryLoader
 							return;
 						}
 						string mxxmlname = null;
-						foreach (string oFile in tlibEXP.Outputs)
+						foreach (string oFile in settings.Outputs)
 						{
 							Assembly fileAs = null;
 							BuildContext.AddReference(oFile);

@@ -32,10 +32,10 @@ public class ValueNode
     private ValueNode() { theToken = ""; }
     public ValueNode(String strToken) { theToken = strToken; }
 
-    public ValueNode(String strToken, TypeReference theIC)
+    public ValueNode(String strToken, TypeReference theType)
     {
         theToken = strToken;
-        theTokenStructure = theIC;
+        theTokenStructure = theType;
     }
 
     public String GetText() { return theToken; }
@@ -130,7 +130,7 @@ public class ValueNode
     //---------------------------------------------------------------
     //  set the next node
     //---------------------------------------------------------------
-    public void SetNext(ValueNode theNewRB) { Next = theNewRB; }
+    public void SetNext(ValueNode theNext) { Next = theNext; }
 
     //---------------------------------------------------------------
     //  returns the definition
@@ -140,20 +140,20 @@ public class ValueNode
     //---------------------------------------------------------------
     //  concatenates the token pair
     //---------------------------------------------------------------
-    public void Append(String strToken, TypeReference theNewToken)
+    public void Append(String strToken, TypeReference theNewType)
     {
         // The text is appended but the type is replaced, so the node takes on the type of the last
         // piece added.
         theToken += strToken;
-        theTokenStructure = theNewToken;
+        theTokenStructure = theNewType;
     }
 
-    public void SetTypeInfo(TypeReference theNewToken)
+    public void SetTypeInfo(TypeReference theNewType)
     {
         // The text is converted against the new type before the type is swapped, because the
         // coercion still sees this node's old state.
-        theToken = ConversionHelpers.CoerceToTypeRef(this, theNewToken);
-        theTokenStructure = theNewToken;
+        theToken = ConversionHelpers.CoerceToTypeRef(this, theNewType);
+        theTokenStructure = theNewType;
     }
 
     public void SetKind(MemberFlags theTokenType)

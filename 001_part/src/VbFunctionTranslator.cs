@@ -348,8 +348,8 @@ public class VbFunctionTranslator
                     // Filter with all four arguments is written out in full. The final VBScript
                     // compare argument is a number, and VB.NET expects a CompareMethod value.
                     y = new TypeReference(MemberFlags.Array);
-                    string dz;
-                    double dy;
+                    string compareText;
+                    double compareValue;
                     list = StringsLookup.FindMethods("Filter", n);
                     gc = ConversionHelpers.BestOverloadIndex(x, list);
                     method = (MethodInfo)list[gc];
@@ -371,9 +371,9 @@ public class VbFunctionTranslator
                         {
                             try
                             {
-                                dz = x.GetUnquotedText();
-                                dy = double.Parse(dz);
-                                if (dy == 0)
+                                compareText = x.GetUnquotedText();
+                                compareValue = double.Parse(compareText);
+                                if (compareValue == 0)
                                     r += "CompareMethod.Binary";
                                 else
                                     r += "CompareMethod.Text";
@@ -435,13 +435,13 @@ public class VbFunctionTranslator
                     // creation replaces the late-bound call. Every other case stays GetObject.
                     if (n == 2 || n == 1)
                     {
-                        string xm = x.GetUnquotedText();
-                        string xn = null;
-                        if (xm != null && xm.ToLower().StartsWith("script:"))
-                            xn = ScriptComponentLoader.ResolveComponent(xm);
-                        if (xn != null)
+                        string moniker = x.GetUnquotedText();
+                        string componentName = null;
+                        if (moniker != null && moniker.ToLower().StartsWith("script:"))
+                            componentName = ScriptComponentLoader.ResolveComponent(moniker);
+                        if (componentName != null)
                         {
-                            SymbolNode idMatch = BuildContext.FindGlobalObject(xn);
+                            SymbolNode idMatch = BuildContext.FindGlobalObject(componentName);
                             if (idMatch != null)
                             {
                                 y = new TypeReference(idMatch);

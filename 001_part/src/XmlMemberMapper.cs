@@ -86,45 +86,45 @@ private static string[,] NamedNodeMapMembers = {	//<sortable >
     {
         try
         {
-            string text1 = "";
-            TypeReference IC1 = target.GetTypeInfo();
+            string code = "";
+            TypeReference targetType = target.GetTypeInfo();
             // When the target is not statically an XmlAttribute, a cast is written:
             // "((XmlAttribute)x).Specified".
             if (memberName.ToLower().Equals("specified"))
             {
-                if (IC1.TypeName.Equals("System.Xml.XmlAttribute"))
+                if (targetType.TypeName.Equals("System.Xml.XmlAttribute"))
                 {
-                    text1 = target.GetText() + ".";
-                    text1 = text1 + "Specified";
+                    code = target.GetText() + ".";
+                    code = code + "Specified";
                 }
                 else
                 {
-                    text1 = "((XmlAttribute)" + target.GetText() + ").";
-                    text1 = text1 + "Specified";
+                    code = "((XmlAttribute)" + target.GetText() + ").";
+                    code = code + "Specified";
                 }
 
-                converter.CurrentFrame.AddText(text1, TypeMappings.BooleanMapping);
+                converter.CurrentFrame.AddText(code, TypeMappings.BooleanMapping);
                 return;
             }
             if (memberName.ToLower().Equals("splittext"))
             {
-                if (IC1.TypeName.Equals("System.Xml.XmlText"))
+                if (targetType.TypeName.Equals("System.Xml.XmlText"))
                 {
-                    text1 = target.GetText() + ".";
-                    text1 = text1 + "SplitText(";
+                    code = target.GetText() + ".";
+                    code = code + "SplitText(";
                     // The split offset is coerced to Int32, and the result is typed XmlText.
-                    text1 = text1 + ConversionHelpers.CoerceToVbType(arguments, MemberFlags.Int32);
-                    text1 = text1 + ")";
+                    code = code + ConversionHelpers.CoerceToVbType(arguments, MemberFlags.Int32);
+                    code = code + ")";
                 }
                 else
                 {
-                    text1 = "((XmlText)" + target.GetText() + ").";
-                    text1 = text1 + "SplitText(";
-                    text1 = text1 + ConversionHelpers.CoerceToVbType(arguments, MemberFlags.Int32);
-                    text1 = text1 + ")";
+                    code = "((XmlText)" + target.GetText() + ").";
+                    code = code + "SplitText(";
+                    code = code + ConversionHelpers.CoerceToVbType(arguments, MemberFlags.Int32);
+                    code = code + ")";
                 }
 
-                converter.CurrentFrame.AddText(text1, new TypeReference("System.Xml.XmlText"));
+                converter.CurrentFrame.AddText(code, new TypeReference("System.Xml.XmlText"));
                 return;
             }
             // Any other member becomes a call on the XmlUtil helper with the target as the first
@@ -132,28 +132,28 @@ private static string[,] NamedNodeMapMembers = {	//<sortable >
             // n.transformNode(s) becomes the XmlUtilClassName text plus transformNode(n,s), using
             // the method name as declared on XmlUtil. The result type is that method's return
             // type.
-            text1 = ConversionHelpers.XmlUtilClassName();
-            TypeReference IC2 = new TypeReference("pellatia.xml.XmlUtil");
-            ReflectionLookup fc1 = IC2.Members;
-            System.Collections.ArrayList arrayList1 = fc1.FindMethods(memberName, argumentCount + 1);
-            System.Reflection.MethodInfo methodInfo1 = (System.Reflection.MethodInfo)arrayList1[0];
-            text1 = text1 + methodInfo1.Name;
-            text1 = text1 + "(";
-            text1 = text1 + target.GetText();
+            code = ConversionHelpers.XmlUtilClassName();
+            TypeReference utilType = new TypeReference("pellatia.xml.XmlUtil");
+            ReflectionLookup members = utilType.Members;
+            System.Collections.ArrayList methods = members.FindMethods(memberName, argumentCount + 1);
+            System.Reflection.MethodInfo method = (System.Reflection.MethodInfo)methods[0];
+            code = code + method.Name;
+            code = code + "(";
+            code = code + target.GetText();
             for (; arguments != null; arguments = arguments.GetNext())
             {
-                text1 = text1 + ",";
-                text1 = text1 + arguments.GetText();
+                code = code + ",";
+                code = code + arguments.GetText();
             }
 
-            text1 = text1 + ")";
-            converter.CurrentFrame.AddText(text1, new TypeReference(methodInfo1.ReturnType.FullName));
+            code = code + ")";
+            converter.CurrentFrame.AddText(code, new TypeReference(method.ReturnType.FullName));
         }
-        catch (System.Exception exception1)
+        catch (System.Exception exception)
         {
             // A failure, including no overload with that parameter count, is written to the
             // console and no expression is pushed.
-            System.Console.WriteLine(exception1);
+            System.Console.WriteLine(exception);
         }
     }
 
