@@ -110,10 +110,10 @@ public class Parser2: ParserBase
         this.Initialize(host);
         // The scanner is handed this parser before Parse runs, so it can write token values into
         // RootValue while the parse is under way.
-        Scanner parser = new Scanner(tokens, false);
-        parser.Attach(this);
-        Parse(parser);
-        parser = null;
+        Scanner scanner = new Scanner(tokens, false);
+        scanner.Attach(this);
+        Parse(scanner);
+        scanner = null;
         // Parse returns 0 or 1, and that result is thrown away here. Callers learn about syntax
         // errors only through Report and Host, never through this constructor.
         ResetFields();
@@ -703,7 +703,7 @@ public class Parser2: ParserBase
                         Statements.TranslateForEach(yyvaluestack[top - 2]);
                         break;
                     case 168:
-                        Statements.ConversionHelpers();
+                        Statements.EndIf();
                         break;
                     case 175:
                         Statements.BeginIf();
@@ -715,7 +715,7 @@ public class Parser2: ParserBase
                         Statements.BeginElse();
                         break;
                     case 183:
-                        Statements.ConversionHelpers();
+                        Statements.EndIf();
                         break;
                     case 189:
                         Statements.WriteExitLoop();
@@ -812,10 +812,10 @@ public class Parser2: ParserBase
                         modifiers = 0;
                         break;
                     case 231:
-                        Statements.ProjectOptions(yyvaluestack[top].Text);
+                        Statements.WriteErase(yyvaluestack[top].Text);
                         break;
                     case 238:
-                        Statements.MessageCatalog();
+                        Statements.SelectStatement();
                         break;
                     case 240:
                         Statements.CaseElseStatement();
@@ -893,7 +893,7 @@ public class Parser2: ParserBase
                         Statements.WriteRandomize();
                         break;
                     case 272:
-                        Statements.CommonTypes();
+                        Statements.WriteRandomizeWithSeed();
                         break;
                 }
             }

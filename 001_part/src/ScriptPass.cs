@@ -329,7 +329,7 @@ public class ScriptPass : ParserBase {
                     Designators.EmitCallOnStack(values[topValue - 3], true);
                     break;
                 case 120:
-                    Statements.KeywordTable(values[topValue - 2], true);
+                    Statements.AssignValue(values[topValue - 2], true);
                     break;
                 case 122:
                 case 125:
@@ -342,7 +342,7 @@ public class ScriptPass : ParserBase {
                     Designators.EmitCallOnStack(values[topValue - 3], false);
                     break;
                 case 126:
-                    Statements.KeywordTable(values[topValue - 2], false);
+                    Statements.AssignValue(values[topValue - 2], false);
                     break;
                 case 128:
                     Designators.EmitNewExpression(values[topValue]);
@@ -425,7 +425,7 @@ public class ScriptPass : ParserBase {
                     Statements.ResolveBlockType();
                     break;
                 case 244:
-                    Statements.EndFunctionReturn();
+                    Statements.ResolveSelectType();
                     break;
                 case 249:
                 case 250:

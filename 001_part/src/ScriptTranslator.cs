@@ -20,12 +20,12 @@ public class ScriptTranslator
     /// Counts For Each loops opened by this instance so each gets its own "__each" variable name.
     /// It only ever goes up, so the names stay unique even after the loops close.
     /// </summary>
-    private int mIndentLevel = 0;
+    private int mForEachCount = 0;
 
     public ScriptTranslator(ParserBase Maker)
     {
         mMaker = Maker;
-        mIndentLevel = 0;
+        mForEachCount = 0;
         mBuilder = Maker.Host;
     }
 
@@ -345,7 +345,7 @@ public class ScriptTranslator
     /// declared at scope level 0 with no kind. An untyped assignment seals the symbol and remembers
     /// the value as a source. A typed one resolves the value's default member first.
     /// </summary>
-    public void KeywordTable(ExprState Expression, bool IsTyped)
+    public void AssignValue(ExprState Expression, bool IsTyped)
     {
         SymbolNode v = mBuilder.Symbols.Lookup(Expression.Text);
         if(v == null)
@@ -1134,9 +1134,9 @@ public class ScriptTranslator
             v = mBuilder.Symbols.Declare(Loop.Text);
             mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Loop.Text }));
         }
-        TypeDescriptor tCreator = new TypeDescriptor();
-        tCreator.Id = ForMark;
-        mBuilder.ScopeStack.Push(tCreator);
+        TypeDescriptor tBlock = new TypeDescriptor();
+        tBlock.Id = ForMark;
+        mBuilder.ScopeStack.Push(tBlock);
         ValueNode tStep = null;
         int tDirection = 0;
         if(Loop.IsResolved)
@@ -1220,9 +1220,9 @@ public class ScriptTranslator
             v = mBuilder.Symbols.Declare(Loop.Text);
             mBuilder.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { Loop.Text }));
         }
-        TypeDescriptor tCreator = new TypeDescriptor();
-        tCreator.Id = ForMark;
-        mBuilder.ScopeStack.Push(tCreator);
+        TypeDescriptor tBlock = new TypeDescriptor();
+        tBlock.Id = ForMark;
+        mBuilder.ScopeStack.Push(tBlock);
         ValueNode tStep = null;
         int tDirection = 0;
         if(Loop.IsResolved)
@@ -1423,9 +1423,9 @@ public class ScriptTranslator
     public void TranslateForEach(ExprState Loop)
     {
         mBuilder.CurrentFrame.PopNodes(1);
-        TypeDescriptor tCreator = new TypeDescriptor();
-        tCreator.Id = ForMark;
-        mBuilder.ScopeStack.Push(tCreator);
+        TypeDescriptor tBlock = new TypeDescriptor();
+        tBlock.Id = ForMark;
+        mBuilder.ScopeStack.Push(tBlock);
         String tName = Loop.Text;
         SymbolNode v = mBuilder.Symbols.Lookup(tName);
         if(v == null)
@@ -1436,14 +1436,14 @@ public class ScriptTranslator
         String caller = mBuilder.Indent;
         // Incremented before the name is built, so the first For Each in this translator uses
         // "__each1".
-        mIndentLevel++;
+        mForEachCount++;
         ValueNode tCollection = mBuilder.CurrentFrame.PopNodes(1);
         TypeReference tType = tCollection.GetTypeInfo();
         if(tType.TypeName != null && !tType.IsArray && global::ConversionHelpers.IsCookieType(tType.TypeName))
         {
             tCollection.Append(".Values", TypeMappings.StringMapping);
         }
-        String tEach = "__each" + mIndentLevel.ToString();
+        String tEach = "__each" + mForEachCount.ToString();
         caller = caller + "foreach(" + AspxCodeBuilder.GetCSharpType(v.ResultType) + " " + tEach + " in ";
         caller = caller + tCollection.GetText() + ")\r\n";
         caller = caller + mBuilder.Indent + "{\r\n";
@@ -1456,7 +1456,7 @@ public class ScriptTranslator
     /// Closes an If block. With an empty scope stack it reports the error and still writes the
     /// closing brace, so the output stays balanced.
     /// </summary>
-    public void ConversionHelpers()
+    public void EndIf()
     {
         String caller = null;
         if(mBuilder.ScopeStack.Count == 0)
@@ -1486,9 +1486,9 @@ public class ScriptTranslator
     /// </summary>
     public void BeginIf()
     {
-        TypeDescriptor tCreator = new TypeDescriptor();
-        tCreator.Id = IfMark;
-        mBuilder.ScopeStack.Push(tCreator);
+        TypeDescriptor tBlock = new TypeDescriptor();
+        tBlock.Id = IfMark;
+        mBuilder.ScopeStack.Push(tBlock);
 
         string v;
         v = mBuilder.Indent;
@@ -1716,9 +1716,9 @@ public class ScriptTranslator
     /// </summary>
     public void BeginWhile()
     {
-        TypeDescriptor tCreator = new TypeDescriptor();
-        tCreator.Id = whileKind;
-        mBuilder.ScopeStack.Push(tCreator);
+        TypeDescriptor tBlock = new TypeDescriptor();
+        tBlock.Id = WhileMark;
+        mBuilder.ScopeStack.Push(tBlock);
 
         String caller = mBuilder.Indent + "while(";
         ValueNode node = mBuilder.CurrentFrame.PopNodes(1);
@@ -1743,7 +1743,7 @@ public class ScriptTranslator
     public void EndWhile()
     {
         TypeDescriptor v = (TypeDescriptor)mBuilder.ScopeStack.Pop();
-        if(v.Id != whileKind)
+        if(v.Id != WhileMark)
         {
             return;
         }
@@ -1755,7 +1755,7 @@ public class ScriptTranslator
     /// <summary>
     /// Writes the erase statement as a null assignment.
     /// </summary>
-    public void ProjectOptions(String name)
+    public void WriteErase(String name)
     {
         String v = "";
         v = mBuilder.Indent;
@@ -1767,7 +1767,7 @@ public class ScriptTranslator
     /// The four Select entry points pick between the switch form and the if/else form, based on the
     /// global SelectCaseToIfThen option.
     /// </summary>
-    public void MessageCatalog()
+    public void SelectStatement()
     {
         if(BuildContext.SelectCaseToIfThen)
         {
@@ -1813,29 +1813,29 @@ public class ScriptTranslator
     /// </summary>
     private void MakeSelectWithSeq()
     {
-        ValueNode tRB = mBuilder.CurrentFrame.PopNodes(1);
+        ValueNode tSelector = mBuilder.CurrentFrame.PopNodes(1);
 
-        if(tRB.GetKind() == MemberFlags.Custom)
+        if(tSelector.GetKind() == MemberFlags.Custom)
         {
-            global::ConversionHelpers.ResolveMemberAccess(tRB);
+            global::ConversionHelpers.ResolveMemberAccess(tSelector);
         }
 
-        TypeDescriptor v_v = new TypeDescriptor();
-        v_v.Id = SelectMark;
-        v_v.Record = tRB;
-        mBuilder.ScopeStack.Push(v_v);
-        MemberDescriptor v_line = mBuilder.FindEntryAtCurrentLine();
-        v_v.Member = v_line;
+        TypeDescriptor tMarker = new TypeDescriptor();
+        tMarker.Id = SelectMark;
+        tMarker.Record = tSelector;
+        mBuilder.ScopeStack.Push(tMarker);
+        MemberDescriptor tLine = mBuilder.FindEntryAtCurrentLine();
+        tMarker.Member = tLine;
 
-        MemberFlags tCode = tRB.GetKind();
-        if(v_v.Member != null)
+        MemberFlags tCode = tSelector.GetKind();
+        if(tMarker.Member != null)
         {
-            tCode = v_v.Member.Kind;
+            tCode = tMarker.Member.Kind;
         }
 
         String caller = mBuilder.Indent;
         caller += "switch (";
-        caller += global::ConversionHelpers.CoerceToVbType(tRB, tCode);
+        caller += global::ConversionHelpers.CoerceToVbType(tSelector, tCode);
 
         caller += ") {\r\n";
 
@@ -1850,17 +1850,17 @@ public class ScriptTranslator
     /// </summary>
     private void MakeCaseWithSeq()
     {
-        TypeDescriptor v_v = new TypeDescriptor();
-        v_v.Id = CaseMark;
+        TypeDescriptor tMarker = new TypeDescriptor();
+        tMarker.Id = CaseMark;
 
-        TypeDescriptor tCreator = (TypeDescriptor)mBuilder.ScopeStack.Peek();
+        TypeDescriptor tBlock = (TypeDescriptor)mBuilder.ScopeStack.Peek();
         bool IsExitCaseElse = false;
-        if(tCreator.Id == CaseMark)
+        if(tBlock.Id == CaseMark)
         {
             mBuilder.ScopeStack.Pop();
             IsExitCaseElse = true;
 
-            tCreator = (TypeDescriptor)mBuilder.ScopeStack.Peek();
+            tBlock = (TypeDescriptor)mBuilder.ScopeStack.Peek();
         }
 
         String caller = "";
@@ -1869,27 +1869,27 @@ public class ScriptTranslator
             caller = caller + mBuilder.Indent + "break;\r\n";
             mBuilder.End();
         }
-        if(tCreator.Id != SelectMark)
+        if(tBlock.Id != SelectMark)
         {
-            tCreator = new TypeDescriptor();
-            tCreator.Id = SelectMark;
+            tBlock = new TypeDescriptor();
+            tBlock.Id = SelectMark;
             mBuilder.ReportError(ResourceLookup.GetString("ErrSyntaxError"));
         }
 
         int tCount = mBuilder.CurrentFrame.PopScope();
         ValueNode tNode = mBuilder.CurrentFrame.PopNodes(tCount);
 
-        String tVisual = mBuilder.Indent + "case ";
-        MemberFlags tCode = tCreator.Record.GetTypeInfo().Kind;
+        String tCasePrefix = mBuilder.Indent + "case ";
+        MemberFlags tCode = tBlock.Record.GetTypeInfo().Kind;
 
-        if(tCreator.Member != null)
+        if(tBlock.Member != null)
         {
-            tCode = tCreator.Member.Kind;
+            tCode = tBlock.Member.Kind;
         }
 
         while(tNode != null)
         {
-            caller = caller + tVisual + global::ConversionHelpers.CoerceToVbType(tNode, tCode);
+            caller = caller + tCasePrefix + global::ConversionHelpers.CoerceToVbType(tNode, tCode);
             caller += ":\r\n";
             tNode = tNode.GetNext();
         }
@@ -1897,7 +1897,7 @@ public class ScriptTranslator
         mBuilder.Begin();
 
         mBuilder.BodyWriter.WriteOutput(caller);
-        mBuilder.ScopeStack.Push(v_v);
+        mBuilder.ScopeStack.Push(tMarker);
     }
 
     /// <summary>
@@ -1909,13 +1909,13 @@ public class ScriptTranslator
         TypeDescriptor v = new TypeDescriptor();
         v.Id = CaseMark;
 
-        TypeDescriptor v_v = (TypeDescriptor)mBuilder.ScopeStack.Peek();
+        TypeDescriptor tMarker = (TypeDescriptor)mBuilder.ScopeStack.Peek();
         bool IsExitCase = false;
-        if(v_v.Id == CaseMark)
+        if(tMarker.Id == CaseMark)
         {
             mBuilder.ScopeStack.Pop();
             IsExitCase = true;
-            v_v = (TypeDescriptor)mBuilder.ScopeStack.Peek();
+            tMarker = (TypeDescriptor)mBuilder.ScopeStack.Peek();
         }
 
         String caller = "";
@@ -1964,18 +1964,18 @@ public class ScriptTranslator
     /// </summary>
     private void MakeSelectWithIf()
     {
-        ValueNode tRB = mBuilder.CurrentFrame.PopNodes(1);
-        if(tRB.GetKind() == MemberFlags.Custom)
+        ValueNode tSelector = mBuilder.CurrentFrame.PopNodes(1);
+        if(tSelector.GetKind() == MemberFlags.Custom)
         {
-            global::ConversionHelpers.ResolveMemberAccess(tRB);
+            global::ConversionHelpers.ResolveMemberAccess(tSelector);
         }
 
-        TypeDescriptor v_v = new TypeDescriptor();
-        v_v.Id = SelectMark;
-        v_v.Record = tRB;
-        mBuilder.ScopeStack.Push(v_v);
-        MemberDescriptor v_line = mBuilder.FindEntryAtCurrentLine();
-        v_v.Member = v_line;
+        TypeDescriptor tMarker = new TypeDescriptor();
+        tMarker.Id = SelectMark;
+        tMarker.Record = tSelector;
+        mBuilder.ScopeStack.Push(tMarker);
+        MemberDescriptor tLine = mBuilder.FindEntryAtCurrentLine();
+        tMarker.Member = tLine;
     }
 
     /// <summary>
@@ -1984,27 +1984,27 @@ public class ScriptTranslator
     /// </summary>
     private void MakeCaseWithIf()
     {
-        TypeDescriptor v_v = new TypeDescriptor();
-        v_v.Id = CaseMark;
+        TypeDescriptor tMarker = new TypeDescriptor();
+        tMarker.Id = CaseMark;
 
-        TypeDescriptor tCreator = (TypeDescriptor)mBuilder.ScopeStack.Peek();
+        TypeDescriptor tBlock = (TypeDescriptor)mBuilder.ScopeStack.Peek();
         bool IsExitCaseElse = false;
-        if(tCreator.Id == CaseMark)
+        if(tBlock.Id == CaseMark)
         {
             mBuilder.ScopeStack.Pop();
             IsExitCaseElse = true;
 
-            tCreator = (TypeDescriptor)mBuilder.ScopeStack.Peek();
+            tBlock = (TypeDescriptor)mBuilder.ScopeStack.Peek();
         }
 
         if(IsExitCaseElse)
         {
             mBuilder.End();
         }
-        if(tCreator.Id != SelectMark)
+        if(tBlock.Id != SelectMark)
         {
-            tCreator = new TypeDescriptor();
-            tCreator.Id = SelectMark;
+            tBlock = new TypeDescriptor();
+            tBlock.Id = SelectMark;
             mBuilder.ReportError(ResourceLookup.GetString("ErrSyntaxError"));
         }
 
@@ -2019,15 +2019,15 @@ public class ScriptTranslator
         }
         caller += "if (";
 
-        MemberFlags tCode = tCreator.Record.GetTypeInfo().Kind;
-        if(tCreator.Member != null)
+        MemberFlags tCode = tBlock.Record.GetTypeInfo().Kind;
+        if(tBlock.Member != null)
         {
-            tCode = tCreator.Member.Kind;
+            tCode = tBlock.Member.Kind;
         }
 
         while(tNode != null)
         {
-            caller = caller + global::ConversionHelpers.CoerceToVbType(tCreator.Record, tCode) + " == " + global::ConversionHelpers.CoerceToVbType(tNode, tCode);
+            caller = caller + global::ConversionHelpers.CoerceToVbType(tBlock.Record, tCode) + " == " + global::ConversionHelpers.CoerceToVbType(tNode, tCode);
             tNode = tNode.GetNext();
             if(tNode != null)
             {
@@ -2039,7 +2039,7 @@ public class ScriptTranslator
         caller = caller + mBuilder.Indent + "{\r\n";
         mBuilder.Begin();
         mBuilder.BodyWriter.WriteOutput(caller);
-        mBuilder.ScopeStack.Push(v_v);
+        mBuilder.ScopeStack.Push(tMarker);
     }
 
     private void MakeCaseElseWithIf()
@@ -2047,11 +2047,11 @@ public class ScriptTranslator
         TypeDescriptor v = new TypeDescriptor();
         v.Id = CaseMark;
 
-        TypeDescriptor v_v = (TypeDescriptor)mBuilder.ScopeStack.Peek();
-        if(v_v.Id == CaseMark)
+        TypeDescriptor tMarker = (TypeDescriptor)mBuilder.ScopeStack.Peek();
+        if(tMarker.Id == CaseMark)
         {
             mBuilder.ScopeStack.Pop();
-            v_v = (TypeDescriptor)mBuilder.ScopeStack.Peek();
+            tMarker = (TypeDescriptor)mBuilder.ScopeStack.Peek();
         }
 
         mBuilder.End();
@@ -2071,15 +2071,15 @@ public class ScriptTranslator
     /// </summary>
     private void MakeEndSelectWithIf()
     {
-        TypeDescriptor tCreator = (TypeDescriptor)mBuilder.ScopeStack.Pop();
+        TypeDescriptor tBlock = (TypeDescriptor)mBuilder.ScopeStack.Pop();
 
-        if(tCreator.Id == CaseMark)
+        if(tBlock.Id == CaseMark)
         {
             mBuilder.End();
-            tCreator = (TypeDescriptor)mBuilder.ScopeStack.Pop();
+            tBlock = (TypeDescriptor)mBuilder.ScopeStack.Pop();
         }
 
-        if(tCreator.Id != SelectMark)
+        if(tBlock.Id != SelectMark)
         {
             mBuilder.ReportError(ResourceLookup.GetString("ErrExpected_Statement"));
         }
@@ -2118,7 +2118,7 @@ public class ScriptTranslator
         mBuilder.BodyWriter.WriteOutput(v);
     }
 
-    public void CommonTypes()
+    public void WriteRandomizeWithSeed()
     {
         BuildContext.CurrentPage.AddIdentifier("Microsoft.VisualBasic");
 
@@ -2152,10 +2152,10 @@ public class ScriptTranslator
             return;
         }
 
-        Stack v_andTree = mBuilder.CurrentFrame.DetachNodes();
+        Stack tIndexLists = mBuilder.CurrentFrame.DetachNodes();
 
         String caller = null;
-        ValueNode v_node = null;
+        ValueNode tArg = null;
 
         caller = mBuilder.ResolveReference(v);
 
@@ -2167,28 +2167,28 @@ public class ScriptTranslator
         {
             caller = v.Name;
             tType = v.ResultType;
-            v_node = (ValueNode)v_andTree.Pop();
+            tArg = (ValueNode)tIndexLists.Pop();
             caller += "[";
-            while(v_node != null)
+            while(tArg != null)
             {
-                caller += global::ConversionHelpers.CoerceToVbType(v_node, MemberFlags.Int32);
-                v_node = v_node.GetNext();
-                if(v_node != null)
+                caller += global::ConversionHelpers.CoerceToVbType(tArg, MemberFlags.Int32);
+                tArg = tArg.GetNext();
+                if(tArg != null)
                 {
                     caller += ", ";
                 }
             }
             caller += "]";
-            int tCount = v_andTree.Count;
+            int tCount = tIndexLists.Count;
             for(int i = 0; i < tCount; i++)
             {
-                v_node = (ValueNode)v_andTree.Pop();
+                tArg = (ValueNode)tIndexLists.Pop();
                 caller += "[";
-                while(v_node != null)
+                while(tArg != null)
                 {
-                    caller += v_node.GetText();
-                    v_node = v_node.GetNext();
-                    if(v_node != null)
+                    caller += tArg.GetText();
+                    tArg = tArg.GetNext();
+                    if(tArg != null)
                     {
                         caller += ", ";
                     }
@@ -2199,7 +2199,7 @@ public class ScriptTranslator
         else if(v.Kind == SymbolTable.KindPending || v.Kind == SymbolTable.KindVoid)
         {
             tType = v.ResultType;
-            v_node = (ValueNode)v_andTree.Pop();
+            tArg = (ValueNode)tIndexLists.Pop();
             caller += "(";
             TypeReference tArgType = null;
             if(v.Entries != null)
@@ -2211,17 +2211,17 @@ public class ScriptTranslator
                     {
                         tFunc.ResultType = TypeMappings.DefaultMapping;
                     }
-                    if(v_node == null)
+                    if(tArg == null)
                     {
                         break;
                     }
-                    tArgType = v_node.GetTypeInfo();
+                    tArgType = tArg.GetTypeInfo();
                     if(tArgType.Kind == MemberFlags.Custom && !tFunc.CanResolve())
                     {
-                        global::ConversionHelpers.ResolveMemberAccess(v_node);
-                        tArgType = v_node.GetTypeInfo();
+                        global::ConversionHelpers.ResolveMemberAccess(tArg);
+                        tArgType = tArg.GetTypeInfo();
                     }
-                    if(tFunc.IsComplete() && v_node.GetDefinition() != null)
+                    if(tFunc.IsComplete() && tArg.GetDefinition() != null)
                     {
                         caller += "ref ";
                     }
@@ -2229,30 +2229,30 @@ public class ScriptTranslator
                     // coercion. This lets a "ref" argument stay a variable.
                     if(tFunc.IsComplete() && tArgType.IsVariant())
                     {
-                        caller += v_node.GetText();
+                        caller += tArg.GetText();
                     }
                     else
                     {
-                        caller += global::ConversionHelpers.CoerceToTypeRef(v_node, tFunc.ResultType);
+                        caller += global::ConversionHelpers.CoerceToTypeRef(tArg, tFunc.ResultType);
                     }
-                    v_node = v_node.GetNext();
-                    if(v_node != null)
+                    tArg = tArg.GetNext();
+                    if(tArg != null)
                     {
                         caller += ", ";
                     }
                 }
             }
             caller += ")";
-            int tCount = v_andTree.Count;
+            int tCount = tIndexLists.Count;
             for(int i = 0; i < tCount; i++)
             {
-                v_node = (ValueNode)v_andTree.Pop();
+                tArg = (ValueNode)tIndexLists.Pop();
                 caller += "(";
-                while(v_node != null)
+                while(tArg != null)
                 {
-                    caller += v_node.GetText();
-                    v_node = v_node.GetNext();
-                    if(v_node != null)
+                    caller += tArg.GetText();
+                    tArg = tArg.GetNext();
+                    if(tArg != null)
                     {
                         caller += ", ";
                     }
@@ -2306,38 +2306,38 @@ public class ScriptTranslator
                 // Request with two index groups becomes QueryString[name][i - 1]. The index is
                 // shifted by one because the second script index is 1-based, so a script index of
                 // 1 maps to C# index 0.
-                if(v_andTree.Count == 2)
+                if(tIndexLists.Count == 2)
                 {
                     caller += ".QueryString";
-                    v_node = (ValueNode)v_andTree.Pop();
+                    tArg = (ValueNode)tIndexLists.Pop();
                     caller += "[";
-                    while(v_node != null)
+                    while(tArg != null)
                     {
-                        caller += v_node.GetText();
-                        v_node = v_node.GetNext();
-                        if(v_node != null)
+                        caller += tArg.GetText();
+                        tArg = tArg.GetNext();
+                        if(tArg != null)
                         {
                             caller += ", ";
                         }
                     }
                     caller += "]";
-                    v_node = (ValueNode)v_andTree.Pop();
+                    tArg = (ValueNode)tIndexLists.Pop();
                     caller += "[";
-                    caller = caller + v_node.GetText() + " - 1";
+                    caller = caller + tArg.GetText() + " - 1";
                     caller += "]";
                     tType = TypeMappings.StringMapping;
                 }
                 else
                 {
-                    while(v_andTree != null && v_andTree.Count > 0)
+                    while(tIndexLists != null && tIndexLists.Count > 0)
                     {
-                        v_node = (ValueNode)v_andTree.Pop();
+                        tArg = (ValueNode)tIndexLists.Pop();
                         caller += "[";
-                        while(v_node != null)
+                        while(tArg != null)
                         {
-                            caller += v_node.GetText();
-                            v_node = v_node.GetNext();
-                            if(v_node != null)
+                            caller += tArg.GetText();
+                            tArg = tArg.GetNext();
+                            if(tArg != null)
                             {
                                 caller += ", ";
                             }
@@ -2355,15 +2355,15 @@ public class ScriptTranslator
                 {
                     caller += ".Fields";
                 }
-                while(v_andTree != null && v_andTree.Count > 0)
+                while(tIndexLists != null && tIndexLists.Count > 0)
                 {
-                    v_node = (ValueNode)v_andTree.Pop();
+                    tArg = (ValueNode)tIndexLists.Pop();
                     caller += "[";
-                    while(v_node != null)
+                    while(tArg != null)
                     {
-                        caller += v_node.GetText();
-                        v_node = v_node.GetNext();
-                        if(v_node != null)
+                        caller += tArg.GetText();
+                        tArg = tArg.GetNext();
+                        if(tArg != null)
                         {
                             caller += ", ";
                         }
@@ -2425,7 +2425,7 @@ public class ScriptTranslator
     /// Pops the Select (and any open Case). If the selector is a variable, it takes the kind
     /// inferred from all case values.
     /// </summary>
-    public void EndFunctionReturn()
+    public void ResolveSelectType()
     {
         TypeDescriptor v = (TypeDescriptor)mBuilder.ScopeStack.Pop();
         if(v.Id == CaseMark)
@@ -2434,44 +2434,44 @@ public class ScriptTranslator
         }
         if(v.Id == SelectMark && v.Record != null)
         {
-            SymbolNode tDC = v.Record.GetDefinition();
-            if(tDC != null && v.Member != null)
+            SymbolNode tSelectorSymbol = v.Record.GetDefinition();
+            if(tSelectorSymbol != null && v.Member != null)
             {
-                tDC.Update(new TypeReference(v.Member.Kind));
+                tSelectorSymbol.Update(new TypeReference(v.Member.Kind));
             }
         }
     }
 
     /// <summary>
     /// A pre-pass over a Case line that widens the Select's recorded kind with each case value's
-    /// kind through ControlTool. An entry marked IsOptional keeps its kind.
+    /// kind through MergeCaseKinds. An entry marked IsOptional keeps its kind.
     /// </summary>
     public void ResolveBlockType()
     {
         TypeDescriptor v = new TypeDescriptor();
         v.Id = CaseMark;
-        TypeDescriptor v_v = (TypeDescriptor)mBuilder.ScopeStack.Peek();
-        if(v_v.Id == CaseMark)
+        TypeDescriptor tMarker = (TypeDescriptor)mBuilder.ScopeStack.Peek();
+        if(tMarker.Id == CaseMark)
         {
             mBuilder.ScopeStack.Pop();
-            v_v = (TypeDescriptor)mBuilder.ScopeStack.Peek();
+            tMarker = (TypeDescriptor)mBuilder.ScopeStack.Peek();
         }
-        if(v_v.Id != SelectMark)
+        if(tMarker.Id != SelectMark)
         {
             return;
         }
         int tCount = mBuilder.CurrentFrame.PopScope();
         ValueNode tNode = mBuilder.CurrentFrame.PopNodes(tCount);
 
-        if(!v_v.Member.IsOptional)
+        if(!tMarker.Member.IsOptional)
         {
-            MemberFlags tCode = v_v.Member.Kind;
+            MemberFlags tCode = tMarker.Member.Kind;
             while(tNode != null)
             {
-                tCode = ControlTool(tCode, tNode.GetKind());
+                tCode = MergeCaseKinds(tCode, tNode.GetKind());
                 tNode = tNode.GetNext();
             }
-            v_v.Member.Kind = tCode;
+            tMarker.Member.Kind = tCode;
         }
         mBuilder.ScopeStack.Push(v);
     }
@@ -2512,27 +2512,27 @@ public class ScriptTranslator
     /// taken, with floating point changed to Int32. A floating-point maximum otherwise becomes
     /// Int64.
     /// </summary>
-    private MemberFlags ControlTool(MemberFlags v, MemberFlags v2)
+    private MemberFlags MergeCaseKinds(MemberFlags v, MemberFlags v2)
     {
-        MemberFlags v_v = v > v2 ? v2 : v;
-        MemberFlags v2_v2 = v > v2 ? v : v2;
+        MemberFlags low = v > v2 ? v2 : v;
+        MemberFlags high = v > v2 ? v : v2;
 
-        if(v2_v2 == MemberFlags.Custom || v2_v2 == MemberFlags.Reference)
+        if(high == MemberFlags.Custom || high == MemberFlags.Reference)
         {
-            if(v_v == MemberFlags.Double || v_v == MemberFlags.Single)
+            if(low == MemberFlags.Double || low == MemberFlags.Single)
             {
-                v2_v2 = MemberFlags.Int32;
+                high = MemberFlags.Int32;
             }
             else
             {
-                v2_v2 = v_v;
+                high = low;
             }
         }
-        else if(v2_v2 == MemberFlags.Double || v2_v2 == MemberFlags.Single)
+        else if(high == MemberFlags.Double || high == MemberFlags.Single)
         {
-            v2_v2 = MemberFlags.Int64;
+            high = MemberFlags.Int64;
         }
-        return v2_v2;
+        return high;
     }
 
     /// <summary>
@@ -2543,7 +2543,7 @@ public class ScriptTranslator
     private static int IfMark = 10;
     private static int DoMark = 30;
     private static int LoopMark = 31;
-    public static int whileKind = 40;
+    public static int WhileMark = 40;
     private static int SelectMark = 60;
     private static int CaseMark = 61;
 }

@@ -310,7 +310,7 @@ public class SemanticActionParser : ParserBase {
                     Designators.EmitCallOnStack(values[topValue - 3], true);
                     break;
                 case 120:
-                    Statements.KeywordTable(values[topValue - 2], true);
+                    Statements.AssignValue(values[topValue - 2], true);
                     break;
                 case 122:
                 case 125:
@@ -323,7 +323,7 @@ public class SemanticActionParser : ParserBase {
                     Designators.EmitCallOnStack(values[topValue - 3], false);
                     break;
                 case 126:
-                    Statements.KeywordTable(values[topValue - 2], false);
+                    Statements.AssignValue(values[topValue - 2], false);
                     break;
                 case 128:
                     Designators.EmitNewExpression(values[topValue]);
