@@ -237,7 +237,7 @@ public class AspxCodeBuilder : IBindingTarget {
 	/// </summary>
 	public void WriteBlock(string indent) {
 		string path;
-		if (this.block.Kind == 0) {
+		if (this.block.Kind == PageProcessor.KindInclude) {
 			//is file
 			path = this.block.ResolvePath(this.converter.Source.GetRootFolder());
 			if (this.currentNested != null) {

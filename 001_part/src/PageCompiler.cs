@@ -212,9 +212,9 @@ public class PageCompiler : IBindingTarget
     }
     public void WriteResponse(string prefix)
     {
-        // Kind 0 blocks become an include directive. This branch runs before the IsBlocked check,
+        // Include blocks become an include directive. This branch runs before the IsBlocked check,
         // so include directives are still emitted while the instance is blocked.
-        if (this.currentBlock.Kind == 0) {
+        if (this.currentBlock.Kind == PageProcessor.KindInclude) {
             string outFileName = this.currentBlock.ResolvePath(this.converter.Source.GetRootFolder());
             if (this.currentClass != null) {
                 // A nested class takes the directive text as a literal line. It reaches

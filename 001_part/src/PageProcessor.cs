@@ -10,12 +10,12 @@ using System.Xml;
 /// </summary>
 public class PageProcessor
 {
-    public const int KindNone = 0;
-    public const int KindText = 1;
+    public const int KindInclude = 0;
+    public const int KindAspCode = 1;
     /// <summary>
     /// Kinds 0, 1 and 3 are all treated as markup blocks when the parsed blocks are sorted.
     /// </summary>
-    public const int KindDirective = 3;
+    public const int KindText = 3;
     public const int VbScriptLanguageId = 10;
     public const int UnsupportedLanguageId = 11;
     public const int KindEnd = 15;
@@ -689,8 +689,8 @@ public class PageProcessor
             for (int i = 0; i < ntoks; i++)
             {
                 token = (SourceBlock) toks[i];
-                if ((token.Kind == KindNone) || (token.Kind == KindText) ||
-                    (token.Kind == KindDirective)) // html block
+                if ((token.Kind == KindInclude) || (token.Kind == KindAspCode) ||
+                    (token.Kind == KindText)) // html block
                 {
                     if (mFunctionStatements == null)
                     {
@@ -951,8 +951,8 @@ public class PageProcessor
             for (int i = 0; i < ntoks; i++)
             {
                 token = (SourceBlock) toks[i];
-                if ((token.Kind == KindNone) || (token.Kind == KindText) ||
-                    (token.Kind == KindDirective)) // html block
+                if ((token.Kind == KindInclude) || (token.Kind == KindAspCode) ||
+                    (token.Kind == KindText)) // html block
                 {
                     if (mFunctionStatements == null)
                     {
@@ -1070,8 +1070,8 @@ public class PageProcessor
             for (int i = 0; i < ntoks; i++)
             {
                 token = (SourceBlock) toks[i];
-                if ((token.Kind == KindNone) || (token.Kind == KindText) ||
-                    (token.Kind == KindDirective)) // html block
+                if ((token.Kind == KindInclude) || (token.Kind == KindAspCode) ||
+                    (token.Kind == KindText)) // html block
                 {
                     if (mFunctionStatements == null)
                     {

@@ -71,7 +71,7 @@ public class Scanner : CodeLexer
 		// Start with the block's line number and column 0 for each line.
         savedPosition = block.LineNumber;
 		lineStart = 0;
-		if (block.Kind == 0) 
+		if (block.Kind == PageProcessor.KindInclude) 
 		{
 			SourceFile file = DocumentRegistry.Find(block.Path);
 
@@ -159,7 +159,7 @@ public class Scanner : CodeLexer
 			// its content.
 			currentText = "ZZ_J_S_P_H_T_M_L_MARKER\n";
 		}
-		else if (block.Kind == 3) 
+		else if (block.Kind == PageProcessor.KindText) 
 		{
 			currentText = "ZZ_J_S_P_H_T_M_L_MARKER\n";
 		}

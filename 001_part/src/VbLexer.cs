@@ -62,7 +62,7 @@ public class VbLexer : CodeLexer
 		this.fileName = block.FileName;
 		savedPosition = block.LineNumber;
 		lineStart = 0;
-		if (block.Kind == 0)
+		if (block.Kind == PageProcessor.KindInclude)
 		{
 			SourceFile file = DocumentRegistry.Find(block.Path);
 			bool expanded = false;
@@ -148,7 +148,7 @@ public class VbLexer : CodeLexer
 			}
 			this.currentText = "ZANE_J_S_P_H_T_M_L_YURI\n";
 		}
-		else if (block.Kind == 3)
+		else if (block.Kind == PageProcessor.KindText)
 		{
 			this.currentText = "ZANE_J_S_P_H_T_M_L_YURI\n";
 		}
