@@ -194,7 +194,7 @@ public class AspxCodeBuilder : IBindingTarget {
 			return;
 		}
 		if (this.currentSection != null) {
-			this.currentSection.SetLabel(text);
+			this.currentSection.AppendBody(text);
 			return;
 		}
 		if (this.className != null) {
@@ -569,15 +569,15 @@ public class AspxCodeBuilder : IBindingTarget {
 			// The read accessor takes its result type from the first accessor so the getter
 			// matches the property type.
 			accessors.ReadAccessor.ResultType = accessors.FirstAccessor.ResultType;
-			output.Append(accessors.ReadAccessor.sub.GetLabel());
+			output.Append(accessors.ReadAccessor.sub.BuildAccessor());
 			pending.Remove(accessors.ReadAccessor.sub);
 		}
 		if (accessors.SecondAccessor != null) {
-			output.Append(accessors.SecondAccessor.sub.GetLabel());
+			output.Append(accessors.SecondAccessor.sub.BuildAccessor());
 			pending.Remove(accessors.SecondAccessor.sub);
 		}
 		if (accessors.WriteAccessor != null) {
-			output.Append(accessors.WriteAccessor.sub.GetLabel());
+			output.Append(accessors.WriteAccessor.sub.BuildAccessor());
 			pending.Remove(accessors.WriteAccessor.sub);
 		}
 		output.Append("        }\r\n");

@@ -15,7 +15,7 @@ public class ExprState
 
 	public bool IsResolved;
 
-	public bool IsComplete;
+	public bool IsLiteral;
 
 	public int Rank = 0;
 
@@ -25,11 +25,11 @@ public class ExprState
 		this.Kind = MemberFlags.Variant;
 		this.IsResolved = false;
 		this.Source = null;
-		this.IsComplete = false;
+		this.IsLiteral = false;
 	}
 
 	/// <summary>
-	/// IsComplete is not copied, so the clone always starts with it false.
+	/// IsLiteral is not copied, so the clone always starts with it false.
 	/// </summary>
 	public object Clone()
 	{

@@ -264,7 +264,7 @@ public class ExpressionParser : TranslationContext {
                 }
                 switch (rule) {
                 case 40: {
-                    this.Arithmetic.EnableFlag();
+                    this.Arithmetic.EnableOptionExplicit();
                 } break;
                 case 91: {
                     this.Arithmetic.DeclareSharedConst(valueStack[valueBase].Text, hasModifier);

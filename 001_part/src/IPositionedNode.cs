@@ -17,10 +17,10 @@ public interface IPositionedNode
     }
 
     /// <summary>
-    /// Adds the name value.
+    /// Appends code to the member's body.
     /// </summary>
-    /// <param name="sName">Name of the s.</param>
-    void SetLabel(string sName);
+    /// <param name="code">The code.</param>
+    void AppendBody(string code);
 
     /// <summary>
     /// Adds the parent blk.
@@ -29,10 +29,10 @@ public interface IPositionedNode
     void Attach(SymbolNode sName);
 
     /// <summary>
-    /// Gets the value.
+    /// Builds the property accessor's code.
     /// </summary>
     /// <returns></returns>
-    string GetLabel();
+    string BuildAccessor();
 
     /// <summary>
     /// Gets or sets the scope.

@@ -91,7 +91,7 @@ public class MemberWriter : IPositionedNode
 		body = "";
 	}
 
-	public void SetLabel(string text)
+	public void AppendBody(string text)
 	{
 		body += text;
 	}
@@ -127,7 +127,7 @@ public class MemberWriter : IPositionedNode
 	/// Builds a Get or Set accessor for a property. The text is indented one level deeper than a
 	/// method, and the placeholder in the header is replaced with that deeper indent.
 	/// </summary>
-	public string GetLabel()
+	public string BuildAccessor()
 	{
 		string indent = "        ";
 		string code = "";
@@ -229,7 +229,7 @@ public class MemberWriter : IPositionedNode
 		}
 		int count = Owner.Entries.Count;
 		// The parentheses are always written, even when there are no parameters, unlike in
-		// GetLabel.
+		// BuildAccessor.
 		code += "(";
 		SymbolNode parameter = null;
 		bool typed = true;

@@ -22,7 +22,7 @@ public class MemberWriter2: IPositionedNode
 	
 	/// <summary>
 	/// Drops all collected text and the owner so the instance can be reused; Owner is null
-	/// afterwards, so GetLabel and BuildMemberDeclaration must not run until a new owner is set.
+	/// afterwards, so BuildAccessor and BuildMemberDeclaration must not run until a new owner is set.
 	/// </summary>
 	public void Reset()
 	{
@@ -79,7 +79,7 @@ public class MemberWriter2: IPositionedNode
 			headCode = headCode + code;
 		}
 	}
-	public void SetLabel( string code )
+	public void AppendBody( string code )
 	{
 		bodyCode += code ;
 	}
@@ -110,7 +110,7 @@ public class MemberWriter2: IPositionedNode
 	/// Emits a property accessor body: a get with a return, or a set block when the ordinal is
 	/// nonzero and not Parser2.TokenGet.
 	/// </summary>
-	public string GetLabel()
+	public string BuildAccessor()
 	{
 		string t = "        ";
 

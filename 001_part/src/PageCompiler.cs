@@ -167,9 +167,9 @@ public class PageCompiler : IBindingTarget
             return;
         }
         if (this.currentProcedure != null) {
-            // Inside a procedure the text is handed to the procedure through SetLabel and never
+            // Inside a procedure the text is handed to the procedure through AppendBody and never
             // reaches this body.
-            this.currentProcedure.SetLabel(code);
+            this.currentProcedure.AppendBody(code);
             return;
         }
         if (this.className != null) {
@@ -549,15 +549,15 @@ public class PageCompiler : IBindingTarget
             // The read accessor takes the first accessor's result type, so the getter's type
             // matches the declared property type.
             accessors.ReadAccessor.ResultType = accessors.FirstAccessor.ResultType;
-            builder.Append(accessors.ReadAccessor.sub.GetLabel());
+            builder.Append(accessors.ReadAccessor.sub.BuildAccessor());
             remainList.Remove(accessors.ReadAccessor.sub);
         }
         if (accessors.SecondAccessor != null) {
-            builder.Append(accessors.SecondAccessor.sub.GetLabel());
+            builder.Append(accessors.SecondAccessor.sub.BuildAccessor());
             remainList.Remove(accessors.SecondAccessor.sub);
         }
         if (accessors.WriteAccessor != null) {
-            builder.Append(accessors.WriteAccessor.sub.GetLabel());
+            builder.Append(accessors.WriteAccessor.sub.BuildAccessor());
             remainList.Remove(accessors.WriteAccessor.sub);
         }
         builder.Append("        End Property\r\n");

@@ -312,7 +312,7 @@ public class PageConverter2 : IScriptWriter
 				strOther+=" aspcompat = true";
 
 			}
-			if(Source.IsEnabled)
+			if(Source.IsOptionExplicit)
 			{
 				strOther+=" Explicit=\"True\"";
 			}
@@ -636,7 +636,7 @@ public class PageConverter2 : IScriptWriter
 						strOther+=" aspcompat = true";
 
 					}
-					if(Source.IsEnabled)
+					if(Source.IsOptionExplicit)
 					{
 						strOther+=" Explicit=\"True\"";
 					}

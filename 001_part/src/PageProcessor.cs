@@ -66,7 +66,7 @@ public class PageProcessor
     private Hashtable mHtmlTable = null;
     public bool StopsLookup = false;
     public string Caption = null;
-    private bool mSharedState = false;
+    private bool mOptionExplicit = false;
     public ArrayList Cache = null;
     private ArrayList mSerializableAssemblies = null;
     public bool UsesObjectContext = false;
@@ -210,10 +210,10 @@ public class PageProcessor
         mSerializableAssemblies.Add(ser);
     }
 
-    public bool IsEnabled
+    public bool IsOptionExplicit
     {
-        set { mSharedState = value; }
-        get { return (mSharedState); }
+        set { mOptionExplicit = value; }
+        get { return (mOptionExplicit); }
     }
 
     public ArrayList ChildNodes

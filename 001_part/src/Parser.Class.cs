@@ -412,7 +412,7 @@ public class Parser : TranslationContext
 						{ base.Statements.EmitBooleanLiteral ("false");
 								 break;					}
 					case 79:
-						{ base.Statements.EmitIdentifier (valueStack[reduceTop].Text);
+						{ base.Statements.EmitDateTime (valueStack[reduceTop].Text);
 								 break;					}
 					case 80:
 						{ base.Statements.EmitEmptyString ();
@@ -717,13 +717,13 @@ public class Parser : TranslationContext
 				 CodeContext.Results.PopScope ();
 								 break;					}
 					case 217:
-						{ base.Arithmetic.EmitSubCall (valueStack[reduceTop], true, 0);
+						{ base.Arithmetic.EmitBeginSub (valueStack[reduceTop], true, 0);
 				 // declaring stays true until an end-of-declaration rule resets it. Identifier
 				 // rules 90 and 91 read it to tell declarations from uses.
 				 declaring = true;
 								 break;					}
 					case 218:
-						{ base.Arithmetic.EmitSubCall (valueStack[reduceTop], true, modifiers);
+						{ base.Arithmetic.EmitBeginSub (valueStack[reduceTop], true, modifiers);
 				 declaring = true;
 				 modifiers = 0;
 								 break;					}
@@ -744,11 +744,11 @@ public class Parser : TranslationContext
 				 CodeContext.Results.PopScope ();
 								 break;					}
 					case 229:
-						{ base.Arithmetic.EmitSubCall (valueStack[reduceTop], false, 0);
+						{ base.Arithmetic.EmitBeginSub (valueStack[reduceTop], false, 0);
 				 declaring = true;
 								 break;					}
 					case 230:
-						{ base.Arithmetic.EmitSubCall (valueStack[reduceTop], false, modifiers);
+						{ base.Arithmetic.EmitBeginSub (valueStack[reduceTop], false, modifiers);
 				 declaring = true;
 				 modifiers = 0;
 								 break;					}
@@ -777,10 +777,10 @@ public class Parser : TranslationContext
 						{ base.References.WriteOnErrorGoto0 ();
 								 break;					}
 					case 248:
-						{ base.Arithmetic.BeginSubDeclaration (valueStack[reduceTop - 1].Text);
+						{ base.Arithmetic.EmitBeginBlock (valueStack[reduceTop - 1].Text);
 								 break;					}
 					case 249:
-						{ base.Arithmetic.BeginSubDeclaration (valueStack[reduceTop - 1].Text);
+						{ base.Arithmetic.EmitBeginBlock (valueStack[reduceTop - 1].Text);
 								 break;					}
 					case 250:
 						{ base.Arithmetic.EmitEndScope ();

@@ -778,11 +778,11 @@ public class Parser2: ParserBase
                     // The procedure header is written first, and inProcedure is set only after
                     // that, so the header's own name is not treated as a procedure-local name.
                     case 217:
-                        Declarations.EmitSubroutineCall(yyvaluestack[top], true, 0);
+                        Declarations.EmitBeginSubroutine(yyvaluestack[top], true, 0);
                         inProcedure = true;
                         break;
                     case 218:
-                        Declarations.EmitSubroutineCall(yyvaluestack[top], true, modifiers);
+                        Declarations.EmitBeginSubroutine(yyvaluestack[top], true, modifiers);
                         inProcedure = true;
                         modifiers = 0;
                         break;
@@ -803,11 +803,11 @@ public class Parser2: ParserBase
                         Host.CurrentFrame.PopScope();
                         break;
                     case 229:
-                        Declarations.EmitSubroutineCall(yyvaluestack[top], false, 0);
+                        Declarations.EmitBeginSubroutine(yyvaluestack[top], false, 0);
                         inProcedure = true;
                         break;
                     case 230:
-                        Declarations.EmitSubroutineCall(yyvaluestack[top], false, modifiers);
+                        Declarations.EmitBeginSubroutine(yyvaluestack[top], false, modifiers);
                         inProcedure = true;
                         modifiers = 0;
                         break;

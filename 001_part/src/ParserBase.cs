@@ -12,7 +12,7 @@ public class ParserBase
     public EmitterBuilder Emitter;
     public StatementEmitter Designators;
     public ScriptTranslator Statements;
-    public VbConstantResolver ErrorReporter;
+    public VbConstantResolver ConstantResolver;
     static ParserBase()
     {
         ParserTablesData.Fill();
@@ -31,7 +31,7 @@ public class ParserBase
         Emitter = null;
         Designators = null;
         Statements = null;
-        ErrorReporter = null;
+        ConstantResolver = null;
     }
     /// <summary>
     /// Declarations is created before Expressions, Designators before Emitter, and Statements near
@@ -46,6 +46,6 @@ public class ParserBase
         Designators = new StatementEmitter(this);
         Emitter = new EmitterBuilder(this);
         Statements = new ScriptTranslator(this);
-        ErrorReporter = new VbConstantResolver(this);
+        ConstantResolver = new VbConstantResolver(this);
     }
 }

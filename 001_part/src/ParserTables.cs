@@ -277,7 +277,7 @@ public class ParserTables : ParserBase {
                 switch(rule)
                 {
 				  case 40:
-				    Declarations.EnableDirtyFlag();
+				    Declarations.EnableOptionExplicit();
 				    break;
 				  case 91:
 				    // topValue indexes the last symbol of the reduced rule, so topValue - 2
@@ -394,13 +394,13 @@ public class ParserTables : ParserBase {
 				    declarationFlag = false;
 				    break;
 				  case 263:
-				    Declarations.BlockFrame(values[topValue].Text, Parser2.TokenGet);
+				    Declarations.DeclareProperty(values[topValue].Text, Parser2.TokenGet);
 				    declarationFlag = true;
 				    break;
 				  case 264:
 				    break;
 				  case 265:
-				    Declarations.BlockFrame(values[topValue].Text, Parser2.TokenLet);
+				    Declarations.DeclareProperty(values[topValue].Text, Parser2.TokenLet);
 				    declarationFlag = true;
 				    break;
 				  case 266:
@@ -409,7 +409,7 @@ public class ParserTables : ParserBase {
 				  case 267:
 				    break;
 				  case 268:
-				    Declarations.BlockFrame(values[topValue].Text, Parser2.TokenSet);
+				    Declarations.DeclareProperty(values[topValue].Text, Parser2.TokenSet);
 				    declarationFlag = true;
 				    break;
 				  case 269:

@@ -228,7 +228,7 @@ public class PageConverter : IScriptWriter {
                 strNewCode += " aspcompat = true";
             }
 
-            if (Source.IsEnabled == true) {
+            if (Source.IsOptionExplicit == true) {
                 strNewCode += " Explicit=\"True\"";
             }
 
@@ -731,7 +731,7 @@ public class PageConverter : IScriptWriter {
                     srcCode += " aspcompat = true";
                 }
 
-                if (Source.IsEnabled == true) {
+                if (Source.IsOptionExplicit == true) {
                     srcCode += " Explicit=\"True\"";
                 }
 

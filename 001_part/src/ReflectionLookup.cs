@@ -21,8 +21,8 @@ public class ReflectionLookup
 	public bool IsWrapped = false ;
 	public string TypeName = null;
 
-	public ReflectionLookup Fallback=null ;
-	public ReflectionLookup Alternate=null;
+	public ReflectionLookup LesserNode=null ;
+	public ReflectionLookup GreaterNode=null;
 
 
 	public bool NeedsCompile = false ;

@@ -25,7 +25,7 @@ public class ReportGenerator
     SubroutineCount = 0;
     sw = null;
     notConverted = 0;
-    // The trailing backslash is trimmed so that quote() can cut this prefix and then drop exactly
+    // The trailing backslash is trimmed so that relativePath() can cut this prefix and then drop exactly
     // one leading separator. For example, "C:\site\" becomes "C:\site".
     dirName = Path.GetFullPath(filePath);
     if (dirName.EndsWith("\\"))
@@ -269,7 +269,7 @@ public class ReportGenerator
       // each id stays unique.
       fileCount++;
       sw.WriteLine(" <tr>");
-      sw.WriteLine("<td> " + fileCount + "&nbsp;&nbsp;<IMG class=\"expandable\" height=11 onclick=turn() src=\"style/plus.gif\" width=9 child=\"file" + fileCount + "\">&nbsp;" + quote(fileName) + "</td>");
+      sw.WriteLine("<td> " + fileCount + "&nbsp;&nbsp;<IMG class=\"expandable\" height=11 onclick=turn() src=\"style/plus.gif\" width=9 child=\"file" + fileCount + "\">&nbsp;" + relativePath(fileName) + "</td>");
       sw.WriteLine(" <td >" + errors + "</td><td>" + warnings + "</td>");
       // A page with any fatal entry counts as not converted. A page with only warnings still shows
       // the ok icon.
@@ -318,7 +318,7 @@ public class ReportGenerator
     {
       fileCount++;
       sw.WriteLine(" <tr>");
-      sw.WriteLine("<td>" + fileCount + "&nbsp;&nbsp;<IMG src=\"style/minus.gif\" width=9>&nbsp;" + quote(fileName) + "</td>");
+      sw.WriteLine("<td>" + fileCount + "&nbsp;&nbsp;<IMG src=\"style/minus.gif\" width=9>&nbsp;" + relativePath(fileName) + "</td>");
       sw.WriteLine(" <td >0</td><td>0</td>");
       sw.WriteLine(" <td><img src=\"style/ok.gif\"></td>");
       sw.WriteLine("</tr>");
@@ -330,7 +330,7 @@ public class ReportGenerator
       fileCount++;
       notConverted++;
       sw.WriteLine(" <tr>");
-      sw.WriteLine("<td>" + fileCount + "&nbsp;&nbsp;<IMG src=\"style/minus.gif\" width=9>&nbsp;" + quote(fileName) + "</td>");
+      sw.WriteLine("<td>" + fileCount + "&nbsp;&nbsp;<IMG src=\"style/minus.gif\" width=9>&nbsp;" + relativePath(fileName) + "</td>");
       sw.WriteLine(" <td ></td><td></td>");
       sw.WriteLine(" <td><img src=\"style/error.gif\"></td>");
       sw.WriteLine("</tr>");
@@ -417,7 +417,7 @@ public class ReportGenerator
       {
         curRecord = includeFile.EnsureTarget();
         sw.WriteLine("<tr class=inc_con nowrap><td></td>");
-        sw.WriteLine("<td>" + quote(curRecord.GetFilePath()) + "</td>");
+        sw.WriteLine("<td>" + relativePath(curRecord.GetFilePath()) + "</td>");
         sw.WriteLine("<td>" + includeFile.ReferenceCount + "</td></tr>");
       }
       sw.WriteLine("</table>");
@@ -458,7 +458,7 @@ public class ReportGenerator
     SubroutineCount += fileInfo.Imports.Count;
     LineCount += fileInfo.Position;
     sw.WriteLine("<tr>");
-    sw.WriteLine("<td><IMG class=\"expandable\" height=11 onclick=turn() src=\"style/plus.gif\" width=9 child=\"issue" + fileCount + "\">&nbsp;" + quote(fileInfo.Name) + "</td>");
+    sw.WriteLine("<td><IMG class=\"expandable\" height=11 onclick=turn() src=\"style/plus.gif\" width=9 child=\"issue" + fileCount + "\">&nbsp;" + relativePath(fileInfo.Name) + "</td>");
     sw.WriteLine("<td>" + fileInfo.Position + "</td>");
     sw.WriteLine("<td>" + includedCount + "</td>");
     sw.WriteLine("<td>" + fileInfo.Includes.Count + "</td>");
@@ -497,7 +497,7 @@ public class ReportGenerator
     CompileUnit fileInfo = fileRec.Source;
     sw.WriteLine("<tr class=inc_con>");
     sw.WriteLine("<td></td>");
-    sw.WriteLine("<td>" + quote(fileInfo.Name) + "</td>");
+    sw.WriteLine("<td>" + relativePath(fileInfo.Name) + "</td>");
     sw.WriteLine("<td>" + fileInfo.Position + "</td>");
     if (fileRec.ChildNodes != null)
     {
@@ -617,7 +617,7 @@ public class ReportGenerator
   /// With dirName "C:\site", the path "c:\site\a\b.asp" gives "a\b.asp". A null path gives "", and
   /// the folder itself is returned unchanged.
   /// </summary>
-  private static  string quote(string str)
+  private static  string relativePath(string str)
   {
     if (str == null)
     {

@@ -192,7 +192,7 @@ Read the next token from the input stream.
 		// Both value fields are reset on every call; only tokens that carry text or a literal set
 		// them again.
 		parser.RootValue.Text = null;			// used for variable tokens
-		parser.RootValue.IsComplete = false;			// literal flag for constant tokens
+		parser.RootValue.IsLiteral = false;
 		lineContinued = false;
 
 		lastToken = ReadNextToken();
@@ -207,7 +207,7 @@ Read the next token from the input stream.
 		if(lineContinued)
 		{
 			lineContinued = false;
-			if(parser.RootValue.IsComplete)
+			if(parser.RootValue.IsLiteral)
 			{
 				// A literal that follows a line continuation keeps its line break in the output,
 				// indented one unit past the current indent.
@@ -360,7 +360,7 @@ Read the next token from the input stream.
 				parser.RootValue.Kind = MemberFlags.Double;
 			}
 
-			parser.RootValue.IsComplete = true;
+			parser.RootValue.IsLiteral = true;
 
 			if (parser.RootValue.Text.EndsWith("."))
 			{
@@ -382,7 +382,7 @@ Read the next token from the input stream.
 				Unread();
 				parser.RootValue.Text = ReadNumericLiteral();
 				parser.RootValue.Kind = MemberFlags.Double;
-				parser.RootValue.IsComplete = true;
+				parser.RootValue.IsLiteral = true;
 				return Parser2.TokenNumber;
 			}
 
@@ -434,7 +434,7 @@ Read the next token from the input stream.
 
 					parser.RootValue.Text = i.ToString();
 					parser.RootValue.Kind = MemberFlags.Int32;
-					parser.RootValue.IsComplete = true;
+					parser.RootValue.IsLiteral = true;
 					return Parser2.TokenNumber;
 				}
 			}
@@ -452,7 +452,7 @@ Read the next token from the input stream.
 					Unread();
 					parser.RootValue.Text = "0x" + ReadHexNumber();
 					parser.RootValue.Kind = MemberFlags.Int32;
-					parser.RootValue.IsComplete = true;
+					parser.RootValue.IsLiteral = true;
 					return Parser2.TokenNumber;
 				}
 			}
@@ -490,7 +490,7 @@ Read the next token from the input stream.
 			Unread();
 			parser.RootValue.Text = ConvertStringLiteral(ReadSymbol());
 			parser.RootValue.Kind = MemberFlags.String;
-			parser.RootValue.IsComplete = true;
+			parser.RootValue.IsLiteral = true;
 			return Parser2.TokenString;
 		}
 

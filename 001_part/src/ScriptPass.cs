@@ -351,7 +351,7 @@ public class ScriptPass : ParserBase {
                     Designators.EmitNewExpression(values[topValue - 1]);
                     break;
                 case 132:
-                    Designators.OperatorCodes();
+                    Designators.PushFrame();
                     break;
                 case 133:
                     Designators.PopFrame();
@@ -386,12 +386,12 @@ public class ScriptPass : ParserBase {
                     break;
                 case 218:
                 case 219:
-                    Declarations.EmitSubroutineCall(values[topValue], true);
+                    Declarations.EmitBeginSubroutine(values[topValue], true);
                     byReference = true;
                     break;
                 case 230:
                 case 231:
-                    Declarations.EmitSubroutineCall(values[topValue], false);
+                    Declarations.EmitBeginSubroutine(values[topValue], false);
                     byReference = true;
                     break;
                 case 257:

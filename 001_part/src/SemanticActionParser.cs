@@ -332,7 +332,7 @@ public class SemanticActionParser : ParserBase {
                     Designators.EmitNewExpression(values[topValue - 1]);
                     break;
                 case 132:
-                    Designators.OperatorCodes();
+                    Designators.PushFrame();
                     break;
                 case 133:
                     Designators.PopFrame();

@@ -9,7 +9,7 @@ public class StatementEmitter
     /// <summary>
     /// Stack of With targets. It is created lazily, so a page with no With blocks leaves it null.
     /// </summary>
-    private Stack EndWith = null;
+    private Stack withTargets = null;
 
     public StatementEmitter(ParserBase Parser)
     {
@@ -31,7 +31,7 @@ public class StatementEmitter
         // because the member access that follows supplies the rest.
         if ((int)Expression.Kind == Parser2.TokenWithdot)
         {
-            ValueNode WithElement = (ValueNode)EndWith.Peek();
+            ValueNode WithElement = (ValueNode)withTargets.Peek();
             Converter.CurrentFrame.AddText(".", WithElement.GetTypeInfo());
             return;
         }
@@ -111,7 +111,7 @@ public class StatementEmitter
         // so .Name becomes obj.Name.
         if ((int)Expression.Kind == Parser2.TokenWithdot)
         {
-            ValueNode WithElement = (ValueNode)EndWith.Peek();
+            ValueNode WithElement = (ValueNode)withTargets.Peek();
             Converter.CurrentFrame.AddText(WithElement.GetText(), WithElement.GetTypeInfo());
             return;
         }
@@ -254,10 +254,10 @@ public class StatementEmitter
     /// </summary>
     public void OperatorCodes()
     {
-        if (EndWith == null)
-            EndWith = new Stack();
+        if (withTargets == null)
+            withTargets = new Stack();
         ValueNode WithElement = Converter.CurrentFrame.PopNodes(1);
-        EndWith.Push(WithElement);
+        withTargets.Push(WithElement);
     }
 
     /// <summary>
@@ -265,17 +265,17 @@ public class StatementEmitter
     /// </summary>
     public void PopFrame()
     {
-        if (EndWith == null)
+        if (withTargets == null)
             return;
-        EndWith.Pop();
+        withTargets.Pop();
     }
 
     public void PushFrame()
     {
-        if (EndWith == null)
-            EndWith = new Stack();
+        if (withTargets == null)
+            withTargets = new Stack();
         ValueNode WithElement = Converter.CurrentFrame.PopNodes(1);
-        EndWith.Push(WithElement);
+        withTargets.Push(WithElement);
     }
 
     /// <summary>
@@ -284,12 +284,12 @@ public class StatementEmitter
     /// </summary>
     public void PopFrameOrReportError()
     {
-        if (EndWith == null)
+        if (withTargets == null)
         {
             Converter.ReportError(ResourceLookup.GetString("ErrInvalid_EndWith"));
             return;
         }
-        EndWith.Pop();
+        withTargets.Pop();
     }
 
     #endregion Expression
@@ -1590,7 +1590,7 @@ public class StatementEmitter
                         if (ConversionHelpers.IsCookieCollectionType(Prop.PropertyType.FullName))
                             Type = new TypeReference("System.Web.HttpCookie");
                         else
-                            Type = TypeReference.FromName("System.Object");
+                            Type = TypeReference.ArrayOf("System.Object");
                     }
                     else if (ConversionHelpers.IsKnownComClass(Prop.PropertyType.FullName) && StackSize > 0)
                         Type = new TypeReference(ConversionHelpers.MapFieldCollectionToObject(Prop.PropertyType.FullName));
@@ -1746,7 +1746,7 @@ public class StatementEmitter
                         if (ConversionHelpers.IsCookieCollectionType(Prop.PropertyType.FullName))
                             Type = new TypeReference("System.Web.HttpCookie");
                         else
-                            Type = TypeReference.FromName("System.Object");
+                            Type = TypeReference.ArrayOf("System.Object");
                     }
                     else if (ConversionHelpers.IsKnownComClass(Prop.PropertyType.FullName) && StackSize > 0)
                         Type = new TypeReference(ConversionHelpers.MapFieldCollectionToObject(Prop.PropertyType.FullName));

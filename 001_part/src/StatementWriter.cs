@@ -16,8 +16,8 @@ public class StatementWriter {
         parser = owner;
         converter = owner.Host;
     }
-    public void EnableDirtyFlag() {
-        converter.Source.IsEnabled = true;
+    public void EnableOptionExplicit() {
+        converter.Source.IsOptionExplicit = true;
     }
 
     /// <summary>
@@ -191,7 +191,7 @@ public class StatementWriter {
                 return;
             }
             if (VbConstantResolver.IsVbConstant(name)) {
-                parser.ErrorReporter.ResolveConstant(name);
+                parser.ConstantResolver.ResolveConstant(name);
                 return;
             }
             if (converter.Source.ContainsIdentifier(name)) {
@@ -215,15 +215,15 @@ public class StatementWriter {
         }
     }
 
-    public void EmitSubroutineCall(ExprState expr, bool isFunction) {
-        this.EmitSubroutineCall(expr, isFunction, 0);
+    public void EmitBeginSubroutine(ExprState expr, bool isFunction) {
+        this.EmitBeginSubroutine(expr, isFunction, 0);
     }
 
     /// <summary>
     /// Opens a procedure body: its own member section, a new scope, indent and type frame.
     /// EmitEndSubroutine must undo these in reverse order.
     /// </summary>
-    public void EmitSubroutineCall(ExprState expr, bool isFunction, int access) {
+    public void EmitBeginSubroutine(ExprState expr, bool isFunction, int access) {
         SymbolNode symbol = converter.Symbols.Lookup(expr.Text);
         if (symbol == null) {
             converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Subroutine", new object[] { expr.Text }));
@@ -379,7 +379,7 @@ public class StatementWriter {
                 return;
             }
             if (VbConstantResolver.IsVbConstant(name)) {
-                parser.ErrorReporter.ResolveConstant(name);
+                parser.ConstantResolver.ResolveConstant(name);
                 return;
             }
             if (converter.Source.ContainsIdentifier(name)) {
@@ -418,7 +418,7 @@ public class StatementWriter {
                     return;
                 }
                 if (VbConstantResolver.IsVbConstant(name)) {
-                    parser.ErrorReporter.ResolveConstant(name);
+                    parser.ConstantResolver.ResolveConstant(name);
                     return;
                 }
                 if (converter.Source.ContainsIdentifier(name)) {
@@ -529,7 +529,7 @@ public class StatementWriter {
         if (expr.IsResolved) {
             converter.CurrentFrame.WrapInParens();
         }
-        symbol.Update(TypeReference.FromKind(MemberFlags.Variant));
+        symbol.Update(TypeReference.ArrayOf(MemberFlags.Variant));
     }
 
     public void EmitGoSubCall(ExprState expr, bool isFunction) {
@@ -625,7 +625,7 @@ public class StatementWriter {
             return;
         }
         // At top level with no open scope, an unknown name is declared on the spot. The error is
-        // reported only when the source's IsEnabled is set.
+        // reported only when the source's IsOptionExplicit is set.
         if (converter.Symbols.CurrentScope == null && converter.Symbols.GetDepth() == 0) {
             SymbolNode symbol = converter.Symbols.Lookup(name);
             if (symbol == null) {
@@ -639,7 +639,7 @@ public class StatementWriter {
                 if (converter.Source.ContainsIdentifier(name)) {
                     return;
                 }
-                if (converter.Source.IsEnabled) {
+                if (converter.Source.IsOptionExplicit) {
                     converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
                 }
                 symbol = converter.Symbols.Declare(name);
@@ -658,7 +658,7 @@ public class StatementWriter {
                 if (VbConstantResolver.IsVbConstant(name)) {
                     return;
                 }
-                if (converter.Source.IsEnabled) {
+                if (converter.Source.IsOptionExplicit) {
                     converter.ReportError(ResourceLookup.GetFormattedString("ErrUndefined_Variable", new object[] { name }));
                 }
                 // Inside a top-level procedure, the undeclared name is declared one scope up. The
@@ -733,7 +733,7 @@ public class StatementWriter {
         converter.Symbols.PushScope(symbol);
     }
 
-    public void BlockFrame(string name, int kind) {
+    public void DeclareProperty(string name, int kind) {
         int num = kind;
         SymbolNode current = converter.Symbols.CurrentScope;
         SymbolNode symbol = null;

@@ -561,7 +561,7 @@ public class TableParser:TranslationContext
                     Statements.EmitBooleanLiteral("false");
                     break;
                 case 80:
-                    Statements.EmitIdentifier(valueStack[top].Text);
+                    Statements.EmitDateTime(valueStack[top].Text);
                     break;
                 case 81:
                     Statements.EmitEmptyString();
@@ -740,13 +740,13 @@ public class TableParser:TranslationContext
                     CodeContext.Results.PopScope();
                     break;
                 case 218:
-                    Arithmetic.EmitSubCall(valueStack[top], true);
-                    // Every reduction that calls EmitSubCall also sets byReference, and later
+                    Arithmetic.EmitBeginSub(valueStack[top], true);
+                    // Every reduction that calls EmitBeginSub also sets byReference, and later
                     // EmitVariableReference calls pass it on.
                     byReference = true;
                     break;
                 case 219:
-                    Arithmetic.EmitSubCall(valueStack[top], true);
+                    Arithmetic.EmitBeginSub(valueStack[top], true);
                     byReference = true;
                     break;
                 case 223:
@@ -766,18 +766,18 @@ public class TableParser:TranslationContext
                     CodeContext.Results.PopScope();
                     break;
                 case 230:
-                    Arithmetic.EmitSubCall(valueStack[top], false);
+                    Arithmetic.EmitBeginSub(valueStack[top], false);
                     byReference = true;
                     break;
                 case 231:
-                    Arithmetic.EmitSubCall(valueStack[top], false);
+                    Arithmetic.EmitBeginSub(valueStack[top], false);
                     byReference = true;
                     break;
                 case 249:
-                    Arithmetic.BeginSubDeclaration(valueStack[top - 1].Text);
+                    Arithmetic.EmitBeginBlock(valueStack[top - 1].Text);
                     break;
                 case 250:
-                    Arithmetic.BeginSubDeclaration(valueStack[top - 1].Text);
+                    Arithmetic.EmitBeginBlock(valueStack[top - 1].Text);
                     break;
                 case 251:
                     Arithmetic.EmitEndScope();

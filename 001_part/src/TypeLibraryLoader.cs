@@ -190,7 +190,7 @@ public class TypeLibraryLoader
 
 	/// <summary>
 	/// Finds or inserts a node in an unbalanced binary tree keyed by trimmed type name; larger
-	/// names go to Alternate, smaller to Fallback.
+	/// names go to GreaterNode, smaller to LesserNode.
 	/// </summary>
 	private static ReflectionLookup FindOrCreateNode(string typeName)
 	{
@@ -210,23 +210,23 @@ public class TypeLibraryLoader
 			parentNode = node;
 			if (comparison > 0)
 			{
-				node = node.Alternate;
+				node = node.GreaterNode;
 				continue;
 			}
 			if (comparison < 0)
 			{
-				node = node.Fallback;
+				node = node.LesserNode;
 				continue;
 			}
 			return node;
 		}
 		if (comparison > 0)
 		{
-			parentNode.Alternate = new ReflectionLookup(typeName);
-			return parentNode.Alternate;
+			parentNode.GreaterNode = new ReflectionLookup(typeName);
+			return parentNode.GreaterNode;
 		}
-		parentNode.Fallback = new ReflectionLookup(typeName);
-		return parentNode.Fallback;
+		parentNode.LesserNode = new ReflectionLookup(typeName);
+		return parentNode.LesserNode;
 	}
 
 	public static ReflectionLookup LookupType(string typeName)

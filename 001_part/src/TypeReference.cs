@@ -23,10 +23,9 @@ public class TypeReference
 	}
 
 	/// <summary>
-	/// FromKind and FromName always set IsArray, even when the kind is not Array. Callers use them
-	/// to build array element types.
+	/// Both ArrayOf overloads build an array type: IsArray is set, even when the kind is not Array.
 	/// </summary>
-	public static TypeReference FromKind(MemberFlags cat) { TypeReference res = new TypeReference(cat) ; res.IsArray=true ; return res ; }
+	public static TypeReference ArrayOf(MemberFlags cat) { TypeReference res = new TypeReference(cat) ; res.IsArray=true ; return res ; }
 	private TypeReference() {}
 	
 	/// <summary>
@@ -39,7 +38,7 @@ public class TypeReference
 		return res;
 	}
 	
-	public static TypeReference FromName(string s) { TypeReference res = new TypeReference(s) ; res.IsArray=true ; return res; }
+	public static TypeReference ArrayOf(string s) { TypeReference res = new TypeReference(s) ; res.IsArray=true ; return res; }
 
 	/// <summary>
 	/// The type name depends on the output language chosen in BuildContext. Kinds that no case

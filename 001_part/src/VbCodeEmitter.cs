@@ -12,8 +12,8 @@ public class VbCodeEmitter {
 		converter = ctx.CodeContext;
 	}
 
-	public void EnableFlag () {
-		converter.Source.IsEnabled = true;
+	public void EnableOptionExplicit () {
+		converter.Source.IsOptionExplicit = true;
 	}
 
 	public void AddToPendingList (SymbolNode node) {
@@ -130,11 +130,11 @@ public class VbCodeEmitter {
 		}
 	}
 
-	public void EmitSubCall (ExprState expr, bool flag) {
-		EmitSubCall (expr, flag, 0);
+	public void EmitBeginSub (ExprState expr, bool flag) {
+		EmitBeginSub (expr, flag, 0);
 	}
 
-	public void EmitSubCall (ExprState expr, bool flag, int scope) {
+	public void EmitBeginSub (ExprState expr, bool flag, int scope) {
 		SymbolNode sym = converter.Symbols.Lookup (expr.Text);
 		if (sym == null) {
 			reportError ("ErrUndefined_Subroutine", expr.Text);
@@ -165,7 +165,7 @@ public class VbCodeEmitter {
 		converter.RestoreIndent ();
 	}
 
-	public void BeginSubDeclaration (string name) {
+	public void EmitBeginBlock (string name) {
 		PageCompiler compiler = new PageCompiler (converter);
 		converter.Writer.AddNestedClass (compiler);
 		SymbolNode sym = converter.Symbols.Lookup (name);
@@ -399,7 +399,7 @@ public class VbCodeEmitter {
 					return;
 				if (converter.Source.ContainsIdentifier (name))
 					return;
-				if (converter.Source.IsEnabled)
+				if (converter.Source.IsOptionExplicit)
 					reportError ("ErrUndefined_Variable", name);
 				declareLocal (name);
 				return;
@@ -414,7 +414,7 @@ public class VbCodeEmitter {
 				return;
 			if (VbConstants.FindConstant (name) != -1)
 				return;
-			if (converter.Source.IsEnabled)
+			if (converter.Source.IsOptionExplicit)
 				reportError ("ErrUndefined_Variable", name);
 			if (converter.Symbols.CurrentScope.Parent == null) {
 				SymbolNode scope = converter.Symbols.CurrentScope;

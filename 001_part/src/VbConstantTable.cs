@@ -19,15 +19,15 @@ public class VbConstantTable
 	/// </summary>
 	static int BinarySearch( String name, String[] collection )
 	{
-		int upperBound = 0;
 		int lowerBound = 0;
+		int upperBound = 0;
 		int index = 0;
 
-		lowerBound = collection . Length - 1;
-		while ( lowerBound >= upperBound )
+		upperBound = collection . Length - 1;
+		while ( upperBound >= lowerBound )
 		{
 
-			index = ( lowerBound + upperBound ) / 2;
+			index = ( upperBound + lowerBound ) / 2;
 			int iCompareResult = name.ToLower() . CompareTo ( collection[ index ].ToLower() );
 			if ( iCompareResult == 0 )
 			{
@@ -35,11 +35,11 @@ public class VbConstantTable
 			}
 			else if ( iCompareResult > 0 )
 			{
-				upperBound = index + 1;
+				lowerBound = index + 1;
 			}
 			else if ( iCompareResult < 0 )
 			{
-				lowerBound = index - 1;
+				upperBound = index - 1;
 			}
 
 		}

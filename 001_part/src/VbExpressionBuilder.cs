@@ -45,7 +45,7 @@ public class VbExpressionBuilder {
             this.sink.Results.AddTypedValue(text, 0, TypeMappings.BooleanMapping);
         }
     }
-    public void EmitIdentifier(string name) {
+    public void EmitDateTime(string name) {
         this.sink.Results.AddText(name, TypeMappings.DateTimeMapping);
     }
     public void EmitEmptyString() {

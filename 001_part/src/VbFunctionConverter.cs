@@ -394,7 +394,7 @@ public class VbFunctionConverter
 							code = code + ",";
 					}
 					code = code + "}";
-					resultType = TypeReference.FromKind(MemberFlags.Custom);
+					resultType = TypeReference.ArrayOf(MemberFlags.Custom);
 					// Once indexed, the result is an element rather than the array, so the type
 					// switches from the Custom kind to ReferenceMapping.
 					if ((!((indexStack == null)) && indexStack.Count > 0))
@@ -741,7 +741,7 @@ public class VbFunctionConverter
 					code = "Math." + method.Name;
 					break;
 				case DomNodeKind.Filter:
-					resultType = TypeReference.FromKind(MemberFlags.String);
+					resultType = TypeReference.ArrayOf(MemberFlags.String);
 					code = "Strings.Filter(";
 					if (argumentCount == 4)
 					{
@@ -1821,7 +1821,7 @@ public class VbFunctionConverter
 					return ;
 				case DomNodeKind.Split:
 					code = "Strings.Split(";
-					resultType = TypeReference.FromName("System.String");
+					resultType = TypeReference.ArrayOf("System.String");
 					// Missing options default to a limit of -1 and CompareMethod.Binary, and a
 					// missing delimiter to a single space. Indexers after the call select one
 					// element, so the result type then becomes the string mapping.

@@ -55,7 +55,7 @@ public class VbLexer : CodeLexer
 	/// Loads the block at blockIndex into the scanner. An include block may run the included file's
 	/// current phase first, and then splice that file's blocks in where the include stood.
 	/// </summary>
-	public void ProcessToken()
+	public void LoadCurrentBlock()
 	{
 		SourceBlock block = (SourceBlock)this.blocks[this.blockIndex];
 		this.page.Writer.SetCurrentBlock(block);
@@ -142,7 +142,7 @@ public class VbLexer : CodeLexer
 						this.SetText(this.currentText);
 						return;
 					}
-					this.ProcessToken();
+					this.LoadCurrentBlock();
 					return;
 				}
 			}
@@ -172,7 +172,7 @@ public class VbLexer : CodeLexer
 	public int Advance()
 	{
 		this.context.RuntimeState.Text = null;
-		this.context.RuntimeState.IsComplete = false;
+		this.context.RuntimeState.IsLiteral = false;
 		this.continued = false;
 		this.lastToken = this.ScanToken();
 		if (this.lastToken == Parser.TokenRem)
@@ -182,7 +182,7 @@ public class VbLexer : CodeLexer
 			this.context.RuntimeState.Text = this.ReadToEndOfLine().Trim();
 			lineStart++;
 		}
-		if (this.continued && this.context.RuntimeState.IsComplete)
+		if (this.continued && this.context.RuntimeState.IsLiteral)
 		{
 			this.context.RuntimeState.Text = "_\r\n" + this.page.Indent + this.page.IndentUnit + this.context.RuntimeState.Text;
 		}
@@ -240,7 +240,7 @@ public class VbLexer : CodeLexer
 			this.blockIndex++;
 			if (this.blockIndex < this.blocks.Count)
 			{
-				this.ProcessToken();
+				this.LoadCurrentBlock();
 				return this.ScanToken();
 			}
 			return 0;
@@ -327,7 +327,7 @@ public class VbLexer : CodeLexer
 			{
 				this.context.RuntimeState.Kind = MemberFlags.Double;
 			}
-			this.context.RuntimeState.IsComplete = true;
+			this.context.RuntimeState.IsLiteral = true;
 			return Parser.TokenNumber;
 		}
 		if (ch == '.')
@@ -339,7 +339,7 @@ public class VbLexer : CodeLexer
 				this.Unread();
 				this.context.RuntimeState.Text = this.ReadNumericLiteral();
 				this.context.RuntimeState.Kind = MemberFlags.Double;
-				this.context.RuntimeState.IsComplete = true;
+				this.context.RuntimeState.IsLiteral = true;
 				return Parser.TokenNumber;
 			}
 			this.Unread();
@@ -378,7 +378,7 @@ public class VbLexer : CodeLexer
 					this.Unread();
 					this.context.RuntimeState.Text = "&O" + this.ReadNumber();
 					this.context.RuntimeState.Kind = MemberFlags.Int32;
-					this.context.RuntimeState.IsComplete = true;
+					this.context.RuntimeState.IsLiteral = true;
 					return Parser.TokenNumber;
 				}
 			}
@@ -396,7 +396,7 @@ public class VbLexer : CodeLexer
 					this.Unread();
 					this.context.RuntimeState.Text = "&H" + this.ReadHexNumber();
 					this.context.RuntimeState.Kind = MemberFlags.Int32;
-					this.context.RuntimeState.IsComplete = true;
+					this.context.RuntimeState.IsLiteral = true;
 					return Parser.TokenNumber;
 				}
 			}
@@ -427,7 +427,7 @@ public class VbLexer : CodeLexer
 				this.Unread();
 				this.context.RuntimeState.Text = this.ReadSymbol();
 				this.context.RuntimeState.Kind = MemberFlags.String;
-				this.context.RuntimeState.IsComplete = true;
+				this.context.RuntimeState.IsLiteral = true;
 				if (BuildContext.SplitScriptEndTag)
 				{
 					string text = this.context.RuntimeState.Text;
@@ -606,7 +606,7 @@ public class VbLexer : CodeLexer
 		this.context = translation;
 		this.page = translation.CodeContext;
 		this.page.ErrorLocation = this;
-		this.ProcessToken();
+		this.LoadCurrentBlock();
 	}
 
 	public string GetFileName()

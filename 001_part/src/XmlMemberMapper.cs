@@ -167,7 +167,7 @@ private static string[,] NamedNodeMapMembers = {	//<sortable >
     {
         // The type-to-case table is built once and stored in HashtableCache. Its numbers must
         // match the cases of the switch below.
-        if (HashtableCache.CachedMethods == null)
+        if (HashtableCache.MemberTypeCodes == null)
         {
             System.Collections.Hashtable table = new System.Collections.Hashtable(34, 0.5f);
             table.Add("System.Xml.XmlImplementation", 0);
@@ -187,12 +187,12 @@ private static string[,] NamedNodeMapMembers = {	//<sortable >
             table.Add("System.Xml.XmlCharacterData", 14);
             table.Add("System.Xml.XmlCDataSection", 15);
             table.Add("System.Xml.XmlElement", 16);
-            HashtableCache.CachedMethods = table;
+            HashtableCache.MemberTypeCodes = table;
         }
         string text1 = null;
         if (typeName != null)
         {
-            object index = HashtableCache.CachedMethods[typeName];
+            object index = HashtableCache.MemberTypeCodes[typeName];
             if (index != null)
             {
                 switch ((int)index)

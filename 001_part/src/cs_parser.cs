@@ -159,7 +159,7 @@ case 60:{ base.Statements.EmitBinaryOperator('L'); break;}case 61:{ base.Stateme
 case 64:{ base.Statements.EmitBinaryOperator('X'); break;}case 65:{ base.Statements.EmitBinaryOperator('Q'); break;}case 66:{ base.Statements.EmitBinaryOperator('M'); break;}case 67:{ base.Statements.EmitBinaryOperator('I'); break;}
 case 68:{ base.Statements.EmitBinaryOperator('%'); break;}case 76:{ base.Statements.EmitValueLiteral(values[top]); break;}
 case 77:{ base.Statements.EmitStringLiteral(values[top].Text); break;}case 78:{ base.Statements.EmitBooleanLiteral("true"); break;}case 79:{ base.Statements.EmitBooleanLiteral("false"); break;}
-case 80:{ base.Statements.EmitIdentifier(values[top].Text); break;}case 81:{ base.Statements.EmitEmptyString(); break;}case 82:{ base.Statements.EmitDbNull(); break;}
+case 80:{ base.Statements.EmitDateTime(values[top].Text); break;}case 81:{ base.Statements.EmitEmptyString(); break;}case 82:{ base.Statements.EmitDbNull(); break;}
 // Rules 86 and 87 pop the argument count and push it back unchanged. Rule 87 also opens a scope
 // with count 0.
 case 83:{ base.Statements.EmitNothing(); break;}case 84:{ CodeContext.Results.PushArgCount(0); break;}case 85:{ CodeContext.Results.PushArgCount(0); CodeContext.Results.PushScope(0); break;}case 86:{ CodeContext.Results.PushArgCount(CodeContext.Results.PopArgCount()); break;}
