@@ -793,7 +793,7 @@ public class ConvertForm : System.Windows.Forms.Form {
 			PageProcessor processor=new PageProcessor();
 			// Waits 100 ms before each page is converted.
 			System.Threading.Thread.Sleep(100);
-			processor.NodeFormatter(source,target);
+			processor.LoadFile(source,target);
 		}
 	
 		private void OnFormLoad(object sender,EventArgs e)
@@ -814,19 +814,19 @@ public class ConvertForm : System.Windows.Forms.Form {
 		{
 			try
 			{
-				// KeepQualifiedNames is static, so every exit path below clears it again. If it
+				// IsGlobalAsa is static, so every exit path below clears it again. If it
 				// were left true, the pages converted later would be affected.
-				ConversionHelpers.KeepQualifiedNames=true;
+				ConversionHelpers.IsGlobalAsa=true;
 				PageProcessor processor=new PageProcessor();
 				String target=outputPath+Path.DirectorySeparatorChar+"Global.asax";
 			  
 				processor.UpgradeFile(source,target);
-				ConversionHelpers.KeepQualifiedNames=false;
+				ConversionHelpers.IsGlobalAsa=false;
 			  
 			}
 			catch(ExpiredException ex)
 			{
-				ConversionHelpers.KeepQualifiedNames=false;
+				ConversionHelpers.IsGlobalAsa=false;
 				BuildContext.WriteTrace(ex.Message);
 				MessageBox.Show("ASP2ASPX has expired, please purchase ASP2ASPX final version.","Information",MessageBoxButtons.OK,MessageBoxIcon.Information);
 				// The exception is rethrown so RunConversion skips the directory walk and goes
@@ -835,7 +835,7 @@ public class ConvertForm : System.Windows.Forms.Form {
 			}
 			catch(System.Exception ex)
 			{
-				ConversionHelpers.KeepQualifiedNames=false;
+				ConversionHelpers.IsGlobalAsa=false;
 				throw ex;
 			}
 

@@ -1034,10 +1034,10 @@ public class IncludeParser {
                     fc.Executable = false;
                     Blocks.Add(fc);
                     
-                    // With KeepQualifiedNames set, the object is registered globally in
+                    // With IsGlobalAsa set, the object is registered globally in
                     // BuildContext. Otherwise it goes to this page's host, to be regenerated
                     // later.
-                    if (ConversionHelpers.KeepQualifiedNames) {
+                    if (ConversionHelpers.IsGlobalAsa) {
                         BuildContext.RegisterObject(intactClassHeader, intactClassPath, hasClassStr);
                     } else {
                         // object placeholder를 나중에 다시 생성해서 처리하도록 한다.

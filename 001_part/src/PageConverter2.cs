@@ -323,10 +323,10 @@ public class PageConverter2 : IScriptWriter
 			{
 				strSRCKey = " CodeFile=";
 			}
-			// With KeepQualifiedNames set the output is an Application directive and the class
+			// With IsGlobalAsa set the output is an Application directive and the class
 			// derives from HttpApplication; otherwise it is a Page directive and the class derives
 			// from System.Web.UI.Page.
-			if (!ConversionHelpers.KeepQualifiedNames)
+			if (!ConversionHelpers.IsGlobalAsa)
 			{
 				strOther+=strSRCKey+"\""+strPageName +"\" "+"Inherits=\"" +Source.GetQualifiedPrefix() + strPageName.Replace(".","_")+"\"";
 				strOther+=" Debug=\"true\"%>";   
@@ -428,7 +428,7 @@ public class PageConverter2 : IScriptWriter
 			sw.Write(otherNS);
 		}
 
-		if (ConversionHelpers.KeepQualifiedNames)
+		if (ConversionHelpers.IsGlobalAsa)
 		{
 			string strSystem="using System;\r\n";
 			sw.WriteLine(strSystem);
@@ -457,7 +457,7 @@ public class PageConverter2 : IScriptWriter
 
  
 
-		if (ConversionHelpers.KeepQualifiedNames)
+		if (ConversionHelpers.IsGlobalAsa)
 		{
 			strContentOfASPXPage+="System.Web.HttpApplication" ; 
 
@@ -641,9 +641,9 @@ public class PageConverter2 : IScriptWriter
 						strOther+=" Explicit=\"True\"";
 					}
 					strOther+=" Debug=\"true\"%>";
-					// With KeepQualifiedNames set no Page directive is written at all; the imports
+					// With IsGlobalAsa set no Page directive is written at all; the imports
 					// below are still written.
-					if (!ConversionHelpers.KeepQualifiedNames)
+					if (!ConversionHelpers.IsGlobalAsa)
 					{
 						sw.WriteLine(strOther);
 					}

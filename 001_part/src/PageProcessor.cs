@@ -63,12 +63,12 @@ public class PageProcessor
     public bool IsUpgraded = false; // to check upgraded this file
     public int LineCount = 0;
     private ArrayList mIncludes = null;
-    private Hashtable mHtmlTable = null;
+    private Hashtable mEnumValues = null;
     public bool StopsLookup = false;
     public string Caption = null;
     private bool mOptionExplicit = false;
     public ArrayList Cache = null;
-    private ArrayList mSerializableAssemblies = null;
+    private ArrayList mTypeLibLoaders = null;
     public bool UsesObjectContext = false;
     public ArrayList ScriptObjects = null;
     private string mInnerCsName = null;
@@ -99,7 +99,7 @@ public class PageProcessor
             // Lookups are case-insensitive; keys are compared in lower case.
             name = name.ToLower();
             mSearching = true;
-            if ((mHtmlTable != null) && (mHtmlTable.Contains(name)))
+            if ((mEnumValues != null) && (mEnumValues.Contains(name)))
             {
                 mSearching = false;
                 return (true);
@@ -162,10 +162,10 @@ public class PageProcessor
         }
         mSearching = true;
         name = name.ToLower();
-        if ((mHtmlTable != null) && (mHtmlTable.Contains(name)))
+        if ((mEnumValues != null) && (mEnumValues.Contains(name)))
         {
             mSearching = false;
-            return (mHtmlTable[name].ToString());
+            return (mEnumValues[name].ToString());
         }
 
         if (mIncludes != null)
@@ -198,16 +198,16 @@ public class PageProcessor
     /// </summary>
     public void RegisterAssembly(System.Reflection.Assembly assembly)
     {
-        if (mHtmlTable == null)
+        if (mEnumValues == null)
         {
-            mHtmlTable = new Hashtable();
+            mEnumValues = new Hashtable();
         }
-        TypeLibLoader ser = new TypeLibLoader(assembly, mHtmlTable);
-        if (mSerializableAssemblies == null)
+        TypeLibLoader ser = new TypeLibLoader(assembly, mEnumValues);
+        if (mTypeLibLoaders == null)
         {
-            mSerializableAssemblies = new ArrayList();
+            mTypeLibLoaders = new ArrayList();
         }
-        mSerializableAssemblies.Add(ser);
+        mTypeLibLoaders.Add(ser);
     }
 
     public bool IsOptionExplicit
@@ -450,9 +450,9 @@ public class PageProcessor
     /// </summary>
     public SymbolNode FindLibraryType(string name)
     {
-        if (mSerializableAssemblies != null)
+        if (mTypeLibLoaders != null)
         {
-            foreach (TypeLibLoader loader in mSerializableAssemblies)
+            foreach (TypeLibLoader loader in mTypeLibLoaders)
             {
                 ArrayList list = loader.GetEntries();
                 if (list != null)
@@ -874,7 +874,7 @@ public class PageProcessor
     /// Loads and sorts a page's blocks without running any passes; the Run* methods perform the
     /// passes later. It also registers the page with the build context.
     /// </summary>
-    public void NodeFormatter(string filename, string working)
+    public void LoadFile(string filename, string working)
     {
         Source = new CompileUnit(filename);
         FilePath = filename;

@@ -232,7 +232,7 @@ public class PageConverter : IScriptWriter {
                 strNewCode += " Explicit=\"True\"";
             }
 
-            if (ConversionHelpers.KeepQualifiedNames == false) {
+            if (ConversionHelpers.IsGlobalAsa == false) {
 
                 string src = null;
 
@@ -272,7 +272,7 @@ public class PageConverter : IScriptWriter {
 
             strNewCode = "";
 
-            if (ConversionHelpers.KeepQualifiedNames == false) {
+            if (ConversionHelpers.IsGlobalAsa == false) {
                 // The loop is bounded by AllIdentifiers.Count but reads Identifiers[i]. Both must
                 // hold the same entries in the same order.
                 for (int i = 0; i < Source.AllIdentifiers.Count; i++) {
@@ -339,7 +339,7 @@ public class PageConverter : IScriptWriter {
         // Changing either one alone breaks the link between the page and its code file.
         strNewCode += nameOfVbFile.Replace(".", "_") + "\r\n";
 
-        if (ConversionHelpers.KeepQualifiedNames == true) {
+        if (ConversionHelpers.IsGlobalAsa == true) {
             strNewCode += "    Inherits System.Web.HttpApplication ";
         }
         else {
@@ -738,7 +738,7 @@ public class PageConverter : IScriptWriter {
                 srcCode += " Debug=\"true\"%>";
                 // The directive is always built but is written only when qualified names are not
                 // kept.
-                if (ConversionHelpers.KeepQualifiedNames == false) {
+                if (ConversionHelpers.IsGlobalAsa == false) {
                     sw .WriteLine(srcCode);
                 }
 
@@ -747,7 +747,7 @@ public class PageConverter : IScriptWriter {
                 }
 
                 srcCode = "";
-                if (ConversionHelpers.KeepQualifiedNames == false) {
+                if (ConversionHelpers.IsGlobalAsa == false) {
                     for (int i = 0; i < Source.AllIdentifiers.Count; i++) {
                         srcCode = "<%@ Import Namespace = \"";
                         srcCode += Source.Identifiers[i].ToString();
