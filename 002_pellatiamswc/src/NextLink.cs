@@ -83,7 +83,7 @@ namespace pellatia.mswc
 	       String cur = getFile();
 
            ReadFile(listURL);
-	       index=namelist.IndexOf((String)cur);
+	       index=namelist.IndexOf(cur);
            // Returns 0 when the current page is not in the list, since IndexOf gives -1.
            return index+1;
 		} 
@@ -99,7 +99,7 @@ namespace pellatia.mswc
 	       String cur = getFile();
 
            ReadFile(listURL);
-	       index=namelist.IndexOf((String)cur);
+	       index=namelist.IndexOf(cur);
 		   // Past the last entry, or off the list, wraps to the first entry.
 		   if (index == -1 || index==(listofurl.Count)-1) return (String)listofdesc[0];
 		   else return (String)listofdesc[index+1];
@@ -117,7 +117,7 @@ namespace pellatia.mswc
 	       String cur = getFile();
 	       
            ReadFile(listURL);
-	       index=namelist.IndexOf((String)cur);
+	       index=namelist.IndexOf(cur);
 	       if (index == -1 || index==listofurl.Count-1)
 			    url=(String)listofurl[0];
 	       else
@@ -178,7 +178,7 @@ namespace pellatia.mswc
 	       String cur = getFile();
 
            ReadFile(listURL);
-	       index=namelist.IndexOf((String)cur);
+	       index=namelist.IndexOf(cur);
 
 	       // Off the list gives the first entry; from the first entry it wraps to the last.
 	       if (index == -1)
@@ -203,7 +203,7 @@ namespace pellatia.mswc
 	       String cur = getFile();
 
            ReadFile(listURL);
-	       index=namelist.IndexOf((String)cur);
+	       index=namelist.IndexOf(cur);
 
 	       if (index == -1)
 	            url=(String)listofurl[0];

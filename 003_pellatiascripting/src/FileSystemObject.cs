@@ -192,7 +192,7 @@ namespace pellatia.scripting
         public TextStream CreateTextFile(string filename, bool overwrite, bool unicode)
         {
             // Mode 2 for overwrite, else mode 8 (append); format -1 selects Unicode, 0 ANSI.
-            int iomode = overwrite ? (int)FSystem.ForWriting : (int)FSystem.ForAppending;
+            int iomode = overwrite ? FSystem.ForWriting : FSystem.ForAppending;
             int format = unicode ? -1 : 0;
             return new TextStream(filename, iomode, format);
         }
@@ -690,7 +690,7 @@ namespace pellatia.scripting
 
         public static TextStream CreateTextFile(string filename, bool overwrite, bool unicode)
         {
-            int iomode = overwrite ? (int) ForWriting : (int) ForAppending;
+            int iomode = overwrite ? ForWriting : ForAppending;
             int format = unicode ? -1 : 0;
             return new TextStream(filename, iomode, format);
         }

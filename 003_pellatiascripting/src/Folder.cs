@@ -247,7 +247,7 @@ namespace pellatia.scripting
         {
             // The name is resolved under this folder, so a bare name creates the file inside it.
             filename = path + System.IO.Path.DirectorySeparatorChar + filename; 
-            return new TextStream (filename, (int) FSystem.ForWriting);
+            return new TextStream (filename, FSystem.ForWriting);
         }
 
         public TextStream CreateTextFile(string filename, bool overwrite)
@@ -255,17 +255,17 @@ namespace pellatia.scripting
             filename = path + System.IO.Path.DirectorySeparatorChar + filename; 
             if (overwrite)
             {
-                return new TextStream(filename, (int) FSystem.ForWriting);
+                return new TextStream(filename, FSystem.ForWriting);
             }
             else
             {
-                return new TextStream (filename, (int) FSystem.ForAppending);
+                return new TextStream (filename, FSystem.ForAppending);
             }
         }
 
         public TextStream CreateTextFile(string filename, bool overwrite, bool unicode)
         {
-            int iomode = overwrite ? (int) FSystem.ForWriting : (int) FSystem.ForAppending;
+            int iomode = overwrite ? FSystem.ForWriting : FSystem.ForAppending;
             int format = unicode ? -1 : 0;
             return new TextStream(path + System.IO.Path.DirectorySeparatorChar + filename, iomode, format);
         }
