@@ -197,18 +197,18 @@ public class BuildContext
         theExtraClassLogics = null;
         globalObjects = null;
         refferencedDlls = null;
-        if (refAssemblies != null)
+        if (builtInObjects != null)
         {
             SymbolNode aLogicMap = null;
-            for (int i = 0; i < refAssemblies.Count; i++)
+            for (int i = 0; i < builtInObjects.Count; i++)
             {
-                aLogicMap = (SymbolNode)refAssemblies[i];
+                aLogicMap = (SymbolNode)builtInObjects[i];
                 aLogicMap.Reset();
                 aLogicMap = null;
             }
-            refAssemblies.Clear();
+            builtInObjects.Clear();
         }
-        refAssemblies = null;
+        builtInObjects = null;
         RootPage = null;
 
         if (References != null)
@@ -312,16 +312,16 @@ public class BuildContext
         refferencedDlls = null;
         ProjectPath = null;
 
-        // These lists must exist before InitLogicMaps fills refAssemblies and before pages are
+        // These lists must exist before InitLogicMaps fills builtInObjects and before pages are
         // loaded.
-        refAssemblies = new ArrayList();
+        builtInObjects = new ArrayList();
         References = new ArrayList();
         items = new ArrayList();
 
         theCurrentClassLogic = null;
         RootPage = null;
         Messages = new ArrayList();
-        hasForbiddenAPIMessage = false;
+        hasErrors = false;
         InitLogicMaps();
         pageStack = new Stack();
         DocumentRegistry.Initialize();
@@ -577,7 +577,7 @@ public class BuildContext
 
     public static bool HasErrors
     {
-        get { return hasForbiddenAPIMessage; }
+        get { return hasErrors; }
     }
 
     public static void ReportError(String strMessage)
@@ -599,7 +599,7 @@ public class BuildContext
         if (!blnReported)
         {
             WriteLog(strMessage);
-            hasForbiddenAPIMessage = true;
+            hasErrors = true;
             Messages.Add(new ErrorInfo(strMessage, "", 0, true));
         }
     }
@@ -638,14 +638,14 @@ public class BuildContext
             // A snapshot is used because the first pass can add or remove pages, for example
             // through RemovePage from SourceFile.
             Object[] pageList = items.ToArray();
-            foreach (PageProcessor name in pageList)
+            foreach (PageProcessor page in pageList)
             {
                 // Pages already known to the document registry skip the first pass.
-                if (!DocumentRegistry.Contains(name.GetFilePath()))
+                if (!DocumentRegistry.Contains(page.GetFilePath()))
                 {
-                    SetStatus("Building(1) " + name.GetFilePath());
+                    SetStatus("Building(1) " + page.GetFilePath());
                     AdvanceProgress();
-                    name.RunPendingNodes();
+                    page.RunPendingNodes();
                     System.Threading.Thread.Sleep(10);
                 }
             }
@@ -788,16 +788,16 @@ public class BuildContext
     }
 
     /// <summary>
-    /// bypassMap is not used. The registered object is marked resolved with the given type name.
+    /// scope is not used. The registered object is marked resolved with the given type name.
     /// </summary>
-    public static void RegisterObject(String prefix, String bypassMap, string value)
+    public static void RegisterObject(String id, String scope, string progId)
     {
-        prefix = FirstLetterToUpper(prefix);
-        SymbolNode newLogicMap = new SymbolNode(prefix);
-        newLogicMap.ResultType = new TypeReference(value);
+        id = FirstLetterToUpper(id);
+        SymbolNode newLogicMap = new SymbolNode(id);
+        newLogicMap.ResultType = new TypeReference(progId);
         newLogicMap.IsResolved = true;
 
-        refAssemblies.Add(newLogicMap);
+        builtInObjects.Add(newLogicMap);
     }
 
     public static SymbolNode FindGlobalObject(String name)
@@ -822,9 +822,9 @@ public class BuildContext
     {
         SymbolNode foundLogicMap = null;
         name = name.ToLower();
-        for (int i = 0; i < refAssemblies.Count; i++)
+        for (int i = 0; i < builtInObjects.Count; i++)
         {
-            foundLogicMap = (SymbolNode)refAssemblies[i];
+            foundLogicMap = (SymbolNode)builtInObjects[i];
             if (foundLogicMap.LookupKey.ToLower().Equals(name)) return foundLogicMap;
         }
         return null;
@@ -835,7 +835,7 @@ public class BuildContext
         //create dynamically created maps
         SymbolNode aLogicMap = new SymbolNode("Application");
         aLogicMap.ResultType = new TypeReference("System.Web.HttpApplicationState");
-        refAssemblies.Add(aLogicMap);
+        builtInObjects.Add(aLogicMap);
         aLogicMap.Level = 0;
         aLogicMap.IsMarked = true;
         aLogicMap.Kind = SymbolTable.KindNone;
@@ -845,7 +845,7 @@ public class BuildContext
         aLogicMap.ResultType = new TypeReference("System.Web.SessionState.HttpSessionState");
         aLogicMap.IsMarked = true;
         aLogicMap.Level = 0;
-        refAssemblies.Add(aLogicMap);
+        builtInObjects.Add(aLogicMap);
         aLogicMap.IsResolved = true;
         aLogicMap.Kind = SymbolTable.KindNone;
 
@@ -853,7 +853,7 @@ public class BuildContext
         aLogicMap.IsMarked = true;
         aLogicMap.Level = 0;
         aLogicMap.ResultType = new TypeReference("System.Web.HttpServerUtility");
-        refAssemblies.Add(aLogicMap);
+        builtInObjects.Add(aLogicMap);
         aLogicMap.IsResolved = true;
         aLogicMap.Kind = SymbolTable.KindNone;
 
@@ -862,11 +862,11 @@ public class BuildContext
         aLogicMap.IsResolved = true;
         aLogicMap.Level = 0;
         aLogicMap.ResultType = new TypeReference("System.Web.HttpResponse");
-        refAssemblies.Add(aLogicMap);
+        builtInObjects.Add(aLogicMap);
         aLogicMap.Kind = SymbolTable.KindNone;
 
         aLogicMap = new SymbolNode("Request");
-        refAssemblies.Add(aLogicMap);
+        builtInObjects.Add(aLogicMap);
         aLogicMap.IsResolved = true;
         aLogicMap.IsMarked = true;
         aLogicMap.Level = 0;
@@ -877,7 +877,7 @@ public class BuildContext
         // lookup key and the emitted name differ.
         aLogicMap = new SymbolNode("ObjectContext");
         aLogicMap.Name = "ContextUtil";
-        refAssemblies.Add(aLogicMap);
+        builtInObjects.Add(aLogicMap);
         aLogicMap.IsResolved = true;
         aLogicMap.IsMarked = true;
         aLogicMap.Level = 0;
@@ -929,7 +929,7 @@ public class BuildContext
 
     public static ConvertForm CurrentProgress = null;
 
-    private static ArrayList refAssemblies;
+    private static ArrayList builtInObjects;
     public static ArrayList References;
     private static ArrayList items;
     private static ArrayList globalObjects;
@@ -947,7 +947,7 @@ public class BuildContext
     /// </summary>
     public static ArrayList Messages = new ArrayList();
 
-    private static bool hasForbiddenAPIMessage = false;
+    private static bool hasErrors = false;
 
     public static String ProjectPath = null;
     public static String OutputPath = null;

@@ -65,10 +65,10 @@ public class ExpressionBuilder
 		this.JoinNodes(count);
 		ValueNode prev = null;
 
-		string strCount = "";
+		string strText = "";
 		prev = this.PopNodes(1);
-		strCount = strCount + "(" + prev.GetText() + ")";
-		return strCount;
+		strText = strText + "(" + prev.GetText() + ")";
+		return strText;
 	}
 
 	public string WrapInBrackets()
@@ -77,10 +77,10 @@ public class ExpressionBuilder
 		this.JoinNodes(count);
 		ValueNode prev = null;
 
-		string strCount = "";
+		string strText = "";
 		prev = this.PopNodes(1);
-		strCount = strCount + "[" + prev.GetText() + "]";
-		return strCount;
+		strText = strText + "[" + prev.GetText() + "]";
+		return strText;
 	}
 
 	/// <summary>
@@ -91,13 +91,13 @@ public class ExpressionBuilder
 	{
 		int count = this.PopScope();
 		ValueNode prev = null;
-		string strCount = "";
+		string strText = "";
 		int i = 0;
 
 		prev = this.PopNodes(count);
 		ValueNode next = null;
 
-		strCount += "[";
+		strText += "[";
 
 		for (i = 0; i < count; i++)
 		{
@@ -106,18 +106,18 @@ public class ExpressionBuilder
 				prev.GetDefinition().Update(TypeMappings.Int32Mapping);
 			}
 			next = prev.Next;
-			strCount = strCount + ConversionHelpers.CoerceToVbType(prev, MemberFlags.Int32) + " + 1";
+			strText = strText + ConversionHelpers.CoerceToVbType(prev, MemberFlags.Int32) + " + 1";
 
 			if (i != (count - 1))
 			{
-				strCount += ", ";
+				strText += ", ";
 			}
 			prev.Clear();
 			prev = next;
 		}
 
-		strCount += "]";
-		return strCount;
+		strText += "]";
+		return strText;
 	}
 
 	/// <summary>
@@ -165,13 +165,13 @@ public class ExpressionBuilder
 		int V = this.PopArgCount();
 		int number = 0;
 		ValueNode prev = null;
-		string strCount = null;
+		string strText = null;
 
 		Stack stk = new Stack();
 
 		while (V > 0)
 		{
-			strCount = "";
+			strText = "";
 
 			V--;
 			number = this.PopScope();
@@ -180,22 +180,22 @@ public class ExpressionBuilder
 			{
 				this.JoinNodes(number);
 				prev = this.PopNodes(1);
-				strCount = strCount + "(" + prev.GetText() + ")";
+				strText = strText + "(" + prev.GetText() + ")";
 			}
 			else
 			{
-				strCount += "()";
+				strText += "()";
 			}
 
-			stk.Push(strCount);
+			stk.Push(strText);
 		}
 
-		strCount = "";
+		strText = "";
 		while (stk.Count > 0)
 		{
-			strCount += stk.Pop();
+			strText += stk.Pop();
 		}
-		return (strCount);
+		return (strText);
 	}
 
 	public void AddText(string text)

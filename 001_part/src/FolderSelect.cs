@@ -7,22 +7,22 @@ using System.Drawing;
 using System.ComponentModel;
 
 public class FileItem : ListViewItem {
-    string folderNode;
-    bool hasChild = false;
+    string path;
+    bool isDirectory = false;
     public string Path {
         get {
-            return this.folderNode;
+            return this.path;
         }
         set {
-            this.folderNode = value;
+            this.path = value;
         }
     }
     public bool IsDirectory {
         get {
-            return this.hasChild;
+            return this.isDirectory;
         }
         set {
-            this.hasChild = value;
+            this.isDirectory = value;
         }
     }
     /// <summary>
@@ -30,8 +30,8 @@ public class FileItem : ListViewItem {
     /// and set Path afterwards.
     /// </summary>
     public FileItem(string[] items) : base(items) {
-        hasChild = false;
-        folderNode = items[1];
+        isDirectory = false;
+        path = items[1];
     }
     /// <summary>
     /// For a folder entry this is the folder's own node. For a file entry it is the node of the
@@ -111,13 +111,13 @@ public class FolderNode : TreeNode {
             this.expanded = value;
         }
     }
-    private bool expandable;
+    private bool hasPath;
     public bool HasPath {
         get {
-            return this.expandable;
+            return this.hasPath;
         }
         set {
-            this.expandable = value;
+            this.hasPath = value;
         }
     }
     public FolderNode() {
@@ -136,14 +136,14 @@ public class FolderNode : TreeNode {
         try {
             this.expanded = true;
             this.Nodes.Clear();
-            FolderNode uc = null;
+            FolderNode childNode = null;
             string sDir = folderPath;
             // explore the sub folders
             string[] subFolders = Directory.GetDirectories(sDir);
             string[] leafFolders = null;
             FileItem li;
             foreach (string sFolder in subFolders) {
-                uc = new FolderNode(Path.GetFileName(sFolder));
+                childNode = new FolderNode(Path.GetFileName(sFolder));
                 // A subfolder whose own subfolders cannot be listed is skipped entirely: it gets
                 // no node and no list entry.
                 try {
@@ -156,20 +156,20 @@ public class FolderNode : TreeNode {
                     leaf = true;
                 else
                     leaf = false;
-                uc.expandable = true;
-                uc.folderPath = sFolder;
-                uc.ImageIndex = 2;
-                uc.iIndex = this.iIndex;
-                uc.SelectedImageIndex = 2;
+                childNode.hasPath = true;
+                childNode.folderPath = sFolder;
+                childNode.ImageIndex = 2;
+                childNode.iIndex = this.iIndex;
+                childNode.SelectedImageIndex = 2;
                 // add a dummy node
                 // we're just trying to put + button
                 // before the nodes, nothing more
                 if (!leaf)
-                    uc.Nodes.Add("");
-                Nodes.Add(uc);
-                string[] str = { uc.Text, uc.folderPath };
+                    childNode.Nodes.Add("");
+                Nodes.Add(childNode);
+                string[] str = { childNode.Text, childNode.folderPath };
                 li = new FileItem(str);
-                li.Node = uc;
+                li.Node = childNode;
                 li.IsDirectory = true;
                 li.ImageIndex = 2;
                 ListItems.Add(li);
@@ -446,7 +446,7 @@ public class PathPicker : Form {
                 // remove the dummy node
                 e.Node.Nodes[0].Remove();
 
-                // cast the node to uc
+                // cast the node to FolderNode
                 // and expand it item by item
                 FolderNode nn = (FolderNode)e.Node;
               // Once the marker is gone, every child in this tree is a FolderNode, so the cast
@@ -486,27 +486,27 @@ public class PathPicker : Form {
     /// empty folder, it then shows no expand button.
     /// </summary>
     private static void ExploreDirectories(FolderNode parentNode,string sDir) {
-        FolderNode uc = null;
+        FolderNode childNode = null;
         // Get the sub folders
         string[] subFolders = Directory.GetDirectories(sDir);
         string[] leafFolders = null;
         foreach (string sFolder in Directory.GetDirectories(sDir)) {
-            uc = new FolderNode();
+            childNode = new FolderNode();
             leafFolders = null;
-            uc.Text = Path.GetFileName(sFolder);
-            uc.FolderPath = sFolder;
-            uc.ImageIndex = 2;
+            childNode.Text = Path.GetFileName(sFolder);
+            childNode.FolderPath = sFolder;
+            childNode.ImageIndex = 2;
             try {
                 leafFolders = Directory.GetDirectories(sFolder);
             }
             catch {
             }
             if (leafFolders != null && leafFolders.Length > 0) {
-                uc.Nodes.Add("");
+                childNode.Nodes.Add("");
             }
             
-            uc.SelectedImageIndex = 2;
-            parentNode.Nodes.Add(uc);
+            childNode.SelectedImageIndex = 2;
+            parentNode.Nodes.Add(childNode);
         }
     }
 

@@ -930,12 +930,12 @@ public class IncludeParser {
             bool runIsSet = false; 
             
             String runAtStr = null;
-            String hasClassStr = null;
+            String progId = null;
             
-            String intactClassHeader = null;
-            String intactClassPath = null;
+            String objectId = null;
+            String objectScope = null;
 
-            int runAtTriggerPosition = 0; 
+            int progIdStart = 0; 
             int startPointOfReplacedString = 0; 
             
             while (objectTokens != null) {
@@ -944,25 +944,25 @@ public class IncludeParser {
                     // If the mapped class name differs, that span is replaced with class="...".
                     // The lexer ran on an upper-cased copy of the tag, but its offsets index the
                     // original tag string, which has the same length.
-                    runAtTriggerPosition = localLexer.position - objectTokens.Length;
+                    progIdStart = localLexer.position - objectTokens.Length;
                     localLexer.ReadSymbol(); // skip the equal sign
-                    hasClassStr = localLexer.ReadToken();
+                    progId = localLexer.ReadToken();
                     startPointOfReplacedString = localLexer.position;
                     
-                    if (hasClassStr.StartsWith("\"")) {
-                        hasClassStr = hasClassStr.Substring(1, hasClassStr.Length - 2);
+                    if (progId.StartsWith("\"")) {
+                        progId = progId.Substring(1, progId.Length - 2);
                     }
                 } else if (objectTokens.Equals("ID")) {
                     localLexer.ReadSymbol();
-                    intactClassHeader = localLexer.ReadSymbol();
-                    if (intactClassHeader.StartsWith("\"")) {
-                        intactClassHeader = intactClassHeader.Substring(1, intactClassHeader.Length - 2);
+                    objectId = localLexer.ReadSymbol();
+                    if (objectId.StartsWith("\"")) {
+                        objectId = objectId.Substring(1, objectId.Length - 2);
                     }
                 } else if (objectTokens.Equals("SCOPE")) {
                     localLexer.ReadSymbol();
-                    intactClassPath = localLexer.ReadSymbol();
-                    if (intactClassPath.StartsWith("\"")) {
-                        intactClassPath = intactClassPath.Substring(1, intactClassPath.Length - 2);
+                    objectScope = localLexer.ReadSymbol();
+                    if (objectScope.StartsWith("\"")) {
+                        objectScope = objectScope.Substring(1, objectScope.Length - 2);
                     }
                 } else if (objectTokens.Equals("RUNAT")) {
                     localLexer.ReadSymbol();
@@ -1019,12 +1019,12 @@ public class IncludeParser {
                         element = element.Substring(0, startOleScriptTagIdx + SCRIPT_PARSE_TOK_OLEOBJECT_END.Length);
                     }
 
-                    String mappedClass = ConversionHelpers.MapComClassName(hasClassStr);
-                    // mappedClass is upper-cased and compared with hasClassStr, which is already upper
+                    String mappedClass = ConversionHelpers.MapComClassName(progId);
+                    // mappedClass is upper-cased and compared with progId, which is already upper
                     // case from the lexer. The tag is rewritten only when the mapping changes more
                     // than letter case.
-                    if(!mappedClass.ToUpper().Equals(hasClassStr) ){
-                        String modifyObject = objectTagStr.Substring(0, runAtTriggerPosition) ;
+                    if(!mappedClass.ToUpper().Equals(progId) ){
+                        String modifyObject = objectTagStr.Substring(0, progIdStart) ;
                         modifyObject = modifyObject + "class=\"" + mappedClass + "\"";
                         modifyObject = modifyObject + objectTagStr.Substring(startPointOfReplacedString);
                         objectTagStr = modifyObject;
@@ -1038,10 +1038,10 @@ public class IncludeParser {
                     // BuildContext. Otherwise it goes to this page's host, to be regenerated
                     // later.
                     if (ConversionHelpers.IsGlobalAsa) {
-                        BuildContext.RegisterObject(intactClassHeader, intactClassPath, hasClassStr);
+                        BuildContext.RegisterObject(objectId, objectScope, progId);
                     } else {
                         // object placeholder를 나중에 다시 생성해서 처리하도록 한다.
-                        host.AddScriptObject(intactClassHeader, intactClassPath, hasClassStr);
+                        host.AddScriptObject(objectId, objectScope, progId);
                     }
 
                     if (position < currentLine.Length) {

@@ -294,7 +294,7 @@ public class MainForm : Form
      StartConversion(false);
   }
 
-  private void StartConversion(bool M )
+  private void StartConversion(bool reportOnly )
   {
     // Nothing is converted until a node or list item has set the physical path; an empty label
     // means no selection yet.
@@ -305,7 +305,7 @@ public class MainForm : Form
     TypeLibraryLoader.ActiveIndex=siteIndex;
     TypeLibraryLoader.PathMappings=SiteTreeLoader.Sites;
     ConvertForm F=new ConvertForm();
-    F.ReportOnly=M;
+    F.ReportOnly=reportOnly;
     // Data-access choice passed as a code: 1 OLE, 2 SQL, 3 Oracle, 0 for the ADO RCW default.
     if(adoOleRadio.Checked)
       F.ProviderMode=1;

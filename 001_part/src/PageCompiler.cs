@@ -493,7 +493,7 @@ public class PageCompiler : IBindingTarget
             }
         }
         
-        bool g = false;
+        bool hasClassInitialize = false;
         if (this.procedures != null ) {
             if (this.procedures.Count > 0) {
                 int count = this.procedures.Count;
@@ -506,7 +506,7 @@ public class PageCompiler : IBindingTarget
                     if (item.Owner.Ordinal == 0) {
                         // The match ignores case. When Class_Initialize exists, the generated
                         // constructor below calls Me.New() so that initialisation still runs.
-                        if (item.Owner.Name.ToLower().Equals("class_initialize")) g = true;
+                        if (item.Owner.Name.ToLower().Equals("class_initialize")) hasClassInitialize = true;
                         builder.Append(item.BuildMethodCode());
                         builder.Append("\r\n");
                     }else{
@@ -530,7 +530,7 @@ public class PageCompiler : IBindingTarget
             builder.Append("\r\n");
             builder.Append("        Sub New(");
             builder.Append("This As " + BuildContext.CurrentPage.GetEngineName() + ")").Append("\r\n");
-            if (g) {
+            if (hasClassInitialize) {
                 builder.Append("            Me.New()").Append("\r\n");
             }
             builder.Append("            Me.This = This\r\n");
@@ -882,12 +882,12 @@ public class PageCompiler : IBindingTarget
     }
     private string GetPropertyType(SymbolNode symbol)
     {
-        PropertyAccessors hTemp = symbol.Context;
-        SymbolNode vTemp = hTemp.FirstAccessor;
+        PropertyAccessors accessors = symbol.Context;
+        SymbolNode property = accessors.FirstAccessor;
         // A missing result type is set to the default mapping on the accessor itself, so the
         // change persists.
-        if (vTemp.ResultType == null) vTemp.ResultType = TypeMappings.DefaultMapping;
-        return GetVbType(vTemp.ResultType);
+        if (property.ResultType == null) property.ResultType = TypeMappings.DefaultMapping;
+        return GetVbType(property.ResultType);
     }
     private string GetPublicFields()
     {

@@ -79,7 +79,7 @@ public class AdRotator
             String currentline = null;
             String line = null;
             FileInfo file = new FileInfo(filename);
-            int line_length = 0;
+            int line_index = 0;
             int line_num = 0;
             bool record = false;
 
@@ -118,13 +118,13 @@ public class AdRotator
                         if (!record)
                         {
                             record = true;
-                            line_length = -1;
+                            line_index = -1;
                             adpro = new string[4];
                         }
 
-                        // line_length counts from the "*" line, whose slot -1 matches no case, so
+                        // line_index counts from the "*" line, whose slot -1 matches no case, so
                         // the slot is that of each non-blank line after it.
-                        line_num = line_length % 4;
+                        line_num = line_index % 4;
                         switch (line_num)
                         {
                             case 0:
@@ -144,7 +144,7 @@ public class AdRotator
                                 break;
                         }
                     }
-                    line_length++;
+                    line_index++;
                 }
             }
             sr.Close();
