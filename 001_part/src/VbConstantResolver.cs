@@ -127,57 +127,57 @@ public class VbConstantResolver
 		}
 
 		String value = (String) constants[ name ];
-		String assembly = null;
+		String typeName = null;
 		int index = value.LastIndexOf(".");
 		// A fully qualified value gets its namespace imported and the prefix stripped, e.g.
 		// "Microsoft.VisualBasic.Constants.vbCr" becomes "Constants.vbCr".
 		if ( value.StartsWith("Microsoft.VisualBasic.") )
 		{
-			assembly = value.Substring(0, index);
+			typeName = value.Substring(0, index);
 			BuildContext.AddTypeReference( visualBasicConstants.TargetType );
 			this.imports.AddIdentifier( "Microsoft.VisualBasic");
 			value = value.Substring("Microsoft.VisualBasic.".Length);
 		}
 		else if ( value.StartsWith("System.Windows.Forms.") )
 		{
-			assembly = value.Substring(0, index);
+			typeName = value.Substring(0, index);
 			BuildContext.AddTypeReference( formType.TargetType );
 			this.imports.AddIdentifier( "System.Windows.Forms");
 			value = value.Substring("System.Windows.Forms.".Length);
 		}
 		else if ( value.StartsWith("System.Drawing.") )
 		{
-			assembly = value.Substring(0, index);
+			typeName = value.Substring(0, index);
 			BuildContext.AddTypeReference( colorType.TargetType );
 			this.imports.AddIdentifier( "System.Drawing");
 			value = value.Substring("System.Drawing.".Length);
 		}
 		else if ( value.StartsWith("System.") )
 		{
-			assembly = value.Substring(0, index);
+			typeName = value.Substring(0, index);
 			BuildContext.AddTypeReference( stringType.TargetType );
 			value = value.Substring("System.".Length);
 		}
 
 		// Values without a namespace are typed by their text: "0x" with at least 10 characters is
 		// long, a leading quote is string, anything else is int.
-		if ( assembly == null )
+		if ( typeName == null )
 		{
 			if ( value.StartsWith("0x") && value.Length >= 10 )
 			{
-				assembly = "long";
+				typeName = "long";
 			}
 			else if ( value.StartsWith("\"") )
 			{
-				assembly = "string";
+				typeName = "string";
 			}
 			else
 			{
-				assembly = "int";
+				typeName = "int";
 			}
 		}
 
-		this.host.CurrentFrame.AddText( value, new TypeReference( assembly ) );
+		this.host.CurrentFrame.AddText( value, new TypeReference( typeName ) );
 	}
 
 
