@@ -25,8 +25,8 @@ public class ReportGenerator
     SubroutineCount = 0;
     sw = null;
     notConverted = 0;
-    // The trailing backslash is trimmed so that relativePath() can cut this prefix and then drop exactly
-    // one leading separator. For example, "C:\site\" becomes "C:\site".
+    // The trailing backslash is trimmed so that relativePath() can cut this prefix and then drop
+    // exactly one leading separator. For example, "C:\site\" becomes "C:\site".
     dirName = Path.GetFullPath(filePath);
     if (dirName.EndsWith("\\"))
     {
