@@ -78,6 +78,14 @@ public class WindowTests
 				d.Close();
 			});
 			Assert.Equal(new object[] { 3, true, true, false, true, Path.Combine(Site, "default.asp"), true }, settings.Values.ToArray());
+			// Report from the dialog: its worker hands the finish to the UI thread, which opens the
+			// report and closes the dialog (the timer closes it after 30 s otherwise).
+			Control.CheckForIllegalCrossThreadCalls = true;
+			int ticks = 0;
+			WithDialogs(() => Call(m, "StartConversion", true), d => { if (ticks++ == 0) Call(d, "OnConvertClick"); else if (ticks == 100) d.Close(); });
+			Control.CheckForIllegalCrossThreadCalls = false;
+			Assert.True(ticks < 100);
+			Assert.Contains("asp2aspx.htm", File.ReadAllText(ConvertRun.BrowserLog));
 
 			// Help: the help file is not shipped (its error box); the online page goes to the browser stand-in.
 			Assert.Equal(new[] { "Error" }, WithDialogs(() => Call(m, "OnDocument")));

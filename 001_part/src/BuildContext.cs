@@ -258,6 +258,12 @@ public class BuildContext
 
     public static void SetStatus(String strTitle)
     {
+        // The conversion's worker thread hands each update to the dialog's UI thread.
+        if (CurrentProgress != null && CurrentProgress.InvokeRequired)
+        {
+            CurrentProgress.Invoke((MethodInvoker)delegate { SetStatus(strTitle); });
+            return;
+        }
         if (CurrentProgress != null)
         {
             CurrentProgress.statusLabel.Text = strTitle;
@@ -268,6 +274,11 @@ public class BuildContext
     public static void AdvanceProgress()
     {
         if (CurrentProgress == null) return;
+        if (CurrentProgress.InvokeRequired)
+        {
+            CurrentProgress.Invoke(new MethodInvoker(AdvanceProgress));
+            return;
+        }
         // The progress bar stops at its maximum instead of throwing when the steps outnumber the
         // expected total.
         if (CurrentProgress.progressBar.Value + 1 > CurrentProgress.progressBar.Maximum) return;
@@ -630,7 +641,11 @@ public class BuildContext
             // not advance the bar.
             int totalNumber = items.Count * 5;
 
-            if (CurrentProgress != null)
+            if (CurrentProgress != null && CurrentProgress.InvokeRequired)
+            {
+                CurrentProgress.Invoke((MethodInvoker)delegate { CurrentProgress.progressBar.Maximum = totalNumber; CurrentProgress.progressBar.Value = 0; });
+            }
+            else if (CurrentProgress != null)
             {
                 CurrentProgress.progressBar.Maximum = totalNumber;
                 CurrentProgress.progressBar.Value = 0;

@@ -766,7 +766,14 @@ public class ConvertForm : System.Windows.Forms.Form {
 			// the error.
 			ReportGenerator.WriteReport(sourceRoot);
 	 
-			// The report must exist before the browser opens it, and closing comes last.
+			// The report must exist before the browser opens it, and closing comes last. The dialog
+			// belongs to the UI thread, so the worker hands both steps to it.
+			if(this.InvokeRequired)
+			{
+				this.BeginInvoke(new MethodInvoker(this.OnConversionFinished));
+				this.BeginInvoke(new MethodInvoker(StopAndClose));
+				return;
+			}
 			this.OnConversionFinished();
 			StopAndClose();
 		}
