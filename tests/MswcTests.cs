@@ -50,15 +50,22 @@ public class MswcTests
 			if (block.StartsWith("<i>")) two++;
 		}
 		Assert.InRange(two, 1700, 2300);
+		// A missing file gives its error, and the next call reads the file once it is there.
+		var rotator = new ContentRotator();
+		Assert.Throws<FileNotFoundException>(() => rotator.ChooseContent("/later.txt"));
+		WebHost.File("later.txt", "%%\nLater\n");
+		output = WebHost.Open("/default.aspx");
+		rotator.ChooseContent("/later.txt");
+		Assert.Equal("Later\n", WebHost.Flush(output));
 	}
 
 	[Fact]
 	public void CountersKeepNamedValuesInTheSiteFile()
 	{
-		// The file is read once, on the first construction, as after a restart; a name may hold ':'.
+		// The file is read once, on first use (here a static call, before any construction), as
+		// after a restart; a name may hold ':'.
 		WebHost.File("Counters.txt", "download:manual.pdf:4\ndownload:report.pdf:3\nvisits:1\n");
 		WebHost.Open("/default.aspx");
-		new Counters();
 		Assert.Equal(4, Counters.Get("download:manual.pdf"));
 		Assert.Equal(3, Counters.Get("download:report.pdf"));
 		Assert.Equal(1, Counters.Get("visits"));
@@ -110,5 +117,8 @@ public class MswcTests
 		other.Reset("/counted.asp");
 		Assert.Equal(0, counter.Hits());
 		Assert.Contains(" 0", File.ReadAllText(Path.Combine(WebHost.Root, "pagecounter.txt")));
+		Parallel.For(0, 1000, i => counter.PageHit());
+		Assert.Equal(1000, counter.Hits());
+		Assert.Contains(" 1000", File.ReadAllText(Path.Combine(WebHost.Root, "pagecounter.txt")));
 	}
 }

@@ -68,6 +68,10 @@ public class ScriptingTests
 		stream = new FileSystemObject().OpenTextFile(path);
 		Assert.Equal("line", stream.Read(4));
 		Assert.Equal(5, stream.Column);
+		// Reads of each kind after another go on where it stopped.
+		Assert.Equal(" number 1", stream.ReadLine());
+		Assert.Equal("line", stream.Read(4));
+		Assert.Equal(string.Join(Environment.NewLine, lines.Skip(1)).Substring(4), stream.ReadAll());
 		stream.Close();
 	}
 

@@ -80,7 +80,7 @@ namespace pellatia.mswc
         /// <returns>An empty string. This method uses Response.Write() to output the HTML Content section</returns>
         public String ChooseContent(String filename)
 		{
-			// If the file cannot be read, contents or weights may be null and this call throws.
+			// If the file cannot be read, this call throws the reading error.
 			ReadFile(filename);
 			int index = getIndex();
             String content = (String)contents[index];
@@ -170,7 +170,12 @@ namespace pellatia.mswc
                 for (int i = 0; i < (weightslist.Count); i++)
                     weights[i] = (int)weightslist[i];
             }
-            catch { }
+            catch
+            {
+                // The error reaches the page, and the next call reads the file again.
+                this.filename = null;
+                throw;
+            }
         }
     } // class ContentRotator
 } // namespace pellatia.mswc

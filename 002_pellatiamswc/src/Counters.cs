@@ -30,7 +30,8 @@ public class Counters
     /// </summary>
     public Counters()
 	    {
-	    // init is set before loading so a failed read is never retried.
+	    // init is set before loading so a failed read is never retried. The static methods
+	    // construct one first, so the stored counters are loaded before any is read or written.
 	    if (!init)
 	    {
 	        init = true;
@@ -72,6 +73,7 @@ public class Counters
     /// <param name="newvalue">The value to which you are setting the counter.</param>
     public static void Set(String countername, int newvalue)
     {
+		if (!init) new Counters();
 		lock (obj)
 		{
 			// Stores under the lower-cased name, so names are case-insensitive.
@@ -89,6 +91,7 @@ public class Counters
     /// </returns>
     public static int Get(String countername)
     {
+		if (!init) new Counters();
 		countername=countername.ToLower();
 		if (counter.ContainsKey(countername))
 		{
@@ -105,6 +108,7 @@ public class Counters
 	/// <param name="countername">The name you are setting a counter to monitor.</param>
     public static void Remove(String countername)
     {
+		if (!init) new Counters();
 		lock (obj)
 		{
 			counter.Remove(countername.ToLower());
@@ -118,6 +122,7 @@ public class Counters
 	/// <param name="countername">The name you are setting a counter to monitor.</param>
     public static String Increment(String countername)
     {
+		if (!init) new Counters();
 		lock (obj)
 		{
 			int val=0;

@@ -70,6 +70,9 @@ public class PageCounter
       /// </summary>
       public void PageHit()
       {	
+	   // The table and the file are shared by all requests, so each change holds the table's lock.
+	   lock (pages)
+	   {
 	     if (pages.ContainsKey(pathInfo))
 		 {
 				String hit=pages[pathInfo].ToString();
@@ -79,6 +82,7 @@ public class PageCounter
 		else
 				pages.Add(pathInfo,1);
 		changed();
+	   }
 	  }
 	    
       /// <summary>
@@ -87,6 +91,7 @@ public class PageCounter
       public void Reset()
 	  {
 		    // A page with no entry is left alone and the file is not rewritten.
+		    lock (pages)
 		    if (pages.ContainsKey(pathInfo))
 		    {
 				pages[pathInfo]=0;
@@ -101,6 +106,7 @@ public class PageCounter
 	    public void Reset(String url)
 	    {
             url = HttpContext.Current.Server.MapPath(url).ToLower();
+		    lock (pages)
 		    if (pages.ContainsKey(url))
 		    {
 				pages[url]=0;

@@ -226,8 +226,7 @@ namespace pellatia.scripting
 
         public void Delete(bool force)
         {
-            // Both branches delete recursively; without force a read-only folder is silently left
-            // in place.
+            // Both branches delete recursively; without force a read-only folder is refused.
             if (force)
             {
                 dirinfo.Delete(true);
@@ -236,6 +235,8 @@ namespace pellatia.scripting
             {
                 dirinfo.Delete(true);
             }
+            else
+                throw new Exception("Permission denied");
         }
 
         public void Move(string destination)

@@ -168,6 +168,7 @@ namespace pellatia.scripting
 				reader.BaseStream.Read( buffer, 0, characters );
 				CalcLineAndColum(currentpos, characters);
 				reader.BaseStream.Position = currentpos + characters;
+				reader.DiscardBufferedData();
 				if(reader.BaseStream.Position >= reader.BaseStream.Length) 
 				{
 					atendofline = true;
@@ -188,6 +189,7 @@ namespace pellatia.scripting
 				// reader; the position is reset afterwards.
 				CalcLineAndColum(currentpos, (int)(reader.BaseStream.Length - currentpos));
 				reader.BaseStream.Position = currentpos;
+				reader.DiscardBufferedData();
 				string str = reader.ReadToEnd();
 				reader.BaseStream.Position = reader.BaseStream.Length;
 				column = 1;
@@ -283,7 +285,7 @@ namespace pellatia.scripting
 		}
 		/// <summary>
 		/// Moves the base stream to pos and reads len characters through the reader, so callers
-		/// must restore the position afterwards.
+		/// must restore the position, and discard the reader's buffer, afterwards.
 		/// </summary>
 		private void CalcLineAndColum(int pos, int len) 
 		{
@@ -291,6 +293,7 @@ namespace pellatia.scripting
 			{
 				char[] charbuf = new char[ len ];
 				reader.BaseStream.Position = pos;
+				reader.DiscardBufferedData();
 				int numBytesRead = reader.Read( charbuf, 0, len );
 				string s = new string( charbuf, 0, numBytesRead );
 				if(s.EndsWith(linechar)) 

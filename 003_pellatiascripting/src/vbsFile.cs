@@ -196,10 +196,10 @@ namespace pellatia.scripting
 				fileinfo.Delete();
 				return;
 			}
-			// A non-forced delete silently does nothing for read-only files.
+			// A non-forced delete refuses read-only files.
 			if((System.IO.FileAttributes.ReadOnly & fileinfo.Attributes) == System.IO.FileAttributes.ReadOnly) 
 			{
-				return;
+				throw new Exception("Permission denied");
 			}
 			fileinfo.Delete();
 		}
