@@ -85,7 +85,7 @@ public class StatementConverter
 				else if( ConversionHelpers.IsKnownComClass( strTypeName ) )
 					varType = new TypeReference( ConversionHelpers.MapFieldCollectionToObject( strTypeName ) );
 			}
-			m_data.Results.AddText( var.Name, varType );
+			m_data.Results.AddText( var.Name+iArr, varType );
 			return;
 		}
 
@@ -2294,7 +2294,9 @@ public class StatementConverter
 				}
 				// The arity asked for is i+1 because the assigned value counts as the final
 				// argument of the matching method.
-				ArrayList entryPoints = definition.FindMethods( name, i+1 );
+				ArrayList entryPoints = baseType.FindMethods( name, i+1 );
+				if( entryPoints == null && definition != null )
+					entryPoints = definition.FindMethods( name, i+1 );
 				if( entryPoints != null )
 				{
 					MethodInfo mi = (MethodInfo)entryPoints[0];

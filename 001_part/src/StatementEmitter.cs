@@ -90,7 +90,7 @@ public class StatementEmitter
                     retType = new TypeReference(ConversionHelpers.MapFieldCollectionToObject(sClType));
             }
 
-            Converter.CurrentFrame.AddText(Var.Name, retType);
+            Converter.CurrentFrame.AddText(Var.Name + Parameters, retType);
             return;
         }
 
@@ -1564,7 +1564,9 @@ public class StatementEmitter
             {
                 FuncCode += Field.Name;
                 Type = new TypeReference(Field.FieldType.FullName);
-                FuncCode += "[";
+                // A field read without an index takes no brackets.
+                if (StackSize > 0)
+                    FuncCode += "[";
                 while (Parameters != null)
                 {
                     FuncCode += Parameters.GetText();
@@ -1572,7 +1574,8 @@ public class StatementEmitter
                     if (Parameters != null)
                         FuncCode += ", ";
                 }
-                FuncCode += "]";
+                if (StackSize > 0)
+                    FuncCode += "]";
             }
             else if (Prop != null)
             {
@@ -1725,7 +1728,8 @@ public class StatementEmitter
             {
                 FuncCode += Field.Name;
                 Type = new TypeReference(Field.FieldType.FullName);
-                FuncCode += "[";
+                if (StackSize > 0)
+                    FuncCode += "[";
                 while (Parameters != null)
                 {
                     FuncCode += Parameters.GetText();
@@ -1733,7 +1737,8 @@ public class StatementEmitter
                     if (Parameters != null)
                         FuncCode += ", ";
                 }
-                FuncCode += "]";
+                if (StackSize > 0)
+                    FuncCode += "]";
             }
             else if (Prop != null)
             {
@@ -2402,7 +2407,9 @@ public class StatementEmitter
 
                 // The assigned value counts as one extra argument, so a method is looked up with
                 // one more parameter than the index list holds.
-                ArrayList Methodes = Var.FindMethods(ExpressionName, FuncSize + 1);
+                ArrayList Methodes = Lookup.FindMethods(ExpressionName, FuncSize + 1);
+                if (Methodes == null && Var != null)
+                    Methodes = Var.FindMethods(ExpressionName, FuncSize + 1);
                 if (Methodes != null)
                 {
                     MethodInfo Meth = (MethodInfo)Methodes[0];
@@ -3154,8 +3161,8 @@ public class StatementEmitter
         object DefaultValue = Param.DefaultValue;
         if (DefaultValue == null)
             return null;
-        if (DefaultValue.Equals("System.Reflection.Missing"))
-            DefaultValue = null;
+        if (DefaultValue is Missing || DefaultValue is DBNull)
+            return null;
         if (ParamType.IsEnum && Enum.IsDefined(ParamType, DefaultValue))
             return ParamType.FullName + "." + Enum.GetName(ParamType, DefaultValue);
         return DefaultValue.ToString();

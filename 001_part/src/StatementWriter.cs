@@ -163,9 +163,8 @@ public class StatementWriter {
     public void EmitConstant(string name) {
         SymbolNode symbol = converter.Symbols.Lookup(name);
         ValueNode node = converter.CurrentFrame.PopNodes(1);
-        // The type lookup uses symbol before the null check below, so the else branch is reached
-        // only if GetCSharpType tolerates a null argument.
-        string text = "const " + AspxCodeBuilder.GetCSharpType(symbol.ResultType) + " ";
+        // A name missing from the symbol table takes the value's own type.
+        string text = "const " + AspxCodeBuilder.GetCSharpType(symbol != null ? symbol.ResultType : node.GetTypeInfo()) + " ";
         if (symbol != null) {
             text += symbol.Name;
             text = text + " = " + node.GetText();
@@ -656,6 +655,9 @@ public class StatementWriter {
                     return;
                 }
                 if (VbConstantResolver.IsVbConstant(name)) {
+                    return;
+                }
+                if (converter.Source.ContainsIdentifier(name)) {
                     return;
                 }
                 if (converter.Source.IsOptionExplicit) {

@@ -382,10 +382,10 @@ public class ValueConverter {
         if (defaultValue == null) {
             return null;
         }
-        if (defaultValue is Missing) {
+        if (defaultValue is Missing || defaultValue is DBNull) {
             return null;
         }
-        // When the default was the Missing marker, null has already been returned above.
+        // When the default was the Missing marker or DBNull, null has already been returned above.
         // Enum.IsDefined throws on a null value.
         if (parameterType.IsEnum && Enum.IsDefined(parameterType, defaultValue)) {
             return parameterType.FullName + "." + Enum.GetName(parameterType, defaultValue);

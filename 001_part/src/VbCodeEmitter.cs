@@ -32,8 +32,8 @@ public class VbCodeEmitter {
 			return;
 
 		string str = GetScopeKeyword (scope);
-		str += " " + sym.Name + " ";
-		if (sym.ResultType != null)
+		str += " " + (sym != null ? sym.Name : name) + " ";
+		if (sym != null && sym.ResultType != null)
 			str += PageCompiler.GetVbType (sym.ResultType) + " " + PageCompiler.GetVbTypeSuffix (sym.ResultType);
 		str += "\r\n";
 		converter.Writer.AddDeclaration (str);
@@ -413,6 +413,8 @@ public class VbCodeEmitter {
 			if (VbFunctionTranslator.IndexOfFunction (name) != -1)
 				return;
 			if (VbConstants.FindConstant (name) != -1)
+				return;
+			if (converter.Source.ContainsIdentifier (name))
 				return;
 			if (converter.Source.IsOptionExplicit)
 				reportError ("ErrUndefined_Variable", name);
