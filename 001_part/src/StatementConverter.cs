@@ -2594,8 +2594,22 @@ public class StatementConverter
 			}
 			if( member.Kind == SymbolTable.KindNone )
 			{
-				// A plain member is assigned directly.
-				methodDefine = methodDefine + member.Name + " = " + value.GetText() + "\r\n";
+				// A plain member is assigned directly, an array member at its index.
+				methodDefine += member.Name;
+				if( member.IsArrayKnown() && args != null && args.Count > 0 )
+				{
+					ValueNode index = (ValueNode) args.Pop();
+					methodDefine += "(";
+					while( index != null )
+					{
+						methodDefine += ConversionHelpers.CoerceToVbType( index, MemberFlags.Int32 );
+						index = index.GetNext();
+						if( index != null )
+							methodDefine += ", ";
+					}
+					methodDefine += ")";
+				}
+				methodDefine = methodDefine + " = " + value.GetText() + "\r\n";
 			}
 			else if( member.Kind == SymbolTable.KindPending || member.Kind == SymbolTable.KindVoid || member.Kind == SymbolTable.KindDeferred )
 			{

@@ -2626,7 +2626,22 @@ public class StatementEmitter
 
             if (Member.Kind == SymbolTable.KindNone)
             {
-                FuncCode = FuncCode + Member.Name + " = " + Value.GetText() + ";\r\n";
+                // An array member is assigned at its index.
+                FuncCode += Member.Name;
+                if (Member.IsArrayKnown() && Params != null && Params.Count > 0)
+                {
+                    ValueNode Parameters = (ValueNode)Params.Pop();
+                    FuncCode += "[";
+                    while (Parameters != null)
+                    {
+                        FuncCode += ConversionHelpers.CoerceToVbType(Parameters, MemberFlags.Int32);
+                        Parameters = Parameters.GetNext();
+                        if (Parameters != null)
+                            FuncCode += ", ";
+                    }
+                    FuncCode += "]";
+                }
+                FuncCode = FuncCode + " = " + Value.GetText() + ";\r\n";
             }
             else if (Member.Kind == SymbolTable.KindPending || Member.Kind == SymbolTable.KindVoid || Member.Kind == SymbolTable.KindDeferred)
             {
@@ -2856,7 +2871,7 @@ public class StatementEmitter
                 if (Member.IsArrayKnown() && Params != null && StackSize > 0)
                 {
                     ValueNode Parameters = (ValueNode)Params.Pop();
-                    FuncCode += "(";
+                    FuncCode += "[";
                     for (int i = 0; i < StackSize; i++)
                     {
                         FuncCode += ConversionHelpers.CoerceToVbType(Parameters, MemberFlags.Int32);
@@ -2864,7 +2879,7 @@ public class StatementEmitter
                         if (Parameters != null)
                             FuncCode += ", ";
                     }
-                    FuncCode += ")";
+                    FuncCode += "]";
                 }
                 else if (StackSize != 0)
                 {

@@ -3,6 +3,7 @@
 <%
 Class Person
   Private m_name
+  Public Tags(2)
   Private Sub Class_Initialize()
     Session("people") = Session("people") + 1
   End Sub
@@ -18,7 +19,8 @@ Class Person
 End Class
 ' a rule between the sections
 Sub Separator
-  Response.Write "<hr>"
+  p.Tags(1) = "rule"
+  Response.Write "<hr title=" & p.Tags(1) & ">"
 End Sub
 Dim p
 Set p = New Person
