@@ -46,12 +46,14 @@ public class StatementWriter {
         }
         string text = null;
         text = GetAccessModifier(scope);
-        text += AspxCodeBuilder.GetCSharpType(symbol.ResultType);
-        if (symbol.IsArrayKnown()) {
+        // A name missing from the symbol table is declared as an object without a default.
+        text += AspxCodeBuilder.GetCSharpType(symbol != null ? symbol.ResultType : null);
+        if (symbol != null && symbol.IsArrayKnown()) {
             text += ValueConverter.BuildArrayBrackets(symbol.ArrayRank);
         }
-        text = text + " " + symbol.Name;
-        text += AspxCodeBuilder.GetDefaultValue(symbol);
+        text = text + " " + (symbol != null ? symbol.Name : name);
+        if (symbol != null)
+            text += AspxCodeBuilder.GetDefaultValue(symbol);
         text += ";\r\n";
         converter.BodyWriter.WriteMemberLine(text);
     }
