@@ -102,8 +102,11 @@ public class MswcTests
 	{
 		// The file is read once, on the first construction, as after a restart; a path may hold spaces.
 		string pages = Path.Combine(WebHost.Root, "my pages").ToLower();
-		WebHost.File("pagecounter.txt", pages + "/c.asp 2\n" + pages + "/d.asp 1\n");
+		// A load that stops at a line without a space is retried, once the file is mended, by the next instance.
+		WebHost.File("pagecounter.txt", pages + "/c.asp 2\nbroken\n" + pages + "/d.asp 1\n");
 		WebHost.Open("/counted.asp");
+		new PageCounter();
+		WebHost.File("pagecounter.txt", pages + "/c.asp 2\n" + pages + "/d.asp 1\n");
 		var counter = new PageCounter();
 		counter.PageHit();
 		counter.PageHit();

@@ -87,6 +87,14 @@ public class ScriptingTests
 			stream.Close();
 			Assert.Equal(new[] { "first", "second", "third" }, read);
 		}
+		// Read takes characters in the file's encoding, and no more than the file holds.
+		string path = WebHost.File("wide.txt", "");
+		File.WriteAllText(path, "h\u00e9llo\r\nw\u00f6rld", System.Text.Encoding.Unicode);
+		TextStream wide = new FileSystemObject().OpenTextFile(path, 1, false, -1);
+		Assert.Equal("h\u00e9llo", wide.Read(5));
+		Assert.Equal("", wide.ReadLine());
+		Assert.Equal("w\u00f6rld", wide.Read(9));
+		wide.Close();
 	}
 
 	[Fact]

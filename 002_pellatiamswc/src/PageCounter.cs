@@ -137,18 +137,21 @@ public class PageCounter
 			    if (File.Exists(filename))
 			    {
 				    String line = null;
-				    StreamReader sr = file.OpenText();
-				    while ((line = sr.ReadLine()) != null)
+				    using (StreamReader sr = file.OpenText())
 				    {
-					    if (line.Trim().Length > 0)
+					    while ((line = sr.ReadLine()) != null)
 					    {
-						    // The hits follow the line's last space, so a path may hold spaces; a
-						    // line without one or a duplicate path throws and stops the load.
-						    int sp = line.LastIndexOf(' ');
-						    pages.Add(line.Substring(0,sp),line.Substring(sp+1));	
+						    if (line.Trim().Length > 0)
+						    {
+							    // The hits follow the line's last space, so a path may hold spaces; a
+							    // line without one throws and stops the load, which the next instance
+							    // retries over the paths already read.
+							    int sp = line.LastIndexOf(' ');
+							    pages[line.Substring(0,sp)]=line.Substring(sp+1);	
+						    }
 					    }
+					    sr.Close();
 				    }
-				    sr.Close();
 			    }
 			    else
 			    {

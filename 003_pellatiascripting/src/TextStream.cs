@@ -162,21 +162,22 @@ namespace pellatia.scripting
 		{
 			if (reader != null)
 			{
-				byte[] buffer = new byte[ characters ];
+				char[] buffer = new char[ characters ];
 				// The cast limits positions to int, so files over 2 GB overflow here.
 				int currentpos = (int)reader.BaseStream.Position;
-				reader.BaseStream.Read( buffer, 0, characters );
+				int count = reader.Read( buffer, 0, characters );
 				CalcLineAndColum(currentpos, characters);
-				reader.BaseStream.Position = currentpos + characters;
+				// The next position adds the bytes of a byte order mark the reader skipped, as in
+				// ReadLine, and of the characters read in the reader's encoding.
+				Encoding enc = reader.CurrentEncoding;
+				reader.BaseStream.Position = currentpos + (currentpos == 0 && enc != encode ? enc.GetPreamble().Length : 0) + enc.GetByteCount( buffer, 0, count );
 				reader.DiscardBufferedData();
 				if(reader.BaseStream.Position >= reader.BaseStream.Length) 
 				{
 					atendofline = true;
 					atendofstream = true;
 				}
-				// Decodes the raw bytes as ASCII whatever the chosen format, and a buffer not
-				// filled by the read keeps zero bytes in the result.
-				return System.Text.Encoding.ASCII.GetString( buffer, 0, buffer.Length );
+				return new string( buffer, 0, count );
 			}
 			return null;
 		}
@@ -301,7 +302,7 @@ namespace pellatia.scripting
 					atendofline = true;
 				} 
 				// Count newlines 
-				string[] l = s.Split( linechar.ToCharArray() );
+				string[] l = s.Split( '\n' );
 				line = line + l.Length -1;
 				if(l.Length > 1) 
 				{
